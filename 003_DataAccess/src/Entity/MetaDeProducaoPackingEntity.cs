@@ -1,0 +1,89 @@
+using System;
+using System.Data.Linq.Mapping;
+using Domain.entity;
+using hbh = Domain.helper.BindingHelper;
+
+namespace DataAccess.Entity
+{
+	/// <summary>
+	/// Maps one row of MetaDeProducaoPacking. Every setter returns early when the value is
+	/// unchanged, so bound views are told only of real changes.
+	/// </summary>
+	[Table(Name = "MetaDeProducaoPacking")]
+	public class MetaDeProducaoPackingEntity : BasicEntity
+	{
+		[Column(IsPrimaryKey = true, IsDbGenerated = true)]
+		public override int Id
+		{
+			get => mId;
+			set
+			{
+				if (mId == value) return;
+				mId = value;
+				NotifyPropertyChanged(hbh.Id);
+			}
+		}
+	
+		/// <summary>
+		/// LINQ to SQL checks this row version when it updates or deletes. A row changed by someone
+		/// else since it was read makes the submit fail with a conflict.
+		/// </summary>
+		[Column(IsVersion = true)]
+		public override byte[] TimeStamp
+		{
+			get => mTimeStamp;
+			set
+			{
+				if (Equals(mTimeStamp, value)) return;
+				mTimeStamp = value;
+				NotifyPropertyChanged(hbh.TimeStamp);
+			}
+		}
+	
+		[Column]
+		public DateTime DataInicial
+		{
+			get => mDataInicial;
+			set
+			{
+				if (Equals(mDataInicial, value)) return;
+				mDataInicial = value;
+				NotifyPropertyChanged(hbh.DataInicial);
+			}
+		}
+	
+		[Column]
+		public DateTime DataFinal
+		{
+			get => mDataFinal;
+			set
+			{
+				if (Equals(mDataFinal, value)) return;
+				mDataFinal = value;
+				NotifyPropertyChanged(hbh.DataFinal);
+			}
+		}
+	
+		[Column]
+		public decimal ProducaoKg
+		{
+			get => mProducaoKg;
+			set
+			{
+				if (Equals(mProducaoKg, value)) return;
+				mProducaoKg = value;
+				NotifyPropertyChanged(hbh.ProducaoKg);
+			}
+		}
+	
+		#region IMembers
+	
+		int mId;
+		byte[] mTimeStamp;
+		DateTime mDataInicial;
+		DateTime mDataFinal;
+		decimal mProducaoKg;
+	
+		#endregion
+	}
+}

@@ -1,0 +1,11 @@
+using DataAccess.NovaCamada.Generica;
+
+namespace DataAccess.Reader
+{
+    /// <summary>
+    /// Reader for farms; it adds no members to BasicReader.
+    /// </summary>
+    public class FazendaReader: BasicReader
+    {
+    }
+}
