@@ -1,0 +1,1 @@
+namespace BRANELORSmartStandIn { static class Program { static void Main(string[] args) { } } }
