@@ -1,6 +1,5 @@
 using System;
 using Domain.Helper;
-using _Domain;
 
 namespace Domain.Financeiro
 {

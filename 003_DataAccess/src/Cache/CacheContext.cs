@@ -1,0 +1,23 @@
+namespace DataAccess.Cache
+{
+    /// <summary>
+    /// The cached lists of one database. Each is built on first use by its repository; setting
+    /// it to null makes the next use build it again.
+    /// </summary>
+    public class CacheContext
+    {
+        private volatile UnidadeDaFederacaoCache unidadesDaFederacao;
+
+        public UnidadeDaFederacaoCache UnidadesDaFederacao
+        {
+            get
+            {
+                return unidadesDaFederacao;
+            }
+            set
+            {
+                unidadesDaFederacao = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Data.Common;
+using System.Data.Linq;
+using System.Data.Linq.Mapping;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace DataAccess.Context
+{
+    /// <summary>
+    /// The LINQ to SQL context of one company database. The connection comes from the provider
+    /// and connection string of the "SelleZa" entry of the config's connectionStrings; the
+    /// database is chosen by setting Initial Catalog to the database name.
+    /// </summary>
+    public class AppDataContext : DataContext
+    {
+        /// <summary>Name of the connectionStrings entry used for every database.</summary>
+        public const string NomeDaConexao = "SelleZa";
+
+        private const string RecursoDoEsquema = "DataAccess.Context.Esquema.sql";
+
+        private static readonly MappingSource mapeamento = new AttributeMappingSource();
+
+        private static readonly object trava = new object();
+        private static ContextParameters parameters;
+
+        /// <summary>
+        /// The installation's parameters (SelleZa.xml), read once per process.
+        /// </summary>
+        public static ContextParameters Parameters
+        {
+            get
+            {
+                lock (trava)
+                {
+                    return parameters ?? (parameters = new ContextParametersService().Read());
+                }
+            }
+        }
+
+        public AppDataContext(string databaseName)
+            : base(criaConexao(databaseName), mapeamento)
+        {
+        }
+
+        /// <summary>
+        /// The user the changes of this unit of work are attributed to.
+        /// </summary>
+        public int IdUsuario { get; set; }
+
+        private static DbConnection criaConexao(string databaseName)
+        {
+            if (string.IsNullOrWhiteSpace(databaseName))
+                throw new ArgumentException("Banco de dados não informado.", nameof(databaseName));
+            if (!Parameters.DatabaseNames.Contains(databaseName, StringComparer.OrdinalIgnoreCase))
+                throw new InvalidOperationException(string.Format("O banco de dados {0} não está configurado.", databaseName));
+
+            ConnectionStringSettings configuracao = ConfigurationManager.ConnectionStrings[NomeDaConexao];
+            if (configuracao == null)
+                throw new ConfigurationErrorsException(string.Format("A conexão \"{0}\" não está configurada.", NomeDaConexao));
+
+            DbProviderFactory fabrica = DbProviderFactories.GetFactory(configuracao.ProviderName);
+            DbConnectionStringBuilder construtor = fabrica.CreateConnectionStringBuilder() ?? new DbConnectionStringBuilder();
+            construtor.ConnectionString = configuracao.ConnectionString;
+            construtor.Remove("Database");
+            construtor["Initial Catalog"] = databaseName;
+
+            DbConnection conexao = fabrica.CreateConnection();
+            conexao.ConnectionString = construtor.ConnectionString;
+            return conexao;
+        }
+
+        /// <summary>
+        /// Brings every configured database up to the schema script shipped with this assembly.
+        /// The script is split into batches at its GO lines; each batch creates one table or view
+        /// (and the rows it needs) and runs only when that object is missing. All batches of one
+        /// database run in one transaction. Throws on the first failure.
+        /// </summary>
+        public static void CheckSchemas()
+        {
+            List<string> lotes = lotesDoEsquema();
+            foreach (string databaseName in Parameters.DatabaseNames)
+            {
+                using (DbConnection conexao = criaConexao(databaseName))
+                {
+                    conexao.Open();
+                    using (DbTransaction transacao = conexao.BeginTransaction())
+                    {
+                        foreach (string lote in lotes)
+                        {
+                            string objeto = objetoCriado(lote);
+                            if (objeto != null && existe(conexao, transacao, objeto))
+                                continue;
+                            using (DbCommand comando = conexao.CreateCommand())
+                            {
+                                comando.Transaction = transacao;
+                                comando.CommandText = lote;
+                                comando.ExecuteNonQuery();
+                            }
+                        }
+                        transacao.Commit();
+                    }
+                }
+            }
+        }
+
+        private static List<string> lotesDoEsquema()
+        {
+            string texto;
+            using (Stream recurso = typeof(AppDataContext).Assembly.GetManifestResourceStream(RecursoDoEsquema))
+            {
+                if (recurso == null)
+                    throw new InvalidOperationException("Script do esquema não encontrado: " + RecursoDoEsquema);
+                using (var leitor = new StreamReader(recurso))
+                {
+                    texto = leitor.ReadToEnd();
+                }
+            }
+            return Regex.Split(texto, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase)
+                        .Where(l => !string.IsNullOrWhiteSpace(semComentarios(l)))
+                        .ToList();
+        }
+
+        private static string semComentarios(string lote)
+        {
+            return Regex.Replace(lote, @"--[^\r\n]*", "");
+        }
+
+        private static string objetoCriado(string lote)
+        {
+            Match m = Regex.Match(semComentarios(lote), @"\bCREATE\s+(?:TABLE|VIEW)\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase);
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        private static bool existe(DbConnection conexao, DbTransaction transacao, string objeto)
+        {
+            using (DbCommand comando = conexao.CreateCommand())
+            {
+                comando.Transaction = transacao;
+                comando.CommandText = "SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @p0";
+                comando.AddParameter("@p0", objeto);
+                return Convert.ToInt32(comando.ExecuteScalar()) > 0;
+            }
+        }
+    }
+}

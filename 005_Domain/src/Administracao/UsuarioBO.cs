@@ -1,0 +1,79 @@
+using System;
+
+namespace Domain.Administracao
+{
+    /// <summary>
+    /// A user of the system, with the profile that gives its permissions. Sessions are opened for
+    /// a user (SessionController.CreateSession).
+    /// </summary>
+    public class UsuarioBO : BasicBO
+    {
+        private string nome;
+
+        public string Nome
+        {
+            get
+            {
+                return nome;
+            }
+            set
+            {
+                if (String.Equals(nome, value, StringComparison.Ordinal))
+                    return;
+                nome = value;
+                OnPropertyChanged(nameof(Nome));
+            }
+        }
+
+        private string senha;
+
+        public string Senha
+        {
+            get
+            {
+                return senha;
+            }
+            set
+            {
+                if (String.Equals(senha, value, StringComparison.Ordinal))
+                    return;
+                senha = value;
+                OnPropertyChanged(nameof(Senha));
+            }
+        }
+
+        private int idPerfil;
+
+        public int IdPerfil
+        {
+            get
+            {
+                return idPerfil;
+            }
+            set
+            {
+                if (idPerfil == value)
+                    return;
+                idPerfil = value;
+                OnPropertyChanged(nameof(IdPerfil));
+            }
+        }
+
+        private bool ativo;
+
+        public bool Ativo
+        {
+            get
+            {
+                return ativo;
+            }
+            set
+            {
+                if (ativo == value)
+                    return;
+                ativo = value;
+                OnPropertyChanged(nameof(Ativo));
+            }
+        }
+    }
+}
