@@ -6,7 +6,7 @@ namespace DataTransfer.DTO
     /// The tree nests crop year, stocked product, customer, then contract; every level's list may
     /// be null.
     /// </summary>
-    public class ArvoreDeContratosDeVendaDeGraosDTO : DTOBase
+    public class ArvoreDeContratosDeVendaDeGraosDTO : DTOBase<ArvoreDeContratosDeVendaDeGraosDTO>
     {
         List<AnoAgricola> _anosAgricolas;
 

@@ -1,4 +1,3 @@
-using Infra.Interfaces;
 
 namespace DataTransfer.DTO
 {
