@@ -65,3 +65,12 @@ CREATE TABLE [UnidadeDaFederacao] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+CREATE TABLE [Pais] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [CodigoISO] nvarchar(3) NOT NULL,
+    [CodigoRFB] nvarchar(4) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -18,7 +18,7 @@ namespace DataAccess.Context
         public const string NomeDoArquivo = "Sessoes.xml";
 
         private static readonly object trava = new object();
-        private static Dictionary<string, Session> sessoes = new Dictionary<string, Session>();
+        private static readonly Dictionary<string, Session> sessoes = new Dictionary<string, Session>();
 
         private static string arquivo
         {
@@ -112,23 +112,22 @@ namespace DataAccess.Context
         }
 
         /// <summary>
-        /// Replaces the sessions in memory with those of the sessions file; without the file no
-        /// session is open.
+        /// Reopens the sessions of the sessions file, if there is one.
         /// </summary>
         public static void ReadSessions()
         {
             lock (trava)
             {
                 if (!File.Exists(arquivo))
-                {
-                    sessoes = new Dictionary<string, Session>();
                     return;
-                }
                 var serializador = new DataContractSerializer(typeof(List<Session>));
                 using (var entrada = File.OpenRead(arquivo))
                 {
-                    var lidas = (List<Session>)serializador.ReadObject(entrada);
-                    sessoes = lidas.Where(s => s.SessionId != null).ToDictionary(s => s.SessionId);
+                    foreach (Session session in (List<Session>)serializador.ReadObject(entrada))
+                    {
+                        if (session.SessionId != null)
+                            sessoes[session.SessionId] = session;
+                    }
                 }
             }
         }
