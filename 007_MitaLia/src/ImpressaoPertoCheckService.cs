@@ -32,7 +32,7 @@ namespace MitaLia
 
             foreach (var cheque in mensagem.LotePertoCheck.Cheques)
             {
-                string valorFormatado = cheque.Valor.ToString("0.00").Replace(",", "").PadLeft(12, '0');
+                string valorFormatado = cheque.Valor.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture).Replace(".", "").PadLeft(12, '0');
 
                 Comando(string.Format("!{0:ddMMyy}", cheque.Data), ref retorno, ref mensagemDeErro);            //Data de emissão do cheque
                 Comando("#" + mensagem.LotePertoCheck.Localidade, ref retorno, ref mensagemDeErro);             //Localidade de onde está sendo impresso o cheque

@@ -12,7 +12,7 @@ namespace BrinoVel
             Mensagem mensagemRetorno = new Mensagem { Operacao = Operacoes.ImpressaoNaPertoCheck, LotePertoCheck = lote };
 
             object resultado = pipeService.SendMessage(mensagemRetorno);
-            if (resultado.GetType() == typeof(Exception))
+            if (resultado is Exception)
                 throw new Exception((resultado as Exception).Message);
         }
     }
