@@ -44,7 +44,7 @@ namespace BRANELORSmartClient
             request.AddHeader("Content-Type", "application/json");
             request.AddJsonBody(payload);
 
-            var response = client.Post(request);
+            var response = client.ExecutePost(request);
 
             // Only the HTTP outcome is checked; a status code inside the reply body is not read
             // here.
@@ -81,7 +81,7 @@ namespace BRANELORSmartClient
             request.AddHeader("Content-Type", "application/json");
             request.AddJsonBody(envelope);
 
-            var response = client.Post(request);
+            var response = client.ExecutePost(request);
 
             // Status stays null when the body is empty or not valid JSON, so only the HTTP check
             // below decides.
