@@ -104,12 +104,15 @@ namespace DataAccess.Context
             {
                 if (db.Transaction.Connection != null)
                     db.Transaction.Rollback();
-            }
-            finally
-            {
                 db.Transaction.Dispose();
-                db.Transaction = null;
             }
+            catch (Exception e)
+            {
+                // Callers roll back inside their catch; a failure here must not hide the error
+                // that brought them there.
+                LoggerWriter.Write("Falha ao desfazer a transação: " + e.Message);
+            }
+            db.Transaction = null;
         }
 
         /// <summary>
