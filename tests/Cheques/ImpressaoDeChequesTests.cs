@@ -69,6 +69,7 @@ namespace Tests.Cheques
         {
             public string ImprimeCheques(Mensagem mensagem, string cultura)
             {
+                var anterior = CultureInfo.CurrentCulture;
                 CultureInfo.CurrentCulture = new CultureInfo(cultura);
                 try
                 {
@@ -77,6 +78,7 @@ namespace Tests.Cheques
                 finally
                 {
                     ImpressaoPertoCheckService.EndComm(); // what MitaLia's exit does to the port after a failure
+                    CultureInfo.CurrentCulture = anterior;
                 }
             }
         }
