@@ -7,6 +7,8 @@ using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace DataAccess.Context
@@ -110,17 +112,22 @@ namespace DataAccess.Context
 
         private static List<string> lotesDoEsquema()
         {
-            string texto;
-            using (Stream recurso = typeof(AppDataContext).Assembly.GetManifestResourceStream(RecursoDoEsquema))
+            // Esquema.sql first, then the script of each area (Esquema.<Area>.sql) in name order.
+            Assembly assembly = typeof(AppDataContext).Assembly;
+            var texto = new StringBuilder();
+            foreach (string nome in assembly.GetManifestResourceNames()
+                                            .Where(n => n.StartsWith("DataAccess.Context.Esquema") && n.EndsWith(".sql"))
+                                            .OrderBy(n => n == RecursoDoEsquema ? "" : n, StringComparer.Ordinal))
             {
-                if (recurso == null)
-                    throw new InvalidOperationException("Script do esquema não encontrado: " + RecursoDoEsquema);
+                using (Stream recurso = assembly.GetManifestResourceStream(nome))
                 using (var leitor = new StreamReader(recurso))
                 {
-                    texto = leitor.ReadToEnd();
+                    texto.AppendLine(leitor.ReadToEnd()).AppendLine("GO");
                 }
             }
-            return Regex.Split(texto, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase)
+            if (texto.Length == 0)
+                throw new InvalidOperationException("Script do esquema não encontrado: " + RecursoDoEsquema);
+            return Regex.Split(texto.ToString(), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase)
                         .Where(l => !string.IsNullOrWhiteSpace(semComentarios(l)))
                         .ToList();
         }

@@ -10,7 +10,7 @@ namespace DataAccess.Context
     /// The repositories of the current thread's unit of work. Each property creates its
     /// repository on first use and then returns that same instance for the life of this object.
     /// </summary>
-    public class Repositorio : IRepositorio
+    public partial class Repositorio : IRepositorio
     {
         private UnidadeDaFederacaoRepository unidadesDaFederacao;
         private VariedadeRepository variedades;

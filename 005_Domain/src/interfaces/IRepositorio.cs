@@ -6,7 +6,7 @@ namespace Domain.interfaces
     /// Entry point to the repositories of one unit of work. Each property hands out the same
     /// repository for the life of the instance, so pools built by CriaPool are kept.
     /// </summary>
-    public interface IRepositorio
+    public partial interface IRepositorio
     {
         IUnidadeDaFederacaoRepository UnidadesDaFederacao { get; }
 
