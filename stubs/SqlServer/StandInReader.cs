@@ -100,7 +100,8 @@ namespace SqlServerStandIn
                 int v = t.IndexOf('_');
                 return v > 0 ? t.Substring(0, v) : t;
             }
-            return Values.TypeOfRaw(FirstValue(ordinal)) == typeof(long) ? "bigint" : "sql_variant";
+            var ft = Values.TypeOfRaw(FirstValue(ordinal));
+            return ft == typeof(int) ? "int" : ft == typeof(long) ? "bigint" : ft == typeof(double) ? "float" : ft == typeof(string) ? "nvarchar" : "sql_variant";
         }
 
         object FirstValue(int ordinal)
@@ -258,7 +259,12 @@ namespace SqlServerStandIn
                 ? int.Parse(decl.Substring(13), Inv) : -1;
         }
 
-        public static Type TypeOfRaw(object raw) { return raw is DBNull || raw == null ? typeof(object) : raw.GetType(); }
+        /// <summary>The type of an expression column: integers that fit are int, as COUNT(*) is in SQL Server.</summary>
+        public static Type TypeOfRaw(object raw)
+        {
+            if (raw is DBNull || raw == null) return typeof(object);
+            return raw is long n && n >= int.MinValue && n <= int.MaxValue ? typeof(int) : raw.GetType();
+        }
 
         /// <summary>GetValue: the raw SQLite value as the CLR type of the declared column type.</summary>
         public static object Typed(object raw, string decl)
@@ -266,7 +272,7 @@ namespace SqlServerStandIn
             if (raw is DBNull || raw == null) return DBNull.Value;
             if (decl == "INTEGER") return raw is long l && l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : raw;
             Type t = DeclType(decl);
-            if (t == null) return raw;
+            if (t == null) return raw is long n && n >= int.MinValue && n <= int.MaxValue ? (object)(int)n : raw;
             object v = To(t, raw);
             int scale = DecimalScale(decl);
             return scale >= 0 ? Scaled((decimal)v, scale) : v;
