@@ -54,6 +54,19 @@ namespace DataAccess.Context
         /// </summary>
         public int IdUsuario { get; set; }
 
+        private IdProvider idProvider;
+
+        /// <summary>
+        /// The keys of the tables whose Id the database does not generate, for this unit of work.
+        /// </summary>
+        public IdProvider IdProvider
+        {
+            get
+            {
+                return idProvider ?? (idProvider = new IdProvider(this));
+            }
+        }
+
         private static DbConnection criaConexao(string databaseName)
         {
             if (string.IsNullOrWhiteSpace(databaseName))
