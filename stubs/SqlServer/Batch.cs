@@ -2,7 +2,9 @@
 // on SQLite, translating DDL of a T-SQL schema script and keeping @@ROWCOUNT and variables.
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
+using System.Reflection;
 using Mono.Data.Sqlite;
 
 namespace SqlServerStandIn
@@ -166,9 +168,51 @@ namespace SqlServerStandIn
             return c;
         }
 
-        static SqlServerStandInException Failure(Exception e, string text)
+        /// <summary>
+        /// The error SQL Server would raise for the same failure, as a SqlException with SQL Server's
+        /// error number (the project reads Number, e.g. 547 for a row still referenced), built through
+        /// System.Data's own internal factory; any other failure as a SqlServerStandInException.
+        /// </summary>
+        static Exception Failure(Exception e, string text)
         {
-            return new SqlServerStandInException(e.Message + Environment.NewLine + "(SQLite statement: " + text + ")", e);
+            string m = e.Message, verb = text.Split(' ')[0].ToUpperInvariant();
+            int number = 0;
+            string message = null;
+            if (m.Contains("FOREIGN KEY constraint failed") || m.Contains("CHECK constraint failed"))
+            {
+                number = 547;
+                message = "The " + verb + " statement conflicted with a " + (m.Contains("CHECK") ? "CHECK" : verb == "DELETE" ? "REFERENCE" : "FOREIGN KEY") + " constraint.";
+            }
+            else if (m.Contains("UNIQUE constraint failed")) { number = 2627; message = "Violation of PRIMARY KEY or UNIQUE KEY constraint. Cannot insert duplicate key."; }
+            else if (m.Contains("NOT NULL constraint failed")) { number = 515; message = "Cannot insert the value NULL into column; column does not allow nulls. " + verb + " fails."; }
+            else if (m.Contains("no such table")) { number = 208; message = "Invalid object name: " + m.Substring(m.IndexOf("no such table", StringComparison.Ordinal)); }
+            else if (m.Contains("no such column")) { number = 207; message = "Invalid column name: " + m.Substring(m.IndexOf("no such column", StringComparison.Ordinal)); }
+            else if (m.Contains("database is locked") || m.Contains("database table is locked")) { number = 1222; message = "Lock request time out period exceeded."; }
+            else if (e is FormatException || e is InvalidCastException) { number = 245; message = m; }
+            else if (e is OverflowException) { number = 8115; message = "Arithmetic overflow error."; }
+            message = (message ?? m) + Environment.NewLine + "(SQLite statement: " + text + ")";
+            if (number != 0)
+            {
+                try { return SqlError(number, message, e); }
+                catch (Exception) { /* System.Data without the internals this expects */ }
+            }
+            return new SqlServerStandInException(message, e);
+        }
+
+        static Exception SqlError(int number, string message, Exception inner)
+        {
+            const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+            var values = new Dictionary<string, object>
+            {
+                { "infoNumber", number }, { "errorState", (byte)1 }, { "errorClass", (byte)16 }, { "server", "SqlServerStandIn" },
+                { "errorMessage", message }, { "procedure", "" }, { "lineNumber", 1 }, { "win32ErrorCode", 0u }, { "exception", inner }
+            };
+            var ctor = typeof(SqlError).GetConstructors(Any).OrderByDescending(c => c.GetParameters().Length).First();
+            var error = (SqlError)ctor.Invoke(ctor.GetParameters().Select(p => values.TryGetValue(p.Name, out object v) ? v : null).ToArray());
+            var errors = (SqlErrorCollection)Activator.CreateInstance(typeof(SqlErrorCollection), true);
+            typeof(SqlErrorCollection).GetMethod("Add", Any).Invoke(errors, new object[] { error });
+            var create = typeof(SqlException).GetMethods(Any).Where(x => x.Name == "CreateException").OrderBy(x => x.GetParameters().Length).First();
+            return (Exception)create.Invoke(null, create.GetParameters().Select((p, i) => i == 0 ? errors : i == 1 ? (object)"10.50.1600" : null).ToArray());
         }
 
         ResultSet Query(List<Tok> toks, bool keep)
@@ -197,7 +241,7 @@ namespace SqlServerStandIn
                         }
                     }
                 }
-                catch (Exception e) when (!(e is SqlServerStandInException)) { throw Failure(e, text); }
+                catch (Exception e) when (!(e is SqlServerStandInException) && !(e is SqlException)) { throw Failure(e, text); }
             }
             rowcount = rs.Rows.Count;
             if (keep) Sets.Add(rs);
@@ -212,7 +256,7 @@ namespace SqlServerStandIn
             using (var c = Command(text, toks))
             {
                 try { n = c.ExecuteNonQuery(); }
-                catch (Exception e) when (!(e is SqlServerStandInException)) { throw Failure(e, text); }
+                catch (Exception e) when (!(e is SqlServerStandInException) && !(e is SqlException)) { throw Failure(e, text); }
             }
             rowcount = dml ? n : 0;
             if (dml) Affected = Math.Max(Affected, 0) + n;
