@@ -1,0 +1,9 @@
+namespace Domain.interfaces
+{
+    public partial interface IRepositorio
+    {
+        ICustoEstimadoDeProdutoAgricolaRepository CustosEstimadosDeProdutosAgricolas { get; }
+
+        ICategoriaDeFinanciamentoRepository CategoriasDeFinanciamento { get; }
+    }
+}
