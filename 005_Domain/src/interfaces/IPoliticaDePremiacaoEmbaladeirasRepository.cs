@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Domain.Packing;
+
+namespace Domain.interfaces
+{
+    public interface IPoliticaDePremiacaoEmbaladeirasRepository
+    {
+        List<PoliticaDePremiacaoEmbaladeirasBO> ListaPoliticas();
+    }
+}

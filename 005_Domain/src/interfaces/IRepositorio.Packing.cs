@@ -1,0 +1,15 @@
+namespace Domain.interfaces
+{
+    public partial interface IRepositorio
+    {
+        IMetaDeEmbaladeiraRepository MetasDeEmbaladeiras { get; }
+
+        IMetaDeProducaoPackingRepository MetasDeProducaoPacking { get; }
+
+        IConfirmacaoDeEntregaPackingRepository ConfirmacaoDeEntregaPacking { get; }
+
+        IDescarteDeMateriaPrimaPackingRepository DescarteDeMateriaPrimaPacking { get; }
+
+        IEmbaladeiraRepository Embaladeiras { get; }
+    }
+}
