@@ -1,7 +1,5 @@
 using DataTransfer.DTO;
 using Domain.Financeiro;
-using Domain.Repositorios;
-using Domain.Risco;
 using Domain.Vendas;
 using Infra;
 using System;

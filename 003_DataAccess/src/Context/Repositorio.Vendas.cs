@@ -1,0 +1,36 @@
+using DataAccess.Repository;
+using Domain.interfaces;
+
+namespace DataAccess.Context
+{
+    public partial class Repositorio
+    {
+        private SituacaoTributariaRepository situacoesTributarias;
+        private ClasseTributariaRepository classesTributarias;
+        private IbsCbsRepository ibsCbs;
+
+        public ISituacaoTributariaRepository SituacoesTributarias
+        {
+            get
+            {
+                return situacoesTributarias ?? (situacoesTributarias = new SituacaoTributariaRepository());
+            }
+        }
+
+        public IClasseTributariaRepository ClassesTributarias
+        {
+            get
+            {
+                return classesTributarias ?? (classesTributarias = new ClasseTributariaRepository());
+            }
+        }
+
+        public IIbsCbsRepository IbsCbs
+        {
+            get
+            {
+                return ibsCbs ?? (ibsCbs = new IbsCbsRepository());
+            }
+        }
+    }
+}

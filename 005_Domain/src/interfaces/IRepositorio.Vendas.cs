@@ -1,0 +1,11 @@
+namespace Domain.interfaces
+{
+    public partial interface IRepositorio
+    {
+        ISituacaoTributariaRepository SituacoesTributarias { get; }
+
+        IClasseTributariaRepository ClassesTributarias { get; }
+
+        IIbsCbsRepository IbsCbs { get; }
+    }
+}
