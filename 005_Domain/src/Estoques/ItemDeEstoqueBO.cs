@@ -1,0 +1,234 @@
+using System;
+using Newtonsoft.Json;
+
+namespace Domain.Estoques
+{
+    /// <summary>
+    /// A stock item (product, input, fuel, packaging...). IdTipo is one of TipoDeEstoqueVO; IdUnidade
+    /// is the unit its stock is kept in, IdUnidadeTributavel the taxable unit of the NF-e when it differs.
+    /// </summary>
+    public class ItemDeEstoqueBO : BasicBO
+    {
+        private string nome;
+        private bool ativo;
+        private int idTipo;
+        private int idUnidade;
+        private int? idUnidadeTributavel;
+        private int idGrupoDeEstoque;
+        private int? idCultura;
+        private string referencia;
+        private string referenciaAlternativa;
+        private string aplicacao;
+        private UnidadeDeMedidaBO unidade;
+        private UnidadeDeMedidaBO unidadeDeMedidaTributavel;
+        private GrupoDeEstoqueBO grupoDeEstoque;
+
+        public string Nome
+        {
+            get => nome;
+            set
+            {
+                if (string.Equals(nome, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                nome = value;
+                OnPropertyChanged(nameof(Nome));
+            }
+        }
+
+        public bool Ativo
+        {
+            get => ativo;
+            set
+            {
+                if (ativo == value)
+                {
+                    return;
+                }
+                ativo = value;
+                OnPropertyChanged(nameof(Ativo));
+            }
+        }
+
+        public int IdTipo
+        {
+            get => idTipo;
+            set
+            {
+                if (idTipo == value)
+                {
+                    return;
+                }
+                idTipo = value;
+                OnPropertyChanged(nameof(IdTipo));
+            }
+        }
+
+        public int IdUnidade
+        {
+            get => idUnidade;
+            set
+            {
+                if (idUnidade == value)
+                {
+                    return;
+                }
+                idUnidade = value;
+                OnPropertyChanged(nameof(IdUnidade));
+                unidade = null;
+            }
+        }
+
+        public int? IdUnidadeTributavel
+        {
+            get => idUnidadeTributavel;
+            set
+            {
+                if (Nullable.Equals(idUnidadeTributavel, value))
+                {
+                    return;
+                }
+                idUnidadeTributavel = value;
+                OnPropertyChanged(nameof(IdUnidadeTributavel));
+                unidadeDeMedidaTributavel = null;
+            }
+        }
+
+        public int IdGrupoDeEstoque
+        {
+            get => idGrupoDeEstoque;
+            set
+            {
+                if (idGrupoDeEstoque == value)
+                {
+                    return;
+                }
+                idGrupoDeEstoque = value;
+                OnPropertyChanged(nameof(IdGrupoDeEstoque));
+                grupoDeEstoque = null;
+            }
+        }
+
+        public int? IdCultura
+        {
+            get => idCultura;
+            set
+            {
+                if (Nullable.Equals(idCultura, value))
+                {
+                    return;
+                }
+                idCultura = value;
+                OnPropertyChanged(nameof(IdCultura));
+            }
+        }
+
+        public string Referencia
+        {
+            get => referencia;
+            set
+            {
+                if (string.Equals(referencia, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                referencia = value;
+                OnPropertyChanged(nameof(Referencia));
+            }
+        }
+
+        public string ReferenciaAlternativa
+        {
+            get => referenciaAlternativa;
+            set
+            {
+                if (string.Equals(referenciaAlternativa, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                referenciaAlternativa = value;
+                OnPropertyChanged(nameof(ReferenciaAlternativa));
+            }
+        }
+
+        public string Aplicacao
+        {
+            get => aplicacao;
+            set
+            {
+                if (string.Equals(aplicacao, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                aplicacao = value;
+                OnPropertyChanged(nameof(Aplicacao));
+            }
+        }
+
+        #region Objetos Compostos
+
+        /// <summary>
+        /// The unit the stock of the item is kept in; loaded on first read and cached until
+        /// IdUnidade changes. Throws when the unit is not found.
+        /// </summary>
+        [JsonIgnore]
+        public UnidadeDeMedidaBO Unidade
+        {
+            get
+            {
+                if (unidade != null)
+                {
+                    return unidade;
+                }
+                unidade = repositorio.UnidadesDeMedida.ConsultaUnidade(idUnidade);
+                if (unidade == null)
+                {
+                    throw new Exception($"Unidade de medida {idUnidade} não encontrada!");
+                }
+                return unidade;
+            }
+        }
+
+        /// <summary>
+        /// The taxable unit of the NF-e, or null when the item has none.
+        /// </summary>
+        [JsonIgnore]
+        public UnidadeDeMedidaBO UnidadeDeMedidaTributavel
+        {
+            get
+            {
+                if (unidadeDeMedidaTributavel != null || idUnidadeTributavel == null)
+                {
+                    return unidadeDeMedidaTributavel;
+                }
+                unidadeDeMedidaTributavel = repositorio.UnidadesDeMedida.ConsultaUnidade(idUnidadeTributavel.Value);
+                return unidadeDeMedidaTributavel;
+            }
+        }
+
+        /// <summary>
+        /// Loaded on first read and cached until IdGrupoDeEstoque changes. Throws when the group is
+        /// not found.
+        /// </summary>
+        [JsonIgnore]
+        public GrupoDeEstoqueBO GrupoDeEstoque
+        {
+            get
+            {
+                if (grupoDeEstoque != null)
+                {
+                    return grupoDeEstoque;
+                }
+                grupoDeEstoque = repositorio.GruposDeEstoque.Consulta(idGrupoDeEstoque);
+                if (grupoDeEstoque == null)
+                {
+                    throw new Exception($"Grupo de estoque {idGrupoDeEstoque} não encontrado!");
+                }
+                return grupoDeEstoque;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,18 @@
+using Domain.Administracao;
+
+namespace Domain.interfaces
+{
+    public interface IUsuarioRepository
+    {
+        /// <summary>
+        /// The user the unit of work was opened for (WorkingUnit.Init), or null when it was
+        /// opened without a session or the user no longer exists.
+        /// </summary>
+        UsuarioBO ConsultaUsuarioDaSessao();
+
+        /// <summary>
+        /// The user with this name, or null.
+        /// </summary>
+        UsuarioBO Consulta(string nome);
+    }
+}
