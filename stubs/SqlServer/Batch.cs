@@ -477,6 +477,15 @@ namespace SqlServerStandIn
                 after.Add("CREATE TRIGGER " + Quote(table + "_" + name + "_rowversion") + " AFTER UPDATE ON " + Quote(table)
                     + " FOR EACH ROW BEGIN UPDATE " + Quote(table) + " SET " + q + " = randomblob(8) WHERE rowid = NEW.rowid; END");
             }
+            if (decl == "TEXT_datetime" || decl == "TEXT_date")
+            {
+                // a date written as text in another form ('2024-01-31', a seed row) is stored in the
+                // one form that sorts and compares as dates
+                foreach (var ev in new[] { "INSERT", "UPDATE OF " + q })
+                    after.Add("CREATE TRIGGER " + Quote(table + "_" + name + "_" + ev.Split(' ')[0].ToLowerInvariant()) + " AFTER " + ev + " ON " + Quote(table)
+                        + " FOR EACH ROW WHEN typeof(NEW." + q + ") = 'text' AND length(NEW." + q + ") <> 27 BEGIN UPDATE " + Quote(table)
+                        + " SET " + q + " = ss_datetime(NEW." + q + ") WHERE rowid = NEW.rowid; END");
+            }
             if (dflt != null) b += " " + dflt;
             return b + (extra.Count > 0 ? " " + string.Join(" ", extra) : "");
         }

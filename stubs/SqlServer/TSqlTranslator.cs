@@ -256,8 +256,8 @@ namespace SqlServerStandIn
             {
                 case "SELECT":
                     if (prev == "UNION" || prev == "ALL" || prev == "EXCEPT" || prev == "INTERSECT" || prev == "AS") return false;
-                    if (head == "INSERT" && !o.Any(x => x.Is("VALUES"))) return false;
-                    if (head == "WITH" && !o.Any(x => x.Is("SELECT"))) return false;
+                    // INSERT ... SELECT and WITH ... SELECT: the first SELECT belongs to the statement
+                    if ((head == "INSERT" || head == "WITH") && !o.Any(x => x.Is("VALUES") || x.Is("SELECT"))) return false;
                     return true;
                 case "INSERT": case "UPDATE": case "DELETE":
                     return prev != "ON";
