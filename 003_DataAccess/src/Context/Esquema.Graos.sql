@@ -1,0 +1,73 @@
+-- Schema of the grain, management accounting and feed areas (SQL Server). Same rules as
+-- Esquema.sql: batches separated by GO lines, one table or view each, applied only where the
+-- object is missing.
+
+-- Livestock locations; each holds lots of animals.
+CREATE TABLE [LocalDePecuaria] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Lots of animals. The key is given by the application (IdProvider), not by the database.
+CREATE TABLE [LoteDeAnimais] (
+    [Id] int NOT NULL PRIMARY KEY,
+    [IdLocal] int NOT NULL,
+    [Numero] nvarchar(20) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Reception cost tables of a stock item; their bands give the cost by moisture.
+CREATE TABLE [TabelaDeCustosDeRecepcao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [IdItemDeEstoque] int NOT NULL,
+    [Ativa] bit NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Moisture bands of a reception cost table: up to Umidade percent, the cost per tonne or the
+-- percentage of product retained.
+CREATE TABLE [FaixaDeCustoDeRecepcao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdTabela] int NOT NULL,
+    [Umidade] decimal(18,4) NOT NULL,
+    [CustoPorTonelada] decimal(18,4) NOT NULL,
+    [PercDeRetencao] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Grain storage contracts: one per storage location (ContratoDeArmazenagemBO.Valida).
+CREATE TABLE [ContratoDeArmazenagem] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Data] datetime NOT NULL,
+    [IdAnoAgricola] int NULL,
+    [Safra] nvarchar(20) NULL,
+    [IdEmpresa] int NOT NULL,
+    [IdCliente] int NULL,
+    [IdLocalDeArmazenagem] int NOT NULL,
+    [IdUnidadeDeNegocio] int NULL,
+    [Ativo] bit NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Products of a storage contract. The charging methods hold the texts of
+-- Constants.FormasDeCobrancaDeCustosDeRecepcao / DeArmazenagem.
+CREATE TABLE [ProdutoDeContratoDeArmazenagem] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdContrato] int NOT NULL,
+    [IdItemDeEstoque] int NOT NULL,
+    [IdTabelaDeCustosDeRecepcao] int NULL,
+    [QuantidadeContratada] decimal(18,4) NOT NULL,
+    [FormaDeCobrancaDosCustosDeRecepcao] nvarchar(50) NULL,
+    [FormaDeCobrancaDosCustosDeArmazenagem] nvarchar(50) NULL,
+    [TaxaDeArmazenagem] decimal(18,4) NULL,
+    [PercentagemDeQuebraTecnica] decimal(18,4) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -1,0 +1,14 @@
+// Namespaces that some readers import (using Domain.Helpers; using Infra.Helpers;
+// using DataTransfer.Consultas;) and from which they use nothing. They are declared here, in the
+// assembly of those readers, so the imports resolve; no type is needed.
+namespace Domain.Helpers
+{
+}
+
+namespace Infra.Helpers
+{
+}
+
+namespace DataTransfer.Consultas
+{
+}

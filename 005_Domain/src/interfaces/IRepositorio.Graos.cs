@@ -1,0 +1,10 @@
+namespace Domain.interfaces
+{
+    /// <summary>
+    /// Repositories of the grain, management accounting and feed areas.
+    /// </summary>
+    public partial interface IRepositorio
+    {
+        ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao { get; }
+    }
+}
