@@ -9,12 +9,21 @@ namespace DataAccess.Context
     public partial class Repositorio
     {
         private TabelaDeCustosDeRecepcaoRepository tabelasDeCustosDeRecepcao;
+        private LocalDePecuariaRepository locaisDePecuaria;
 
         public ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao
         {
             get
             {
                 return tabelasDeCustosDeRecepcao ?? (tabelasDeCustosDeRecepcao = new TabelaDeCustosDeRecepcaoRepository());
+            }
+        }
+
+        public ILocalDePecuariaRepository LocaisDePecuaria
+        {
+            get
+            {
+                return locaisDePecuaria ?? (locaisDePecuaria = new LocalDePecuariaRepository());
             }
         }
     }

@@ -6,5 +6,7 @@ namespace Domain.interfaces
     public partial interface IRepositorio
     {
         ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao { get; }
+
+        ILocalDePecuariaRepository LocaisDePecuaria { get; }
     }
 }

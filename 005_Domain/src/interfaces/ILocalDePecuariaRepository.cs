@@ -1,0 +1,9 @@
+using Domain.Pecuaria;
+
+namespace Domain.interfaces
+{
+    public interface ILocalDePecuariaRepository
+    {
+        LocalDePecuariaBO Consulta(int idLocal);
+    }
+}
