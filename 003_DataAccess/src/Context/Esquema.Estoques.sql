@@ -14,6 +14,13 @@ CREATE TABLE [ItemDeEstoque] (
     [Referencia] nvarchar(60) NULL,
     [ReferenciaAlternativa] nvarchar(60) NULL,
     [Aplicacao] nvarchar(250) NULL,
+    [CodigoNcm] nvarchar(10) NULL,
+    [CodigoExcecaoIpi] nvarchar(3) NULL,
+    [GTIN] nvarchar(14) NULL,
+    [Cest] nvarchar(7) NULL,
+    [OrigemMercadoria] nvarchar(1) NULL,
+    [CodigoAnp] nvarchar(9) NULL,
+    [NomeAnp] nvarchar(95) NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO
@@ -58,6 +65,7 @@ CREATE TABLE [GrupoDeEstoque] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Nome] nvarchar(100) NOT NULL,
     [IdContaContabil] int NOT NULL,
+    [IdCustoDespesa] int NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO
@@ -96,3 +104,61 @@ CREATE TABLE [MovimentoDeEstoque] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+-- Aging bands of receivables (e.g. 0 to 30 days); an open end is NULL.
+CREATE TABLE [ClasseDeContaAReceber] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [DiasInicial] int NULL,
+    [DiasFinal] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Groups of the cash flow statement (DFC).
+CREATE TABLE [GrupoDaDemonstracaoDeFluxoDeCaixa] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Lines of the cash flow statement, each in a group.
+CREATE TABLE [ContaDaDemonstracaoDeFluxoDeCaixa] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdGrupo] int NOT NULL,
+    [Nome] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Events of electronic fiscal documents addressed to the company (SEFAZ distribution: NSU,
+-- access key, protocol, the manifestation code sent back).
+CREATE TABLE [EventoDFe] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nsu] nvarchar(15) NOT NULL,
+    [ChaveDeAcesso] nvarchar(44) NOT NULL,
+    [DataDeEmissao] datetime NOT NULL,
+    [TipoDeOperacao] smallint NOT NULL,
+    [DataDoRecebimento] datetime NOT NULL,
+    [NumeroDoProtocolo] nvarchar(20) NULL,
+    [SituacaoNFe] smallint NOT NULL,
+    [CodigoManifestacao] smallint NOT NULL,
+    [CnpjCpfDestinatario] nvarchar(14) NULL,
+    [ArquivoXml] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Use of each stock lot (SumarioDeMovimentoDeEstoquePorLoteDBView): the quantities that entered
+-- and left it, and the first and last date it was drawn from (NULL while nothing left it).
+CREATE VIEW [view_sumarioDeMovimentoDeEstoquePorLote] AS
+SELECT [IdLote],
+       MIN(CASE WHEN [Natureza] = 'SAIDA' THEN [DataReferencia] END) AS [PrimeiroUso],
+       MAX(CASE WHEN [Natureza] = 'SAIDA' THEN [DataReferencia] END) AS [UltimoUso],
+       SUM(CASE WHEN [Natureza] = 'ENTRADA' THEN [Quantidade] ELSE 0 END) AS [QuantidadeEntrada],
+       SUM(CASE WHEN [Natureza] = 'SAIDA' THEN [Quantidade] ELSE 0 END) AS [QuantidadeSaida]
+FROM [MovimentoDeEstoque]
+WHERE [IdLote] IS NOT NULL
+GROUP BY [IdLote]
+GO
+

@@ -59,9 +59,22 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public int? IdCustoDespesa
+		{
+			get => mIdCustoDespesa;
+			set
+			{
+				if (Nullable.Equals(mIdCustoDespesa, value)) return;
+				mIdCustoDespesa = value;
+				NotifyPropertyChanged(nameof(IdCustoDespesa));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;
 		private int mIdContaContabil;
+		private int? mIdCustoDespesa;
 	}
 }

@@ -155,6 +155,90 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public string CodigoNcm
+		{
+			get => mCodigoNcm;
+			set
+			{
+				if (String.Equals(mCodigoNcm, value, StringComparison.Ordinal)) return;
+				mCodigoNcm = value;
+				NotifyPropertyChanged(nameof(CodigoNcm));
+			}
+		}
+
+		[Column]
+		public string CodigoExcecaoIpi
+		{
+			get => mCodigoExcecaoIpi;
+			set
+			{
+				if (String.Equals(mCodigoExcecaoIpi, value, StringComparison.Ordinal)) return;
+				mCodigoExcecaoIpi = value;
+				NotifyPropertyChanged(nameof(CodigoExcecaoIpi));
+			}
+		}
+
+		[Column]
+		public string GTIN
+		{
+			get => mGTIN;
+			set
+			{
+				if (String.Equals(mGTIN, value, StringComparison.Ordinal)) return;
+				mGTIN = value;
+				NotifyPropertyChanged(nameof(GTIN));
+			}
+		}
+
+		[Column]
+		public string Cest
+		{
+			get => mCest;
+			set
+			{
+				if (String.Equals(mCest, value, StringComparison.Ordinal)) return;
+				mCest = value;
+				NotifyPropertyChanged(nameof(Cest));
+			}
+		}
+
+		[Column]
+		public string OrigemMercadoria
+		{
+			get => mOrigemMercadoria;
+			set
+			{
+				if (String.Equals(mOrigemMercadoria, value, StringComparison.Ordinal)) return;
+				mOrigemMercadoria = value;
+				NotifyPropertyChanged(nameof(OrigemMercadoria));
+			}
+		}
+
+		[Column]
+		public string CodigoAnp
+		{
+			get => mCodigoAnp;
+			set
+			{
+				if (String.Equals(mCodigoAnp, value, StringComparison.Ordinal)) return;
+				mCodigoAnp = value;
+				NotifyPropertyChanged(nameof(CodigoAnp));
+			}
+		}
+
+		[Column]
+		public string NomeAnp
+		{
+			get => mNomeAnp;
+			set
+			{
+				if (String.Equals(mNomeAnp, value, StringComparison.Ordinal)) return;
+				mNomeAnp = value;
+				NotifyPropertyChanged(nameof(NomeAnp));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;
@@ -167,5 +251,12 @@ namespace DataAccess.Entity
 		private string mReferencia;
 		private string mReferenciaAlternativa;
 		private string mAplicacao;
+		private string mCodigoNcm;
+		private string mCodigoExcecaoIpi;
+		private string mGTIN;
+		private string mCest;
+		private string mOrigemMercadoria;
+		private string mCodigoAnp;
+		private string mNomeAnp;
 	}
 }

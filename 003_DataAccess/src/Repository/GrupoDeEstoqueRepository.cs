@@ -16,6 +16,7 @@ namespace DataAccess.Repository
             {
                 Id = grupo.Id,
                 IdContaContabil = grupo.IdContaContabil,
+                IdCustoDespesa = grupo.IdCustoDespesa,
                 Nome = grupo.Nome,
                 TimeStamp = grupo.TimeStamp
             }).FirstOrDefault();

@@ -18,6 +18,13 @@ namespace DataAccess.Repository
                 return Db.GetTable<ItemDeEstoqueEntity>().Select(item => new ItemDeEstoqueBO
                 {
                     Aplicacao = item.Aplicacao,
+                    CodigoNcm = item.CodigoNcm,
+                    CodigoExcecaoIpi = item.CodigoExcecaoIpi,
+                    GTIN = item.GTIN,
+                    Cest = item.Cest,
+                    OrigemMercadoria = item.OrigemMercadoria,
+                    CodigoAnp = item.CodigoAnp,
+                    NomeAnp = item.NomeAnp,
                     Ativo = item.Ativo,
                     Id = item.Id,
                     IdCultura = item.IdCultura,
@@ -71,6 +78,13 @@ namespace DataAccess.Repository
         private void adapta(ItemDeEstoqueBO bo, ItemDeEstoqueEntity entity)
         {
             entity.Aplicacao = bo.Aplicacao;
+            entity.CodigoNcm = bo.CodigoNcm;
+            entity.CodigoExcecaoIpi = bo.CodigoExcecaoIpi;
+            entity.GTIN = bo.GTIN;
+            entity.Cest = bo.Cest;
+            entity.OrigemMercadoria = bo.OrigemMercadoria;
+            entity.CodigoAnp = bo.CodigoAnp;
+            entity.NomeAnp = bo.NomeAnp;
             entity.Ativo = bo.Ativo;
             entity.IdCultura = bo.IdCultura;
             entity.IdGrupoDeEstoque = bo.IdGrupoDeEstoque;

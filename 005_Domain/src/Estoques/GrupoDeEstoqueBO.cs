@@ -9,6 +9,7 @@ namespace Domain.Estoques
     {
         private string nome;
         private int idContaContabil;
+        private int? idCustoDespesa;
 
         public string Nome
         {
@@ -24,6 +25,22 @@ namespace Domain.Estoques
             }
         }
 
+        /// <summary>
+        /// The cost/expense account of the group, when it has one.
+        /// </summary>
+        public int? IdCustoDespesa
+        {
+            get => idCustoDespesa;
+            set
+            {
+                if (Nullable.Equals(idCustoDespesa, value))
+                {
+                    return;
+                }
+                idCustoDespesa = value;
+                OnPropertyChanged(nameof(IdCustoDespesa));
+            }
+        }
         public int IdContaContabil
         {
             get => idContaContabil;

@@ -1,4 +1,5 @@
 using System;
+using Domain.ControleAgricola;
 using Newtonsoft.Json;
 
 namespace Domain.Estoques
@@ -19,9 +20,17 @@ namespace Domain.Estoques
         private string referencia;
         private string referenciaAlternativa;
         private string aplicacao;
+        private string codigoNcm;
+        private string codigoExcecaoIpi;
+        private string gTIN;
+        private string cest;
+        private string origemMercadoria;
+        private string codigoAnp;
+        private string nomeAnp;
         private UnidadeDeMedidaBO unidade;
         private UnidadeDeMedidaBO unidadeDeMedidaTributavel;
         private GrupoDeEstoqueBO grupoDeEstoque;
+        private CulturaBO cultura;
 
         public string Nome
         {
@@ -121,6 +130,7 @@ namespace Domain.Estoques
                 }
                 idCultura = value;
                 OnPropertyChanged(nameof(IdCultura));
+                cultura = null;
             }
         }
 
@@ -164,6 +174,115 @@ namespace Domain.Estoques
                 aplicacao = value;
                 OnPropertyChanged(nameof(Aplicacao));
             }
+        }
+
+        public string CodigoNcm
+        {
+            get => codigoNcm;
+            set
+            {
+                if (string.Equals(codigoNcm, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                codigoNcm = value;
+                OnPropertyChanged(nameof(CodigoNcm));
+            }
+        }
+
+        public string CodigoExcecaoIpi
+        {
+            get => codigoExcecaoIpi;
+            set
+            {
+                if (string.Equals(codigoExcecaoIpi, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                codigoExcecaoIpi = value;
+                OnPropertyChanged(nameof(CodigoExcecaoIpi));
+            }
+        }
+
+        public string GTIN
+        {
+            get => gTIN;
+            set
+            {
+                if (string.Equals(gTIN, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                gTIN = value;
+                OnPropertyChanged(nameof(GTIN));
+            }
+        }
+
+        public string Cest
+        {
+            get => cest;
+            set
+            {
+                if (string.Equals(cest, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                cest = value;
+                OnPropertyChanged(nameof(Cest));
+            }
+        }
+
+        public string OrigemMercadoria
+        {
+            get => origemMercadoria;
+            set
+            {
+                if (string.Equals(origemMercadoria, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                origemMercadoria = value;
+                OnPropertyChanged(nameof(OrigemMercadoria));
+            }
+        }
+
+        public string CodigoAnp
+        {
+            get => codigoAnp;
+            set
+            {
+                if (string.Equals(codigoAnp, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                codigoAnp = value;
+                OnPropertyChanged(nameof(CodigoAnp));
+            }
+        }
+
+        public string NomeAnp
+        {
+            get => nomeAnp;
+            set
+            {
+                if (string.Equals(nomeAnp, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                nomeAnp = value;
+                OnPropertyChanged(nameof(NomeAnp));
+            }
+        }
+        /// <summary>
+        /// The ANP (fuel agency) product of a fuel, or null when the item has no ANP code.
+        /// </summary>
+        [JsonIgnore]
+        public InformacoesDeCombustivel InfoCombustivel => string.IsNullOrWhiteSpace(codigoAnp) ? null : new InformacoesDeCombustivel { CodigoAnp = codigoAnp, NomeAnp = nomeAnp };
+
+        public class InformacoesDeCombustivel
+        {
+            public string CodigoAnp { get; set; }
+            public string NomeAnp { get; set; }
         }
 
         #region Objetos Compostos
@@ -226,6 +345,23 @@ namespace Domain.Estoques
                     throw new Exception($"Grupo de estoque {idGrupoDeEstoque} não encontrado!");
                 }
                 return grupoDeEstoque;
+            }
+        }
+
+        /// <summary>
+        /// The crop of an agricultural product, or null when the item has none.
+        /// </summary>
+        [JsonIgnore]
+        public CulturaBO Cultura
+        {
+            get
+            {
+                if (cultura != null || idCultura == null)
+                {
+                    return cultura;
+                }
+                cultura = repositorio.Culturas.Consulta(idCultura.Value);
+                return cultura;
             }
         }
 

@@ -1,0 +1,10 @@
+namespace Domain.interfaces
+{
+    /// <summary>
+    /// Repositories of purchases.
+    /// </summary>
+    public partial interface IRepositorio
+    {
+        IEventoDFeRepository EventosDFe { get; }
+    }
+}
