@@ -7,6 +7,9 @@ namespace DataAccess.Context
     {
         private CustoEstimadoDeProdutoAgricolaRepository custosEstimadosDeProdutosAgricolas;
         private CategoriaDeFinanciamentoRepository categoriasDeFinanciamento;
+        private FazendaRepository fazendas;
+        private TalhaoRepository talhoes;
+        private CulturaRepository culturas;
 
         public ICustoEstimadoDeProdutoAgricolaRepository CustosEstimadosDeProdutosAgricolas
         {
@@ -21,6 +24,30 @@ namespace DataAccess.Context
             get
             {
                 return categoriasDeFinanciamento ?? (categoriasDeFinanciamento = new CategoriaDeFinanciamentoRepository());
+            }
+        }
+
+        public IFazendaRepository Fazendas
+        {
+            get
+            {
+                return fazendas ?? (fazendas = new FazendaRepository());
+            }
+        }
+
+        public ITalhaoRepository Talhoes
+        {
+            get
+            {
+                return talhoes ?? (talhoes = new TalhaoRepository());
+            }
+        }
+
+        public ICulturaRepository Culturas
+        {
+            get
+            {
+                return culturas ?? (culturas = new CulturaRepository());
             }
         }
     }

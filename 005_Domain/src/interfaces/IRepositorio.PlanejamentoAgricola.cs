@@ -5,5 +5,11 @@ namespace Domain.interfaces
         ICustoEstimadoDeProdutoAgricolaRepository CustosEstimadosDeProdutosAgricolas { get; }
 
         ICategoriaDeFinanciamentoRepository CategoriasDeFinanciamento { get; }
+
+        IFazendaRepository Fazendas { get; }
+
+        ITalhaoRepository Talhoes { get; }
+
+        ICulturaRepository Culturas { get; }
     }
 }
