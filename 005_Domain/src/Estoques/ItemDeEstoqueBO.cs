@@ -1,4 +1,5 @@
 using System;
+using Domain.ControleAgricola;
 using Newtonsoft.Json;
 
 namespace Domain.Estoques
@@ -29,6 +30,7 @@ namespace Domain.Estoques
         private UnidadeDeMedidaBO unidade;
         private UnidadeDeMedidaBO unidadeDeMedidaTributavel;
         private GrupoDeEstoqueBO grupoDeEstoque;
+        private CulturaBO cultura;
 
         public string Nome
         {
@@ -128,6 +130,7 @@ namespace Domain.Estoques
                 }
                 idCultura = value;
                 OnPropertyChanged(nameof(IdCultura));
+                cultura = null;
             }
         }
 
@@ -342,6 +345,23 @@ namespace Domain.Estoques
                     throw new Exception($"Grupo de estoque {idGrupoDeEstoque} não encontrado!");
                 }
                 return grupoDeEstoque;
+            }
+        }
+
+        /// <summary>
+        /// The crop of an agricultural product, or null when the item has none.
+        /// </summary>
+        [JsonIgnore]
+        public CulturaBO Cultura
+        {
+            get
+            {
+                if (cultura != null || idCultura == null)
+                {
+                    return cultura;
+                }
+                cultura = repositorio.Culturas.Consulta(idCultura.Value);
+                return cultura;
             }
         }
 
