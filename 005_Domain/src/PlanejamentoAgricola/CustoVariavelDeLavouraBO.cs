@@ -1,4 +1,4 @@
-using DataTransfer.DTO.CustosVariaveisDTO;
+using static DataTransfer.DTO.CustosVariaveisDTO;
 using System;
 
 namespace Domain.PlanejamentoAgricola

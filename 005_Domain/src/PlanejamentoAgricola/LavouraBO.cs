@@ -1,5 +1,5 @@
 using BRANELOREnvironment;
-using DataTransfer.DTO.EditaLavouraDTO;
+using static DataTransfer.DTO.EditaLavouraDTO;
 using Domain.ContabilidadeGerencial;
 using Domain.ControleAgricola;
 using System;
