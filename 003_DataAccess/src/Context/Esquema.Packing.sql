@@ -169,3 +169,29 @@ CREATE TABLE [Embaladeira] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Tags: free classifications the user defines, their values and the screens they appear on.
+CREATE TABLE [Tag] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ValorDeTag] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdTag] int NOT NULL,
+    [Valor] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [AssociacaoDeTag] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdTag] int NOT NULL,
+    [Tela] nvarchar(100) NOT NULL,
+    [Rotulo] nvarchar(100) NULL,
+    [Obrigatorio] bit NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
