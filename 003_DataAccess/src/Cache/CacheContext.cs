@@ -7,6 +7,7 @@ namespace DataAccess.Cache
     public class CacheContext
     {
         private volatile UnidadeDaFederacaoCache unidadesDaFederacao;
+        private volatile ParametroDeSistemaCache parametrosDeSistema;
 
         public UnidadeDaFederacaoCache UnidadesDaFederacao
         {
@@ -17,6 +18,18 @@ namespace DataAccess.Cache
             set
             {
                 unidadesDaFederacao = value;
+            }
+        }
+
+        public ParametroDeSistemaCache ParametrosDeSistema
+        {
+            get
+            {
+                return parametrosDeSistema;
+            }
+            set
+            {
+                parametrosDeSistema = value;
             }
         }
     }

@@ -1,9 +1,6 @@
 using Domain;
 using DataTransfer;
-using Domain.Exceptions;
 using DataAccess.Entity;
-using Constants.enums;
-using DataTransfer.DTO.Integration;
 using DataTransfer.DTO;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

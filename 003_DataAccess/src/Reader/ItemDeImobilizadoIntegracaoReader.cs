@@ -1,4 +1,3 @@
-using Domain.DTO;
 using Domain.interfaces;
 using DataAccess.Context;
 

@@ -1,12 +1,8 @@
 using DataAccess.Context;
-using DataAccess.DocumentDB;
-using DataAccess.Queries;
 using DataTransfer.DTO;
 using Domain.entity;
 using Domain.interfaces;
-using Infra.Helpers;
 using Constants;
-using Domain.Infra.Helpers;
 using DataAccess;
 using System.Linq.Expressions;
 

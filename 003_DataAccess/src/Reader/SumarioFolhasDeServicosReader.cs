@@ -2,7 +2,6 @@ using DataAccess.Context;
 using DataAccess.DBView;
 using Domain.entity;
 using Domain.interfaces;
-using Infra.Helpers;
 using System.Collections.Generic;
 using System.Data.Linq;
 using System.Linq;

@@ -1,0 +1,93 @@
+using System;
+using System.Data.Linq.Mapping;
+using Domain.entity;
+
+namespace DataAccess.Entity
+{
+	/// <summary>
+	/// Maps one row of Empresa, a company of the group: trade name (Nome), legal name and CNPJ or
+	/// CPF.
+	/// </summary>
+	[Table(Name = "Empresa")]
+	public class EmpresaEntity : BasicEntity
+	{
+		[Column(IsPrimaryKey = true, IsDbGenerated = true)]
+		public override int Id
+		{
+			get => mId;
+			set
+			{
+				if (mId == value) return;
+				mId = value;
+				NotifyPropertyChanged(nameof(Id));
+			}
+		}
+
+		[Column(IsVersion = true)]
+		public override byte[] TimeStamp
+		{
+			get => mTimeStamp;
+			set
+			{
+				if (Equals(mTimeStamp, value)) return;
+				mTimeStamp = value;
+				NotifyPropertyChanged(nameof(TimeStamp));
+			}
+		}
+
+		[Column]
+		public string Nome
+		{
+			get => mNome;
+			set
+			{
+				if (String.Equals(mNome, value, StringComparison.Ordinal)) return;
+				mNome = value;
+				NotifyPropertyChanged(nameof(Nome));
+			}
+		}
+
+		[Column]
+		public string RazaoSocial
+		{
+			get => mRazaoSocial;
+			set
+			{
+				if (String.Equals(mRazaoSocial, value, StringComparison.Ordinal)) return;
+				mRazaoSocial = value;
+				NotifyPropertyChanged(nameof(RazaoSocial));
+			}
+		}
+
+		[Column]
+		public string CnpjCpf
+		{
+			get => mCnpjCpf;
+			set
+			{
+				if (String.Equals(mCnpjCpf, value, StringComparison.Ordinal)) return;
+				mCnpjCpf = value;
+				NotifyPropertyChanged(nameof(CnpjCpf));
+			}
+		}
+
+		[Column]
+		public bool Ativa
+		{
+			get => mAtiva;
+			set
+			{
+				if (mAtiva == value) return;
+				mAtiva = value;
+				NotifyPropertyChanged(nameof(Ativa));
+			}
+		}
+
+		private int mId;
+		private byte[] mTimeStamp;
+		private string mNome;
+		private string mRazaoSocial;
+		private string mCnpjCpf;
+		private bool mAtiva;
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Data.Linq.Mapping;
+using Domain.entity;
+
+namespace DataAccess.Entity
+{
+	/// <summary>
+	/// Maps the columns of Usuario that the readers use (the table is in the base schema).
+	/// </summary>
+	[Table(Name = "Usuario")]
+	public class UsuarioEntity : BasicEntity
+	{
+		[Column(IsPrimaryKey = true, IsDbGenerated = true)]
+		public override int Id
+		{
+			get => mId;
+			set
+			{
+				if (mId == value) return;
+				mId = value;
+				NotifyPropertyChanged(nameof(Id));
+			}
+		}
+
+		[Column(IsVersion = true)]
+		public override byte[] TimeStamp
+		{
+			get => mTimeStamp;
+			set
+			{
+				if (Equals(mTimeStamp, value)) return;
+				mTimeStamp = value;
+				NotifyPropertyChanged(nameof(TimeStamp));
+			}
+		}
+
+		[Column]
+		public string Nome
+		{
+			get => mNome;
+			set
+			{
+				if (String.Equals(mNome, value, StringComparison.Ordinal)) return;
+				mNome = value;
+				NotifyPropertyChanged(nameof(Nome));
+			}
+		}
+
+		[Column]
+		public bool Ativo
+		{
+			get => mAtivo;
+			set
+			{
+				if (mAtivo == value) return;
+				mAtivo = value;
+				NotifyPropertyChanged(nameof(Ativo));
+			}
+		}
+
+		private int mId;
+		private byte[] mTimeStamp;
+		private string mNome;
+		private bool mAtivo;
+	}
+}

@@ -1,0 +1,11 @@
+using Domain.BRANELORSmart;
+
+namespace Domain.interfaces
+{
+    public interface IEventoBRANELORSmartRepository
+    {
+        EventoBRANELORSmartBO ConsultaUltimoEvento(string origem);
+
+        void SalvaEvento(EventoBRANELORSmartBO evento);
+    }
+}

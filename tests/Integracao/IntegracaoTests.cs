@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Linq;
+using DataAccess.Cache;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataAccess.Reader;
+using DataTransfer.DTO;
+using Domain.BRANELORSmart;
+using Xunit;
+
+namespace Tests.Integracao
+{
+    /// <summary>
+    /// Recreates the database TESTE_INTEGRACAO once per run. The collection runs alone, so no
+    /// other fixture empties the databases' folder under it.
+    /// </summary>
+    public class BancoDeIntegracaoFixture
+    {
+        public BancoDeIntegracaoFixture()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            string pasta = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BancosDeTeste");
+            if (Directory.Exists(pasta))
+                foreach (string arquivo in Directory.GetFiles(pasta, "TESTE_INTEGRACAO*"))
+                    File.Delete(arquivo);
+            AppDataContext.CheckSchemas();
+        }
+    }
+
+    [CollectionDefinition("Integracao", DisableParallelization = true)]
+    public class IntegracaoCollection : ICollectionFixture<BancoDeIntegracaoFixture>
+    {
+    }
+
+    [Collection("Integracao")]
+    public class IntegracaoTests
+    {
+        private const string Banco = "TESTE_INTEGRACAO";
+
+        private static void naUnidade(Action<Repositorio> trabalho)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(Banco);
+                trabalho(new Repositorio());
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private static void insere<T>(params T[] linhas) where T : Domain.entity.BasicEntity
+        {
+            naUnidade(r =>
+            {
+                WorkingUnit.GetDb().GetTable<T>().InsertAllOnSubmit(linhas);
+                r.SubmitChanges();
+            });
+        }
+
+        [Fact]
+        public void ParametrosLidosComoTextoNumeroEFlagESoPelaCacheAteSerDescartada()
+        {
+            insere(new ParametroDeSistemaEntity { Nome = "T_BOOL", Valor = " sim " },
+                   new ParametroDeSistemaEntity { Nome = "T_INT", Valor = "12" },
+                   new ParametroDeSistemaEntity { Nome = "T_DEC", Valor = "1.234,5" },
+                   new ParametroDeSistemaEntity { Nome = "T_NAO_NUMERO", Valor = "abc" });
+            CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+            naUnidade(r =>
+            {
+                Assert.True(r.ParametrosDeSistema.ValorDeParametroAsBool("T_BOOL"));
+                Assert.Equal(12, r.ParametrosDeSistema.ValorDeParametroAsInt("T_INT"));
+                Assert.Equal(1234.5m, r.ParametrosDeSistema.ValorDeParametroAsDecimal("T_DEC"));
+                Assert.Equal(0, r.ParametrosDeSistema.ValorDeParametroAsInt("T_NAO_NUMERO"));
+                Assert.Null(r.ParametrosDeSistema.ValorDeParametro("T_INEXISTENTE"));
+                Assert.False(r.ParametrosDeSistema.ValorDeParametroAsBool("T_INEXISTENTE"));
+
+                var parametro = r.ParametrosDeSistema.ConsultaParametro("T_INT");
+                parametro.Valor = "13";
+                r.ParametrosDeSistema.SalvaParametro(parametro);
+                r.SubmitChanges();
+                Assert.Equal(12, r.ParametrosDeSistema.ValorDeParametroAsInt("T_INT"));
+                CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+                Assert.Equal(13, r.ParametrosDeSistema.ValorDeParametroAsInt("T_INT"));
+
+                var inexistente = new Domain.Administracao.ParametroDeSistemaBO { Id = 9999, Nome = "T_NOVO" };
+                Assert.Throws<Exception>(() => r.ParametrosDeSistema.SalvaParametro(inexistente));
+            });
+        }
+
+        [Fact]
+        public void ParametrosDoBRANELORSmartGravadosComoJsonSoComEnderecoEToken()
+        {
+            naUnidade(r =>
+            {
+                CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+                Assert.Null(r.ParametrosDeIntegracaoBRANELORSmart.ConsultaParametros());
+
+                var bo = new ParametrosDeIntegracaoBRANELORSmartBO { Repositorio = r };
+                bo.Atualiza(new ParametrosDeIntegracaoBRANELORSmartDTO { EnderecoDoServidor = " http://127.0.0.1:9/ ", Token = "abc" });
+                r.ParametrosDeIntegracaoBRANELORSmart.SalvaParametros(bo);
+                r.SubmitChanges();
+                CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+
+                Assert.Equal("{\"EnderecoDoServidor\":\"http://127.0.0.1:9/\",\"Token\":\"abc\"}",
+                    r.ParametrosDeSistema.ValorDeParametro("INTEGRACAO_CTASMART"));
+                var lido = r.ParametrosDeIntegracaoBRANELORSmart.ConsultaParametros();
+                Assert.Equal("http://127.0.0.1:9/", lido.GeraDTO().EnderecoDoServidor);
+                Assert.Equal("abc", lido.Token);
+            });
+        }
+
+        [Fact]
+        public void EventosBRANELORSmart_UltimoDaOrigemArvoreEDia_EAlteracaoDeEventoInexistenteRecusada()
+        {
+            naUnidade(r =>
+            {
+                foreach (var (data, origem, excecoes) in new[] {
+                    (new DateTime(2025, 12, 31, 23, 0, 0), "sincronizacao", "falha"),
+                    (new DateTime(2026, 1, 5, 8, 0, 0), "sincronizacao", "  "),
+                    (new DateTime(2026, 1, 5, 9, 0, 0), "remocaoManualDaFila", "removido"),
+                    (new DateTime(2026, 2, 1, 7, 0, 0), "sincronizacao", null) })
+                {
+                    var evento = new EventoBRANELORSmartBO { DataEHora = data, Origem = origem, Excecoes = excecoes, NumeroDeItens = 1 };
+                    r.EventosBRANELORSmart.SalvaEvento(evento);
+                    r.SubmitChanges();
+                    Assert.True(evento.Id > 0);
+                }
+
+                Assert.Equal(new DateTime(2026, 2, 1, 7, 0, 0), r.EventosBRANELORSmart.ConsultaUltimoEvento("sincronizacao").DataEHora);
+                Assert.Null(r.EventosBRANELORSmart.ConsultaUltimoEvento("outra"));
+                Assert.Throws<Exception>(() => r.EventosBRANELORSmart.SalvaEvento(new EventoBRANELORSmartBO { Id = 9999 }));
+
+                var reader = new EventoBRANELORSmartReader();
+                var arvore = reader.ListaArvore();
+                Assert.Equal(new[] { 2025, 2026 }, arvore.Anos.Select(a => a.Ano));
+                Assert.Equal(new[] { "01/2026", "02/2026" }, arvore.Anos[1].Meses.Select(m => m.Descricao));
+                Assert.Single(arvore.Anos[1].Meses[0].Dias);
+
+                var doDia = reader.ListaEventos(new DateTime(2026, 1, 5));
+                Assert.Equal(new[] { false, true }, doDia.OrderBy(e => e.DataEHora).Select(e => e.IsPossuiExcecoes));
+            });
+        }
+
+        [Fact]
+        public void SumarioDasFolhasDeServicosSoComFolhasFechadasPorMes()
+        {
+            naUnidade(r =>
+            {
+                var cliente = new ClienteFornecedorEntity { Nome = "CLIENTE A", Ativo = true };
+                WorkingUnit.GetDb().GetTable<ClienteFornecedorEntity>().InsertOnSubmit(cliente);
+                r.SubmitChanges();
+                WorkingUnit.GetDb().ExecuteCommand(
+                    "INSERT INTO [FolhaDeServicos] ([IdEmpresa], [IdCliente], [DataDeReferencia], [Quantidade], [ValorTotal], [Situacao]) VALUES " +
+                    "(1, {0}, {1}, 10, 100, N'Fechada'), (1, {0}, {2}, 5, 60, N'Fechada'), (1, {0}, {3}, 7, 70, N'Fechada'), (1, {0}, {3}, 99, 990, N'Aberta')",
+                    cliente.Id, new DateTime(2026, 3, 2), new DateTime(2026, 3, 20), new DateTime(2026, 4, 1));
+
+                var sumario = new SumarioFolhasDeServicosReader().ListaSumarioFolhasDeServicos().Single(s => s.Cliente == "CLIENTE A");
+                Assert.Equal(2026, sumario.Ano);
+                Assert.Equal(15m, sumario.Quantidade03);
+                Assert.Equal(160m, sumario.Valor03);
+                Assert.Equal(70m, sumario.Valor04);
+                Assert.Null(sumario.Valor05);
+            });
+        }
+    }
+}
