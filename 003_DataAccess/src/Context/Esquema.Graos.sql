@@ -71,3 +71,23 @@ CREATE TABLE [ProdutoDeContratoDeArmazenagem] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Ingredients of a feed batch (legacy class Domain.entity.IngredienteDeBatelada).
+CREATE TABLE [IngredienteDeBatelada] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdBatelada] int NOT NULL,
+    [IdProduto] int NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Ingredients of a feed formula (legacy class Domain.entity.ItemDeFormulaDeRacao).
+CREATE TABLE [ItemDeFormulaDeRacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdFormulaDeRacao] int NOT NULL,
+    [IdProduto] int NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
