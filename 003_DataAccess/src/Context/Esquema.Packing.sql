@@ -195,3 +195,17 @@ CREATE TABLE [AssociacaoDeTag] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Cost centres (the packing house's production is accounted on its cost centre).
+CREATE TABLE [CentroDeCusto] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(200) NOT NULL,
+    [Tipo] nvarchar(50) NULL,
+    [Ativo] bit NOT NULL,
+    [IdUnidade] int NOT NULL,
+    [IdUnidadeDeMedida] int NULL,
+    [Capacidade] decimal(18,4) NULL,
+    [QuantidadeProduzida] decimal(18,4) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -10,6 +10,8 @@ namespace DataAccess.Context
         private ConfirmacaoDeEntregaPackingRepository confirmacaoDeEntregaPacking;
         private DescarteDeMateriaPrimaPackingRepository descarteDeMateriaPrimaPacking;
         private EmbaladeiraRepository embaladeiras;
+        private PackingHouseRepository packingHouse;
+        private CentroDeCustoRepository centrosDeCustos;
 
         public IMetaDeEmbaladeiraRepository MetasDeEmbaladeiras
         {
@@ -48,6 +50,22 @@ namespace DataAccess.Context
             get
             {
                 return embaladeiras ?? (embaladeiras = new EmbaladeiraRepository());
+            }
+        }
+
+        public IPackingHouseRepository PackingHouse
+        {
+            get
+            {
+                return packingHouse ?? (packingHouse = new PackingHouseRepository());
+            }
+        }
+
+        public ICentroDeCustoRepository CentrosDeCustos
+        {
+            get
+            {
+                return centrosDeCustos ?? (centrosDeCustos = new CentroDeCustoRepository());
             }
         }
     }

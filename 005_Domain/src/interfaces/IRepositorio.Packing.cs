@@ -11,5 +11,9 @@ namespace Domain.interfaces
         IDescarteDeMateriaPrimaPackingRepository DescarteDeMateriaPrimaPacking { get; }
 
         IEmbaladeiraRepository Embaladeiras { get; }
+
+        IPackingHouseRepository PackingHouse { get; }
+
+        ICentroDeCustoRepository CentrosDeCustos { get; }
     }
 }
