@@ -8,7 +8,7 @@ namespace DataAccess.Reader
     /// <summary>
     /// Reads estimated costs of agricultural products with the product name taken from stock items.
     /// </summary>
-    public class CustosEstimadosDeProdutosAgricolasReader : RepositoryBase
+    public partial class CustosEstimadosDeProdutosAgricolasReader : RepositoryBase
     {
         public IQueryable<CustoEstimadoDeProdutoAgricolaDTO> QueryCustos
         {
