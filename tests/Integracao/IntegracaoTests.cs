@@ -165,5 +165,39 @@ namespace Tests.Integracao
                 Assert.Null(sumario.Valor05);
             });
         }
+
+        [Fact]
+        public void EmpresasComUsuariosPermitidosSoQuandoOAcessoEControladoPorEmpresa()
+        {
+            var a = new EmpresaEntity { Nome = "A", RazaoSocial = "A LTDA", CnpjCpf = "12.345.678/0001-90", Ativa = true };
+            var b = new EmpresaEntity { Nome = "B", Ativa = true };
+            var usuario = new UsuarioEntity { Nome = "OPERADOR", Ativo = true };
+            naUnidade(r =>
+            {
+                WorkingUnit.GetDb().GetTable<EmpresaEntity>().InsertAllOnSubmit(new[] { a, b });
+                WorkingUnit.GetDb().ExecuteCommand("INSERT INTO [Usuario] ([Nome], [Senha], [IdPerfil], [Ativo]) VALUES (N'OPERADOR', N'X', 1, 1)");
+                r.SubmitChanges();
+                usuario.Id = WorkingUnit.GetDb().GetTable<UsuarioEntity>().Single(u => u.Nome == "OPERADOR").Id;
+                WorkingUnit.GetDb().GetTable<PermissaoDeAcessoAEmpresaEntity>().InsertOnSubmit(new PermissaoDeAcessoAEmpresaEntity { IdEmpresa = b.Id, IdUsuario = usuario.Id });
+                WorkingUnit.GetDb().GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(new ParametroDeSistemaEntity { Nome = "CONTROLAR_ACESSO_POR_EMPRESA", Valor = "N" });
+                r.SubmitChanges();
+            });
+            naUnidade(r =>
+            {
+                CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+                var empresas = new EmpresaIntegracaoReader().ListaEmpresas();
+                Assert.Equal("12345678000190", empresas.Single(e => e.IdEmpresa == a.Id).CnpjCpf);
+                Assert.Contains("OPERADOR", empresas.Single(e => e.IdEmpresa == a.Id).UsuariosAutorizados.Select(u => u.Nome));
+
+                var parametro = r.ParametrosDeSistema.ConsultaParametro("CONTROLAR_ACESSO_POR_EMPRESA");
+                parametro.Valor = "S";
+                r.ParametrosDeSistema.SalvaParametro(parametro);
+                r.SubmitChanges();
+                CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+                empresas = new EmpresaIntegracaoReader().ListaEmpresas();
+                Assert.Empty(empresas.Single(e => e.IdEmpresa == a.Id).UsuariosAutorizados);
+                Assert.Equal(new[] { "OPERADOR" }, empresas.Single(e => e.IdEmpresa == b.Id).UsuariosAutorizados.Select(u => u.Nome));
+            });
+        }
     }
 }
