@@ -91,3 +91,13 @@ CREATE TABLE [ItemDeFormulaDeRacao] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Agricultural years: twelve months from the month of the MES_INICIAL_DO_ANO_AGRICOLA parameter.
+CREATE TABLE [AnoAgricola] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [AnoFormatado] nvarchar(9) NOT NULL,
+    [DataInicial] datetime NOT NULL,
+    [DataFinal] datetime NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

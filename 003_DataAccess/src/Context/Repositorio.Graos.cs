@@ -10,6 +10,7 @@ namespace DataAccess.Context
     {
         private TabelaDeCustosDeRecepcaoRepository tabelasDeCustosDeRecepcao;
         private LocalDePecuariaRepository locaisDePecuaria;
+        private AnoAgricolaRepository anosAgricolas;
 
         public ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao
         {
@@ -24,6 +25,14 @@ namespace DataAccess.Context
             get
             {
                 return locaisDePecuaria ?? (locaisDePecuaria = new LocalDePecuariaRepository());
+            }
+        }
+
+        public IAnoAgricolaRepository AnosAgricolas
+        {
+            get
+            {
+                return anosAgricolas ?? (anosAgricolas = new AnoAgricolaRepository());
             }
         }
     }

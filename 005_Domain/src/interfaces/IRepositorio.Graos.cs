@@ -8,5 +8,7 @@ namespace Domain.interfaces
         ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao { get; }
 
         ILocalDePecuariaRepository LocaisDePecuaria { get; }
+
+        IAnoAgricolaRepository AnosAgricolas { get; }
     }
 }
