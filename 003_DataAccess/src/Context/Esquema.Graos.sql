@@ -101,3 +101,44 @@ CREATE TABLE [AnoAgricola] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Management accounting entries (headers); Origem and IdOrigem name the document that
+-- generated the entry, for example 'Romaneio' and the slip's Id.
+CREATE TABLE [LancamentoContabil] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [IdAnoAgricola] int NOT NULL,
+    [DataReferencia] datetime NOT NULL,
+    [Historico] nvarchar(150) NOT NULL,
+    [NumeroDocumento] nvarchar(100) NULL,
+    [Origem] nvarchar(50) NOT NULL,
+    [IdOrigem] int NOT NULL,
+    [Valor] decimal(18,2) NULL,
+    [QuantidadeTotal] decimal(18,4) NULL,
+    [IsPrevisao] bit NOT NULL,
+    [IsTransferenciaDeSaldo] bit NOT NULL,
+    [IdUsuario] int NULL,
+    [DataEHoraAtualizacao] datetime NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Lines of the management accounting entries: a debit or a credit on an account.
+CREATE TABLE [PartidaContabil] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdLancamento] int NOT NULL,
+    [DataReferencia] datetime NULL,
+    [IdContaContabil] int NOT NULL,
+    [IdCentroDeCusto] int NULL,
+    [IdUnidadeDeNegocio] int NULL,
+    [IdClienteFornecedor] int NULL,
+    [IdImovelRural] int NULL,
+    [TipoDeVinculo] nvarchar(50) NULL,
+    [IdVinculo] int NULL,
+    [Historico] nvarchar(150) NULL,
+    [Quantidade] decimal(18,4) NULL,
+    [ValorDebito] decimal(18,2) NULL,
+    [ValorCredito] decimal(18,2) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

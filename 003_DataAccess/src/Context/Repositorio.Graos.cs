@@ -11,6 +11,7 @@ namespace DataAccess.Context
         private TabelaDeCustosDeRecepcaoRepository tabelasDeCustosDeRecepcao;
         private LocalDePecuariaRepository locaisDePecuaria;
         private AnoAgricolaRepository anosAgricolas;
+        private LancamentoContabilRepository lancamentosContabeis;
 
         public ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao
         {
@@ -33,6 +34,14 @@ namespace DataAccess.Context
             get
             {
                 return anosAgricolas ?? (anosAgricolas = new AnoAgricolaRepository());
+            }
+        }
+
+        public ILancamentoContabilRepository LancamentosContabeis
+        {
+            get
+            {
+                return lancamentosContabeis ?? (lancamentosContabeis = new LancamentoContabilRepository());
             }
         }
     }

@@ -10,5 +10,7 @@ namespace Domain.interfaces
         ILocalDePecuariaRepository LocaisDePecuaria { get; }
 
         IAnoAgricolaRepository AnosAgricolas { get; }
+
+        ILancamentoContabilRepository LancamentosContabeis { get; }
     }
 }
