@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataAccess.Reader;
+using DataAccess.Repository;
+using DataTransfer.DTO;
+using Domain.Administracao;
+using Domain.Packing;
+using Tests.Framework;
+using Xunit;
+
+namespace Tests.Packing
+{
+    /// <summary>
+    /// Rules of the packing house: packer and production targets, prize bands, processes.
+    /// </summary>
+    public class PackingTests : IClassFixture<BancoDeTesteFixture>
+    {
+        private const string Banco = "TESTE_PACKING";
+
+        private static T naUnidade<T>(Func<Repositorio, T> trabalho)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(Banco);
+                WorkingUnit.StartTransaction();
+                var resultado = trabalho(new Repositorio());
+                WorkingUnit.CommitTransaction();
+                return resultado;
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private static int embaladeira(string nome, int? idFuncionario) => naUnidade(r =>
+        {
+            var entity = new EmbaladeiraEntity { Nome = nome, IdPackingHouse = 1, IdFuncionario = idFuncionario };
+            r.Db.GetTable<EmbaladeiraEntity>().InsertOnSubmit(entity);
+            r.SubmitChanges();
+            return entity.Id;
+        });
+
+        [Fact]
+        public void MetasDeEmbaladeirasRelancadasAtualizamOsDiasJaLancados()
+        {
+            int id = embaladeira("MARIA", 10);
+            var lancamento = new LancamentoDeMetasDeEmbaladeirasDTO { DataInicial = new DateTime(2026, 3, 1, 15, 0, 0), DataFinal = new DateTime(2026, 3, 2), IdsEmbaladeiras = new List<int> { id, id }, ProducaoKg = 500 };
+            naUnidade(r => { new MetaDeEmbaladeiraService(r).Lanca(lancamento); return 0; });
+            lancamento.ProducaoKg = 650;
+            naUnidade(r => { new MetaDeEmbaladeiraService(r).Lanca(lancamento); return 0; });
+
+            var metas = naUnidade(r => r.MetasDeEmbaladeiras.ListaMetas(new[] { id }, new DateTime(2026, 1, 1), new DateTime(2026, 12, 31)));
+            Assert.Equal(new[] { new DateTime(2026, 3, 1), new DateTime(2026, 3, 2) }, metas.Select(m => m.DataDeReferencia).OrderBy(d => d));
+            Assert.All(metas, m => Assert.Equal(650m, m.ProducaoKg));
+        }
+
+        [Fact]
+        public void MetasRecusadasParaTerceirizadaEPeriodoInvalido()
+        {
+            int propria = embaladeira("ANA", 11), terceirizada = embaladeira("JOANA", null);
+            var lancamento = new LancamentoDeMetasDeEmbaladeirasDTO { DataInicial = new DateTime(2026, 4, 1), DataFinal = new DateTime(2026, 4, 1), IdsEmbaladeiras = new List<int> { propria, terceirizada }, ProducaoKg = 100 };
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { new MetaDeEmbaladeiraService(r).Lanca(lancamento); return 0; }));
+            Assert.Equal("Embaladeiras terceirizadas não têm metas: JOANA", erro.Message);
+            Assert.Empty(naUnidade(r => r.MetasDeEmbaladeiras.ListaMetas(new[] { propria }, new DateTime(2026, 4, 1), new DateTime(2026, 4, 1))));
+
+            lancamento.IdsEmbaladeiras = new List<int> { propria };
+            lancamento.DataFinal = lancamento.DataInicial.AddDays(366);
+            Assert.Equal("O período não pode ter mais de 366 dias!", Assert.Throws<Exception>(() => naUnidade(r => { new MetaDeEmbaladeiraService(r).Lanca(lancamento); return 0; })).Message);
+        }
+
+        [Fact]
+        public void MetaDeProducaoNovaDivideAQueACobreEExcluiAsContidas()
+        {
+            var ids = naUnidade(r =>
+            {
+                var cobre = new MetaDeProducaoPackingBO { DataInicial = new DateTime(2027, 1, 1), DataFinal = new DateTime(2027, 1, 31), ProducaoKg = 900 };
+                var contida = new MetaDeProducaoPackingBO { DataInicial = new DateTime(2027, 1, 12), DataFinal = new DateTime(2027, 1, 14), ProducaoKg = 300 };
+                r.MetasDeProducaoPacking.SalvaMetas(new[] { cobre, contida });
+                r.SubmitChanges();
+                return new[] { cobre.Id, contida.Id };
+            });
+            naUnidade(r =>
+            {
+                var nova = new MetaDeProducaoPackingBO { DataInicial = new DateTime(2027, 1, 10), DataFinal = new DateTime(2027, 1, 20), ProducaoKg = 1000 };
+                new MetaDeProducaoPackingService(r).AjustaPeriodos(nova);
+                r.MetasDeProducaoPacking.SalvaMeta(nova);
+                r.SubmitChanges();
+                return 0;
+            });
+
+            var metas = naUnidade(r => r.MetasDeProducaoPacking.ListaMetas().Where(m => m.DataInicial.Year == 2027).OrderBy(m => m.DataInicial).ToList());
+            Assert.Equal(new[] { (1, 9, 900m), (10, 20, 1000m), (21, 31, 900m) }, metas.Select(m => (m.DataInicial.Day, m.DataFinal.Day, m.ProducaoKg)));
+            Assert.Equal(ids[0], metas[0].Id);
+            Assert.DoesNotContain(metas, m => m.Id == ids[1]);
+            Assert.Equal("Meta de produção não encontrada!", Assert.Throws<Exception>(() => naUnidade(r => { r.MetasDeProducaoPacking.ExcluiMeta(ids[1]); return 0; })).Message);
+        }
+
+        [Fact]
+        public void FaixasDePremiacaoReduzidasParaMetaAbaixoDaPrimeiraFaixa()
+        {
+            var politica = new PoliticaDePremiacaoEmbaladeirasBO();
+            politica.FaixasDePremiacao.AddRange(new[]
+            {
+                new PoliticaDePremiacaoEmbaladeirasBO.FaixaDePremiacaoBO { ProducaoInicialKg = 1500, ProducaoFinalKg = 2000, ValorPremioPorKg = 0.02m },
+                new PoliticaDePremiacaoEmbaladeirasBO.FaixaDePremiacaoBO { ProducaoInicialKg = 1000, ProducaoFinalKg = 1500, ValorPremioPorKg = 0.01m },
+                new PoliticaDePremiacaoEmbaladeirasBO.FaixaDePremiacaoBO { ProducaoInicialKg = 2000, ProducaoFinalKg = 3000, ValorPremioPorKg = 0.03m },
+            });
+            var reduzidas = politica.FaixasParaAMeta(750);
+            Assert.Equal(new[] { (750m, 1000m, 0.02m), (1000m, 1500m, 0.03m) }, reduzidas.Select(f => (f.ProducaoInicialKg, f.ProducaoFinalKg, f.ValorPremioPorKg)));
+            Assert.Equal(new[] { 1000m, 1500m, 2000m }, politica.FaixasParaAMeta(1200).Select(f => f.ProducaoInicialKg));
+        }
+
+        [Fact]
+        public void ProcessoGravadoComEventosLidoPelaVisaoEExclusaoDeInexistenteRecusada()
+        {
+            int idProcesso = naUnidade(r =>
+            {
+                var repositorio = new ProcessoRepository();
+                var processo = new ProcessoBO { Id = repositorio.ProximoIdDeProcesso(), Origem = "Ordem de compra", IdOrigem = 7, Operacao = "APROVAÇÃO", Situacao = "Pendente" };
+                processo.AdicionaEventos(new[]
+                {
+                    new ProcessoBO.EventoBO { Id = repositorio.ProximoIdDeEvento(), IdProcesso = processo.Id, IdUsuario = 1, DataEHora = new DateTime(2026, 5, 1, 8, 0, 0), Dados = "criado" },
+                    new ProcessoBO.EventoBO { Id = repositorio.ProximoIdDeEvento(), IdProcesso = processo.Id, IdUsuario = 1, DataEHora = new DateTime(2026, 5, 2, 9, 0, 0), Dados = "revisto" },
+                });
+                repositorio.SalvaProcesso(processo);
+                r.SubmitChanges();
+                return processo.Id;
+            });
+
+            var pendente = naUnidade(r => new ProcessoRepository().ConsultaProcessoPendente("Ordem de compra", 7));
+            Assert.Equal(2, pendente.Eventos.Count());
+            var lido = naUnidade(r => new ProcessoReader().ConsultaProcesso(idProcesso));
+            Assert.Equal(new DateTime(2026, 5, 1, 8, 0, 0), lido.DataEHoraCriacao);
+            Assert.Equal(new DateTime(2026, 5, 2, 9, 0, 0), lido.DataEHoraAtualizacao);
+            Assert.Equal("ADMINISTRADOR", lido.UsuarioAtualizacao.Nome);
+            Assert.Equal(2, lido.Eventos.Count);
+
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { new ProcessoRepository().ExcluiProcesso(idProcesso + 1000); return 0; }));
+            Assert.Equal($"Processo {idProcesso + 1000} não encontrado!", erro.Message);
+        }
+    }
+}
