@@ -1,0 +1,38 @@
+-- Currencies and their rates, kept up to date by the rate updaters of BusinessObjects
+-- (AtualizadorDoEuro, AtualizadorDaLibra), and the documents valued in a foreign currency.
+
+-- Currencies. Id 1 is the real, the currency of the books; any other is foreign.
+CREATE TABLE [Moeda] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(50) NOT NULL,
+    [Simbolo] nvarchar(10) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+INSERT INTO [Moeda] ([Nome], [Simbolo]) VALUES (N'REAL', N'R$')
+GO
+
+-- The rate of a currency in reais, one per currency and date.
+CREATE TABLE [ValorDeMoeda] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdMoeda] int NOT NULL REFERENCES [Moeda] ([Id]),
+    [Data] datetime NOT NULL,
+    [ValorCompra] decimal(18,6) NOT NULL,
+    [ValorVenda] decimal(18,6) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The foreign-currency value of a document (TipoDeDocumento: "Ordem de Compra", "Conta a Pagar",
+-- "Conta a Receber"...), the rate applied and its value in reais.
+CREATE TABLE [DocumentoEmMoedaEstrangeira] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TipoDeDocumento] nvarchar(50) NOT NULL,
+    [IdDocumento] int NOT NULL,
+    [IdMoeda] int NOT NULL REFERENCES [Moeda] ([Id]),
+    [ValorEmMoedaEstrangeira] decimal(18,2) NOT NULL,
+    [TaxaDeCambio] decimal(18,6) NOT NULL,
+    [ValorEmMoedaCorrente] decimal(18,2) NOT NULL,
+    [CambioFechado] bit NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
