@@ -10,6 +10,7 @@ namespace DataAccess.Context
         private FazendaRepository fazendas;
         private TalhaoRepository talhoes;
         private CulturaRepository culturas;
+        private EmpresaRepository empresas;
 
         public ICustoEstimadoDeProdutoAgricolaRepository CustosEstimadosDeProdutosAgricolas
         {
@@ -48,6 +49,14 @@ namespace DataAccess.Context
             get
             {
                 return culturas ?? (culturas = new CulturaRepository());
+            }
+        }
+
+        public IEmpresaRepository Empresas
+        {
+            get
+            {
+                return empresas ?? (empresas = new EmpresaRepository());
             }
         }
     }

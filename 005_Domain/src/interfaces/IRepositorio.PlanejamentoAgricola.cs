@@ -11,5 +11,7 @@ namespace Domain.interfaces
         ITalhaoRepository Talhoes { get; }
 
         ICulturaRepository Culturas { get; }
+
+        IEmpresaRepository Empresas { get; }
     }
 }

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Entity;
+using Domain.ContabilidadeGerencial;
+using Domain.interfaces;
+using Infra.TypeExtension;
+
+namespace DataAccess.Repository
+{
+    /// <summary>
+    /// Reads the companies, and the companies the user of the unit of work may access (a
+    /// PermissaoDeAcessoAEmpresa row per user and company).
+    /// </summary>
+    public class EmpresaRepository : RepositoryBase, IEmpresaRepository
+    {
+        private IQueryable<EmpresaBO> QueryEmpresas
+        {
+            get
+            {
+                return Db.GetTable<EmpresaEntity>().Select(empresa => new EmpresaBO()
+                {
+                    Id = empresa.Id,
+                    Nome = empresa.Nome,
+                    RazaoSocial = empresa.RazaoSocial,
+                    CnpjCpf = empresa.CnpjCpf,
+                    Ativa = empresa.Ativa,
+                    TimeStamp = empresa.TimeStamp
+                });
+            }
+        }
+
+        /// <summary>
+        /// Returns null when no company has this id.
+        /// </summary>
+        public EmpresaBO ConsultaEmpresa(int idEmpresa)
+        {
+            return QueryEmpresas.FirstOrDefault(e => e.Id == idEmpresa);
+        }
+
+        /// <summary>
+        /// The companies whose CNPJ/CPF, without punctuation, equals the one given (with or without
+        /// punctuation). The comparison is made on the digits, so it is done after reading.
+        /// </summary>
+        public List<EmpresaBO> ListaEmpresasPeloCnpjCpf(string cnpjCpf)
+        {
+            string procurado = cnpjCpf.DesformataCnpjCpf();
+            if (string.IsNullOrWhiteSpace(procurado))
+                return new List<EmpresaBO>();
+            return QueryEmpresas.Where(e => e.CnpjCpf != null).ToList()
+                                .Where(e => e.CnpjCpfSemFormatacao == procurado)
+                                .ToList();
+        }
+
+        /// <summary>
+        /// Of the companies given, those the user may access.
+        /// </summary>
+        public List<EmpresaBO> ListaEmpresasPermitidas(IEnumerable<int> idsEmpresas)
+        {
+            List<int> ids = (idsEmpresas ?? Enumerable.Empty<int>()).Intersect(ListaIdsDasEmpresasPermitidas()).ToList();
+            return QueryEmpresas.Where(e => ids.Contains(e.Id)).ToList();
+        }
+
+        /// <summary>
+        /// The ids of the companies the user of the unit of work may access.
+        /// </summary>
+        public List<int> ListaIdsDasEmpresasPermitidas()
+        {
+            int idUsuario = Db.IdUsuario;
+            return Db.GetTable<PermissaoDeAcessoAEmpresaEntity>()
+                     .Where(p => p.IdUsuario == idUsuario)
+                     .Select(p => p.IdEmpresa)
+                     .Distinct()
+                     .ToList();
+        }
+    }
+}
