@@ -166,3 +166,287 @@ CREATE TABLE [IbsCbs] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Operation natures of outgoing invoices, with their withholdings, accounting rules and IBS/CBS parameters.
+CREATE TABLE [NaturezaDeOperacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NULL,
+    [Descricao] nvarchar(250) NULL,
+    [IdTipo] int NOT NULL,
+    [IsAtiva] bit NOT NULL,
+    [IsContabilizavel] bit NOT NULL,
+    [IsContratoDeVendaObrigatorio] bit NOT NULL,
+    [IsDevolucao] bit NOT NULL,
+    [IsHabilitadoParaNFe] bit NOT NULL,
+    [IsMovimentacaoDeMercadorias] bit NOT NULL,
+    [IsMovimentacaoDeEstoque] bit NOT NULL,
+    [IsGerarContasAReceber] bit NOT NULL,
+    [Cfop] nvarchar(4) NULL,
+    [CEnqIpi] nvarchar(3) NULL,
+    [CstIcms] nvarchar(3) NULL,
+    [CstPis] nvarchar(2) NULL,
+    [CstCofins] nvarchar(2) NULL,
+    [CstIpi] nvarchar(2) NULL,
+    [Csosn] nvarchar(3) NULL,
+    [ModalidadeBcIcms] nvarchar(1) NULL,
+    [ModalidadeBcIcmsSt] nvarchar(1) NULL,
+    [PercReducaoBcIcms] decimal(18,4) NULL,
+    [AliquotaIcms] decimal(18,4) NULL,
+    [AliquotaIcmsSt] decimal(18,4) NULL,
+    [AliquotaPis] decimal(18,4) NULL,
+    [AliquotaPisSt] decimal(18,4) NULL,
+    [AliquotaCofins] decimal(18,4) NULL,
+    [AliquotaCofinsSt] decimal(18,4) NULL,
+    [AliquotaIpi] decimal(18,4) NULL,
+    [PercDiferimentoIcms] decimal(18,4) NULL,
+    [CodigoBeneficioFiscalUF] nvarchar(10) NULL,
+    [InformacoesAdicionaisFisco] nvarchar(2000) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [RetencaoEmNaturezaDeOperacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNaturezaDeOperacao] int NOT NULL,
+    [IdContaDebito] int NOT NULL,
+    [Nome] nvarchar(100) NULL,
+    [Percentagem] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Accounts of one product (IdProduto) or one stock group (IdGrupoDeEstoque) under a nature.
+CREATE TABLE [RegraDeContabilizacaoEmNaturezaDeOperacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNaturezaDeOperacao] int NOT NULL,
+    [IdContaDebitoDoValorDaOperacao] int NULL,
+    [IdContaCreditoDoValorDaOperacao] int NULL,
+    [IdContaDebitoMovEstoque] int NULL,
+    [IdContaCreditoMovEstoque] int NULL,
+    [IdProduto] int NULL,
+    [IdGrupoDeEstoque] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [IbsCbsEmNaturezaDeOperacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNaturezaDeOperacao] int NOT NULL,
+    [IdGrupoDeEstoque] int NULL,
+    [IdProduto] int NULL,
+    [IdSituacaoTributaria] int NOT NULL,
+    [IdClasseTributaria] int NOT NULL,
+    [IdSituacaoTributariaRegular] int NULL,
+    [IdClasseTributariaRegular] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [PermissaoDeAcessoANaturezaDeOperacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNatureza] int NOT NULL,
+    [IdUsuario] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Chart of accounts.
+CREATE TABLE [ContaContabil] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(150) NULL,
+    [Classificacao] nvarchar(30) NULL,
+    [CodigoReduzido] nvarchar(20) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Outgoing invoices (NF-e de saída) and their items, origins, contract allocations, volumes, events, references and withholdings.
+CREATE TABLE [NotaFiscalDeSaida] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [IdTipo] int NOT NULL,
+    [IdNaturezaDeOperacao] int NOT NULL,
+    [IdCliente] int NOT NULL,
+    [IdAnoAgricola] int NULL,
+    [IdInscricaoEstadual] int NULL,
+    [IdUnidadeDaFederacaoDoReboque] int NULL,
+    [IdUnidadeDaFederacaoDoVeiculo] int NULL,
+    [IdPedido] int NULL,
+    [IdPesagem] int NULL,
+    [IdLocalDeEntrega] int NULL,
+    [IdTransportadora] int NULL,
+    [DataDeEmissao] datetime NOT NULL,
+    [DataDeSaida] datetime NOT NULL,
+    [DataDeCarregamento] datetime NULL,
+    [DataPrevistaDeEntrega] datetime NULL,
+    [NumeroNotaFiscal] nvarchar(20) NULL,
+    [SerieNotaFiscal] nvarchar(5) NULL,
+    [ValorTotalDosProdutos] decimal(18,4) NOT NULL,
+    [ValorAcrescimosEDescontos] decimal(18,4) NOT NULL,
+    [ValorLiquido] decimal(18,4) NOT NULL,
+    [ValorTotalDasRetencoes] decimal(18,4) NOT NULL,
+    [ValorTotalParaRecebimento] decimal(18,4) NOT NULL,
+    [ChaveDeAcesso] nvarchar(44) NULL,
+    [Observacoes] nvarchar(max) NULL,
+    [DispensaConfirmacao] bit NOT NULL,
+    [ArquivoXml] nvarchar(max) NULL,
+    [NumeroReciboSefaz] nvarchar(20) NULL,
+    [CodigoSituacaoSefaz] nvarchar(10) NULL,
+    [MotivoRejeicaoSefaz] nvarchar(500) NULL,
+    [TipoDeNotaFiscal] int NOT NULL,
+    [Finalidade] int NULL,
+    [IsConsumidorFinal] int NULL,
+    [InformacoesAdicionaisFisco] nvarchar(2000) NULL,
+    [InformacoesComplementares] nvarchar(max) NULL,
+    [PlacaDoVeiculo] nvarchar(10) NULL,
+    [PlacaDoReboque] nvarchar(10) NULL,
+    [ModalidadeFrete] int NULL,
+    [SituacaoNFe] nvarchar(30) NULL,
+    [DadosAgropecuarios] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ItemDeNotaFiscalDeSaida] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [IdItem] int NULL,
+    [IdUnidadeDeMedida] int NOT NULL,
+    [IdLocalDeArmazenagem] int NULL,
+    [IdLote] int NULL,
+    [IdRomaneio] int NULL,
+    [IdImovelRural] int NULL,
+    [IdContratoDeServicos] int NULL,
+    [CfopSaida] int NULL,
+    [Especificacoes] nvarchar(500) NULL,
+    [InformacoesAdicionais] nvarchar(500) NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [ValorUnitario] decimal(18,4) NOT NULL,
+    [ValorTotal] decimal(18,4) NOT NULL,
+    [ValorDesconto] decimal(18,4) NOT NULL,
+    [ValorFrete] decimal(18,4) NOT NULL,
+    [ValorSeguro] decimal(18,4) NOT NULL,
+    [ValorOutrasDespesas] decimal(18,4) NOT NULL,
+    [ValorAcrescimosEDescontos] decimal(18,4) NOT NULL,
+    [ValorLiquido] decimal(18,4) NOT NULL,
+    [IdContaDebito] int NULL,
+    [IdContaDeReceita] int NULL,
+    [IdCentroDeCusto] int NULL,
+    [IdCentroDeCustoDebito] int NULL,
+    [IdUnidadeDeNegocio] int NULL,
+    [IdUnidadeDeNegocioDebito] int NULL,
+    [IsIsentoDeRetencoes] bit NOT NULL,
+    [CstIcms] nvarchar(3) NULL,
+    [CstPis] nvarchar(2) NULL,
+    [CstCofins] nvarchar(2) NULL,
+    [CstIpi] nvarchar(2) NULL,
+    [Csosn] nvarchar(3) NULL,
+    [CEnqIpi] nvarchar(3) NULL,
+    [ModalidadeBcIcms] nvarchar(1) NULL,
+    [ModalidadeBcIcmsSt] nvarchar(1) NULL,
+    [MotivoDesoneracaoIcms] nvarchar(2) NULL,
+    [CodigoBeneficioFiscalUF] nvarchar(10) NULL,
+    [PercReducaoBcIcms] decimal(18,4) NOT NULL,
+    [PercDiferimentoIcms] decimal(18,4) NOT NULL,
+    [ValorBcIcms] decimal(18,4) NOT NULL,
+    [ValorBcIcmsSt] decimal(18,4) NOT NULL,
+    [ValorBcIcmsUfDestino] decimal(18,4) NOT NULL,
+    [ValorBcIcmsDesonerado] decimal(18,4) NOT NULL,
+    [ValorBcPis] decimal(18,4) NOT NULL,
+    [ValorBcPisSt] decimal(18,4) NOT NULL,
+    [ValorBcCofins] decimal(18,4) NOT NULL,
+    [ValorBcCofinsSt] decimal(18,4) NOT NULL,
+    [AliquotaIcms] decimal(18,4) NOT NULL,
+    [AliquotaIcmsSt] decimal(18,4) NOT NULL,
+    [AliquotaIcmsUfDestino] decimal(18,4) NOT NULL,
+    [AliquotaIcmsInterestadual] decimal(18,4) NOT NULL,
+    [AliquotaIcmsDesonerado] decimal(18,4) NOT NULL,
+    [AliquotaPis] decimal(18,4) NOT NULL,
+    [AliquotaPisSt] decimal(18,4) NOT NULL,
+    [AliquotaCofins] decimal(18,4) NOT NULL,
+    [AliquotaCofinsSt] decimal(18,4) NOT NULL,
+    [AliquotaIpi] decimal(18,4) NOT NULL,
+    [ValorIcms] decimal(18,4) NOT NULL,
+    [ValorIcmsSt] decimal(18,4) NOT NULL,
+    [ValorIcmsUfDestino] decimal(18,4) NOT NULL,
+    [ValorIcmsDesonerado] decimal(18,4) NOT NULL,
+    [ValorIpi] decimal(18,4) NOT NULL,
+    [ValorPis] decimal(18,4) NOT NULL,
+    [ValorPisSt] decimal(18,4) NOT NULL,
+    [ValorCofins] decimal(18,4) NOT NULL,
+    [ValorCofinsSt] decimal(18,4) NOT NULL,
+    [IdCstIS] int NULL,
+    [IdClassTribIS] int NULL,
+    [ValorBcIs] decimal(18,4) NULL,
+    [AliquotaIs] decimal(18,4) NULL,
+    [AliquotaIsEspecifica] decimal(18,4) NULL,
+    [UTribIs] nvarchar(6) NULL,
+    [QuantidadeTributavelIs] decimal(18,4) NULL,
+    [ValorIs] decimal(18,4) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [LavouraDeOrigemDeNotaFiscalDeSaida] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdItemDeNota] int NOT NULL,
+    [IdLavoura] int NOT NULL,
+    [Percentagem] decimal(18,4) NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVenda] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdItemDeNota] int NOT NULL,
+    [IdContrato] int NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [ValorTotal] decimal(18,4) NOT NULL,
+    [ValorLiquido] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [VolumeDeNotaFiscalDeSaida] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [Especie] nvarchar(60) NULL,
+    [PesoBruto] decimal(18,4) NOT NULL,
+    [PesoLiquido] decimal(18,4) NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [EventoNotaFiscalDeSaida] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [TipoDeEvento] nvarchar(10) NULL,
+    [NomeEvento] nvarchar(100) NULL,
+    [DataEHora] datetime NOT NULL,
+    [CodigoSituacao] nvarchar(10) NULL,
+    [NumeroProtocolo] nvarchar(30) NULL,
+    [ArquivoXml] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [NotaFiscalDeSaidaReferenciada] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [ChaveDeAcesso] nvarchar(44) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [RetencaoEmNotaFiscalDeSaida] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [IdContaDebito] int NOT NULL,
+    [NomeDaRetencao] nvarchar(100) NULL,
+    [Percentagem] decimal(18,4) NOT NULL,
+    [Valor] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -8,6 +8,7 @@ namespace DataAccess.Context
         private SituacaoTributariaRepository situacoesTributarias;
         private ClasseTributariaRepository classesTributarias;
         private IbsCbsRepository ibsCbs;
+        private NaturezaDeOperacaoRepository naturezasDeOperacoes;
 
         public ISituacaoTributariaRepository SituacoesTributarias
         {
@@ -30,6 +31,14 @@ namespace DataAccess.Context
             get
             {
                 return ibsCbs ?? (ibsCbs = new IbsCbsRepository());
+            }
+        }
+
+        public INaturezaDeOperacaoRepository NaturezasDeOperacoes
+        {
+            get
+            {
+                return naturezasDeOperacoes ?? (naturezasDeOperacoes = new NaturezaDeOperacaoRepository());
             }
         }
     }

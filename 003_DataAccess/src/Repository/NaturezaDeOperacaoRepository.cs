@@ -1,7 +1,6 @@
 using DataAccess.Entity;
 using Domain.interfaces;
 using Domain.Vendas;
-using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,5 +7,7 @@ namespace Domain.interfaces
         IClasseTributariaRepository ClassesTributarias { get; }
 
         IIbsCbsRepository IbsCbs { get; }
+
+        INaturezaDeOperacaoRepository NaturezasDeOperacoes { get; }
     }
 }

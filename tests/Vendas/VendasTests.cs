@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataAccess.Reader;
+using DataTransfer.DTO;
+using DataTransfer.DTO.IbsCbsIsDTO;
+using Domain.Estoques;
+using Domain.Vendas;
+using Tests.Framework;
+using Xunit;
+
+namespace Tests.Vendas
+{
+    /// <summary>
+    /// Rules of the sales registers: operation natures and their children, IBS/CBS groups.
+    /// </summary>
+    public class VendasTests : IClassFixture<BancoDeTesteFixture>
+    {
+        private const string Banco = "TESTE_VENDAS";
+
+        private static T naUnidade<T>(Func<Repositorio, T> trabalho)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(Banco);
+                WorkingUnit.StartTransaction();
+                var resultado = trabalho(new Repositorio());
+                WorkingUnit.CommitTransaction();
+                return resultado;
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private static NaturezaDeOperacaoDTO naturezaDTO(params NaturezaDeOperacaoDTO.RetencaoDTO[] retencoes) => new NaturezaDeOperacaoDTO
+        {
+            Nome = "VENDA",
+            Descricao = "VENDA DE PRODUÇÃO",
+            Cfop = "5101",
+            Retencoes = retencoes.ToList(),
+            RegrasDeContabilizacao = new List<NaturezaDeOperacaoDTO.RegraDeContabilizacaoDTO> { new NaturezaDeOperacaoDTO.RegraDeContabilizacaoDTO { IdGrupoDeEstoque = 7, IdContaDebitoMovEstoque = 41 } },
+            ParametrosIbsCbs = new List<NaturezaDeOperacaoDTO.IbsCbsDTO> { new NaturezaDeOperacaoDTO.IbsCbsDTO { IdGrupoDeEstoque = 7, IdSituacaoTributaria = 1, IdClasseTributaria = 2 } }
+        };
+
+        private static int salvaNatureza(NaturezaDeOperacaoDTO dto) => naUnidade(r =>
+        {
+            var natureza = dto.Id == 0 ? new NaturezaDeOperacaoBO() : r.NaturezasDeOperacoes.Consulta(dto.Id);
+            natureza.Atualiza(dto);
+            r.NaturezasDeOperacoes.Salva(natureza);
+            r.SubmitChanges();
+            return natureza.Id;
+        });
+
+        [Fact]
+        public void NaturezaNovaGravaOsFilhosComASuaChaveEAlteracaoExcluiOsRetirados()
+        {
+            int id = salvaNatureza(naturezaDTO(
+                new NaturezaDeOperacaoDTO.RetencaoDTO { Nome = "FUNRURAL", Percentagem = 1.5m, ContaDebito = new NaturezaDeOperacaoDTO.ContaContabilDTO { Id = 30 } },
+                new NaturezaDeOperacaoDTO.RetencaoDTO { Nome = "SENAR", Percentagem = 0.2m, ContaDebito = new NaturezaDeOperacaoDTO.ContaContabilDTO { Id = 31 } }));
+
+            var lida = naUnidade(r => r.NaturezasDeOperacoes.Consulta(id));
+            Assert.Equal(new[] { "FUNRURAL", "SENAR" }, lida.Retencoes.Select(x => x.Nome).OrderBy(n => n));
+            Assert.All(lida.Retencoes, x => Assert.Equal(id, x.IdNaturezaDeOperacao));
+            Assert.Equal(id, lida.RegrasDeContabilizacao.Single().IdNaturezaDeOperacao);
+            Assert.Equal(id, lida.QuadroDeIbsCbs.Single().IdNaturezaDeOperacao);
+
+            var funrural = lida.Retencoes.Single(x => x.Nome == "FUNRURAL");
+            var alteracao = naturezaDTO(new NaturezaDeOperacaoDTO.RetencaoDTO { Id = funrural.Id, TimeStamp = funrural.TimeStamp, Nome = "FUNRURAL", Percentagem = 1.2m, ContaDebito = new NaturezaDeOperacaoDTO.ContaContabilDTO { Id = 30 } });
+            alteracao.Id = id;
+            alteracao.TimeStamp = lida.TimeStamp;
+            alteracao.RegrasDeContabilizacao.Clear();
+            salvaNatureza(alteracao);
+
+            var alterada = naUnidade(r => r.NaturezasDeOperacoes.Consulta(id));
+            Assert.Equal(1.2m, alterada.Retencoes.Single().Percentagem);
+            Assert.Empty(alterada.RegrasDeContabilizacao);
+        }
+
+        [Fact]
+        public void FilhoDesconhecidoEExclusaoDeNaturezaInexistenteSaoRecusados()
+        {
+            int id = salvaNatureza(naturezaDTO());
+            var dto = naturezaDTO(new NaturezaDeOperacaoDTO.RetencaoDTO { Id = 999, Nome = "X" });
+            dto.Id = id;
+            Assert.Throws<Exception>(() => salvaNatureza(dto));
+            Assert.Throws<Exception>(() => naUnidade(r => { r.NaturezasDeOperacoes.Exclui(987654); return 0; }));
+        }
+
+        [Fact]
+        public void RegraDoProdutoPrevaleceSobreADoGrupo()
+        {
+            var natureza = new NaturezaDeOperacaoBO();
+            natureza.AdicionaRegrasDeContabilizacao(new[]
+            {
+                new NaturezaDeOperacaoBO.RegraDeContabilizacaoBO { IdGrupoDeEstoque = 7, IdContaDebitoMovEstoque = 1 },
+                new NaturezaDeOperacaoBO.RegraDeContabilizacaoBO { IdProduto = 50, IdGrupoDeEstoque = 7, IdContaDebitoMovEstoque = 2 }
+            });
+            Assert.Equal(2, natureza.ObtemRegraDeContabilizacao(new ItemDeEstoqueBO { Id = 50, IdGrupoDeEstoque = 7 }).IdContaDebitoMovEstoque);
+            Assert.Equal(1, natureza.ObtemRegraDeContabilizacao(new ItemDeEstoqueBO { Id = 51, IdGrupoDeEstoque = 7 }).IdContaDebitoMovEstoque);
+            Assert.Null(natureza.ObtemRegraDeContabilizacao(new ItemDeEstoqueBO { Id = 52, IdGrupoDeEstoque = 8 }));
+        }
+
+        [Fact]
+        public void IbsCbsDoMesmoItemEAtualizadoESegueAChaveDoItem()
+        {
+            int idCst = naUnidade(r =>
+            {
+                var cst = new SituacaoTributariaEntity { Cst = "000", Descricao = "TRIBUTAÇÃO INTEGRAL", IsIBSCBS = true };
+                r.Db.GetTable<SituacaoTributariaEntity>().InsertOnSubmit(cst);
+                r.SubmitChanges();
+                return cst.Id;
+            });
+            var item = new NaturezaDeOperacaoBO();
+            naUnidade(r =>
+            {
+                var ibsCbs = new IbsCbsBO { Repositorio = r, Origem = "Item de NFe" };
+                ibsCbs.Atualiza(new IbsCbsDTO { SituacaoTributaria = new SituacaoTributariaDTO { Id = idCst }, VBC = 100m, PCBS = 0.9m });
+                item.PropertyChanged += ibsCbs.OrigemChanged;
+                item.Id = 501;
+                r.IbsCbs.SalvaIbsCbs(ibsCbs);
+                r.SubmitChanges();
+                return 0;
+            });
+            naUnidade(r =>
+            {
+                var ibsCbs = new IbsCbsBO { Repositorio = r, Origem = "Item de NFe", IdOrigem = 501 };
+                ibsCbs.Atualiza(new IbsCbsDTO { VBC = 200m });
+                r.IbsCbs.SalvaIbsCbs(ibsCbs);
+                r.SubmitChanges();
+                return 0;
+            });
+
+            var lidos = naUnidade(r => new IbsCbsReader().Lista("Item de NFe", new[] { 501 }));
+            Assert.Equal(200m, lidos.Single().VBC);
+            Assert.Null(lidos.Single().SituacaoTributaria);
+            var bo = naUnidade(r => { var x = r.IbsCbs.ConsultaIbsCbs("Item de NFe", 501); x.Repositorio = r; x.IdCST = idCst; return x.SituacaoTributaria.Cst; });
+            Assert.Equal("000", bo);
+        }
+    }
+}
