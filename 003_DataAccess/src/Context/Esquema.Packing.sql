@@ -209,3 +209,37 @@ CREATE TABLE [CentroDeCusto] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Technical sheets of packed products and the packaging items one box takes.
+CREATE TABLE [FichaTecnicaPacking] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Descricao] nvarchar(200) NOT NULL,
+    [IdProduto] int NOT NULL,
+    [PesoLiquido] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ItemDeFichaTecnicaPacking] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdFichaTecnica] int NOT NULL,
+    [IdItemDeEstoque] int NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Pallets produced in the production orders.
+CREATE TABLE [PalletDaProducaoPacking] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdOrdemDeProducao] int NOT NULL,
+    [NumeroDoPallet] int NOT NULL,
+    [IdFichaTecnica] int NOT NULL,
+    [Caixas] int NOT NULL,
+    [Volume] decimal(18,4) NOT NULL,
+    [IdUltimoEvento] int NULL,
+    [DataDaConfirmacao] datetime NULL,
+    [IdNotaFiscalDeRemessa] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -12,6 +12,8 @@ namespace DataAccess.Context
         private EmbaladeiraRepository embaladeiras;
         private PackingHouseRepository packingHouse;
         private CentroDeCustoRepository centrosDeCustos;
+        private PalletDaProducaoPackingRepository palletDaProducaoPacking;
+        private FichaTecnicaPackingRepository fichasTecnicasPacking;
 
         public IMetaDeEmbaladeiraRepository MetasDeEmbaladeiras
         {
@@ -66,6 +68,22 @@ namespace DataAccess.Context
             get
             {
                 return centrosDeCustos ?? (centrosDeCustos = new CentroDeCustoRepository());
+            }
+        }
+
+        public IPalletDaProducaoPackingRepository PalletDaProducaoPacking
+        {
+            get
+            {
+                return palletDaProducaoPacking ?? (palletDaProducaoPacking = new PalletDaProducaoPackingRepository());
+            }
+        }
+
+        public IFichaTecnicaPackingRepository FichasTecnicasPacking
+        {
+            get
+            {
+                return fichasTecnicasPacking ?? (fichasTecnicasPacking = new FichaTecnicaPackingRepository());
             }
         }
     }

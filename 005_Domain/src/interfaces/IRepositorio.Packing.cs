@@ -15,5 +15,9 @@ namespace Domain.interfaces
         IPackingHouseRepository PackingHouse { get; }
 
         ICentroDeCustoRepository CentrosDeCustos { get; }
+
+        IPalletDaProducaoPackingRepository PalletDaProducaoPacking { get; }
+
+        IFichaTecnicaPackingRepository FichasTecnicasPacking { get; }
     }
 }

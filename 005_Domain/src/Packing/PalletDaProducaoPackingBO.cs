@@ -1,0 +1,56 @@
+using System;
+
+namespace Domain.Packing
+{
+    /// <summary>
+    /// A pallet produced in a production order: how many boxes of which technical sheet, and the
+    /// packed volume (kg).
+    /// </summary>
+    public class PalletDaProducaoPackingBO : BasicBO
+    {
+        private FichaTecnicaPackingBO fichaTecnica;
+        private int idFichaTecnica;
+
+        public int IdOrdemDeProducao { get; set; }
+        public int NumeroDoPallet { get; set; }
+        public int Caixas { get; set; }
+        public decimal Volume { get; set; }
+        /// <summary>
+        /// The last event of the pallet (its delivery confirmation), when there is one.
+        /// </summary>
+        public int? IdUltimoEvento { get; set; }
+        public DateTime? DataDaConfirmacao { get; set; }
+        public int? IdNotaFiscalDeRemessa { get; set; }
+
+        public int IdFichaTecnica
+        {
+            get { return idFichaTecnica; }
+            set
+            {
+                if (idFichaTecnica == value) return;
+                idFichaTecnica = value;
+                // The sheet is reloaded for the new id.
+                fichaTecnica = null;
+                OnPropertyChanged(nameof(IdFichaTecnica));
+            }
+        }
+
+        /// <summary>
+        /// Loaded on first use and kept; a sheet that does not exist throws. The sheet and its
+        /// items work through this pallet's repository when they have none of their own.
+        /// </summary>
+        public FichaTecnicaPackingBO FichaTecnica
+        {
+            get
+            {
+                if (fichaTecnica != null) return fichaTecnica;
+                fichaTecnica = repositorio.FichasTecnicasPacking.ConsultaFicha(IdFichaTecnica);
+                if (fichaTecnica == null) throw new Exception(string.Format("Ficha técnica {0} não encontrada!", IdFichaTecnica));
+                fichaTecnica.Repositorio = fichaTecnica.Repositorio ?? repositorio;
+                foreach (FichaTecnicaPackingBO.ItemBO item in fichaTecnica.Itens)
+                    item.Repositorio = item.Repositorio ?? fichaTecnica.Repositorio;
+                return fichaTecnica;
+            }
+        }
+    }
+}
