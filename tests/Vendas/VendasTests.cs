@@ -140,5 +140,44 @@ namespace Tests.Vendas
             var bo = naUnidade(r => { var x = r.IbsCbs.ConsultaIbsCbs("Item de NFe", 501); x.Repositorio = r; x.IdCST = idCst; return x.SituacaoTributaria.Cst; });
             Assert.Equal("000", bo);
         }
+            [Fact]
+        public void RelatorioDeItensTrazSoNotasDoPeriodoEEmparelhaVolumesPorPosicao()
+        {
+            int idNota = naUnidade(r =>
+            {
+                var db = r.Db;
+                var empresa = new EmpresaEntity { Nome = "FAZENDA", RazaoSocial = "FAZENDA LTDA", Ativa = true };
+                var cliente = new ClienteFornecedorEntity { Nome = "CEREALISTA", Ativo = true };
+                var unidade = new UnidadeDeMedidaEntity { Abreviatura = "KG", Nome = "QUILO", Multiplo = 1, IsAtiva = true };
+                var grupo = new GrupoDeEstoqueEntity { Nome = "GRÃOS", IdContaContabil = 1 };
+                var natureza = new NaturezaDeOperacaoEntity { Nome = "VENDA" };
+                db.GetTable<EmpresaEntity>().InsertOnSubmit(empresa);
+                db.GetTable<ClienteFornecedorEntity>().InsertOnSubmit(cliente);
+                db.GetTable<UnidadeDeMedidaEntity>().InsertOnSubmit(unidade);
+                db.GetTable<GrupoDeEstoqueEntity>().InsertOnSubmit(grupo);
+                db.GetTable<NaturezaDeOperacaoEntity>().InsertOnSubmit(natureza);
+                r.SubmitChanges();
+                var soja = new ItemDeEstoqueEntity { Nome = "SOJA", Ativo = true, IdUnidade = unidade.Id, IdGrupoDeEstoque = grupo.Id, CodigoNcm = "12019000" };
+                db.GetTable<ItemDeEstoqueEntity>().InsertOnSubmit(soja);
+                r.SubmitChanges();
+                NotaFiscalDeSaidaEntity nota(DateTime emissao) => new NotaFiscalDeSaidaEntity { IdEmpresa = empresa.Id, IdCliente = cliente.Id, IdNaturezaDeOperacao = natureza.Id, DataDeEmissao = emissao, DataDeSaida = emissao, NumeroNotaFiscal = "1", SerieNotaFiscal = "1" };
+                var dentro = nota(new DateTime(2026, 4, 10));
+                var fora = nota(new DateTime(2026, 6, 1));
+                db.GetTable<NotaFiscalDeSaidaEntity>().InsertAllOnSubmit(new[] { dentro, fora });
+                r.SubmitChanges();
+                foreach (var n in new[] { dentro, dentro, fora })
+                    db.GetTable<ItemDeNotaFiscalDeSaidaEntity>().InsertOnSubmit(new ItemDeNotaFiscalDeSaidaEntity { IdNota = n.Id, IdItem = soja.Id, IdUnidadeDeMedida = unidade.Id, Quantidade = 1000, ValorUnitario = 2, ValorTotal = 2000, ValorLiquido = 2000 });
+                db.GetTable<VolumeDeNotaFiscalDeSaidaEntity>().InsertOnSubmit(new VolumeDeNotaFiscalDeSaidaEntity { IdNota = dentro.Id, Especie = "GRANEL", Quantidade = 3 });
+                r.SubmitChanges();
+                return dentro.Id;
+            });
+
+            var relatorio = naUnidade(r => new RelatorioDeItensDeNotasFiscaisDeSaidaReader().GeraRelatorio(new DateTime(2026, 4, 1), new DateTime(2026, 4, 30)));
+            var nota = Assert.Single(relatorio.Notas);
+            Assert.Equal(idNota, nota.Id);
+            Assert.Equal("FAZENDA LTDA", nota.RazaoSocialDaEmpresa);
+            Assert.Equal(new int?[] { 3, null }, nota.Itens.Select(i => i.Volume));
+            Assert.All(nota.Itens, i => Assert.Equal("KG", i.UnidadeDeMedida));
+        }
     }
 }

@@ -414,7 +414,7 @@ CREATE TABLE [VolumeDeNotaFiscalDeSaida] (
     [Especie] nvarchar(60) NULL,
     [PesoBruto] decimal(18,4) NOT NULL,
     [PesoLiquido] decimal(18,4) NOT NULL,
-    [Quantidade] decimal(18,4) NOT NULL,
+    [Quantidade] int NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO

@@ -17,7 +17,7 @@ namespace DataAccess.Entity
         private string _especie;
         private decimal _pesoBruto;
         private decimal _pesoLiquido;
-        private decimal _quantidade;
+        private int? _quantidade;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -92,12 +92,12 @@ namespace DataAccess.Entity
         }
 
         [Column]
-        public decimal Quantidade
+        public int? Quantidade
         {
             get => _quantidade;
             set
             {
-                if (_quantidade == value) return;
+                if (Equals(_quantidade, value)) return;
                 _quantidade = value;
                 NotifyPropertyChanged(nameof(Quantidade));
             }
