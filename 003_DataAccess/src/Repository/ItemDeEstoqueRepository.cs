@@ -66,7 +66,7 @@ namespace DataAccess.Repository
                 tabela.InsertOnSubmit(novoItem);
                 return;
             }
-            var itemEntity = tabela.FirstOrDefault(i => i.Id == item.Id);
+            var itemEntity = tabela.Cast<ItemDeEstoqueEntity>().Where(i => i.Id == item.Id).FirstOrDefault();
             if (itemEntity == null)
             {
                 throw new Exception("Item de estoque não encontrado!");

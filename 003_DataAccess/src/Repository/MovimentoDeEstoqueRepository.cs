@@ -73,7 +73,7 @@ namespace DataAccess.Repository
                 tabela.InsertOnSubmit(novoMovimento);
                 return;
             }
-            var movimentoEntity = tabela.FirstOrDefault(m => m.Id == movimento.Id);
+            var movimentoEntity = tabela.Cast<MovimentoDeEstoque>().Where(m => m.Id == movimento.Id).FirstOrDefault();
             if (movimentoEntity == null)
             {
                 throw new Exception($"Movimento de estoque {movimento.Id} não encontrado!");
@@ -93,7 +93,7 @@ namespace DataAccess.Repository
         public void ExcluiMovimento(int idMovimento)
         {
             var tabela = Db.GetTable<MovimentoDeEstoque>();
-            var movimento = tabela.FirstOrDefault(m => m.Id == idMovimento);
+            var movimento = tabela.Cast<MovimentoDeEstoque>().Where(m => m.Id == idMovimento).FirstOrDefault();
             if (movimento == null)
             {
                 throw new Exception($"Movimento de estoque {idMovimento} não encontrado!");
