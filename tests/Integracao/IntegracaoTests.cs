@@ -199,5 +199,42 @@ namespace Tests.Integracao
                 Assert.Equal(new[] { "OPERADOR" }, empresas.Single(e => e.IdEmpresa == b.Id).UsuariosAutorizados.Select(u => u.Nome));
             });
         }
+
+        [Fact]
+        public void ItensDoContratoDeServicosComTotalEMediaDasParcelas()
+        {
+            naUnidade(r =>
+            {
+                var db = WorkingUnit.GetDb();
+                var empresa = new EmpresaEntity { Nome = "E", Ativa = true };
+                var cliente = new ClienteFornecedorEntity { Nome = "C", Ativo = true };
+                db.GetTable<EmpresaEntity>().InsertOnSubmit(empresa);
+                db.GetTable<ClienteFornecedorEntity>().InsertOnSubmit(cliente);
+                r.SubmitChanges();
+                var contrato = new ContratoDeServicosEntity { Numero = "1", IdEmpresa = empresa.Id, IdCliente = cliente.Id, DataInicio = new DateTime(2026, 1, 1) };
+                db.GetTable<ContratoDeServicosEntity>().InsertOnSubmit(contrato);
+                r.SubmitChanges();
+                var comParcelas = new ItemDeContratoDeServicosEntity { IdContrato = contrato.Id, Descricao = "COLHEITA", Ativo = true };
+                var semParcelas = new ItemDeContratoDeServicosEntity { IdContrato = contrato.Id, Descricao = "PLANTIO" };
+                db.GetTable<ItemDeContratoDeServicosEntity>().InsertAllOnSubmit(new[] { comParcelas, semParcelas });
+                r.SubmitChanges();
+                db.GetTable<ParcelaDeItemDeContratoDeServicosEntity>().InsertAllOnSubmit(new[] {
+                    new ParcelaDeItemDeContratoDeServicosEntity { IdItem = comParcelas.Id, Numero = 2, DataDeVencimento = new DateTime(2026, 3, 1), Valor = 200 },
+                    new ParcelaDeItemDeContratoDeServicosEntity { IdItem = comParcelas.Id, Numero = 1, DataDeVencimento = new DateTime(2026, 2, 1), Valor = 100 } });
+                r.SubmitChanges();
+
+                var reader = new ContratoDeServicosReader();
+                Assert.Null(reader.Consulta(contrato.Id + 1000));
+                var lido = reader.Consulta(contrato.Id);
+                var item = lido.Itens.Single(i => i.Id == comParcelas.Id);
+                Assert.True(item.Ativo);
+                Assert.Equal(300m, item.ValorTotal);
+                Assert.Equal(150m, item.ValorMensal);
+                Assert.Equal(new[] { 1, 2 }, item.Parcelas.Select(p => p.Numero));
+                var vazio = lido.Itens.Single(i => i.Id == semParcelas.Id);
+                Assert.Equal(0m, vazio.ValorMensal);
+                Assert.Empty(vazio.Parcelas);
+            });
+        }
     }
 }

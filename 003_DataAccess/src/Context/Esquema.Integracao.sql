@@ -235,3 +235,47 @@ INNER JOIN [ClienteFornecedor] AS [c] ON [c].[Id] = [f].[IdCliente]
 WHERE [f].[Situacao] = N'Fechada'
 GROUP BY DATEPART(YEAR, [f].[DataDeReferencia]), [f].[IdEmpresa], [c].[Nome]
 GO
+
+-- Contracts to provide services to clients, their items and each item's instalments.
+CREATE TABLE [ContratoDeServicos] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Numero] nvarchar(20) NOT NULL,
+    [IdEmpresa] int NOT NULL,
+    [IdCliente] int NOT NULL,
+    [DataInicio] datetime NOT NULL,
+    [DataTermino] datetime NULL,
+    [Observacoes] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ItemDeContratoDeServicos] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdContrato] int NOT NULL,
+    [Descricao] nvarchar(250) NOT NULL,
+    [FormaDeRemuneracao] nvarchar(50) NULL,
+    [Ativo] smallint NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ParcelaDeItemDeContratoDeServicos] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdItem] int NOT NULL,
+    [Numero] int NOT NULL,
+    [DataDeVencimento] datetime NOT NULL,
+    [Valor] decimal(18,2) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Contract items with the total of their instalments and the value of an average (monthly)
+-- instalment; an item without instalments has both at zero.
+CREATE VIEW [view_itemDeContratoDeServicos] AS
+SELECT [i].[Id] AS [IdItem], [i].[IdContrato], [i].[FormaDeRemuneracao], [i].[Ativo],
+    ISNULL(SUM([p].[Valor]), 0) AS [ValorTotal],
+    CASE WHEN COUNT([p].[Id]) = 0 THEN 0 ELSE SUM([p].[Valor]) / COUNT([p].[Id]) END AS [ValorMensal]
+FROM [ItemDeContratoDeServicos] AS [i]
+LEFT OUTER JOIN [ParcelaDeItemDeContratoDeServicos] AS [p] ON [p].[IdItem] = [i].[Id]
+GROUP BY [i].[Id], [i].[IdContrato], [i].[FormaDeRemuneracao], [i].[Ativo]
+GO
