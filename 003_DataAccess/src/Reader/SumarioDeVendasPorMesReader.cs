@@ -2,7 +2,6 @@ using DataAccess.Context;
 using DataTransfer.DTO;
 using Domain.entity;
 using DataAccess.Entity;
-using RemoteMobileDataTransfer.Support;
 
 namespace DataAccess.Reader
 {
