@@ -94,7 +94,7 @@ namespace DataAccess.Repository
             }
             else
             {
-                entity = Db.GetTable<AnoAgricolaEntity>().FirstOrDefault(a => a.Id == ano.Id);
+                entity = Db.GetTable<AnoAgricolaEntity>().Cast<AnoAgricolaEntity>().Where(a => a.Id == ano.Id).FirstOrDefault();
                 if (entity == null)
                 {
                     throw new Exception(string.Format("Ano agrícola {0} não encontrado!", ano.Id));
@@ -102,6 +102,8 @@ namespace DataAccess.Repository
                 adapta(ano, entity);
             }
             entity.PropertyChanged += ano.EntityChanged;
+            // The cache would miss the year once it is submitted, so it is read again on next use.
+            cache = null;
         }
 
         public void LimpaCache()

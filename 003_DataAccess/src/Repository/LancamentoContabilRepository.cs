@@ -129,7 +129,7 @@ namespace DataAccess.Repository
             }
             else
             {
-                entity = Db.GetTable<LancamentoContabilEntity>().FirstOrDefault(l => l.Id == lancamento.Id);
+                entity = Db.GetTable<LancamentoContabilEntity>().Cast<LancamentoContabilEntity>().Where(l => l.Id == lancamento.Id).FirstOrDefault();
                 if (entity == null)
                 {
                     throw new Exception(string.Format("Lançamento contábil {0} não encontrado!", lancamento.Id));
@@ -188,7 +188,7 @@ namespace DataAccess.Repository
         /// </summary>
         public void Exclui(int idLancamento)
         {
-            LancamentoContabilEntity entity = Db.GetTable<LancamentoContabilEntity>().FirstOrDefault(l => l.Id == idLancamento);
+            LancamentoContabilEntity entity = Db.GetTable<LancamentoContabilEntity>().Cast<LancamentoContabilEntity>().Where(l => l.Id == idLancamento).FirstOrDefault();
             if (entity == null)
             {
                 throw new Exception(string.Format("Lançamento contábil {0} não encontrado!", idLancamento));

@@ -74,7 +74,7 @@ namespace DataAccess.Repository
             }
             else
             {
-                entity = Db.GetTable<TabelaDeCustosDeRecepcaoEntity>().FirstOrDefault(t => t.Id == tabela.Id);
+                entity = Db.GetTable<TabelaDeCustosDeRecepcaoEntity>().Cast<TabelaDeCustosDeRecepcaoEntity>().Where(t => t.Id == tabela.Id).FirstOrDefault();
                 if (entity == null)
                 {
                     throw new Exception(string.Format("Tabela de custos de recepção {0} não encontrada!", tabela.Id));
@@ -127,7 +127,7 @@ namespace DataAccess.Repository
         /// </summary>
         public void ExcluiTabela(int idTabela)
         {
-            TabelaDeCustosDeRecepcaoEntity entity = Db.GetTable<TabelaDeCustosDeRecepcaoEntity>().FirstOrDefault(t => t.Id == idTabela);
+            TabelaDeCustosDeRecepcaoEntity entity = Db.GetTable<TabelaDeCustosDeRecepcaoEntity>().Cast<TabelaDeCustosDeRecepcaoEntity>().Where(t => t.Id == idTabela).FirstOrDefault();
             if (entity == null)
             {
                 throw new Exception(string.Format("Tabela de custos de recepção {0} não encontrada!", idTabela));

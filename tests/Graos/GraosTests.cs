@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataTransfer.DTO;
+using Domain.ContabilidadeGerencial;
+using Domain.Graos;
+using Xunit;
+
+namespace Tests.Graos
+{
+    /// <summary>
+    /// Recreates the database TESTE_GRAOS once per run; the collection runs alone, so no other
+    /// fixture empties the databases' folder under it.
+    /// </summary>
+    public class BancoDeGraosFixture
+    {
+        public BancoDeGraosFixture()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            string pasta = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BancosDeTeste");
+            if (Directory.Exists(pasta))
+                foreach (string arquivo in Directory.GetFiles(pasta, "TESTE_GRAOS*"))
+                    File.Delete(arquivo);
+            AppDataContext.CheckSchemas();
+        }
+    }
+
+    [CollectionDefinition("Graos", DisableParallelization = true)]
+    public class GraosCollection : ICollectionFixture<BancoDeGraosFixture>
+    {
+    }
+
+    /// <summary>
+    /// Rules of grain storage, management accounting and livestock allocation.
+    /// </summary>
+    [Collection("Graos")]
+    public class GraosTests
+    {
+        private const string Banco = "TESTE_GRAOS";
+
+        private static T naUnidade<T>(Func<Repositorio, T> trabalho)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(Banco);
+                WorkingUnit.StartTransaction();
+                var resultado = trabalho(new Repositorio());
+                WorkingUnit.CommitTransaction();
+                return resultado;
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private static LancamentoContabilBO.Partida partida(int conta, decimal? debito, decimal? credito) =>
+            new LancamentoContabilBO.Partida { IdContaContabil = conta, ValorDebito = debito, ValorCredito = credito };
+
+        [Fact]
+        public void NotaFiscalDeOrigemSoColideNoMesmoAnoAgricola()
+        {
+            var romaneios = new List<RomaneioBO> { new RomaneioBO { InscricaoEstadual = "123", NumeroNotaFiscalOrigem = "55", IdAnoAgricola = 1 } };
+            var documentos = new DocumentosDeRomaneioDTO { InscricaoEstadual = "123", NumeroNotaFiscalOrigem = "55", IdAnoAgricola = 2 };
+            new RomaneioValidator().VerificaDuplicidades(documentos, romaneios);
+
+            documentos.IdAnoAgricola = 1;
+            var erro = Assert.Throws<Exception>(() => new RomaneioValidator().VerificaDuplicidades(documentos, romaneios));
+            Assert.Contains("Nota Fiscal 55 já lançada!", erro.Message);
+        }
+
+        [Fact]
+        public void AjusteDeDebitosPoeOsCentavosNaMaiorPartida()
+        {
+            var lancamento = new LancamentoContabilBO();
+            lancamento.AdicionaPartida(partida(1, 50m, null));
+            lancamento.AdicionaPartida(partida(2, 25m, null));
+            lancamento.AdicionaPartida(partida(3, 25m, null));
+            lancamento.AjustaDebitos(100.01m);
+            Assert.Equal(new[] { 50.01m, 25m, 25m }, lancamento.Debitos.Select(d => d.ValorDebito.Value));
+        }
+
+        [Fact]
+        public void ConsolidacaoJuntaPartidasDoMesmoLadoEConta()
+        {
+            var lancamento = new LancamentoContabilBO();
+            lancamento.AdicionaPartida(partida(1, 10m, null));
+            lancamento.AdicionaPartida(partida(1, 15m, null));
+            lancamento.AdicionaPartida(partida(1, null, 25m));
+            lancamento.ConsolidaPartidas();
+            Assert.Equal(2, lancamento.Partidas.Count);
+            Assert.Equal(25m, lancamento.Debitos.Single().ValorDebito);
+        }
+
+        [Fact]
+        public void LancamentoQueNaoFechaERecusado()
+        {
+            var lancamento = new LancamentoContabilBO { DataReferencia = new DateTime(2026, 1, 5), IdEmpresa = 1, IdAnoAgricola = 1, Historico = "H", Origem = "Manual" };
+            lancamento.AdicionaPartida(partida(1, 100m, null));
+            lancamento.AdicionaPartida(partida(2, null, 99.99m));
+            var erro = Assert.Throws<Exception>(() => lancamento.Valida());
+            Assert.Contains("não fecha", erro.Message);
+        }
+
+        [Fact]
+        public void LancamentoGravadoELidoComAsPartidas()
+        {
+            int idAno = naUnidade(r =>
+            {
+                var ano = AnoAgricolaBO.CriaPara(new DateTime(2030, 3, 1), 7);
+                r.AnosAgricolas.SalvaAno(ano);
+                r.SubmitChanges();
+                return ano.Id;
+            });
+            int id = naUnidade(r =>
+            {
+                var lancamento = new LancamentoContabilBO { Repositorio = r, DataReferencia = new DateTime(2030, 3, 1), IdEmpresa = 1, IdAnoAgricola = idAno, Historico = "H", Origem = "Romaneio", IdOrigem = 7, Valor = 10m };
+                lancamento.AdicionaPartida(partida(1, 10m, null));
+                lancamento.AdicionaPartida(partida(2, null, 10m));
+                lancamento.Valida();
+                r.LancamentosContabeis.Salva(lancamento);
+                r.SubmitChanges();
+                return lancamento.Id;
+            });
+            var lido = naUnidade(r => r.LancamentosContabeis.Consulta("Romaneio", 7));
+            Assert.Equal(id, lido.Id);
+            Assert.All(lido.Partidas, p => Assert.Equal(id, p.IdLancamento));
+            Assert.Equal(2, lido.Partidas.Count);
+
+            naUnidade(r => { r.LancamentosContabeis.Exclui(id); r.SubmitChanges(); return 0; });
+            Assert.Null(naUnidade(r => r.LancamentosContabeis.Consulta("Romaneio", 7)));
+        }
+
+        [Fact]
+        public void AnoAgricolaQueSobrepoeOutroERecusado()
+        {
+            naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2041, 8, 1), 7)); r.SubmitChanges(); return 0; });
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2042, 3, 1), 1)); return 0; }));
+            Assert.Contains("coincide", erro.Message);
+        }
+
+        [Fact]
+        public void TabelaDeCustosUsadaEmContratoNaoPodeSerExcluida()
+        {
+            int idTabela = naUnidade(r =>
+            {
+                var tabela = new TabelaDeCustosDeRecepcaoBO { Repositorio = r };
+                tabela.Atualiza(new TabelaDeCustosDeRecepcaoDTO { Nome = "SOJA", IdItemDeEstoque = 5, Ativa = true, Faixas = { new TabelaDeCustosDeRecepcaoDTO.Faixa { Umidade = 14m, CustoPorTonelada = 8m } } });
+                r.TabelasDeCustosDeRecepcao.SalvaTabela(tabela);
+                r.SubmitChanges();
+                r.Db.GetTable<ProdutoDeContratoDeArmazenagemEntity>().InsertOnSubmit(new ProdutoDeContratoDeArmazenagemEntity { IdContrato = 3, IdItemDeEstoque = 5, IdTabelaDeCustosDeRecepcao = tabela.Id });
+                r.SubmitChanges();
+                return tabela.Id;
+            });
+            Assert.Equal(14m, naUnidade(r => r.TabelasDeCustosDeRecepcao.Consulta(idTabela)).Faixas.Single().Umidade);
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { r.TabelasDeCustosDeRecepcao.ExcluiTabela(idTabela); return 0; }));
+            Assert.Contains("contratos de armazenagem 3", erro.Message);
+        }
+
+        [Fact]
+        public void RateioPorCapacidadeDivideOCentroEntreOsLotesDoLocal()
+        {
+            var lancamentos = naUnidade(r =>
+            {
+                var centros = new[] { 100m, 300m }.Select(c => new CentroDeCustoEntity { Nome = "C", Tipo = "Pecuária", Ativo = true, IdUnidade = 1, Capacidade = c }).ToList();
+                var origem = new CentroDeCustoEntity { Nome = "O", Tipo = "Pecuária", Ativo = true, IdUnidade = 1 };
+                r.Db.GetTable<CentroDeCustoEntity>().InsertAllOnSubmit(centros.Concat(new[] { origem }));
+                var ano = AnoAgricolaBO.CriaPara(new DateTime(2050, 3, 1), 1);
+                r.AnosAgricolas.SalvaAno(ano);
+                r.SubmitChanges();
+                var rateio = new RateioPecuarioDTO
+                {
+                    IdAnoAgricola = ano.Id, DataReferencia = new DateTime(2050, 3, 31), Metodo = "Capacidade",
+                    Origens = { new RateioPecuarioDTO.OrigemDTO { IdEmpresa = 1, IdCentroDeCusto = origem.Id, IdConta = 9, ValorARatear = 1000m } },
+                    Destinos =
+                    {
+                        new RateioPecuarioDTO.DestinoDTO { IdCentroDeCusto = centros[0].Id, IdLocal = 1, IdLote = 1 },
+                        new RateioPecuarioDTO.DestinoDTO { IdCentroDeCusto = centros[0].Id, IdLocal = 1, IdLote = 2 },
+                        new RateioPecuarioDTO.DestinoDTO { IdCentroDeCusto = centros[1].Id, IdLocal = 2 }
+                    }
+                };
+                return new RateioPecuarioService(r).Executa(rateio);
+            });
+            var lancamento = lancamentos.Single();
+            Assert.Equal(new[] { 125m, 125m, 750m }, lancamento.Debitos.Select(d => d.ValorDebito.Value));
+            Assert.Equal(1000m, lancamento.Creditos.Single().ValorCredito);
+        }
+    }
+}
