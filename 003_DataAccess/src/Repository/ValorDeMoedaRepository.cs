@@ -39,8 +39,8 @@ namespace DataAccess.Repository
             // The currency's rate of that date is replaced, so there is one rate per currency and
             // day; a rate not found by its Id or date is inserted.
             var entity = valor.Id != 0
-                ? tabela.FirstOrDefault(v => v.Id == valor.Id)
-                : tabela.FirstOrDefault(v => v.IdMoeda == valor.IdMoeda && v.Data == data);
+                ? tabela.Cast<ValorDeMoedaEntity>().Where(v => v.Id == valor.Id).FirstOrDefault()
+                : tabela.Where(v => v.IdMoeda == valor.IdMoeda && v.Data == data).FirstOrDefault();
             if (entity == null)
             {
                 if (valor.Id != 0)
