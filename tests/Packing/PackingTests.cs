@@ -142,5 +142,29 @@ namespace Tests.Packing
             var erro = Assert.Throws<Exception>(() => naUnidade(r => { new ProcessoRepository().ExcluiProcesso(idProcesso + 1000); return 0; }));
             Assert.Equal($"Processo {idProcesso + 1000} não encontrado!", erro.Message);
         }
+
+        [Fact]
+        public void DescartesParaBIDasOrdensDoPeriodoComOsDoisDiasIncluidos()
+        {
+            naUnidade(r =>
+            {
+                var packing = new PackingHouseEntity { Nome = "PACKING NORTE", Sigla = "PN", IdEmpresa = 1, IdUnidadeDeNegocio = 1, Ativa = true };
+                r.Db.GetTable<PackingHouseEntity>().InsertOnSubmit(packing);
+                r.SubmitChanges();
+                foreach (var data in new[] { new DateTime(2028, 2, 1, 17, 30, 0), new DateTime(2028, 2, 2) })
+                {
+                    var ordem = new OrdemDeProducaoPackingEntity { IdPackingHouse = packing.Id, IdLocalDeArmazenagemEmbalagens = 1, DataDeLancamento = data };
+                    r.Db.GetTable<OrdemDeProducaoPackingEntity>().InsertOnSubmit(ordem);
+                    r.SubmitChanges();
+                    r.DescarteDeMateriaPrimaPacking.SalvaDescarte(new DescarteDeMateriaPrimaPackingBO { IdOrdemDeProducao = ordem.Id, DescartePreLimpeza = 2.5m, DescarteDeEmbalamento = 1m });
+                    r.SubmitChanges();
+                }
+                return 0;
+            });
+            var descartes = naUnidade(r => new BIDescarteDeMateriaPrimaPackingReader().ListaDescartes(new DateTime(2028, 2, 1), new DateTime(2028, 2, 1)));
+            var descarte = Assert.Single(descartes);
+            Assert.Equal(("PN", "PACKING NORTE", 3.5m), (descarte.SiglaDaPackingHouse, descarte.NomeDaPackingHouse, descarte.DescarteTotal));
+            Assert.Null(descarte.DescarteDeColheita);
+        }
     }
 }

@@ -243,3 +243,35 @@ CREATE TABLE [PalletDaProducaoPacking] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Production orders of the packing houses.
+CREATE TABLE [OrdemDeProducaoPacking] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdPackingHouse] int NULL,
+    [IdLavouraDeOrigem1] int NULL,
+    [IdLavouraDeOrigem2] int NULL,
+    [IdCliente] int NULL,
+    [IdProduto] int NULL,
+    [IdFichaTecnica1] int NULL,
+    [IdFichaTecnica2] int NULL,
+    [IdFichaTecnica3] int NULL,
+    [IdImportador] int NULL,
+    [NomeImportador] nvarchar(150) NULL,
+    [IdLocalDeArmazenagemEmbalagens] int NOT NULL,
+    [DataDeLancamento] datetime NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Raw material received for a production order from one field.
+CREATE TABLE [EntradaDeMateriaPrimaPacking] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdOrdemDeProducao] int NOT NULL,
+    [IdLavoura] int NOT NULL,
+    [DataDaEntrada] datetime NOT NULL,
+    [NumeroDeContentores] int NULL,
+    [PesoMedioPorContentor] decimal(18,4) NULL,
+    [PesoLiquido] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
