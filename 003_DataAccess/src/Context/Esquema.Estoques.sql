@@ -162,3 +162,15 @@ WHERE [IdLote] IS NOT NULL
 GROUP BY [IdLote]
 GO
 
+-- Supplier equivalences: a supplier's code or name (Valor) of a class (Classe) and the id it
+-- stands for here (IdEquivalente).
+CREATE TABLE [EquivalenciaFornecedor] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdFornecedor] int NOT NULL,
+    [Classe] nvarchar(60) NOT NULL,
+    [Valor] nvarchar(150) NOT NULL,
+    [IdEquivalente] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
