@@ -135,6 +135,15 @@ namespace Tests.Graos
         }
 
         [Fact]
+        public void FaixasDePesoDeIngredientesVoltamComoForamGravadas()
+        {
+            var faixas = Newtonsoft.Json.JsonConvert.DeserializeObject<Domain.Racoes.FaixasDePesoDeIngredientesParaRacoesBO>(@"{""Faixas"":[{""PesoInicial"":0,""PesoFinal"":5}]}");
+            naUnidade(r => { new DataAccess.Repository.FaixasDePesoDeIngredientesParaRacoesRepository().SalvaFaixas(faixas); r.SubmitChanges(); return 0; });
+            var lidas = naUnidade(r => new DataAccess.Repository.FaixasDePesoDeIngredientesParaRacoesRepository().ConsultaFaixas());
+            Assert.Equal(5, (int)lidas.Faixas["Faixas"][0]["PesoFinal"]);
+        }
+
+        [Fact]
         public void AnoAgricolaQueSobrepoeOutroERecusado()
         {
             naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2041, 8, 1), 7)); r.SubmitChanges(); return 0; });
