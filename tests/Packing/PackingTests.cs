@@ -166,5 +166,29 @@ namespace Tests.Packing
             Assert.Equal(("PN", "PACKING NORTE", 3.5m), (descarte.SiglaDaPackingHouse, descarte.NomeDaPackingHouse, descarte.DescarteTotal));
             Assert.Null(descarte.DescarteDeColheita);
         }
+
+        [Fact]
+        public void RankingDoDiaPorKgDasCaixasBipadasNaPackingHouse()
+        {
+            int ana = embaladeira("ANA P", 1), bia = embaladeira("BIA P", 2);
+            var ranking = naUnidade(r =>
+            {
+                var ficha = new FichaTecnicaPackingEntity { Descricao = "UVA 5 KG", IdProduto = 1, PesoLiquido = 5 };
+                var fichaMaior = new FichaTecnicaPackingEntity { Descricao = "UVA 9 KG", IdProduto = 1, PesoLiquido = 9 };
+                r.Db.GetTable<FichaTecnicaPackingEntity>().InsertAllOnSubmit(new[] { ficha, fichaMaior });
+                var ordens = new[] { 7, 8 }.Select(idPacking => new OrdemDeProducaoPackingEntity { IdPackingHouse = idPacking, IdLocalDeArmazenagemEmbalagens = 1, DataDeLancamento = new DateTime(2029, 5, 1) }).ToArray();
+                r.Db.GetTable<OrdemDeProducaoPackingEntity>().InsertAllOnSubmit(ordens);
+                r.SubmitChanges();
+                var pallets = new[] { (ordens[0], ficha), (ordens[0], fichaMaior), (ordens[1], ficha) }.Select(p => new PalletDaProducaoPackingEntity { IdOrdemDeProducao = p.Item1.Id, IdFichaTecnica = p.Item2.Id, NumeroDoPallet = 1 }).ToArray();
+                r.Db.GetTable<PalletDaProducaoPackingEntity>().InsertAllOnSubmit(pallets);
+                r.SubmitChanges();
+                var dia = new DateTime(2029, 5, 3, 8, 0, 0);
+                foreach (var (pallet, idEmbaladeira, bipagem) in new[] { (0, ana, dia), (0, ana, dia.AddHours(15)), (1, bia, dia), (2, bia, dia), (1, bia, dia.AddDays(1)) })
+                    r.Db.GetTable<CaixaPackingEntity>().InsertOnSubmit(new CaixaPackingEntity { Id = r.Db.IdProvider.NextId<CaixaPackingEntity>(), IdPalletDaProducao = pallets[pallet].Id, IdEmbaladeira = idEmbaladeira, DataEHoraDaBipagem = bipagem });
+                r.SubmitChanges();
+                return new RankingDasEmbaladeirasReader().GeraRanking(dia.Date, 7);
+            });
+            Assert.Equal(new[] { ("ANA P", 2, 10m), ("BIA P", 1, 9m) }, ranking.Embaladeiras.Select(e => (e.Nome, e.ProducaoCaixas, e.ProducaoKg)));
+        }
     }
 }
