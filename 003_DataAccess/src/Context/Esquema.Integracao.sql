@@ -279,3 +279,23 @@ FROM [ItemDeContratoDeServicos] AS [i]
 LEFT OUTER JOIN [ParcelaDeItemDeContratoDeServicos] AS [p] ON [p].[IdItem] = [i].[Id]
 GROUP BY [i].[Id], [i].[IdContrato], [i].[FormaDeRemuneracao], [i].[Ativo]
 GO
+
+-- Banks, by clearing code.
+CREATE TABLE [Banco] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Codigo] nvarchar(10) NOT NULL,
+    [Nome] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Bank accounts of customers and suppliers.
+CREATE TABLE [ContaCorrenteDeClienteFornecedor] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdClienteFornecedor] int NOT NULL,
+    [IdBanco] int NOT NULL,
+    [CodigoAgencia] nvarchar(20) NULL,
+    [Numero] nvarchar(30) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
