@@ -450,3 +450,24 @@ CREATE TABLE [RetencaoEmNotaFiscalDeSaida] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Grain sale contracts.
+CREATE TABLE [ContratoDeVendaDeGraos] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Numero] nvarchar(20) NULL,
+    [NumeroDoContratoDoCliente] nvarchar(50) NULL,
+    [Criterio] nvarchar(50) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Documents billed by a fatura.
+CREATE TABLE [ItemDeFatura] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdFatura] int NOT NULL,
+    [TipoDeOrigem] nvarchar(50) NULL,
+    [IdOrigem] int NOT NULL,
+    [IdContrato] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

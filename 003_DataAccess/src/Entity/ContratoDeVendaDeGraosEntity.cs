@@ -1,0 +1,80 @@
+using System;
+using System.ComponentModel;
+using System.Data.Linq.Mapping;
+using Domain.entity;
+
+namespace DataAccess.Entity
+{
+    /// <summary>
+    /// A grain sale contract: its number, the client's own contract number and the weight and grading criterion of the deliveries.
+    /// </summary>
+    [Table(Name = "ContratoDeVendaDeGraos")]
+    public class ContratoDeVendaDeGraosEntity : BasicEntity
+    {
+        private int _id;
+        private byte[] _timeStamp;
+        private string _numero;
+        private string _numeroDoContratoDoCliente;
+        private string _criterio;
+
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public override int Id
+        {
+            get => _id;
+            set
+            {
+                if (_id == value) return;
+                _id = value;
+                NotifyPropertyChanged(nameof(Id));
+            }
+        }
+
+        [Column(IsVersion = true)]
+        public override byte[] TimeStamp
+        {
+            get => _timeStamp;
+            set
+            {
+                if (Equals(_timeStamp, value)) return;
+                _timeStamp = value;
+                NotifyPropertyChanged(nameof(TimeStamp));
+            }
+        }
+
+        [Column]
+        public string Numero
+        {
+            get => _numero;
+            set
+            {
+                if (string.Equals(_numero, value, StringComparison.Ordinal)) return;
+                _numero = value;
+                NotifyPropertyChanged(nameof(Numero));
+            }
+        }
+
+        [Column]
+        public string NumeroDoContratoDoCliente
+        {
+            get => _numeroDoContratoDoCliente;
+            set
+            {
+                if (string.Equals(_numeroDoContratoDoCliente, value, StringComparison.Ordinal)) return;
+                _numeroDoContratoDoCliente = value;
+                NotifyPropertyChanged(nameof(NumeroDoContratoDoCliente));
+            }
+        }
+
+        [Column]
+        public string Criterio
+        {
+            get => _criterio;
+            set
+            {
+                if (string.Equals(_criterio, value, StringComparison.Ordinal)) return;
+                _criterio = value;
+                NotifyPropertyChanged(nameof(Criterio));
+            }
+        }
+    }
+}
