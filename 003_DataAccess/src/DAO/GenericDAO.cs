@@ -34,11 +34,13 @@ namespace DataAccess.DAO
 
         /// <summary>
         /// The entity with the id, or a new one (Id 0) when there is none, so the same code edits
-        /// an existing row or creates one.
+        /// an existing row or creates one. The lookup goes through Cast: a key lookup straight on
+        /// the table is answered from LINQ to SQL's identity cache, which does not know the key
+        /// as BasicEntity.Id and throws.
         /// </summary>
         public static T Get(int id)
         {
-            return tabela.FirstOrDefault(e => e.Id == id) ?? new T();
+            return tabela.Cast<T>().FirstOrDefault(e => e.Id == id) ?? new T();
         }
 
         /// <summary>
