@@ -190,5 +190,25 @@ namespace Tests.Packing
             });
             Assert.Equal(new[] { ("ANA P", 2, 10m), ("BIA P", 1, 9m) }, ranking.Embaladeiras.Select(e => (e.Nome, e.ProducaoCaixas, e.ProducaoKg)));
         }
+
+        [Fact]
+        public void CentrosDeCustosDoPoolSemReleituraECentroInexistenteDaPackingHouseRecusado()
+        {
+            var (antes, depois, lista) = naUnidade(r =>
+            {
+                var centro = new Domain.ContabilidadeGerencial.CentroDeCustoBO { Nome = "PACKING", Ativo = true, IdUnidade = 3, Capacidade = 10 };
+                r.CentrosDeCustos.Salva(centro);
+                r.SubmitChanges();
+                r.CentrosDeCustos.CriaPool();
+                r.Db.ExecuteCommand("DELETE FROM [CentroDeCusto] WHERE [Id] = {0}", centro.Id);
+                return (r.CentrosDeCustos.Consulta(centro.Id), r.CentrosDeCustos.Consulta(centro.Id + 1), r.CentrosDeCustos.Lista(new[] { centro.Id, centro.Id, centro.Id + 1 }));
+            });
+            Assert.Equal(("PACKING", 3), (antes.Nome, antes.IdUnidade));
+            Assert.Null(depois);
+            Assert.Single(lista);
+
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => new PackingHouseBO { Repositorio = r, IdCentroDeCustos = 999 }.CentroDeCustos));
+            Assert.Equal("Centro de custos 999 não encontrado!", erro.Message);
+        }
     }
 }
