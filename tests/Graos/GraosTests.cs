@@ -144,6 +144,28 @@ namespace Tests.Graos
         }
 
         [Fact]
+        public void TicketDePesagemNumeradoPorBalancaEPesoVinculadoPelosMovimentos()
+        {
+            var tickets = naUnidade(r => new[] { 8, 8, 9 }.Select(balanca =>
+            {
+                var pesagem = new Domain.Estoques.PesagemBO { IdBalanca = balanca, DataEHoraDaEntrada = new DateTime(2026, 3, 10), PesoNaEntrada = 30000m };
+                r.Pesagens.SalvaPesagem(pesagem);
+                r.SubmitChanges();
+                return pesagem;
+            }).ToList());
+            Assert.Equal(new[] { 1, 2, 1 }, tickets.Select(t => t.NumeroDoTicket));
+            naUnidade(r =>
+            {
+                foreach (var (natureza, quantidade, idOrigem) in new[] { ("ENTRADA", 25000m, 1), ("ENTRADA", 500m, 2) })
+                    r.Db.GetTable<Domain.entity.MovimentoDeEstoque>().InsertOnSubmit(new Domain.entity.MovimentoDeEstoque { IdItem = 1, IdLocal = 1, IdUsuario = 1, DataReferencia = DateTime.Today, DataEHora = DateTime.Now, Natureza = natureza, Quantidade = quantidade, Origem = "Romaneio", IdOrigem = idOrigem, IdPesagem = tickets[0].Id });
+                r.SubmitChanges();
+                return 0;
+            });
+            var lida = naUnidade(r => r.Pesagens.ConsultaPesagem(8, 1));
+            Assert.Equal((2, 25500m), (lida.NumeroDeDocumentosVinculados, lida.PesoVinculadoEntrada));
+        }
+
+        [Fact]
         public void AnoAgricolaQueSobrepoeOutroERecusado()
         {
             naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2041, 8, 1), 7)); r.SubmitChanges(); return 0; });

@@ -142,3 +142,51 @@ CREATE TABLE [PartidaContabil] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Movement of each stock lot (MovimentoDeEstoquePorLoteDBView): the quantities that entered and
+-- left it and the first and last date it moved, in or out.
+CREATE VIEW [view_movimentoDeEstoquePorLote] AS
+SELECT [IdLote],
+       MIN([DataReferencia]) AS [PrimeiroUso],
+       MAX([DataReferencia]) AS [UltimoUso],
+       SUM(CASE WHEN [Natureza] = 'ENTRADA' THEN [Quantidade] ELSE 0 END) AS [QuantidadeEntrada],
+       SUM(CASE WHEN [Natureza] = 'SAIDA' THEN [Quantidade] ELSE 0 END) AS [QuantidadeSaida]
+FROM [MovimentoDeEstoque]
+WHERE [IdLote] IS NOT NULL
+GROUP BY [IdLote]
+GO
+
+-- Weighings of trucks on the scales; NumeroDoTicket runs per scale.
+CREATE TABLE [Pesagem] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdBalanca] int NOT NULL,
+    [NumeroDoTicket] int NOT NULL,
+    [TipoDeMovimentacao] nvarchar(20) NULL,
+    [NomeDoMotorista] nvarchar(100) NULL,
+    [PrimeiraPlaca] nvarchar(10) NULL,
+    [SegundaPlaca] nvarchar(10) NULL,
+    [DataEHoraDaEntrada] datetime NOT NULL,
+    [DataEHoraDaSaida] datetime NULL,
+    [PesoNaEntrada] decimal(18,4) NOT NULL,
+    [PesoNaSaida] decimal(18,4) NULL,
+    [PesoLiquido] decimal(18,4) NULL,
+    [DataEHoraDaEmissaoDoTicket] datetime NULL,
+    [DataEHoraDoCancelamento] datetime NULL,
+    [IdItemDeEstoque] int NULL,
+    [IdLavoura] int NULL,
+    [Observacoes] nvarchar(500) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Documents linked to each weighing (VinculosDePesagemDBView): the stock movements that carry
+-- the weighing, counted by originating document, with the quantities they put in and took out.
+CREATE VIEW [view_vinculosDePesagem] AS
+SELECT [IdPesagem],
+       COUNT(DISTINCT ISNULL([Origem], '') + ':' + CONVERT(nvarchar(20), [IdOrigem])) AS [NumeroDeDocumentos],
+       SUM(CASE WHEN [Natureza] = 'ENTRADA' THEN [Quantidade] ELSE 0 END) AS [PesoVinculadoEntrada],
+       SUM(CASE WHEN [Natureza] = 'SAIDA' THEN [Quantidade] ELSE 0 END) AS [PesoVinculadoSaida]
+FROM [MovimentoDeEstoque]
+WHERE [IdPesagem] IS NOT NULL
+GROUP BY [IdPesagem]
+GO

@@ -12,6 +12,7 @@ namespace DataAccess.Context
         private LocalDePecuariaRepository locaisDePecuaria;
         private AnoAgricolaRepository anosAgricolas;
         private LancamentoContabilRepository lancamentosContabeis;
+        private PesagemRepository pesagens;
 
         public ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao
         {
@@ -42,6 +43,14 @@ namespace DataAccess.Context
             get
             {
                 return lancamentosContabeis ?? (lancamentosContabeis = new LancamentoContabilRepository());
+            }
+        }
+
+        public IPesagemRepository Pesagens
+        {
+            get
+            {
+                return pesagens ?? (pesagens = new PesagemRepository());
             }
         }
     }

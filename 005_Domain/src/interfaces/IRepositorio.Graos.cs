@@ -12,5 +12,7 @@ namespace Domain.interfaces
         IAnoAgricolaRepository AnosAgricolas { get; }
 
         ILancamentoContabilRepository LancamentosContabeis { get; }
+
+        IPesagemRepository Pesagens { get; }
     }
 }
