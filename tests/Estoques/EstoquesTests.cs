@@ -139,6 +139,38 @@ namespace Tests.Estoques
         }
 
         [Fact]
+        public void PepsAtribuiASaidaOQueSobrouDasEntradasAnteriores()
+        {
+            naUnidade(repositorio =>
+            {
+                var (idLocal, idItem) = cadastra(repositorio, "DIESEL");
+                void movimento(int dia, string natureza, decimal quantidade, decimal valor, string documento)
+                {
+                    repositorio.MovimentosDeEstoque.SalvaMovimento(new MovimentoDeEstoqueBO
+                    {
+                        IdItem = idItem, IdLocal = idLocal, IdUsuario = 1, Natureza = natureza, Quantidade = quantidade, Valor = valor,
+                        DataReferencia = new DateTime(2026, 1, dia), DataEHora = DateTime.Now, NumeroDocumento = documento, Origem = "Ajuste", Multiplo = 1
+                    });
+                    repositorio.SubmitChanges();
+                }
+                movimento(1, "ENTRADA", 10, 100, "NF 1");
+                movimento(2, "ENTRADA", 5, 60, "NF 2");
+                movimento(3, "SAIDA", 8, 80, "RM 1");
+                movimento(11, "SAIDA", 4, 40, "RM 2");
+
+                var relatorio = new DataAccess.Reader.RelatorioDeMovimentacaoDeEstoquePepsReader().Consulta(new FiltroDoRelatorioDeMovimentacaoDeEstoquePepsDTO
+                {
+                    IdLocalDeArmazenagem = idLocal, DataInicial = new DateTime(2026, 1, 10), DataFinal = new DateTime(2026, 1, 31)
+                });
+                var linhas = Assert.Single(relatorio.ItensDeEstoque).Movimentos;
+                Assert.Equal(new[] { "01/01/26 - NF 1", "02/01/26 - NF 2" }, linhas.Select(l => l.DescricaoDoSuprimento));
+                Assert.Equal(new[] { 2m, 2m }, linhas.Select(l => l.QuantidadeDaMovimentacao));
+                Assert.Equal(new[] { 20m, 20m }, linhas.Select(l => l.ValorTotalDaMovimentacao));
+                Assert.Equal(3m, linhas[1].QuantidadeSaldo);
+            });
+        }
+
+        [Fact]
         public void CustoMedioDoSaldoSegueQuantidadeEValor()
         {
             var saldo = new SaldoDeEstoqueBO { Valor = 100m, Quantidade = 3m };

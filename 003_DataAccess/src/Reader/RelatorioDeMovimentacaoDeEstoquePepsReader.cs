@@ -133,8 +133,13 @@ namespace DataAccess.Reader
                         entradas.Dequeue();
                     }
                 }
-                // Remaining entries keep their original Quantidade, not the reduced
-                // QuantidadeSaldo, so the next step compares against the full entry quantity.
+                // An entry partly consumed before the period offers only what is left of it (and
+                // the same share of its value) to the exits of the period.
+                foreach (var entrada in entradas.Where(e => e.QuantidadeSaldo != e.Quantidade))
+                {
+                    entrada.Valor = Math.Round(entrada.Valor * entrada.QuantidadeSaldo / entrada.Quantidade, 2);
+                    entrada.Quantidade = entrada.QuantidadeSaldo;
+                }
                 suprimentosDic.Add(grupo.Key, entradas);
             }
         }
