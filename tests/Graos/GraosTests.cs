@@ -166,6 +166,27 @@ namespace Tests.Graos
         }
 
         [Fact]
+        public void LotesParaRateioSaoOsPresentesEOsQueSairamHaMenosDe30Dias()
+        {
+            naUnidade(r =>
+            {
+                var local = new LocalDePecuariaEntity { Nome = "PASTO" };
+                r.Db.GetTable<LocalDePecuariaEntity>().InsertOnSubmit(local);
+                r.SubmitChanges();
+                foreach (var (id, saida) in new[] { (71, (DateTime?)null), (72, new DateTime(2026, 3, 10)), (73, new DateTime(2026, 1, 10)) })
+                {
+                    r.Db.GetTable<LoteDeAnimaisEntity>().InsertOnSubmit(new LoteDeAnimaisEntity { Id = id, IdLocal = local.Id, Numero = "L" + id });
+                    foreach (var (data, natureza) in new[] { (new DateTime(2025, 12, 1), "ENTRADA"), (saida ?? DateTime.MinValue, "SAIDA") }.Where(m => m.Item1 > DateTime.MinValue))
+                        r.Db.ExecuteCommand("INSERT INTO MovimentoDeRebanho (Data, IdEmpresa, IdLocal, IdLote, IdTipoDeMovimento, Natureza, NumeroDeAnimais) VALUES ({0}, 1, {1}, {2}, 1, {3}, 10)", data, local.Id, id, natureza);
+                }
+                r.SubmitChanges();
+                return 0;
+            });
+            var lotes = naUnidade(r => new DataAccess.Reader.LocaisELotesParaRateioPecuarioReader().ListaLocaisELotes(new DateTime(2026, 3, 31)));
+            Assert.Equal(new[] { "L71", "L72" }, lotes.Itens.Select(i => i.NumeroDoLote));
+        }
+
+        [Fact]
         public void AnoAgricolaQueSobrepoeOutroERecusado()
         {
             naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2041, 8, 1), 7)); r.SubmitChanges(); return 0; });

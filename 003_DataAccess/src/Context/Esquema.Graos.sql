@@ -190,3 +190,41 @@ FROM [MovimentoDeEstoque]
 WHERE [IdPesagem] IS NOT NULL
 GROUP BY [IdPesagem]
 GO
+
+-- Movements of the livestock herd (livestock API: SalvaMovimentoDeRebanho): animals entering
+-- (Natureza 'ENTRADA') or leaving ('SAIDA') a lot of a livestock location, with the company,
+-- the animal transit permit (GTA) and the document behind them.
+CREATE TABLE [MovimentoDeRebanho] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Data] datetime NOT NULL,
+    [IdEmpresa] int NOT NULL,
+    [IdLocal] int NOT NULL,
+    [IdLote] int NOT NULL,
+    [IdTipoDeMovimento] int NOT NULL,
+    [Natureza] nvarchar(10) NOT NULL,
+    [NumeroDeAnimais] int NOT NULL,
+    [Peso] decimal(18,4) NULL,
+    [GanhoDePeso] decimal(18,4) NULL,
+    [NumeroDaGTA] nvarchar(20) NULL,
+    [IdEmpresaGTA] int NULL,
+    [NumeroDocumento] nvarchar(60) NULL,
+    [IdTransferencia] int NULL,
+    [IdPesagemVacinacao] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Lots of animals with their period (LoteDeAnimaisDBView): the date of their first movement
+-- and, once every animal that entered has left, the date of the last one. A lot that never
+-- moved has no entry date and is not listed.
+CREATE VIEW [view_loteDeAnimais] AS
+SELECT [lote].[Id] AS [IdLote],
+       [lote].[IdLocal],
+       [lote].[Numero],
+       MIN([movimento].[Data]) AS [DataDaEntrada],
+       CASE WHEN SUM(CASE WHEN [movimento].[Natureza] = 'ENTRADA' THEN [movimento].[NumeroDeAnimais] ELSE -[movimento].[NumeroDeAnimais] END) <= 0
+            THEN MAX([movimento].[Data]) END AS [DataDaSaida]
+FROM [LoteDeAnimais] [lote]
+INNER JOIN [MovimentoDeRebanho] [movimento] ON [movimento].[IdLote] = [lote].[Id]
+GROUP BY [lote].[Id], [lote].[IdLocal], [lote].[Numero]
+GO
