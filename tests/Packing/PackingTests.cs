@@ -210,5 +210,32 @@ namespace Tests.Packing
             var erro = Assert.Throws<Exception>(() => naUnidade(r => new PackingHouseBO { Repositorio = r, IdCentroDeCustos = 999 }.CentroDeCustos));
             Assert.Equal("Centro de custos 999 não encontrado!", erro.Message);
         }
+
+        [Fact]
+        public void ConfirmacaoDeEntregaMarcaOPalletEPalletInexistenteRecusado()
+        {
+            var pallet = new PalletDaProducaoPackingBO { IdOrdemDeProducao = 900, NumeroDoPallet = 1, IdFichaTecnica = 1, Caixas = 48, Volume = 240 };
+            var confirmacao = naUnidade(r =>
+            {
+                r.PalletDaProducaoPacking.SalvaPalletDaProducaoCabecalho(pallet);
+                r.SubmitChanges();
+                var nova = new ConfirmacaoDeEntregaPackingBO();
+                nova.Atualiza(new ConfirmacaoDeEntregaPackingDTO { IdOrdemDeProducao = 900, IdPalletDaProducao = pallet.Id, DataEHora = new DateTime(2029, 7, 1, 10, 0, 0), NomeDoRecebedor = "JOSÉ" });
+                r.ConfirmacaoDeEntregaPacking.SalvaConfirmacaoDeEntrega(nova);
+                r.SubmitChanges();
+                var lido = r.PalletDaProducaoPacking.ConsultaPalletDaProducao(pallet.Id);
+                lido.IdUltimoEvento = nova.Id;
+                lido.DataDaConfirmacao = nova.DataEHora;
+                r.PalletDaProducaoPacking.SalvaPalletDaProducaoCabecalho(lido);
+                r.SubmitChanges();
+                return nova;
+            });
+            Assert.True(confirmacao.Id > 0);
+            Assert.Equal(confirmacao.Id, naUnidade(r => r.PalletDaProducaoPacking.ListaPalletsDaOrdem(900)).Single().IdUltimoEvento);
+            Assert.Equal("JOSÉ", naUnidade(r => new ConfirmacaoDeEntregaPackingReader().ListaConfirmacoesDeEntrega(900)).Single().NomeDoRecebedor);
+
+            pallet.Id = 99999;
+            Assert.Equal("Pallet da produção não encontrado!", Assert.Throws<Exception>(() => naUnidade(r => { r.PalletDaProducaoPacking.SalvaPalletDaProducaoCabecalho(pallet); return 0; })).Message);
+        }
     }
 }

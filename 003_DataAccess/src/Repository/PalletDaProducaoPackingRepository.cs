@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
@@ -28,9 +29,78 @@ namespace DataAccess.Repository
             }
         }
 
+        public PalletDaProducaoPackingBO ConsultaPalletDaProducao(int idPallet)
+        {
+            return QueryPallets.FirstOrDefault(p => p.Id == idPallet);
+        }
+
         public List<PalletDaProducaoPackingBO> ListaPalletsDaOrdem(int idOrdem)
         {
             return QueryPallets.Where(p => p.IdOrdemDeProducao == idOrdem).OrderBy(p => p.NumeroDoPallet).ToList();
+        }
+
+        public List<PalletDaProducaoPackingBO.CaixaBO> ListaCaixasDeEmbaladeira(int idEmbaladeira)
+        {
+            return Db.GetTable<CaixaPackingEntity>()
+                .Where(c => c.IdEmbaladeira == idEmbaladeira)
+                .Select(c => new PalletDaProducaoPackingBO.CaixaBO
+                {
+                    Id = c.Id,
+                    TimeStamp = c.TimeStamp,
+                    IdPalletDaProducao = c.IdPalletDaProducao,
+                    IdEmbaladeira = c.IdEmbaladeira,
+                    DataEHoraDaBipagem = c.DataEHoraDaBipagem
+                })
+                .ToList();
+        }
+
+        public void SalvaPalletDaProducaoCabecalho(PalletDaProducaoPackingBO pallet)
+        {
+            SalvaPalletsDaProducaoCabecalho(new[] { pallet });
+        }
+
+        /// <summary>
+        /// The existing pallets are loaded in one query; an id that is not zero and not found
+        /// aborts the batch.
+        /// </summary>
+        public void SalvaPalletsDaProducaoCabecalho(IEnumerable<PalletDaProducaoPackingBO> pallets)
+        {
+            var tabela = Db.GetTable<PalletDaProducaoPackingEntity>();
+            var lista = pallets.ToList();
+            var ids = lista.Where(p => p.Id != 0).Select(p => p.Id).ToList();
+            var existentes = ids.Any() ? tabela.Where(e => ids.Contains(e.Id)).ToDictionary(e => e.Id) : new Dictionary<int, PalletDaProducaoPackingEntity>();
+            foreach (var pallet in lista)
+            {
+                PalletDaProducaoPackingEntity entity;
+                if (pallet.Id == 0)
+                {
+                    entity = new PalletDaProducaoPackingEntity();
+                    adapta(pallet, entity);
+                    tabela.InsertOnSubmit(entity);
+                }
+                else
+                {
+                    if (!existentes.TryGetValue(pallet.Id, out entity))
+                    {
+                        throw new Exception("Pallet da produção não encontrado!");
+                    }
+                    adapta(pallet, entity);
+                }
+                entity.PropertyChanged += pallet.EntityChanged;
+            }
+        }
+
+        private void adapta(PalletDaProducaoPackingBO bo, PalletDaProducaoPackingEntity entity)
+        {
+            entity.IdOrdemDeProducao = bo.IdOrdemDeProducao;
+            entity.NumeroDoPallet = bo.NumeroDoPallet;
+            entity.IdFichaTecnica = bo.IdFichaTecnica;
+            entity.Caixas = bo.Caixas;
+            entity.Volume = bo.Volume;
+            entity.IdUltimoEvento = bo.IdUltimoEvento;
+            entity.DataDaConfirmacao = bo.DataDaConfirmacao;
+            entity.IdNotaFiscalDeRemessa = bo.IdNotaFiscalDeRemessa;
+            Copia(bo.TimeStamp, entity.TimeStamp);
         }
     }
 }

@@ -1,3 +1,5 @@
+using DataTransfer.DTO;
+
 namespace Domain.Packing
 {
     /// <summary>
@@ -9,5 +11,17 @@ namespace Domain.Packing
         public string Nome { get; set; }
         public int IdPackingHouse { get; set; }
         public int? IdFuncionario { get; set; }
+
+        /// <summary>
+        /// Copies the client's values, the TimeStamp included, so the update is checked against
+        /// the version the client read. The Id stays as it is.
+        /// </summary>
+        public void Atualiza(EmbaladeiraDTO embaladeiraDTO)
+        {
+            Nome = embaladeiraDTO.Nome;
+            IdPackingHouse = embaladeiraDTO.IdPackingHouse;
+            IdFuncionario = embaladeiraDTO.IdFuncionario;
+            TimeStamp = embaladeiraDTO.TimeStamp;
+        }
     }
 }

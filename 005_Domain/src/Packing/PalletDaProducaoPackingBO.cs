@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Domain.Packing
 {
@@ -21,6 +22,10 @@ namespace Domain.Packing
         public int? IdUltimoEvento { get; set; }
         public DateTime? DataDaConfirmacao { get; set; }
         public int? IdNotaFiscalDeRemessa { get; set; }
+        /// <summary>
+        /// The boxes scanned onto the pallet, when they were loaded with it.
+        /// </summary>
+        public List<CaixaBO> CaixasDetalhadas { get; } = new List<CaixaBO>();
 
         public int IdFichaTecnica
         {
@@ -51,6 +56,16 @@ namespace Domain.Packing
                     item.Repositorio = item.Repositorio ?? fichaTecnica.Repositorio;
                 return fichaTecnica;
             }
+        }
+
+        /// <summary>
+        /// A box scanned onto a pallet by a packer.
+        /// </summary>
+        public class CaixaBO : BasicBO
+        {
+            public int IdPalletDaProducao { get; set; }
+            public int IdEmbaladeira { get; set; }
+            public DateTime DataEHoraDaBipagem { get; set; }
         }
     }
 }
