@@ -1,5 +1,6 @@
 using System;
 using DataTransfer.DTO;
+using Domain.ContabilidadeGerencial;
 
 namespace Domain.Graos
 {
@@ -23,6 +24,34 @@ namespace Domain.Graos
                     return;
                 idAnoAgricola = value;
                 NotifyPropertyChanged(nameof(IdAnoAgricola));
+                anoAgricola = null;
+            }
+        }
+
+        private AnoAgricolaBO anoAgricola;
+
+        /// <summary>
+        /// The agricultural year of the cost, loaded through the repository on first use.
+        /// </summary>
+        public AnoAgricolaBO AnoAgricola
+        {
+            get
+            {
+                if (this.anoAgricola != null)
+                {
+                    return this.anoAgricola;
+                }
+
+                this.anoAgricola = this.repositorio.AnosAgricolas.ConsultaAno(this.idAnoAgricola);
+
+                if (this.anoAgricola == null)
+                {
+                    throw new Exception(string.Format("Ano agrícola {0} não encontrado!", this.idAnoAgricola));
+                }
+
+                this.anoAgricola.Repositorio = this.anoAgricola.Repositorio ?? this.repositorio;
+
+                return this.anoAgricola;
             }
         }
 
