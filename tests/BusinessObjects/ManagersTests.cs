@@ -4,6 +4,7 @@ using System.Linq;
 using BusinessObjects.manager;
 using DataAccess.Context;
 using DataAccess.Entity;
+using DataTransfer.DTO;
 using Domain.entity;
 using Xunit;
 
@@ -107,6 +108,59 @@ namespace Tests.BusinessObjects
         public void ContratoInexistenteConsultadoComoNulo()
         {
             Assert.Null(naUnidade(() => new ContratoDeServicoAgricolaManager().Consulta(987654)));
+        }
+
+        [Fact]
+        public void VariedadeSalvaUnicaPorCulturaListadaEExcluidaSoSemHistorico()
+        {
+            var manager = new VariedadeManager();
+            var cultura = BancoDeMoedasFixture.Le(BancoDeManagersFixture.Banco, db =>
+            {
+                db.GetTable<CulturaEntity>().InsertOnSubmit(new CulturaEntity { Nome = "SOJA", Ativo = true });
+                db.SubmitChanges();
+                return db.GetTable<CulturaEntity>().ToList().Single(c => c.Nome == "SOJA").Id;
+            });
+
+            var precoce = naUnidade(() => manager.Salva(new EditaVariedadeDTO { IdCultura = cultura, Nome = "BRS PRECOCE", IsAtiva = true, Ciclo = 110 }));
+            var tardia = naUnidade(() => manager.Salva(new EditaVariedadeDTO { IdCultura = cultura, Nome = "BRS TARDIA", IsAtiva = true, Ciclo = 140 }));
+            Assert.False(precoce.HasErrors);
+            Assert.True(precoce.IdVariedade > 0 && tardia.IdVariedade > precoce.IdVariedade);
+
+            // A name is unique within the crop; the variety itself does not count.
+            Assert.False(naUnidade(() => manager.IsUnique(new EditaVariedadeDTO { IdCultura = cultura, Nome = "BRS TARDIA" })));
+            Assert.True(naUnidade(() => manager.IsUnique(new EditaVariedadeDTO { IdVariedade = tardia.IdVariedade, IdCultura = cultura, Nome = "BRS TARDIA" })));
+            Assert.True(naUnidade(() => manager.IsUnique(new EditaVariedadeDTO { IdCultura = cultura + 1, Nome = "BRS TARDIA" })));
+
+            tardia.Ciclo = 145;
+            tardia.IsAtiva = false;
+            naUnidade(() => manager.Salva(tardia));
+            var lida = naUnidade(() => manager.Consulta(tardia.IdVariedade));
+            Assert.Equal(145, lida.Ciclo);
+            Assert.False(lida.IsAtiva);
+
+            var lista = naUnidade(() => manager.Lista(cultura));
+            Assert.Contains(lista.Culturas, c => c.IdCultura == cultura && c.Nome == "SOJA");
+            Assert.Equal(new[] { "BRS PRECOCE", "BRS TARDIA" }, lista.Variedades.Select(v => v.Nome));
+
+            // A variety planted in a field has history: the delete is refused with the message.
+            BancoDeMoedasFixture.Le(BancoDeManagersFixture.Banco, db =>
+            {
+                db.ExecuteCommand("INSERT INTO [Fazenda] ([IdEmpresa], [Nome], [IdUnidadeDeNegocio], [Ativa]) VALUES ({0}, {1}, {2}, {3})", 1, "FAZENDA BOA VISTA", 1, 1);
+                int fazenda = db.ExecuteQuery<int>("SELECT [Id] FROM [Fazenda] WHERE [Nome] = {0}", "FAZENDA BOA VISTA").Single();
+                db.ExecuteCommand("INSERT INTO [Talhao] ([IdAnoAgricola], [IdFazenda], [Codigo], [AreaUtil]) VALUES ({0}, {1}, {2}, {3})", 1, fazenda, "T1", 50m);
+                int talhao = db.ExecuteQuery<int>("SELECT [Id] FROM [Talhao] WHERE [IdFazenda] = {0}", fazenda).Single();
+                return db.ExecuteCommand("INSERT INTO [Lavoura] ([IdAnoAgricola], [Safra], [IdFazenda], [IdTalhao], [IdCentroDeCusto], [Area], [OrdemDePlantio], [IdCultura], [IdVariedade], [Populacao], [Pms], [CoeficienteDeAjuste], [QuantidadeUnitariaDeSementes], [QuantidadeTotalDeSementes], [Produtividade], [IdEmpresa], [Situacao], [PercentagemColhida]) " +
+                    "VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}, {14}, {15}, {16}, {17})",
+                    1, "VERÃO", fazenda, talhao, 1, 50m, 1, cultura, precoce.IdVariedade, 300000, 150, 1m, 0m, 0m, 60m, 1, true, 0m);
+            });
+
+            string mensagem = null;
+            Assert.False(naUnidade(() => manager.Exclui(precoce, out mensagem)));
+            Assert.Contains("possui histórico", mensagem);
+
+            Assert.True(naUnidade(() => manager.Exclui(tardia, out mensagem)));
+            Assert.Equal("", mensagem);
+            Assert.Equal(new[] { "BRS PRECOCE" }, naUnidade(() => manager.Lista(cultura)).Variedades.Select(v => v.Nome));
         }
     }
 }

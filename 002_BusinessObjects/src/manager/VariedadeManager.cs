@@ -80,8 +80,8 @@ namespace BusinessObjects.manager
 			var retorno = GenericDAO<VariedadeEntity>.Delete(entidade, out err);
 
 			// SQL Server error 547 is a constraint conflict, meaning the variety is referenced by
-			// other records.
-			if (!retorno && err.Number == 547)
+			// other records. A failure that is no SQL Server error leaves err null.
+			if (!retorno && err?.Number == 547)
 				errorMessage = "Esta variedade não pode ser excluída porque possui histórico no sistema. Utilize o botão Desativar.";
 
 			return retorno;
