@@ -106,7 +106,7 @@ namespace DataTransfer.DTO
             public int IdNota { get; set; }
             public ItemDeEstoqueDTO ItemDeEstoque { get; set; }
             public LoteDTO Lote { get; set; }
-            public int IdUnidadeDeMedida { get; set; }
+            public int? IdUnidadeDeMedida { get; set; }
             public int? IdLocalDeArmazenagem { get; set; }
             public int? IdRomaneio { get; set; }
             public int? IdImovelRural { get; set; }

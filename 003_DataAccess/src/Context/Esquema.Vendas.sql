@@ -311,7 +311,7 @@ CREATE TABLE [ItemDeNotaFiscalDeSaida] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [IdNota] int NOT NULL,
     [IdItem] int NULL,
-    [IdUnidadeDeMedida] int NOT NULL,
+    [IdUnidadeDeMedida] int NULL,
     [IdLocalDeArmazenagem] int NULL,
     [IdLote] int NULL,
     [IdRomaneio] int NULL,

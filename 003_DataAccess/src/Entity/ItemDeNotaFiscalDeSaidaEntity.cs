@@ -15,7 +15,7 @@ namespace DataAccess.Entity
         private byte[] _timeStamp;
         private int _idNota;
         private int? _idItem;
-        private int _idUnidadeDeMedida;
+        private int? _idUnidadeDeMedida;
         private int? _idLocalDeArmazenagem;
         private int? _idLote;
         private int? _idRomaneio;
@@ -137,12 +137,12 @@ namespace DataAccess.Entity
         }
 
         [Column]
-        public int IdUnidadeDeMedida
+        public int? IdUnidadeDeMedida
         {
             get => _idUnidadeDeMedida;
             set
             {
-                if (_idUnidadeDeMedida == value) return;
+                if (Equals(_idUnidadeDeMedida, value)) return;
                 _idUnidadeDeMedida = value;
                 NotifyPropertyChanged(nameof(IdUnidadeDeMedida));
             }

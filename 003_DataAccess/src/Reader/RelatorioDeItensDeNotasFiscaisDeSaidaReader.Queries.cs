@@ -21,7 +21,7 @@ namespace DataAccess.Reader
                        join cliente in Db.GetTable<ClienteFornecedorEntity>() on nota.IdCliente equals cliente.Id
                        join itemDeEstoque in Db.GetTable<ItemDeEstoqueEntity>() on item.IdItem equals (int?)itemDeEstoque.Id
                        join grupo in Db.GetTable<GrupoDeEstoqueEntity>() on itemDeEstoque.IdGrupoDeEstoque equals grupo.Id
-                       join unidade in Db.GetTable<UnidadeDeMedidaEntity>() on item.IdUnidadeDeMedida equals unidade.Id
+                       join unidade in Db.GetTable<UnidadeDeMedidaEntity>() on item.IdUnidadeDeMedida equals (int?)unidade.Id
                        join l in Db.GetTable<LocalDeArmazenagemEntity>() on item.IdLocalDeArmazenagem equals (int?)l.Id into locais
                        from local in locais.DefaultIfEmpty()
                        join u in Db.GetTable<UnidadeDeNegocioEntity>() on item.IdUnidadeDeNegocio equals (int?)u.Id into unidadesDeNegocio
