@@ -228,3 +228,12 @@ FROM [LoteDeAnimais] [lote]
 INNER JOIN [MovimentoDeRebanho] [movimento] ON [movimento].[IdLote] = [lote].[Id]
 GROUP BY [lote].[Id], [lote].[IdLocal], [lote].[Numero]
 GO
+
+-- Business units a user may act for.
+CREATE TABLE [PermissaoDeAcessoAUnidadeDeNegocio] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdUsuario] int NOT NULL,
+    [IdUnidadeDeNegocio] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -13,6 +13,7 @@ namespace DataAccess.Context
         private AnoAgricolaRepository anosAgricolas;
         private LancamentoContabilRepository lancamentosContabeis;
         private PesagemRepository pesagens;
+        private UnidadeDeNegocioRepository unidadesDeNegocio;
 
         public ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao
         {
@@ -51,6 +52,14 @@ namespace DataAccess.Context
             get
             {
                 return pesagens ?? (pesagens = new PesagemRepository());
+            }
+        }
+
+        public IUnidadeDeNegocioRepository UnidadesDeNegocio
+        {
+            get
+            {
+                return unidadesDeNegocio ?? (unidadesDeNegocio = new UnidadeDeNegocioRepository());
             }
         }
     }

@@ -14,5 +14,7 @@ namespace Domain.interfaces
         ILancamentoContabilRepository LancamentosContabeis { get; }
 
         IPesagemRepository Pesagens { get; }
+
+        IUnidadeDeNegocioRepository UnidadesDeNegocio { get; }
     }
 }
