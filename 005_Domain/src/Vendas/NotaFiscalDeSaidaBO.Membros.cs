@@ -1,0 +1,358 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using Domain.Estoques;
+
+namespace Domain.Vendas
+{
+    /// <summary>
+    /// The collections of the invoice and the child rows they hold, and the fields and basic
+    /// values of the item, which the other pieces use. Each child follows the key of its parent
+    /// (NotaChanged / ItemDeNotaChanged), so a new invoice and its children go in one submit.
+    /// </summary>
+    public partial class NotaFiscalDeSaidaBO : BasicBO
+    {
+        public List<Item> Itens { get; } = new List<Item>();
+
+        public List<Duplicata> Duplicatas { get; } = new List<Duplicata>();
+
+        public List<Volume> Volumes { get; } = new List<Volume>();
+
+        public List<Evento> Eventos { get; } = new List<Evento>();
+
+        public List<NotaReferenciada> NotasReferenciadas { get; } = new List<NotaReferenciada>();
+
+        public List<RetencaoBO> Retencoes { get; } = new List<RetencaoBO>();
+
+        /// <summary>
+        /// The faturas (bills) the invoice is billed by, read with it.
+        /// </summary>
+        public List<int> IdsFaturas { get; set; } = new List<int>();
+
+        /// <summary>
+        /// An installment of the invoice, kept as a receivable (ContaAReceber) whose Id is IdContaAReceber.
+        /// </summary>
+        public class Duplicata : BasicBO
+        {
+            private int idContaAReceber;
+            private int idNota;
+            private int? idPrevisao;
+            private int? idUnidadeDeNegocio;
+            private int numeroParcela;
+            private DateTime dataVencimento;
+            private decimal valorPrincipal;
+            private decimal valorDasRetencoes;
+            private decimal valorDosAcrescimosAReceber;
+            private decimal valorDosDescontosAAplicar;
+
+            public int IdContaAReceber { get => idContaAReceber; set { if (idContaAReceber == value) return; idContaAReceber = value; OnPropertyChanged(nameof(IdContaAReceber)); } }
+            public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
+            public int? IdPrevisao { get => idPrevisao; set { if (Nullable.Equals(idPrevisao, value)) return; idPrevisao = value; OnPropertyChanged(nameof(IdPrevisao)); } }
+            public int? IdUnidadeDeNegocio { get => idUnidadeDeNegocio; set { if (Nullable.Equals(idUnidadeDeNegocio, value)) return; idUnidadeDeNegocio = value; OnPropertyChanged(nameof(IdUnidadeDeNegocio)); } }
+            public int NumeroParcela { get => numeroParcela; set { if (numeroParcela == value) return; numeroParcela = value; OnPropertyChanged(nameof(NumeroParcela)); } }
+            public DateTime DataVencimento { get => dataVencimento; set { if (dataVencimento == value) return; dataVencimento = value; OnPropertyChanged(nameof(DataVencimento)); } }
+            public decimal ValorPrincipal { get => valorPrincipal; set { if (valorPrincipal == value) return; valorPrincipal = value; OnPropertyChanged(nameof(ValorPrincipal)); } }
+            public decimal ValorDasRetencoes { get => valorDasRetencoes; set { if (valorDasRetencoes == value) return; valorDasRetencoes = value; OnPropertyChanged(nameof(ValorDasRetencoes)); } }
+            public decimal ValorDosAcrescimosAReceber { get => valorDosAcrescimosAReceber; set { if (valorDosAcrescimosAReceber == value) return; valorDosAcrescimosAReceber = value; OnPropertyChanged(nameof(ValorDosAcrescimosAReceber)); } }
+            public decimal ValorDosDescontosAAplicar { get => valorDosDescontosAAplicar; set { if (valorDosDescontosAAplicar == value) return; valorDosDescontosAAplicar = value; OnPropertyChanged(nameof(ValorDosDescontosAAplicar)); } }
+
+            /// <summary>
+            /// Subscribed to the invoice's PropertyChanged: the key the invoice gets at submit is copied here,
+            /// so this row is inserted under it.
+            /// </summary>
+            public void NotaChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdNota = ((BasicBO)sender).Id;
+            }
+
+            /// <summary>
+            /// Subscribed to the receivable the installment is saved to: its generated Id becomes
+            /// IdContaAReceber.
+            /// </summary>
+            public void ContaAReceberChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdContaAReceber = ((Domain.entity.BasicEntity)sender).Id;
+            }
+
+            /// <summary>
+            /// A due date and a positive value are required; the messages are thrown together.
+            /// </summary>
+            public void Valida()
+            {
+                var erros = new System.Text.StringBuilder();
+                if (DataVencimento == DateTime.MinValue) erros.AppendLine("Data de vencimento não informada!");
+                if (ValorPrincipal <= 0) erros.AppendLine("Valor da parcela deve ser maior que zero!");
+                if (erros.Length > 0) throw new Exception(erros.ToString());
+            }
+        }
+
+        /// <summary>
+        /// A group of transported volumes of the invoice.
+        /// </summary>
+        public class Volume : BasicBO
+        {
+            private int idNota;
+            private string especie;
+            private decimal pesoBruto;
+            private decimal pesoLiquido;
+            private int? quantidade;
+
+            public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
+            public string Especie { get => especie; set { if (string.Equals(especie, value, StringComparison.Ordinal)) return; especie = value; OnPropertyChanged(nameof(Especie)); } }
+            public decimal PesoBruto { get => pesoBruto; set { if (pesoBruto == value) return; pesoBruto = value; OnPropertyChanged(nameof(PesoBruto)); } }
+            public decimal PesoLiquido { get => pesoLiquido; set { if (pesoLiquido == value) return; pesoLiquido = value; OnPropertyChanged(nameof(PesoLiquido)); } }
+            public int? Quantidade { get => quantidade; set { if (Nullable.Equals(quantidade, value)) return; quantidade = value; OnPropertyChanged(nameof(Quantidade)); } }
+
+            /// <summary>
+            /// Subscribed to the invoice's PropertyChanged: the key the invoice gets at submit is copied here,
+            /// so this row is inserted under it.
+            /// </summary>
+            public void NotaChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdNota = ((BasicBO)sender).Id;
+            }
+        }
+
+        /// <summary>
+        /// An NF-e event of the invoice registered with SEFAZ, with the XML returned.
+        /// </summary>
+        public class Evento : BasicBO
+        {
+            private int idNota;
+            private string tipoDeEvento;
+            private string nomeEvento;
+            private DateTime dataEHora;
+            private string codigoSituacao;
+            private string numeroProtocolo;
+            private string arquivoXml;
+
+            public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
+            public string TipoDeEvento { get => tipoDeEvento; set { if (string.Equals(tipoDeEvento, value, StringComparison.Ordinal)) return; tipoDeEvento = value; OnPropertyChanged(nameof(TipoDeEvento)); } }
+            public string NomeEvento { get => nomeEvento; set { if (string.Equals(nomeEvento, value, StringComparison.Ordinal)) return; nomeEvento = value; OnPropertyChanged(nameof(NomeEvento)); } }
+            public DateTime DataEHora { get => dataEHora; set { if (dataEHora == value) return; dataEHora = value; OnPropertyChanged(nameof(DataEHora)); } }
+            public string CodigoSituacao { get => codigoSituacao; set { if (string.Equals(codigoSituacao, value, StringComparison.Ordinal)) return; codigoSituacao = value; OnPropertyChanged(nameof(CodigoSituacao)); } }
+            public string NumeroProtocolo { get => numeroProtocolo; set { if (string.Equals(numeroProtocolo, value, StringComparison.Ordinal)) return; numeroProtocolo = value; OnPropertyChanged(nameof(NumeroProtocolo)); } }
+            public string ArquivoXml { get => arquivoXml; set { if (string.Equals(arquivoXml, value, StringComparison.Ordinal)) return; arquivoXml = value; OnPropertyChanged(nameof(ArquivoXml)); } }
+
+            /// <summary>
+            /// Subscribed to the invoice's PropertyChanged: the key the invoice gets at submit is copied here,
+            /// so this row is inserted under it.
+            /// </summary>
+            public void NotaChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdNota = ((BasicBO)sender).Id;
+            }
+        }
+
+        /// <summary>
+        /// An NF-e referenced by the invoice, by access key.
+        /// </summary>
+        public class NotaReferenciada : BasicBO
+        {
+            private int idNota;
+            private string chaveDeAcesso;
+
+            public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
+            public string ChaveDeAcesso { get => chaveDeAcesso; set { if (string.Equals(chaveDeAcesso, value, StringComparison.Ordinal)) return; chaveDeAcesso = value; OnPropertyChanged(nameof(ChaveDeAcesso)); } }
+
+            /// <summary>
+            /// Subscribed to the invoice's PropertyChanged: the key the invoice gets at submit is copied here,
+            /// so this row is inserted under it.
+            /// </summary>
+            public void NotaChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdNota = ((BasicBO)sender).Id;
+            }
+        }
+
+        /// <summary>
+        /// A withholding on the invoice: its rate, the amount and the account it is debited to.
+        /// </summary>
+        public class RetencaoBO : BasicBO
+        {
+            private int idNota;
+            private int idContaDebito;
+            private string nomeDaRetencao;
+            private decimal percentagem;
+            private decimal valor;
+
+            public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
+            public int IdContaDebito { get => idContaDebito; set { if (idContaDebito == value) return; idContaDebito = value; OnPropertyChanged(nameof(IdContaDebito)); } }
+            public string NomeDaRetencao { get => nomeDaRetencao; set { if (string.Equals(nomeDaRetencao, value, StringComparison.Ordinal)) return; nomeDaRetencao = value; OnPropertyChanged(nameof(NomeDaRetencao)); } }
+            public decimal Percentagem { get => percentagem; set { if (percentagem == value) return; percentagem = value; OnPropertyChanged(nameof(Percentagem)); } }
+            public decimal Valor { get => valor; set { if (valor == value) return; valor = value; OnPropertyChanged(nameof(Valor)); } }
+
+            /// <summary>
+            /// Subscribed to the invoice's PropertyChanged: the key the invoice gets at submit is copied here,
+            /// so this row is inserted under it.
+            /// </summary>
+            public void NotaChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdNota = ((BasicBO)sender).Id;
+            }
+        }
+
+        /// <summary>
+        /// A field (lavoura) the product of an item came from, with its share of the item.
+        /// </summary>
+        public class LavouraDeOrigem : BasicBO
+        {
+            private int idItemDeNota;
+            private int idNota;
+            private int idLavoura;
+            private decimal percentagem;
+            private decimal quantidade;
+
+            public int IdItemDeNota { get => idItemDeNota; set { if (idItemDeNota == value) return; idItemDeNota = value; OnPropertyChanged(nameof(IdItemDeNota)); } }
+            public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
+            public int IdLavoura { get => idLavoura; set { if (idLavoura == value) return; idLavoura = value; OnPropertyChanged(nameof(IdLavoura)); } }
+            public decimal Percentagem { get => percentagem; set { if (percentagem == value) return; percentagem = value; OnPropertyChanged(nameof(Percentagem)); } }
+            public decimal Quantidade { get => quantidade; set { if (quantidade == value) return; quantidade = value; OnPropertyChanged(nameof(Quantidade)); } }
+
+            /// <summary>
+            /// Subscribed to the item's PropertyChanged: the key the item gets at submit is copied here,
+            /// so this row is inserted under it.
+            /// </summary>
+            public void ItemDeNotaChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdItemDeNota = ((BasicBO)sender).Id;
+            }
+        }
+
+        /// <summary>
+        /// The part of an item delivered under a grain sale contract.
+        /// </summary>
+        public class ApropriacaoAContrato : BasicBO
+        {
+            private int idItemDeNota;
+            private int idNota;
+            private int idContrato;
+            private decimal quantidade;
+            private decimal valorTotal;
+            private decimal valorLiquido;
+
+            public int IdItemDeNota { get => idItemDeNota; set { if (idItemDeNota == value) return; idItemDeNota = value; OnPropertyChanged(nameof(IdItemDeNota)); } }
+            public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
+            public int IdContrato { get => idContrato; set { if (idContrato == value) return; idContrato = value; OnPropertyChanged(nameof(IdContrato)); } }
+            public decimal Quantidade { get => quantidade; set { if (quantidade == value) return; quantidade = value; OnPropertyChanged(nameof(Quantidade)); } }
+            public decimal ValorTotal { get => valorTotal; set { if (valorTotal == value) return; valorTotal = value; OnPropertyChanged(nameof(ValorTotal)); } }
+            public decimal ValorLiquido { get => valorLiquido; set { if (valorLiquido == value) return; valorLiquido = value; OnPropertyChanged(nameof(ValorLiquido)); } }
+
+            /// <summary>
+            /// Subscribed to the item's PropertyChanged: the key the item gets at submit is copied here,
+            /// so this row is inserted under it.
+            /// </summary>
+            public void ItemDeNotaChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(Id))
+                    IdItemDeNota = ((BasicBO)sender).Id;
+            }
+        }
+
+        public partial class Item : BasicBO
+        {
+            private decimal eoz;
+            private decimal epa;
+            private decimal epb;
+            private decimal epc;
+            private decimal epd;
+            private decimal epe;
+            private decimal epf;
+            private decimal epg;
+            private decimal eph;
+            private decimal epi;
+            private decimal epj;
+            private int? epk;
+            private string epl;
+            private string epm;
+            private string epn;
+            private string epo;
+            private string epp;
+            private string epq;
+            private decimal epr;
+            private decimal eps;
+            private decimal ept;
+            private decimal epu;
+            private decimal epv;
+            private decimal epw;
+            private decimal epx;
+            private decimal epy;
+            private decimal epz;
+            private decimal eqa;
+            private decimal eqb;
+            private decimal eqc;
+            private decimal eqd;
+            private decimal eqe;
+            private decimal eqf;
+            private decimal eqg;
+            private decimal eqh;
+            private string eqi;
+            private decimal eqj;
+            private string eqk;
+            private int? eql;
+            private bool eqm;
+            private decimal eqn;
+            private string eqo;
+            private string eqp;
+            private decimal eqq;
+            private IbsCbsBO eqr;
+            private CodificacaoContabilBO eqs;
+            private CodificacaoContabilBO eqt;
+            private int? equ;
+            private int? eqv;
+            private decimal? eqw;
+            private decimal? eqx;
+            private decimal? eqy;
+            private string eqz;
+            private decimal? era;
+            private decimal? erb;
+            private NotaFiscalDeSaidaBO erc;
+            private int idNota;
+            private int? idItem;
+            private int? idUnidadeDeMedida;
+            private int? idLocalDeArmazenagem;
+            private int? idLote;
+            private int? idRomaneio;
+            private int? cfopSaida;
+            private string especificacoes;
+            private string informacoesAdicionais;
+            private decimal quantidade;
+            private decimal valorUnitario;
+            private decimal valorTotal;
+            private decimal valorDesconto;
+            private decimal valorIcms;
+            private decimal valorIcmsSt;
+            private decimal valorIcmsUfDestino;
+            public int IdNota { set { if (idNota == value) return; idNota = value; pq(nameof(IdNota)); } get => idNota; }
+            public int? IdItem { set { if (Nullable.Equals(idItem, value)) return; idItem = value; itemDeEstoque = null; pq(nameof(IdItem)); } get => idItem; }
+            public int? IdUnidadeDeMedida { set { if (Nullable.Equals(idUnidadeDeMedida, value)) return; idUnidadeDeMedida = value; unidadeDeMedida = null; pq(nameof(IdUnidadeDeMedida)); } get => idUnidadeDeMedida; }
+            public int? IdLocalDeArmazenagem { set { if (Nullable.Equals(idLocalDeArmazenagem, value)) return; idLocalDeArmazenagem = value; localDeArmazenagem = null; pq(nameof(IdLocalDeArmazenagem)); } get => idLocalDeArmazenagem; }
+            public int? IdLote { set { if (Nullable.Equals(idLote, value)) return; idLote = value; lote = null; pq(nameof(IdLote)); } get => idLote; }
+            public int? IdRomaneio { set { if (Nullable.Equals(idRomaneio, value)) return; idRomaneio = value; pq(nameof(IdRomaneio)); } get => idRomaneio; }
+            public int? CfopSaida { set { if (Nullable.Equals(cfopSaida, value)) return; cfopSaida = value; pq(nameof(CfopSaida)); } get => cfopSaida; }
+            public string Especificacoes { set { if (string.Equals(especificacoes, value, StringComparison.Ordinal)) return; especificacoes = value; pq(nameof(Especificacoes)); } get => especificacoes; }
+            public string InformacoesAdicionais { set { if (string.Equals(informacoesAdicionais, value, StringComparison.Ordinal)) return; informacoesAdicionais = value; pq(nameof(InformacoesAdicionais)); } get => informacoesAdicionais; }
+            public decimal Quantidade { set { if (decimal.Equals(quantidade, value)) return; quantidade = value; pq(nameof(Quantidade)); } get => quantidade; }
+            public decimal ValorUnitario { set { if (decimal.Equals(valorUnitario, value)) return; valorUnitario = value; pq(nameof(ValorUnitario)); } get => valorUnitario; }
+            public decimal ValorTotal { set { if (decimal.Equals(valorTotal, value)) return; valorTotal = value; pq(nameof(ValorTotal)); } get => valorTotal; }
+            public decimal ValorDesconto { set { if (decimal.Equals(valorDesconto, value)) return; valorDesconto = value; pq(nameof(ValorDesconto)); } get => valorDesconto; }
+            public decimal ValorIcms { set { if (decimal.Equals(valorIcms, value)) return; valorIcms = value; pq(mo.ValorDosTributos); pq(nameof(ValorIcms)); } get => valorIcms; }
+            public decimal ValorIcmsSt { set { if (decimal.Equals(valorIcmsSt, value)) return; valorIcmsSt = value; pq(mo.ValorDosTributos); pq(nameof(ValorIcmsSt)); } get => valorIcmsSt; }
+            public decimal ValorIcmsUfDestino { set { if (decimal.Equals(valorIcmsUfDestino, value)) return; valorIcmsUfDestino = value; pq(nameof(ValorIcmsUfDestino)); } get => valorIcmsUfDestino; }
+
+            private ItemDeEstoqueBO itemDeEstoque;
+            private UnidadeDeMedidaBO unidadeDeMedida;
+            private LocalDeArmazenagemBO localDeArmazenagem;
+            private LoteDeEstoqueBO lote;
+            private ConfirmacaoDeEntregaBO.Item itemDeConfirmacaoDeEntrega;
+        }
+    }
+}
