@@ -162,5 +162,83 @@ namespace Tests.BusinessObjects
             Assert.Equal("", mensagem);
             Assert.Equal(new[] { "BRS PRECOCE" }, naUnidade(() => manager.Lista(cultura)).Variedades.Select(v => v.Nome));
         }
+
+        [Fact]
+        public void TipoDeDocumentoSalvoAlteradoListadoEExcluido()
+        {
+            var manager = new TipoDeDocumentoManager();
+            var xml = new TipoDeDocumento { Tipo = "NOTA FISCAL XML" };
+            naUnidade(() => { manager.Salva(xml); return 0; });
+            naUnidade(() => { manager.Salva(new TipoDeDocumento { Tipo = "CONTRATO" }); return 0; });
+            Assert.True(xml.Id > 0);
+
+            var lido = naUnidade(() => manager.Consulta(xml.Id));
+            lido.Tipo = "NF-E XML";
+            naUnidade(() => { manager.Salva(lido); return 0; });
+            Assert.Equal(new[] { "CONTRATO", "NF-E XML" }, naUnidade(() => manager.Lista()).Select(t => t.Tipo));
+
+            naUnidade(() => { manager.Exclui(xml.Id); return 0; });
+            Assert.Null(naUnidade(() => manager.Consulta(xml.Id)));
+            Assert.ThrowsAny<Exception>(() => naUnidade(() => { manager.Exclui(xml.Id); return 0; }));
+            Assert.ThrowsAny<Exception>(() => naUnidade(() => { manager.Salva(new TipoDeDocumento { Tipo = " " }); return 0; }));
+        }
+
+        [Fact]
+        public void TalhoesDaFazendaNoAnoEOperacoesListadosEExcluidosSoSemUso()
+        {
+            int fazenda = 0, plantado = 0, livre = 0, operacaoUsada = 0, operacaoLivre = 0;
+            BancoDeMoedasFixture.Le(BancoDeManagersFixture.Banco, db =>
+            {
+                db.ExecuteCommand("INSERT INTO [Fazenda] ([IdEmpresa], [Nome], [IdUnidadeDeNegocio], [Ativa]) VALUES ({0}, {1}, {2}, {3})", 1, "FAZENDA SANTA RITA", 1, 1);
+                fazenda = db.ExecuteQuery<int>("SELECT [Id] FROM [Fazenda] WHERE [Nome] = {0}", "FAZENDA SANTA RITA").Single();
+                db.GetTable<Talhao>().InsertAllOnSubmit(new[]
+                {
+                    new Talhao { IdFazenda = fazenda, IdAnoAgricola = 7, Codigo = "T2", Nome = "BAIXADA", AreaUtil = 30.5m, TeorDeArgila = 35 },
+                    new Talhao { IdFazenda = fazenda, IdAnoAgricola = 7, Codigo = "T1", Nome = "SEDE", AreaUtil = 42m },
+                    new Talhao { IdFazenda = fazenda, IdAnoAgricola = 8, Codigo = "T1", Nome = "SEDE", AreaUtil = 42m }
+                });
+                db.GetTable<OperacaoAgricolaEntity>().InsertAllOnSubmit(new[]
+                {
+                    new OperacaoAgricolaEntity { Nome = "PULVERIZAÇÃO", IdUnidadeDeMedida = 1, Ativa = true },
+                    new OperacaoAgricolaEntity { Nome = "GRADAGEM", IdUnidadeDeMedida = 1, Ativa = false }
+                });
+                db.SubmitChanges();
+                var talhoes = db.GetTable<Talhao>().Where(t => t.IdFazenda == fazenda && t.IdAnoAgricola == 7).ToList();
+                plantado = talhoes.Single(t => t.Codigo == "T1").Id;
+                livre = talhoes.Single(t => t.Codigo == "T2").Id;
+                var operacoes = db.GetTable<OperacaoAgricolaEntity>().ToList();
+                operacaoUsada = operacoes.Single(o => o.Nome == "PULVERIZAÇÃO").Id;
+                operacaoLivre = operacoes.Single(o => o.Nome == "GRADAGEM").Id;
+                db.ExecuteCommand("INSERT INTO [Lavoura] ([IdAnoAgricola], [Safra], [IdFazenda], [IdTalhao], [IdCentroDeCusto], [Area], [OrdemDePlantio], [IdCultura], [Populacao], [Pms], [CoeficienteDeAjuste], [QuantidadeUnitariaDeSementes], [QuantidadeTotalDeSementes], [Produtividade], [IdEmpresa], [Situacao], [PercentagemColhida]) " +
+                    "VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}, {14}, {15}, {16})",
+                    7, "VERÃO", fazenda, plantado, 1, 42m, 1, 3, 300000, 150, 1m, 0m, 0m, 60m, 1, true, 0m);
+                db.ExecuteCommand("INSERT INTO [ContratoDeServicoAgricola] ([IdEmpresa], [IdFornecedor], [DataInicio], [DataTermino]) VALUES ({0}, {1}, {2}, {3})", 1, 9, new DateTime(2026, 1, 1), new DateTime(2026, 12, 31));
+                int contrato = db.ExecuteQuery<int>("SELECT MAX([Id]) FROM [ContratoDeServicoAgricola]").Single();
+                return db.ExecuteCommand("INSERT INTO [OperacaoDeContratoDeServicoAgricola] ([IdContratoDeServicoAgricola], [IdOperacaoAgricola], [IdCultura], [IdUnidadeDeMedida], [Quantidade], [Valor], [ValorTotal]) VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6})",
+                    contrato, operacaoUsada, 3, 1, 1m, 1m, 1m);
+            });
+
+            // The plots of the farm in that year, by code.
+            var talhoesDoAno = naUnidade(() => new TalhoesManager().Lista(fazenda, 7, 1)).Talhoes;
+            Assert.Equal(new[] { "T1", "T2" }, talhoesDoAno.Select(t => t.Codigo));
+            Assert.Equal(35, talhoesDoAno[1].TeorDeArgila);
+
+            string mensagem;
+            Assert.False(naUnidade(() => new TalhoesManager().Exclui(plantado, out mensagem)));
+            Assert.True(naUnidade(() => new TalhoesManager().Exclui(livre, out mensagem)));
+            Assert.False(naUnidade(() => new TalhoesManager().Exclui(livre, out mensagem)));
+            Assert.Equal("Talhão não encontrada.", naUnidade(() => { new TalhoesManager().Exclui(livre, out var m); return m; }));
+
+            var operacoes = naUnidade(() => OperacoesAgricolasManager.GetDTO()).Operacoes;
+            Assert.Equal("Inativa", operacoes.Single(o => o.IdOperacao == operacaoLivre).DescricaoDaSituacao);
+            Assert.Equal("Ativa", operacoes.Single(o => o.IdOperacao == operacaoUsada).DescricaoDaSituacao);
+            Assert.Equal(operacoes.Select(o => o.NomeDaOperacao).OrderBy(n => n, StringComparer.Ordinal), operacoes.Select(o => o.NomeDaOperacao));
+
+            // An operation a service contract still names is only deactivated.
+            string erro = null;
+            Assert.False(naUnidade(() => OperacoesAgricolasManager.Delete(operacoes.Single(o => o.IdOperacao == operacaoUsada), out erro)));
+            Assert.EndsWith(" É possível apenas desativá-la.", erro);
+            Assert.True(naUnidade(() => OperacoesAgricolasManager.Delete(operacoes.Single(o => o.IdOperacao == operacaoLivre), out erro)));
+        }
     }
 }

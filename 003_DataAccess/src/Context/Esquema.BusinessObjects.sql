@@ -36,3 +36,11 @@ CREATE TABLE [DocumentoEmMoedaEstrangeira] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Types of the documents filed in the system ("NOTA FISCAL XML"...).
+CREATE TABLE [TipoDeDocumento] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Tipo] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
