@@ -65,6 +65,8 @@ namespace Tests.Packing
             var lancamento = new LancamentoDeMetasDeEmbaladeirasDTO { DataInicial = new DateTime(2026, 4, 1), DataFinal = new DateTime(2026, 4, 1), IdsEmbaladeiras = new List<int> { propria, terceirizada }, ProducaoKg = 100 };
             var erro = Assert.Throws<Exception>(() => naUnidade(r => { new MetaDeEmbaladeiraService(r).Lanca(lancamento); return 0; }));
             Assert.Equal("Embaladeiras terceirizadas não têm metas: JOANA", erro.Message);
+            naUnidade(r => { var joana = r.Embaladeiras.ConsultaEmbaladeira(terceirizada); joana.Atualiza(new EmbaladeiraDTO { Nome = "JOANA", IdPackingHouse = 1, IdFuncionario = 12, TimeStamp = joana.TimeStamp }); r.Embaladeiras.SalvaEmbaladeira(joana); r.SubmitChanges(); return 0; });
+            Assert.Equal(12, naUnidade(r => new EmbaladeiraReader().ConsultaEmbaladeira(terceirizada)).IdFuncionario);
             Assert.Empty(naUnidade(r => r.MetasDeEmbaladeiras.ListaMetas(new[] { propria }, new DateTime(2026, 4, 1), new DateTime(2026, 4, 1))));
 
             lancamento.IdsEmbaladeiras = new List<int> { propria };
@@ -236,6 +238,25 @@ namespace Tests.Packing
 
             pallet.Id = 99999;
             Assert.Equal("Pallet da produção não encontrado!", Assert.Throws<Exception>(() => naUnidade(r => { r.PalletDaProducaoPacking.SalvaPalletDaProducaoCabecalho(pallet); return 0; })).Message);
+        }
+
+        [Fact]
+        public void FichaTecnicaGravadaComItensSubstituidosERecusadaSemPeso()
+        {
+            var ficha = new FichaTecnicaPackingBO();
+            var dto = new FichaTecnicaPackingDTO { Descricao = " UVA 4,5 KG ", IdProduto = 1, PesoLiquido = 4.5m, Itens = { new FichaTecnicaPackingDTO.ItemDTO { IdItemDeEstoque = 10, Quantidade = 1 }, new FichaTecnicaPackingDTO.ItemDTO { IdItemDeEstoque = 11, Quantidade = 0.025m } } };
+            naUnidade(r => { ficha.Atualiza(dto); r.FichasTecnicasPacking.SalvaFicha(ficha); r.SubmitChanges(); return 0; });
+            var lida = naUnidade(r => new FichaTecnicaPackingReader().ConsultaFichaTecnicaPelaDescricao("UVA 4,5 KG"));
+            Assert.Equal(new[] { (10, 1m), (11, 0.025m) }, lida.Itens.Select(i => (i.IdItemDeEstoque, i.Quantidade)));
+
+            dto.Id = ficha.Id;
+            dto.TimeStamp = lida.TimeStamp;
+            dto.Itens = new List<FichaTecnicaPackingDTO.ItemDTO> { new FichaTecnicaPackingDTO.ItemDTO { Id = lida.Itens[1].Id, IdItemDeEstoque = 11, Quantidade = 0.03m } };
+            naUnidade(r => { var bo = r.FichasTecnicasPacking.ConsultaFicha(ficha.Id); bo.Repositorio = r; bo.Atualiza(dto); r.FichasTecnicasPacking.SalvaFicha(bo); r.SubmitChanges(); return 0; });
+            Assert.Equal(new[] { (11, 0.03m) }, naUnidade(r => r.FichasTecnicasPacking.ConsultaFicha(ficha.Id)).Itens.Select(i => (i.IdItemDeEstoque, i.Quantidade)));
+
+            dto.PesoLiquido = 0;
+            Assert.Equal("O peso líquido da ficha técnica deve ser maior que zero!", Assert.Throws<Exception>(() => new FichaTecnicaPackingBO().Atualiza(dto)).Message);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace DataAccess.Repository
             }
             else
             {
-                entity = tabela.FirstOrDefault(c => c.Id == centroDeCusto.Id);
+                entity = tabela.Cast<CentroDeCustoEntity>().Where(c => c.Id == centroDeCusto.Id).FirstOrDefault();
                 if (entity == null)
                 {
                     throw new Exception(string.Format("Centro de custos {0} não encontrado!", centroDeCusto.Id));

@@ -52,7 +52,7 @@ namespace DataAccess.Repository
             }
             else
             {
-                entity = tabela.FirstOrDefault(e => e.Id == embaladeira.Id);
+                entity = tabela.Cast<EmbaladeiraEntity>().Where(e => e.Id == embaladeira.Id).FirstOrDefault();
                 if (entity == null)
                 {
                     throw new Exception("Embaladeira não encontrada!");
@@ -68,7 +68,7 @@ namespace DataAccess.Repository
         public void ExcluiEmbaladeira(int idEmbaladeira)
         {
             var tabela = Db.GetTable<EmbaladeiraEntity>();
-            var entity = tabela.FirstOrDefault(e => e.Id == idEmbaladeira);
+            var entity = tabela.Cast<EmbaladeiraEntity>().Where(e => e.Id == idEmbaladeira).FirstOrDefault();
             if (entity == null)
             {
                 throw new Exception("Embaladeira não encontrada!");

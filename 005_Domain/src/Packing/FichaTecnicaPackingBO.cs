@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using DataTransfer.DTO;
 using Domain.Estoques;
 
 namespace Domain.Packing
@@ -43,6 +45,25 @@ namespace Domain.Packing
                 produto.Repositorio = produto.Repositorio ?? repositorio;
                 return produto;
             }
+        }
+
+        /// <summary>
+        /// Copies the client's values, the TimeStamp included. The items are rebuilt from the
+        /// DTO: an item the DTO leaves out is dropped from the sheet, and one without an Id is new.
+        /// </summary>
+        public void Atualiza(FichaTecnicaPackingDTO fichaDTO)
+        {
+            if (string.IsNullOrWhiteSpace(fichaDTO.Descricao)) throw new Exception("Descrição da ficha técnica não informada!");
+            if (fichaDTO.PesoLiquido <= 0) throw new Exception("O peso líquido da ficha técnica deve ser maior que zero!");
+            var itens = fichaDTO.Itens ?? new List<FichaTecnicaPackingDTO.ItemDTO>();
+            if (itens.Any(i => i.Quantidade <= 0)) throw new Exception("A quantidade de cada item da ficha técnica deve ser maior que zero!");
+
+            Descricao = fichaDTO.Descricao.Trim();
+            IdProduto = fichaDTO.IdProduto;
+            PesoLiquido = fichaDTO.PesoLiquido;
+            TimeStamp = fichaDTO.TimeStamp;
+            Itens.Clear();
+            Itens.AddRange(itens.Select(i => new ItemBO { Id = i.Id, IdFichaTecnica = Id, IdItemDeEstoque = i.IdItemDeEstoque, Quantidade = i.Quantidade, Repositorio = repositorio }));
         }
 
         /// <summary>
