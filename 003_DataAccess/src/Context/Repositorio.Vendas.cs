@@ -9,6 +9,7 @@ namespace DataAccess.Context
         private ClasseTributariaRepository classesTributarias;
         private IbsCbsRepository ibsCbs;
         private NaturezaDeOperacaoRepository naturezasDeOperacoes;
+        private InscricaoEstadualRepository inscricoesEstaduais;
 
         public ISituacaoTributariaRepository SituacoesTributarias
         {
@@ -39,6 +40,14 @@ namespace DataAccess.Context
             get
             {
                 return naturezasDeOperacoes ?? (naturezasDeOperacoes = new NaturezaDeOperacaoRepository());
+            }
+        }
+
+        public IInscricaoEstadualRepository InscricoesEstaduais
+        {
+            get
+            {
+                return inscricoesEstaduais ?? (inscricoesEstaduais = new InscricaoEstadualRepository());
             }
         }
     }

@@ -9,5 +9,7 @@ namespace Domain.interfaces
         IIbsCbsRepository IbsCbs { get; }
 
         INaturezaDeOperacaoRepository NaturezasDeOperacoes { get; }
+
+        IInscricaoEstadualRepository InscricoesEstaduais { get; }
     }
 }

@@ -1,0 +1,11 @@
+using Domain.Vendas;
+
+namespace Domain.interfaces
+{
+    public interface IInscricaoEstadualRepository
+    {
+        void CriaPool();
+
+        InscricaoEstadualBO Consulta(int idInscricaoEstadual);
+    }
+}
