@@ -81,11 +81,13 @@ namespace Tests.PlanejamentoAgricola
                 db.GetTable<Domain.entity.Fazenda>().InsertOnSubmit(fazenda);
                 db.GetTable<CulturaEntity>().InsertOnSubmit(cultura);
                 db.GetTable<AnoAgricolaEntity>().InsertOnSubmit(ano);
-                db.GetTable<ParametroDeSistemaEntity>().InsertAllOnSubmit(new[]
+                foreach (var parametro in new Dictionary<string, string> { { "ID_UNIDADE_DE_MEDIDA_DE_LAVOURA", "4" }, { "UNIDADE_DE_AREA", "ha" } })
                 {
-                    new ParametroDeSistemaEntity { Nome = "ID_UNIDADE_DE_MEDIDA_DE_LAVOURA", Valor = "4" },
-                    new ParametroDeSistemaEntity { Nome = "UNIDADE_DE_AREA", Valor = "ha" }
-                });
+                    var entity = db.GetTable<ParametroDeSistemaEntity>().FirstOrDefault(p => p.Nome == parametro.Key);
+                    if (entity == null)
+                        db.GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(entity = new ParametroDeSistemaEntity { Nome = parametro.Key });
+                    entity.Valor = parametro.Value;
+                }
                 r.SubmitChanges();
                 var talhao = new Domain.entity.Talhao { IdAnoAgricola = ano.Id, IdFazenda = fazenda.Id, Codigo = "T1", Nome = "T1 - Norte", AreaUtil = 40m };
                 var variedade = new VariedadeEntity { Nome = "BRS 284", IdCultura = cultura.Id, Ativo = true, Ciclo = 120 };
