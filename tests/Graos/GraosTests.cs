@@ -118,8 +118,10 @@ namespace Tests.Graos
             int id = naUnidade(r =>
             {
                 var lancamento = new LancamentoContabilBO { Repositorio = r, DataReferencia = new DateTime(2030, 3, 1), IdEmpresa = 1, IdAnoAgricola = idAno, Historico = "H", Origem = "Romaneio", IdOrigem = 7, Valor = 10m };
-                lancamento.AdicionaPartida(partida(1, 10m, null));
-                lancamento.AdicionaPartida(partida(2, null, 10m));
+                r.Db.ExecuteCommand("INSERT INTO ContaContabil (Nome, Classificacao, CodigoReduzido) VALUES ('CAIXA', '1.1', '11'), ('BANCO', '1.2', '12')");
+                var contas = r.Db.ExecuteQuery<int>("SELECT Id FROM ContaContabil WHERE Nome IN ('CAIXA', 'BANCO') ORDER BY CodigoReduzido").ToList();
+                lancamento.AdicionaPartida(partida(contas[0], 10m, null));
+                lancamento.AdicionaPartida(partida(contas[1], null, 10m));
                 lancamento.Valida();
                 r.LancamentosContabeis.Salva(lancamento);
                 r.SubmitChanges();
@@ -129,6 +131,9 @@ namespace Tests.Graos
             Assert.Equal(id, lido.Id);
             Assert.All(lido.Partidas, p => Assert.Equal(id, p.IdLancamento));
             Assert.Equal(2, lido.Partidas.Count);
+
+            var bi = naUnidade(r => new DataAccess.Reader.BILancamentoContabilReader().ListaLancamentos(new DateTime(2030, 3, 1), new DateTime(2030, 3, 1)));
+            Assert.Equal(new[] { 10m, -10m }, bi.Where(b => b.IdLancamento == id).OrderBy(b => b.CodigoReduzido).Select(b => b.ValorTotal));
 
             naUnidade(r => { r.LancamentosContabeis.Exclui(id); r.SubmitChanges(); return 0; });
             Assert.Null(naUnidade(r => r.LancamentosContabeis.Consulta("Romaneio", 7)));
