@@ -85,7 +85,7 @@ namespace DataAccess.Repository
             var retencoes               = queryNotas.Join(QueryRetencoes, nota => nota.Id, retencao => retencao.IdNota, (nota, retencao) => retencao).OrderBy(r => r.Id).ToLookup(r => r.IdNota);
             // Invoice links are matched on their own copies of the note criteria instead of being
             // joined to queryNotas.
-            var faturas                 = QueryFaturas.Where(fatura => fatura.IdInscricaoEstadual == idInscricaoEstadual && fatura.DataDeEmissao >= dataDeEmissaoInicial && fatura.DataDeEmissao <= dataDeEmissaoFinal && situacoesNFes.Contains(fatura.SituacaoNFe)).ToLookup(f => f.IdNota);
+            var faturas                 = QueryFaturas.Where(fatura => fatura.IdInscricaoEstadual == idInscricaoEstadual && fatura.DataDeEmissao.Date >= dataDeEmissaoInicial && fatura.DataDeEmissao.Date <= dataDeEmissaoFinal && situacoesNFes.Contains(fatura.SituacaoNFe)).ToLookup(f => f.IdNota);
 
             foreach (var nfe in nfes)
             {

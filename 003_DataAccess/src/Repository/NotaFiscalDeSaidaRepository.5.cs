@@ -35,7 +35,7 @@ namespace DataAccess.Repository {
             nota.AdicionaRetencoes(retencoes);
             nota.IdsFaturas.AddRange(idsDeFaturas);
 
-            nota.DadosAgropecuarios = nota.DadosAgropecuarios == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<NotaFiscalDeSaidaBO.DadosAgropecuariosNFeBO>(nota.DadosAgropecuariosSerializados);
+            nota.DadosAgropecuarios = nota.DadosAgropecuariosSerializados == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<NotaFiscalDeSaidaBO.DadosAgropecuariosNFeBO>(nota.DadosAgropecuariosSerializados);
 
             foreach (var item in nota.Itens) {
                 // Each IbsCbs record found is handed the repository so it can load further data on

@@ -185,7 +185,7 @@ namespace DataAccess.Repository
                         LavouraDeOrigemDeNotaFiscalDeSaidaEntity entity = entidadesJaMapeadas.ContainsKey(lavoura.Id) ? entidadesJaMapeadas[lavoura.Id] : null;
 
                         if (entity == null)
-                            throw new Exception("Item de nota fiscal não encontrado!");
+                            throw new Exception("Lavoura de origem não encontrada!");
 
                         entidadesJaMapeadas.Remove(lavoura.Id);
 
