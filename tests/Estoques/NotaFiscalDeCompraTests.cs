@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Context;
+using DataTransfer.DTO;
+using Domain.Compras;
+using Xunit;
+
+namespace Tests.Estoques
+{
+    /// <summary>
+    /// Rules of NotaFiscalDeCompraBO's two updates (purchase screen and integrated systems).
+    /// </summary>
+    [Collection("Estoques")]
+    public class NotaFiscalDeCompraTests
+    {
+        private static NotaFiscalDeCompraDTO nota(params int[] idsNotasDeSaida) => new NotaFiscalDeCompraDTO
+        {
+            Empresa = new NotaFiscalDeCompraDTO.EmpresaDTO { Id = 1 },
+            Itens = new List<NotaFiscalDeCompraDTO.ItemDTO> { new NotaFiscalDeCompraDTO.ItemDTO { Id = 3, ValorLiquido = 50 } },
+            Retencoes = new NotaFiscalDeCompraDTO.RetencoesDeImpostosDTO
+            {
+                ValorTotal = 15,
+                Itens = new List<NotaFiscalDeCompraDTO.RetencaoDTO> { new NotaFiscalDeCompraDTO.RetencaoDTO { NomeDoImposto = "IRRF", Valor = 15, Percentagem = 1.5m } }
+            },
+            NotasReferenciadas = idsNotasDeSaida.Select((id, i) => new NotaFiscalDeCompraDTO.NotaReferenciadaDTO { Id = i + 1, IdNotaDeSaidaReferenciada = id }).ToList()
+        };
+
+        [Fact]
+        public void AtualizacaoReaproveitaItensERetencoesEApontaMudancaDasNotasDeSaida()
+        {
+            var bo = new NotaFiscalDeCompraBO();
+            bo.Atualiza(nota(5, 7));
+            var item = bo.Itens.Single();
+            var retencao = bo.Retencoes.Itens.Single();
+            Assert.True(bo.IsNotasDeSaidaReferenciadasAlteradas);
+            salva(bo);
+
+            bo.Atualiza(nota(7, 5, 5));
+            Assert.Same(item, bo.Itens.Single());
+            Assert.Same(retencao, bo.Retencoes.Itens.Single());
+            Assert.Equal(15m, bo.Retencoes.ValorTotal);
+            Assert.False(bo.IsNotasDeSaidaReferenciadasAlteradas);
+            salva(bo);
+
+            bo.Atualiza(nota(5));
+            Assert.True(bo.IsNotasDeSaidaReferenciadasAlteradas);
+
+            // Saved references carry the ids the next update matches them by.
+            void salva(NotaFiscalDeCompraBO n)
+            {
+                for (int i = 0; i < n.NotasReferenciadas.Count; i++)
+                    n.NotasReferenciadas[i].Id = i + 1;
+            }
+        }
+
+        [Fact]
+        public void IntegracaoSomaRetencoesComBaseDaPrimeiraETrocaOsItens()
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession("TESTE_ESTOQUES");
+                var bo = new NotaFiscalDeCompraBO { Repositorio = new Repositorio() };
+                var requisicao = new NotaFiscalDeEntradaIntegracaoRequestDTO
+                {
+                    IdNota = 9,
+                    Itens = new List<NotaFiscalDeEntradaIntegracaoRequestDTO.ItemDTO>
+                    {
+                        new NotaFiscalDeEntradaIntegracaoRequestDTO.ItemDTO
+                        {
+                            IdItem = 4,
+                            ProdutoOuServico = new NotaFiscalDeEntradaIntegracaoRequestDTO.ProdutoOuServicoDTO { Quantidade = 2, ValorLiquido = 1000 },
+                            Icms = new NotaFiscalDeEntradaIntegracaoRequestDTO.TributoDTO { Cst = "00", Aliquota = 12 }
+                        }
+                    },
+                    Retencoes = new List<NotaFiscalDeEntradaIntegracaoRequestDTO.RetencaoDTO>
+                    {
+                        new NotaFiscalDeEntradaIntegracaoRequestDTO.RetencaoDTO { NomeDoImposto = "IRRF", Percentagem = 1.5m, ValorDaBaseDeCalculo = 1000, ValorDaRetencao = 15 },
+                        new NotaFiscalDeEntradaIntegracaoRequestDTO.RetencaoDTO { NomeDoImposto = "INSS", Percentagem = 3m, ValorDaBaseDeCalculo = 900, ValorDaRetencao = 30 }
+                    }
+                };
+                bo.Atualiza(requisicao);
+                bo.Atualiza(requisicao);
+
+                var item = bo.Itens.Single();
+                Assert.Equal(9, item.IdNota);
+                Assert.Equal(0m, item.ValorIcms);
+                Assert.Equal(12m, item.AliquotaIcms);
+                Assert.Equal(4.5m, bo.Retencoes.PercentagemTotal);
+                Assert.Equal(1000m, bo.Retencoes.ValorDaBaseDeCalculo);
+                Assert.Equal(45m, bo.Retencoes.ValorTotal);
+                Assert.Equal(2, bo.Retencoes.Itens.Count);
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+    }
+}
