@@ -192,6 +192,30 @@ namespace Tests.Graos
         }
 
         [Fact]
+        public void RelatorioDeLotesDeIngredientesMostraOsQueEntraramNaFabricaNoPeriodo()
+        {
+            naUnidade(r =>
+            {
+                r.Db.GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(new ParametroDeSistemaEntity { Nome = "RACOES_ID_LOCAL_DE_ARMAZENAGEM", Valor = "77" });
+                var item = new ItemDeEstoqueEntity { Nome = "MILHO", Ativo = true, IdTipo = 1, IdUnidade = 1, IdGrupoDeEstoque = 1 };
+                r.Db.GetTable<ItemDeEstoqueEntity>().InsertOnSubmit(item);
+                r.SubmitChanges();
+                foreach (var (numero, natureza, data, quantidade) in new[] { ("A", "ENTRADA", new DateTime(2026, 2, 1), 1000m), ("A", "SAIDA", new DateTime(2026, 2, 10), 300m), ("B", "ENTRADA", new DateTime(2026, 1, 5), 50m) })
+                {
+                    var lote = r.Db.GetTable<LoteDeEstoqueEntity>().FirstOrDefault(l => l.Numero == numero) ?? new LoteDeEstoqueEntity { IdItemDeEstoque = item.Id, Numero = numero };
+                    if (lote.Id == 0) { r.Db.GetTable<LoteDeEstoqueEntity>().InsertOnSubmit(lote); r.SubmitChanges(); }
+                    r.Db.GetTable<Domain.entity.MovimentoDeEstoque>().InsertOnSubmit(new Domain.entity.MovimentoDeEstoque { IdItem = item.Id, IdLocal = 77, IdLote = lote.Id, IdUsuario = 1, DataReferencia = data, DataEHora = data, Natureza = natureza, Quantidade = quantidade, Origem = "Ajuste" });
+                }
+                r.SubmitChanges();
+                return 0;
+            });
+            DataAccess.Cache.CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+            var relatorio = naUnidade(r => new DataAccess.Reader.RelatorioDeLotesIngredientesParaRacoesReader().QueryRelatorioCompleto(new DateTime(2026, 2, 1), new DateTime(2026, 2, 28)));
+            var lote = Assert.Single(relatorio.Itens);
+            Assert.Equal(("A", 1000m, 300m, (DateTime?)new DateTime(2026, 2, 10)), (lote.NumeroDoLote, lote.QuantidadeEntrada, lote.QuantidadeConsumida, lote.PrimeiroUso));
+        }
+
+        [Fact]
         public void AnoAgricolaQueSobrepoeOutroERecusado()
         {
             naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2041, 8, 1), 7)); r.SubmitChanges(); return 0; });
