@@ -54,6 +54,23 @@ namespace DataAccess.Context
         /// </summary>
         public int IdUsuario { get; set; }
 
+        /// <summary>
+        /// The companies the user of this unit of work may access (PermissaoDeAcessoAEmpresa); with
+        /// no user (scheduled jobs, IdUsuario 0), every company.
+        /// </summary>
+        public IQueryable<Entity.EmpresaEntity> Empresas
+        {
+            get
+            {
+                int idUsuario = IdUsuario;
+                if (idUsuario == 0)
+                    return GetTable<Entity.EmpresaEntity>();
+                return GetTable<Entity.EmpresaEntity>()
+                    .Where(empresa => GetTable<Entity.PermissaoDeAcessoAEmpresaEntity>()
+                        .Any(permissao => permissao.IdUsuario == idUsuario && permissao.IdEmpresa == empresa.Id));
+            }
+        }
+
         private IdProvider idProvider;
 
         /// <summary>

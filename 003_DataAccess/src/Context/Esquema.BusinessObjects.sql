@@ -44,3 +44,22 @@ CREATE TABLE [TipoDeDocumento] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- What each profile may use, one row per profile and interface element (feature). A fresh
+-- database lets the administrator profile manage the digital certificates (1352 consult, 1353
+-- send, 1354 change the linked companies, 1355 delete).
+CREATE TABLE [PermissaoPorFuncionalidade] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdPerfil] int NOT NULL REFERENCES [Perfil] ([Id]),
+    [IdElementoDeInterface] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+INSERT INTO [PermissaoPorFuncionalidade] ([IdPerfil], [IdElementoDeInterface])
+    SELECT [Id], 1352 FROM [Perfil] WHERE [Nome] = N'ADMINISTRADOR'
+INSERT INTO [PermissaoPorFuncionalidade] ([IdPerfil], [IdElementoDeInterface])
+    SELECT [Id], 1353 FROM [Perfil] WHERE [Nome] = N'ADMINISTRADOR'
+INSERT INTO [PermissaoPorFuncionalidade] ([IdPerfil], [IdElementoDeInterface])
+    SELECT [Id], 1354 FROM [Perfil] WHERE [Nome] = N'ADMINISTRADOR'
+INSERT INTO [PermissaoPorFuncionalidade] ([IdPerfil], [IdElementoDeInterface])
+    SELECT [Id], 1355 FROM [Perfil] WHERE [Nome] = N'ADMINISTRADOR'
+GO
