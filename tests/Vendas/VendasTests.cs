@@ -179,5 +179,25 @@ namespace Tests.Vendas
             Assert.Equal(new int?[] { 3, null }, nota.Itens.Select(i => i.Volume));
             Assert.All(nota.Itens, i => Assert.Equal("KG", i.UnidadeDeMedida));
         }
+            [Fact]
+        public void ComControleDeAcessoSoAsNaturezasPermitidasAoUsuarioSaoListadas()
+        {
+            naUnidade(r =>
+            {
+                var permitida = new NaturezaDeOperacaoEntity { Nome = "PERMITIDA", Descricao = "A PERMITIDA" };
+                var outra = new NaturezaDeOperacaoEntity { Nome = "OUTRA", Descricao = "B OUTRA" };
+                r.Db.GetTable<NaturezaDeOperacaoEntity>().InsertAllOnSubmit(new[] { permitida, outra });
+                r.Db.GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(new ParametroDeSistemaEntity { Nome = "CONTROLAR_ACESSO_POR_NATUREZA_DE_OPERACAO", Valor = "S" });
+                r.SubmitChanges();
+                r.Db.GetTable<PermissaoDeAcessoANaturezaDeOperacaoEntity>().InsertOnSubmit(new PermissaoDeAcessoANaturezaDeOperacaoEntity { IdNatureza = permitida.Id, IdUsuario = 1 });
+                r.SubmitChanges();
+                DataAccess.Cache.CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+                return 0;
+            });
+
+            var nomes = naUnidade(r => { r.Db.IdUsuario = 1; return new NaturezaDeOperacaoReader().Lista().Select(n => n.Nome).ToList(); });
+            Assert.Contains("PERMITIDA", nomes);
+            Assert.DoesNotContain("OUTRA", nomes);
+        }
     }
 }
