@@ -70,7 +70,7 @@ namespace Tests.PlanejamentoAgricola
         }
 
         [Fact]
-        public void LavouraNovaCriaOCentroDeCustoNomeadoPeloAnoTalhaoCulturaEArea()
+        public void LavouraNovaCriaOCentroDeCustoNomeadoPeloAnoTalhaoCulturaEAreaEGravaComEle()
         {
             var ids = naUnidade(r =>
             {
@@ -97,7 +97,7 @@ namespace Tests.PlanejamentoAgricola
                 return new EditaLavouraDTO.LavouraDTO { IdAnoAgricola = ano.Id, IdFazenda = fazenda.Id, IdTalhao = talhao.Id, IdCultura = cultura.Id, IdVariedade = variedade.Id, IdEmpresa = 1, Area = 35m, Situacao = true, Safra = "VERÃO" };
             });
 
-            naUnidade(r =>
+            int idLavoura = naUnidade(r =>
             {
                 var lavoura = new LavouraBO { Repositorio = r };
                 lavoura.Atualiza(ids);
@@ -108,8 +108,21 @@ namespace Tests.PlanejamentoAgricola
                 Assert.Equal(35m, lavoura.CentroDeCusto.Capacidade);
                 Assert.Equal(3, lavoura.CentroDeCusto.IdUnidade);
                 Assert.Equal(4, lavoura.CentroDeCusto.IdUnidadeDeMedida);
-                return 0;
+
+                // As SalvaLavoura does: the cost centre first, so the field can store its Id.
+                r.CentrosDeCustos.Salva(lavoura.CentroDeCusto);
+                r.SubmitChanges();
+                lavoura.IdCentroDeCusto = lavoura.CentroDeCusto.Id;
+                r.Lavouras.Salva(lavoura);
+                r.SubmitChanges();
+                return lavoura.Id;
             });
+
+            var lida = naUnidade(r => r.Lavouras.Consulta(idLavoura));
+            Assert.True(lida.IdCentroDeCusto > 0);
+            Assert.Equal(new object[] { 35m, "VERÃO", ids.IdVariedade }, new object[] { lida.Area, lida.Safra, lida.IdVariedade });
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { r.Lavouras.Salva(new LavouraBO { Id = idLavoura + 100 }); return 0; }));
+            Assert.Equal("Lavoura não encontrada!", erro.Message);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ namespace DataAccess.Context
         private TalhaoRepository talhoes;
         private CulturaRepository culturas;
         private EmpresaRepository empresas;
+        private LavouraRepository lavouras;
 
         public ICustoEstimadoDeProdutoAgricolaRepository CustosEstimadosDeProdutosAgricolas
         {
@@ -57,6 +58,14 @@ namespace DataAccess.Context
             get
             {
                 return empresas ?? (empresas = new EmpresaRepository());
+            }
+        }
+
+        public ILavouraRepository Lavouras
+        {
+            get
+            {
+                return lavouras ?? (lavouras = new LavouraRepository());
             }
         }
     }

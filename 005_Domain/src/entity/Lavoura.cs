@@ -4,8 +4,9 @@ using System.Data.Linq.Mapping;
 namespace Domain.entity
 {
 	/// <summary>
-	/// Legacy mapping of the Lavoura table (planted fields), with the columns the older readers
-	/// read: the plot, the crop and variety, the year, the area and the situation.
+	/// Mapping of the Lavoura table (planted fields): one crop on one plot in one agricultural year
+	/// and season, with its cost centre, seeding data and situation. Read by the older readers and
+	/// written by LavouraRepository.
 	/// </summary>
 	[Table(Name = "Lavoura")]
 	public class Lavoura : BasicEntity
@@ -83,6 +84,54 @@ namespace Domain.entity
 		}
 
 		[Column]
+		public int IdCentroDeCusto
+		{
+			get => mIdCentroDeCusto;
+			set
+			{
+				if (mIdCentroDeCusto == value) return;
+				mIdCentroDeCusto = value;
+				NotifyPropertyChanged(nameof(IdCentroDeCusto));
+			}
+		}
+
+		[Column]
+		public decimal Area
+		{
+			get => mArea;
+			set
+			{
+				if (mArea == value) return;
+				mArea = value;
+				NotifyPropertyChanged(nameof(Area));
+			}
+		}
+
+		[Column]
+		public int OrdemDePlantio
+		{
+			get => mOrdemDePlantio;
+			set
+			{
+				if (mOrdemDePlantio == value) return;
+				mOrdemDePlantio = value;
+				NotifyPropertyChanged(nameof(OrdemDePlantio));
+			}
+		}
+
+		[Column]
+		public string TipoDeCultura
+		{
+			get => mTipoDeCultura;
+			set
+			{
+				if (String.Equals(mTipoDeCultura, value, StringComparison.Ordinal)) return;
+				mTipoDeCultura = value;
+				NotifyPropertyChanged(nameof(TipoDeCultura));
+			}
+		}
+
+		[Column]
 		public int IdCultura
 		{
 			get => mIdCultura;
@@ -107,14 +156,86 @@ namespace Domain.entity
 		}
 
 		[Column]
-		public int IdCentroDeCusto
+		public int Populacao
 		{
-			get => mIdCentroDeCusto;
+			get => mPopulacao;
 			set
 			{
-				if (mIdCentroDeCusto == value) return;
-				mIdCentroDeCusto = value;
-				NotifyPropertyChanged(nameof(IdCentroDeCusto));
+				if (mPopulacao == value) return;
+				mPopulacao = value;
+				NotifyPropertyChanged(nameof(Populacao));
+			}
+		}
+
+		[Column]
+		public int Pms
+		{
+			get => mPms;
+			set
+			{
+				if (mPms == value) return;
+				mPms = value;
+				NotifyPropertyChanged(nameof(Pms));
+			}
+		}
+
+		[Column]
+		public int? Germinacao
+		{
+			get => mGerminacao;
+			set
+			{
+				if (Equals(mGerminacao, value)) return;
+				mGerminacao = value;
+				NotifyPropertyChanged(nameof(Germinacao));
+			}
+		}
+
+		[Column]
+		public decimal CoeficienteDeAjuste
+		{
+			get => mCoeficienteDeAjuste;
+			set
+			{
+				if (mCoeficienteDeAjuste == value) return;
+				mCoeficienteDeAjuste = value;
+				NotifyPropertyChanged(nameof(CoeficienteDeAjuste));
+			}
+		}
+
+		[Column]
+		public decimal QuantidadeUnitariaDeSementes
+		{
+			get => mQuantidadeUnitariaDeSementes;
+			set
+			{
+				if (mQuantidadeUnitariaDeSementes == value) return;
+				mQuantidadeUnitariaDeSementes = value;
+				NotifyPropertyChanged(nameof(QuantidadeUnitariaDeSementes));
+			}
+		}
+
+		[Column]
+		public decimal QuantidadeTotalDeSementes
+		{
+			get => mQuantidadeTotalDeSementes;
+			set
+			{
+				if (mQuantidadeTotalDeSementes == value) return;
+				mQuantidadeTotalDeSementes = value;
+				NotifyPropertyChanged(nameof(QuantidadeTotalDeSementes));
+			}
+		}
+
+		[Column]
+		public decimal Produtividade
+		{
+			get => mProdutividade;
+			set
+			{
+				if (mProdutividade == value) return;
+				mProdutividade = value;
+				NotifyPropertyChanged(nameof(Produtividade));
 			}
 		}
 
@@ -131,18 +252,6 @@ namespace Domain.entity
 		}
 
 		[Column]
-		public decimal Area
-		{
-			get => mArea;
-			set
-			{
-				if (mArea == value) return;
-				mArea = value;
-				NotifyPropertyChanged(nameof(Area));
-			}
-		}
-
-		[Column]
 		public bool Situacao
 		{
 			get => mSituacao;
@@ -154,17 +263,78 @@ namespace Domain.entity
 			}
 		}
 
+		[Column]
+		public decimal PercentagemColhida
+		{
+			get => mPercentagemColhida;
+			set
+			{
+				if (mPercentagemColhida == value) return;
+				mPercentagemColhida = value;
+				NotifyPropertyChanged(nameof(PercentagemColhida));
+			}
+		}
+
+		[Column]
+		public DateTime? DataDePlantioInicial
+		{
+			get => mDataDePlantioInicial;
+			set
+			{
+				if (Equals(mDataDePlantioInicial, value)) return;
+				mDataDePlantioInicial = value;
+				NotifyPropertyChanged(nameof(DataDePlantioInicial));
+			}
+		}
+
+		[Column]
+		public DateTime? DataDePlantioFinal
+		{
+			get => mDataDePlantioFinal;
+			set
+			{
+				if (Equals(mDataDePlantioFinal, value)) return;
+				mDataDePlantioFinal = value;
+				NotifyPropertyChanged(nameof(DataDePlantioFinal));
+			}
+		}
+
+		[Column]
+		public DateTime? DataMedia
+		{
+			get => mDataMedia;
+			set
+			{
+				if (Equals(mDataMedia, value)) return;
+				mDataMedia = value;
+				NotifyPropertyChanged(nameof(DataMedia));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int mIdAnoAgricola;
 		private string mSafra;
 		private int mIdFazenda;
 		private int mIdTalhao;
+		private int mIdCentroDeCusto;
+		private decimal mArea;
+		private int mOrdemDePlantio;
+		private string mTipoDeCultura;
 		private int mIdCultura;
 		private int? mIdVariedade;
-		private int mIdCentroDeCusto;
+		private int mPopulacao;
+		private int mPms;
+		private int? mGerminacao;
+		private decimal mCoeficienteDeAjuste;
+		private decimal mQuantidadeUnitariaDeSementes;
+		private decimal mQuantidadeTotalDeSementes;
+		private decimal mProdutividade;
 		private int mIdEmpresa;
-		private decimal mArea;
 		private bool mSituacao;
+		private decimal mPercentagemColhida;
+		private DateTime? mDataDePlantioInicial;
+		private DateTime? mDataDePlantioFinal;
+		private DateTime? mDataMedia;
 	}
 }

@@ -13,5 +13,7 @@ namespace Domain.interfaces
         ICulturaRepository Culturas { get; }
 
         IEmpresaRepository Empresas { get; }
+
+        ILavouraRepository Lavouras { get; }
     }
 }

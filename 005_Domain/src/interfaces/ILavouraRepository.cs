@@ -1,0 +1,11 @@
+using Domain.PlanejamentoAgricola;
+
+namespace Domain.interfaces
+{
+    public interface ILavouraRepository
+    {
+        LavouraBO Consulta(int idLavoura);
+
+        void Salva(LavouraBO lavoura);
+    }
+}
