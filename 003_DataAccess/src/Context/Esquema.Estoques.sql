@@ -174,3 +174,45 @@ CREATE TABLE [EquivalenciaFornecedor] (
 )
 GO
 
+-- Receivables: instalments of outgoing notes (Origem 'NF Saída', IdOrigem the note) and other
+-- titles; idAnoAgricola is rewritten by the agricultural year reclassification.
+CREATE TABLE [ContaAReceber] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [IdCliente] int NOT NULL,
+    [IdAnoAgricola] int NOT NULL,
+    [IdUnidadeDeNegocio] int NULL,
+    [IdMoeda] int NOT NULL,
+    [IdNotaFiscal] int NULL,
+    [IdPrevisao] int NULL,
+    [IdBoleto] int NULL,
+    [Origem] nvarchar(60) NULL,
+    [IdOrigem] int NULL,
+    [Tipo] nvarchar(30) NULL,
+    [Situacao] nvarchar(30) NULL,
+    [NumeroDocumento] nvarchar(60) NULL,
+    [NumeroParcela] int NOT NULL,
+    [DataEmissao] datetime NULL,
+    [DataVencimento] datetime NOT NULL,
+    [DataFluxoDeCaixa] datetime NOT NULL,
+    [ValorPrincipal] decimal(18,4) NOT NULL,
+    [ValorDasRetencoes] decimal(18,4) NOT NULL,
+    [ValorDeOutrosAcrescimosAReceber] decimal(18,4) NOT NULL,
+    [ValorDosDescontosAAplicar] decimal(18,4) NOT NULL,
+    [Observacoes] nvarchar(150) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Payables; idAnoAgricola is rewritten by the agricultural year reclassification.
+CREATE TABLE [ContaAPagar] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdAnoAgricola] int NULL,
+    [Origem] nvarchar(60) NULL,
+    [DataEmissao] datetime NULL,
+    [ValorPrincipal] decimal(18,4) NOT NULL,
+    [Observacoes] nvarchar(250) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
