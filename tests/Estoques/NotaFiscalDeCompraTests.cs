@@ -96,5 +96,32 @@ namespace Tests.Estoques
                 WorkingUnit.FinalizeWork();
             }
         }
+
+        [Fact]
+        public void NsusAusentesSaoOsVinteMaioresQueFaltamAteOUltimoLido()
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession("TESTE_ESTOQUES");
+                var repositorio = new Repositorio();
+                var empresa = new DataAccess.Entity.EmpresaEntity { Nome = "FAZENDA", RazaoSocial = "FAZENDA LTDA", CnpjCpf = "12.345.678/0001-90", Ativa = true };
+                var semEventos = new DataAccess.Entity.EmpresaEntity { Nome = "OUTRA", RazaoSocial = "OUTRA LTDA", CnpjCpf = "98.765.432/0001-10", Ativa = true };
+                WorkingUnit.GetDb().GetTable<DataAccess.Entity.EmpresaEntity>().InsertAllOnSubmit(new[] { empresa, semEventos });
+                repositorio.ControlesNsu.SalvaControleNsu(new ControleNsuBO { CnpjCpfDestinatario = "12345678000190", UltimoNsu = "000000000000030" });
+                repositorio.ControlesNsu.SalvaControleNsu(new ControleNsuBO { CnpjCpfDestinatario = "98765432000110", UltimoNsu = "000000000000005" });
+                repositorio.EventosDFe.SalvaEventos(new[] { new EventoDFeBO { CnpjCpfDestinatario = "12345678000190", Nsu = "000000000000030", ChaveDeAcesso = "1", DataDeEmissao = DateTime.Today, DataDoRecebimento = DateTime.Today } });
+                repositorio.SubmitChanges();
+
+                var ausentes = new DataAccess.Reader.EventoDFeReader().ListaNsusAusentes(empresa.Id);
+                Assert.Equal(20, ausentes.Count);
+                Assert.Equal("000000000000029", ausentes.First());
+                Assert.Equal("000000000000010", ausentes.Last());
+                Assert.Empty(new DataAccess.Reader.EventoDFeReader().ListaNsusAusentes(semEventos.Id));
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
     }
 }

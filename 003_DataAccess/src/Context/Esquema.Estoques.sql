@@ -216,3 +216,12 @@ CREATE TABLE [ContaAPagar] (
 )
 GO
 
+-- Last NSU of the SEFAZ document distribution read for each recipient.
+CREATE TABLE [ControleNsu] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CnpjCpfDestinatario] nvarchar(14) NOT NULL,
+    [UltimoNsu] nvarchar(15) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+

@@ -6,5 +6,7 @@ namespace Domain.interfaces
     public partial interface IRepositorio
     {
         IEventoDFeRepository EventosDFe { get; }
+
+        IControleNsuRepository ControlesNsu { get; }
     }
 }
