@@ -213,6 +213,18 @@ namespace Tests.Graos
             var relatorio = naUnidade(r => new DataAccess.Reader.RelatorioDeLotesIngredientesParaRacoesReader().QueryRelatorioCompleto(new DateTime(2026, 2, 1), new DateTime(2026, 2, 28)));
             var lote = Assert.Single(relatorio.Itens);
             Assert.Equal(("A", 1000m, 300m, (DateTime?)new DateTime(2026, 2, 10)), (lote.NumeroDoLote, lote.QuantidadeEntrada, lote.QuantidadeConsumida, lote.PrimeiroUso));
+
+            naUnidade(r =>
+            {
+                var batelada = new BateladaDeRacaoEntity { DataDeProducao = new DateTime(2026, 2, 10), NumeroDaBatelada = 1, IdItemDeEstoque = lote.IdItemDeEstoque, QuantidadeAProduzir = 1200m, QuantidadeProduzida = 1200m };
+                r.Db.GetTable<BateladaDeRacaoEntity>().InsertOnSubmit(batelada);
+                r.SubmitChanges();
+                r.Db.GetTable<Domain.entity.MovimentoDeEstoque>().InsertOnSubmit(new Domain.entity.MovimentoDeEstoque { IdItem = lote.IdItemDeEstoque, IdLocal = 77, IdLote = lote.IdLote, IdUsuario = 1, DataReferencia = batelada.DataDeProducao, DataEHora = batelada.DataDeProducao, Natureza = "SAIDA", Quantidade = 300m, Origem = "ProducaoDeRacao", IdOrigem = batelada.Id });
+                r.SubmitChanges();
+                return 0;
+            });
+            var consumo = naUnidade(r => new DataAccess.Reader.ConsumoDeLoteDeIngredientesDeRacoesReader().ListaConsumo(lote.IdLote));
+            Assert.Equal((0.25m, 300m), (Assert.Single(consumo.Itens).ParticipacaoNoProduto.Value, consumo.QuantidadeTotalUtilizada));
         }
 
         [Fact]

@@ -237,3 +237,40 @@ CREATE TABLE [PermissaoDeAcessoAUnidadeDeNegocio] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Feed batches: the quantity of one feed item to produce on a day and the quantity produced.
+CREATE TABLE [BateladaDeRacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DataDeProducao] datetime NOT NULL,
+    [NumeroDaBatelada] int NOT NULL,
+    [IdItemDeEstoque] int NOT NULL,
+    [QuantidadeAProduzir] decimal(18,4) NOT NULL,
+    [QuantidadeProduzida] decimal(18,4) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Ingredient lots consumed by the feed batches (ConsumoDeIngredienteDeRacaoPorLoteDBView): the
+-- exits of origin ProducaoDeRacao that name a lot, with their batch and produced feed. No table
+-- of this program records feed orders or the farms they are for, so the order and farm columns
+-- are empty.
+CREATE VIEW [view_consumoDeIngredienteDeRacaoPorLote] AS
+SELECT [batelada].[DataDeProducao],
+       [batelada].[NumeroDaBatelada],
+       [batelada].[IdItemDeEstoque] AS [IdProduto],
+       CAST(NULL AS int) AS [IdPedido],
+       CAST(NULL AS datetime) AS [DataDeEmissaoDoPedido],
+       CAST(NULL AS int) AS [IdGranja],
+       [movimento].[IdItem] AS [IdIngrediente],
+       [movimento].[IdLote],
+       [batelada].[QuantidadeProduzida],
+       [movimento].[Quantidade] AS [QuantidadeDeIngredienteUtilizada],
+       CAST(NULL AS nvarchar(100)) AS [NomeDaGranja],
+       [produto].[Nome] AS [NomeDoProduto]
+FROM [MovimentoDeEstoque] [movimento]
+INNER JOIN [BateladaDeRacao] [batelada] ON [batelada].[Id] = [movimento].[IdOrigem]
+INNER JOIN [ItemDeEstoque] [produto] ON [produto].[Id] = [batelada].[IdItemDeEstoque]
+WHERE [movimento].[Origem] = 'ProducaoDeRacao'
+  AND [movimento].[Natureza] = 'SAIDA'
+  AND [movimento].[IdLote] IS NOT NULL
+GO
