@@ -41,6 +41,7 @@ namespace BusinessObjects.service
                 if (valor == null)
                     return;
 
+                bool falhou = false;
                 foreach (var databaseName in DataAccess.Context.AppDataContext.Parameters.DatabaseNames)
                 {
                     try
@@ -111,12 +112,14 @@ namespace BusinessObjects.service
                     {
                         DataAccess.Context.WorkingUnit.RollbackTransaction();
                         DataAccess.Context.LoggerWriter.Write("Falha na atualização de cotação de moeda - " + ex.Message);
+                        falhou = true;
                     }
                 }
 
                 // Set from the rate's own date, not today: if the bank's latest rate is older than
-                // today, later calls run again.
-                dataDaUltimaAtualizacao = valor.Data.Date;
+                // today, later calls run again. Not set when a database failed, so it is retried.
+                if (!falhou)
+                    dataDaUltimaAtualizacao = valor.Data.Date;
 
             }
             catch (Exception ex)
