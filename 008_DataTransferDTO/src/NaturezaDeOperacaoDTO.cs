@@ -50,7 +50,7 @@ namespace DataTransfer.DTO
             public int Id { get; set; }
             public string Nome { get; set; }
             public string Classificacao { get; set; }
-            public string CodigoReduzido { get; set; }
+            public int CodigoReduzido { get; set; }
         }
 
         /// <summary>

@@ -255,7 +255,15 @@ CREATE TABLE [ContaContabil] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Nome] nvarchar(150) NULL,
     [Classificacao] nvarchar(30) NULL,
-    [CodigoReduzido] nvarchar(20) NULL,
+    [CodigoReduzido] int NOT NULL,
+    [Grau] int NOT NULL,
+    [IdContaMae] int NULL,
+    [Natureza] nvarchar(1) NULL,
+    [GrupoDoDRE] nvarchar(100) NULL,
+    [TipoDeCustoVariavel] nvarchar(50) NULL,
+    [ExigeCentroDeCustos] bit NOT NULL,
+    [ExigeUnidadeDeNegocios] bit NOT NULL,
+    [IdContaIRPF] int NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO
