@@ -171,6 +171,24 @@ namespace Tests.Estoques
         }
 
         [Fact]
+        public void EquivalenciaDeFornecedorAlteradaPeloIdEIgnoradaSemRegistro()
+        {
+            naUnidade(repositorio =>
+            {
+                var equivalencias = new DataAccess.Repository.EquivalenciaFornecedorRepository();
+                var equivalencia = new EquivalenciaFornecedorBO { IdFornecedor = 8, Classe = "PRODUTO", Valor = "X-1", IdEquivalente = 5 };
+                equivalencias.SalvaEquivalencia(equivalencia);
+                repositorio.SubmitChanges();
+                equivalencia.IdEquivalente = 6;
+                equivalencias.SalvaEquivalencia(equivalencia);
+                equivalencias.SalvaEquivalencia(new EquivalenciaFornecedorBO { Id = 999, IdFornecedor = 8, Classe = "PRODUTO", Valor = "X-2" });
+                repositorio.SubmitChanges();
+                Assert.Equal(6, equivalencias.ConsultaEquivalencia(8, "PRODUTO", "X-1").IdEquivalente);
+                Assert.Equal(new[] { "X-1" }, equivalencias.ListaEquivalenciasAsDictionary(8, "PRODUTO").Keys);
+            });
+        }
+
+        [Fact]
         public void CustoMedioDoSaldoSegueQuantidadeEValor()
         {
             var saldo = new SaldoDeEstoqueBO { Valor = 100m, Quantidade = 3m };

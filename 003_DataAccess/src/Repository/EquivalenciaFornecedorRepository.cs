@@ -82,7 +82,7 @@ namespace DataAccess.Repository
             }
             else
             {
-                var entity = table.Where(e => e.Id == equivalencia.Id).FirstOrDefault();
+                var entity = table.Cast<Entity.EquivalenciaFornecedorEntity>().Where(e => e.Id == equivalencia.Id).FirstOrDefault();
 
                 // An id with no matching row is ignored without error, unlike SalvaUnidade.
                 if (entity == null)
