@@ -228,6 +228,24 @@ namespace Tests.Graos
         }
 
         [Fact]
+        public void ContaAReceberLigadaAoContratoPelaApropriacaoDosItensDaNota()
+        {
+            var relacao = naUnidade(r =>
+            {
+                var contrato = new ContratoDeVendaDeGraosEntity { Numero = "CV-9" };
+                var item = new ItemDeNotaFiscalDeSaidaEntity { IdNota = 900, Quantidade = 10m };
+                r.Db.GetTable<ContratoDeVendaDeGraosEntity>().InsertOnSubmit(contrato);
+                r.Db.GetTable<ItemDeNotaFiscalDeSaidaEntity>().InsertOnSubmit(item);
+                r.Db.GetTable<Domain.entity.ContaAReceber>().InsertOnSubmit(new Domain.entity.ContaAReceber { IdEmpresa = 1, IdCliente = 1, IdAnoAgricola = 1, IdMoeda = 1, IdNotaFiscal = 900, NumeroParcela = 1, DataVencimento = DateTime.Today, DataFluxoDeCaixa = DateTime.Today, ValorPrincipal = 10m });
+                r.SubmitChanges();
+                r.Db.GetTable<ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity>().InsertOnSubmit(new ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity { IdItemDeNota = item.Id, IdContrato = contrato.Id, Quantidade = 10m });
+                r.SubmitChanges();
+                return r.Db.GetTable<DataAccess.DBView.RelacaoContaAReceberContratoDeVendaDeGraosDBView>().ToList();
+            });
+            Assert.Equal("CV-9", Assert.Single(relacao).NumeroDoContrato);
+        }
+
+        [Fact]
         public void AnoAgricolaQueSobrepoeOutroERecusado()
         {
             naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2041, 8, 1), 7)); r.SubmitChanges(); return 0; });

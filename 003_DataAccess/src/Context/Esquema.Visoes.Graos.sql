@@ -47,3 +47,17 @@ LEFT JOIN [Talhao] [talhao] ON [talhao].[Id] = [lavoura].[IdTalhao]
 LEFT JOIN [Cultura] [cultura] ON [cultura].[Id] = [lavoura].[IdCultura]
 LEFT JOIN [Variedade] [variedade] ON [variedade].[Id] = [lavoura].[IdVariedade]
 GO
+
+-- Receivables of grain sales with the sale contracts they come from
+-- (RelacaoContaAReceberContratoDeVendaDeGraosDBView): the receivable's invoice has items
+-- apportioned to the contract. A receivable of an invoice apportioned to several contracts has
+-- one row per contract.
+CREATE VIEW [view_relacaoContaAReceberContratoDeVendaDeGraos] AS
+SELECT DISTINCT [conta].[Id] AS [IdContaAReceber],
+       [contrato].[Id] AS [IdContrato],
+       [contrato].[Numero] AS [NumeroDoContrato]
+FROM [ContaAReceber] [conta]
+INNER JOIN [ItemDeNotaFiscalDeSaida] [item] ON [item].[IdNota] = [conta].[IdNotaFiscal]
+INNER JOIN [ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVenda] [apropriacao] ON [apropriacao].[IdItemDeNota] = [item].[Id]
+INNER JOIN [ContratoDeVendaDeGraos] [contrato] ON [contrato].[Id] = [apropriacao].[IdContrato]
+GO
