@@ -199,5 +199,25 @@ namespace Tests.Vendas
             Assert.Contains("PERMITIDA", nomes);
             Assert.DoesNotContain("OUTRA", nomes);
         }
+            [Fact]
+        public void ServicoNbsDesconhecidoOuComSituacaoInexistenteERecusado()
+        {
+            Assert.Throws<Exception>(() => naUnidade(r => { new DataAccess.Repository.ServicoNbsRepository().SalvaServico(new Domain.Servicos.ServicoNbsBO { Id = 99999, Codigo = "1.0101.11.00" }); return 0; }));
+            Assert.Throws<Exception>(() => naUnidade(r => new Domain.Servicos.ServicoNbsBO { Repositorio = r, IdSituacaoTributaria = 99999 }.SituacaoTributaria));
+        }
+
+        [Fact]
+        public void SoServicosNbsDeDozeCaracteresSaoAnaliticos()
+        {
+            var codigos = naUnidade(r =>
+            {
+                var repositorio = new DataAccess.Repository.ServicoNbsRepository();
+                foreach (var codigo in new[] { "1.0101", "1.0101.11.00", "1.0102.22.00" })
+                    repositorio.SalvaServico(new Domain.Servicos.ServicoNbsBO { Codigo = codigo, Nome = "SERVIÇO " + codigo });
+                r.SubmitChanges();
+                return new ServicoNbsReader().ListaServicosAnaliticos().Select(x => x.Codigo).ToList();
+            });
+            Assert.Equal(new[] { "1.0101.11.00", "1.0102.22.00" }, codigos);
+        }
     }
 }
