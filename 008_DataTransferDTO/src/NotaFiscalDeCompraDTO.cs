@@ -227,7 +227,7 @@ namespace DataTransfer.DTO
         {
             public int Id { get; set; }
             public int IdNotaMae { get; set; }
-            public string Numero { get; set; }
+            public int Numero { get; set; }
             public decimal Valor { get; set; }
         }
 
