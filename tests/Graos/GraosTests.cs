@@ -118,10 +118,11 @@ namespace Tests.Graos
             int id = naUnidade(r =>
             {
                 var lancamento = new LancamentoContabilBO { Repositorio = r, DataReferencia = new DateTime(2030, 3, 1), IdEmpresa = 1, IdAnoAgricola = idAno, Historico = "H", Origem = "Romaneio", IdOrigem = 7, Valor = 10m };
-                r.Db.ExecuteCommand("INSERT INTO ContaContabil (Nome, Classificacao, CodigoReduzido) VALUES ('CAIXA', '1.1', '11'), ('BANCO', '1.2', '12')");
-                var contas = r.Db.ExecuteQuery<int>("SELECT Id FROM ContaContabil WHERE Nome IN ('CAIXA', 'BANCO') ORDER BY CodigoReduzido").ToList();
-                lancamento.AdicionaPartida(partida(contas[0], 10m, null));
-                lancamento.AdicionaPartida(partida(contas[1], null, 10m));
+                var contas = new[] { 11, 12 }.Select(codigo => new ContaContabilEntity { Nome = "C" + codigo, Classificacao = "1." + codigo, CodigoReduzido = codigo }).ToList();
+                r.Db.GetTable<ContaContabilEntity>().InsertAllOnSubmit(contas);
+                r.SubmitChanges();
+                lancamento.AdicionaPartida(partida(contas[0].Id, 10m, null));
+                lancamento.AdicionaPartida(partida(contas[1].Id, null, 10m));
                 lancamento.Valida();
                 r.LancamentosContabeis.Salva(lancamento);
                 r.SubmitChanges();
@@ -243,6 +244,20 @@ namespace Tests.Graos
                 return r.Db.GetTable<DataAccess.DBView.RelacaoContaAReceberContratoDeVendaDeGraosDBView>().ToList();
             });
             Assert.Equal("CV-9", Assert.Single(relacao).NumeroDoContrato);
+        }
+
+        [Fact]
+        public void CustoRecalculadoSubstituiAQuinzenaMasNaoAJaEnviadaParaFaturamento()
+        {
+            CustoDeArmazenagemBO novo(decimal valor) => new CustoDeArmazenagemBO { IdLocalDeArmazenagem = 4, IdItemDeEstoque = 9, Ano = 2026, Mes = 3, NumeroDaQuinzena = 2, CustoArmazenagem = valor };
+            naUnidade(r => { r.CustosDeArmazenagem.SalvaCustos(new[] { novo(10m) }); r.SubmitChanges(); return 0; });
+            naUnidade(r => { r.CustosDeArmazenagem.SalvaCustos(new[] { novo(12m) }); r.SubmitChanges(); return 0; });
+            var custo = naUnidade(r => r.CustosDeArmazenagem.ListaCustos(4, 9)).Single();
+            Assert.Equal(12m, custo.CustoMonetario);
+
+            naUnidade(r => { custo.IdFaturavel = 1; r.CustosDeArmazenagem.SalvaCustos(new[] { custo }); r.SubmitChanges(); return 0; });
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { r.CustosDeArmazenagem.SalvaCustos(new[] { novo(15m) }); return 0; }));
+            Assert.Contains("2ª quinzena de 03/2026 do local 4 já enviada para faturamento", erro.Message);
         }
 
         [Fact]

@@ -274,3 +274,25 @@ WHERE [movimento].[Origem] = 'ProducaoDeRacao'
   AND [movimento].[Natureza] = 'SAIDA'
   AND [movimento].[IdLote] IS NOT NULL
 GO
+
+-- Storage costs by fortnight of a stock item at a storage location (quantities in kg).
+CREATE TABLE [CustoDeArmazenagem] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdLocalDeArmazenagem] int NOT NULL,
+    [IdItemDeEstoque] int NOT NULL,
+    [Ano] int NOT NULL,
+    [Mes] int NOT NULL,
+    [NumeroDaQuinzena] int NOT NULL,
+    [Entradas] int NOT NULL,
+    [Saidas] int NOT NULL,
+    [Estoque] int NOT NULL,
+    [BaseDeCalculo] int NOT NULL,
+    [QuebraTecnica] int NOT NULL,
+    [RetencaoRecepcao] int NOT NULL,
+    [RetencaoArmazenagem] int NOT NULL,
+    [CustoRecepcao] decimal(18,2) NOT NULL,
+    [CustoArmazenagem] decimal(18,2) NOT NULL,
+    [IdFaturavel] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -14,6 +14,7 @@ namespace DataAccess.Context
         private LancamentoContabilRepository lancamentosContabeis;
         private PesagemRepository pesagens;
         private UnidadeDeNegocioRepository unidadesDeNegocio;
+        private CustoDeArmazenagemRepository custosDeArmazenagem;
 
         public ITabelaDeCustosDeRecepcaoRepository TabelasDeCustosDeRecepcao
         {
@@ -60,6 +61,14 @@ namespace DataAccess.Context
             get
             {
                 return unidadesDeNegocio ?? (unidadesDeNegocio = new UnidadeDeNegocioRepository());
+            }
+        }
+
+        public ICustoDeArmazenagemRepository CustosDeArmazenagem
+        {
+            get
+            {
+                return custosDeArmazenagem ?? (custosDeArmazenagem = new CustoDeArmazenagemRepository());
             }
         }
     }

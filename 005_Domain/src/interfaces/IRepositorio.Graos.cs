@@ -16,5 +16,7 @@ namespace Domain.interfaces
         IPesagemRepository Pesagens { get; }
 
         IUnidadeDeNegocioRepository UnidadesDeNegocio { get; }
+
+        ICustoDeArmazenagemRepository CustosDeArmazenagem { get; }
     }
 }
