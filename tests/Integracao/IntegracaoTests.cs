@@ -236,5 +236,30 @@ namespace Tests.Integracao
                 Assert.Empty(vazio.Parcelas);
             });
         }
+
+        [Fact]
+        public void ItensDeEstoqueAtivosComONomeDoTipoENenhumParaTipoDesconhecido()
+        {
+            naUnidade(r =>
+            {
+                var db = WorkingUnit.GetDb();
+                var unidade = new UnidadeDeMedidaEntity { Abreviatura = "L", Multiplo = 1, IsAtiva = true };
+                var grupo = new GrupoDeEstoqueEntity { Nome = "COMBUSTIVEIS" };
+                db.GetTable<UnidadeDeMedidaEntity>().InsertOnSubmit(unidade);
+                db.GetTable<GrupoDeEstoqueEntity>().InsertOnSubmit(grupo);
+                r.SubmitChanges();
+                db.GetTable<ItemDeEstoqueEntity>().InsertAllOnSubmit(new[] {
+                    new ItemDeEstoqueEntity { Nome = "DIESEL", Ativo = true, IdTipo = Constants.VO.TipoDeEstoqueVO.Combustivel.Id, IdUnidade = unidade.Id, IdGrupoDeEstoque = grupo.Id },
+                    new ItemDeEstoqueEntity { Nome = "SEM TIPO", Ativo = true, IdTipo = 999, IdUnidade = unidade.Id, IdGrupoDeEstoque = grupo.Id },
+                    new ItemDeEstoqueEntity { Nome = "INATIVO", Ativo = false, IdTipo = 1, IdUnidade = unidade.Id, IdGrupoDeEstoque = grupo.Id } });
+                r.SubmitChanges();
+
+                var itens = new ItemDeEstoqueIntegracaoReader().ListaItensDeEstoqueAtivos().Where(i => i.GrupoDeEstoque.IdGrupo == grupo.Id).ToList();
+                Assert.Equal(new[] { "DIESEL", "SEM TIPO" }, itens.Select(i => i.Nome).OrderBy(n => n));
+                Assert.Equal("Combustível", itens.Single(i => i.Nome == "DIESEL").TipoDeEstoque.Nome);
+                Assert.Null(itens.Single(i => i.Nome == "SEM TIPO").TipoDeEstoque.Nome);
+                Assert.Equal("L", itens[0].UnidadeDeMedida.Abreviatura);
+            });
+        }
     }
 }
