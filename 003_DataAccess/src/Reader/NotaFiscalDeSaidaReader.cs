@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using DataAccess.Entity;
 using DataTransfer.DTO;
+using DataTransfer.DTO.IbsCbsIsDTO;
 using static DataTransfer.DTO.NotaFiscalDeSaidaDTO;
 using DataTransfer.Proxy;
 using Domain.Vendas;
@@ -12,7 +13,7 @@ using Newtonsoft.Json;
 
 namespace DataAccess.Reader
 {
-    public class NotaFiscalDeSaidaReader : BasicReader
+    public partial class NotaFiscalDeSaidaReader : BasicReader
     {
         #region Queries
 
