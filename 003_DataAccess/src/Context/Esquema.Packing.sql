@@ -1,5 +1,7 @@
--- Packing house: production orders, pallets and boxes, packer targets and prizes, raw material
--- discards and delivery confirmations; and the processes (approval workflows) with their events.
+-- Packing house: production orders, raw material intakes, technical sheets, pallets and boxes,
+-- packers with their targets and prizes, raw material discards and delivery confirmations, the
+-- packing houses and their cost centres; the processes (approval workflows) with their events;
+-- and the tags.
 
 -- Boxes scanned onto a production pallet; the key is given by the program (IdProvider).
 CREATE TABLE [CaixaPacking] (
