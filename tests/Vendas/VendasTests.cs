@@ -125,6 +125,7 @@ namespace Tests.Vendas
                 r.SubmitChanges();
                 return 0;
             });
+            Assert.Equal("000", naUnidade(r => new IbsCbsReader().Consulta("Item de NFe", 501).SituacaoTributaria.Cst));
             naUnidade(r =>
             {
                 var ibsCbs = new IbsCbsBO { Repositorio = r, Origem = "Item de NFe", IdOrigem = 501 };
