@@ -261,6 +261,26 @@ namespace Tests.Graos
         }
 
         [Fact]
+        public void LoteDeAnimaisRecebeOProximoIdEEAchadoPeloNumeroSemEspacosNemCaixa()
+        {
+            var (idLocal, idLote) = naUnidade(r =>
+            {
+                var local = new LocalDePecuariaEntity { Nome = "CURRAL" };
+                r.Db.GetTable<LocalDePecuariaEntity>().InsertOnSubmit(local);
+                r.SubmitChanges();
+                var repositorio = new DataAccess.Repository.LoteDeAnimaisRepository();
+                var lote = new LoteDeAnimaisBO { Repositorio = r };
+                lote.Atualiza(new LoteDeAnimaisDTO { IdLocal = local.Id, Numero = "Lx1" });
+                repositorio.SalvaLote(lote);
+                r.SubmitChanges();
+                return (local.Id, lote.Id);
+            });
+            var lido = naUnidade(r => new DataAccess.Reader.LoteDeAnimaisReader().ConsultaLote(idLocal, " lX1 "));
+            Assert.Equal((idLote, "CURRAL"), (lido.Id, lido.NomeDoLocal));
+            Assert.Throws<Exception>(() => naUnidade(r => { new DataAccess.Repository.LoteDeAnimaisRepository().ExcluiLote(idLote + 1000); return 0; }));
+        }
+
+        [Fact]
         public void AnoAgricolaQueSobrepoeOutroERecusado()
         {
             naUnidade(r => { r.AnosAgricolas.SalvaAno(AnoAgricolaBO.CriaPara(new DateTime(2041, 8, 1), 7)); r.SubmitChanges(); return 0; });
