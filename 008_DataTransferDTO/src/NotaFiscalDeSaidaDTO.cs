@@ -219,8 +219,8 @@ namespace DataTransfer.DTO
             public int Id { get; set; }
             public int IdNota { get; set; }
             public string Especie { get; set; }
-            public decimal PesoBruto { get; set; }
-            public decimal PesoLiquido { get; set; }
+            public decimal? PesoBruto { get; set; }
+            public decimal? PesoLiquido { get; set; }
             public int? Quantidade { get; set; }
         }
 

@@ -420,8 +420,8 @@ CREATE TABLE [VolumeDeNotaFiscalDeSaida] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [IdNota] int NOT NULL,
     [Especie] nvarchar(60) NULL,
-    [PesoBruto] decimal(18,4) NOT NULL,
-    [PesoLiquido] decimal(18,4) NOT NULL,
+    [PesoBruto] decimal(18,4) NULL,
+    [PesoLiquido] decimal(18,4) NULL,
     [Quantidade] int NULL,
     [TimeStamp] rowversion NOT NULL
 )

@@ -15,8 +15,8 @@ namespace DataAccess.Entity
         private byte[] _timeStamp;
         private int _idNota;
         private string _especie;
-        private decimal _pesoBruto;
-        private decimal _pesoLiquido;
+        private decimal? _pesoBruto;
+        private decimal? _pesoLiquido;
         private int? _quantidade;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
@@ -68,24 +68,24 @@ namespace DataAccess.Entity
         }
 
         [Column]
-        public decimal PesoBruto
+        public decimal? PesoBruto
         {
             get => _pesoBruto;
             set
             {
-                if (_pesoBruto == value) return;
+                if (Equals(_pesoBruto, value)) return;
                 _pesoBruto = value;
                 NotifyPropertyChanged(nameof(PesoBruto));
             }
         }
 
         [Column]
-        public decimal PesoLiquido
+        public decimal? PesoLiquido
         {
             get => _pesoLiquido;
             set
             {
-                if (_pesoLiquido == value) return;
+                if (Equals(_pesoLiquido, value)) return;
                 _pesoLiquido = value;
                 NotifyPropertyChanged(nameof(PesoLiquido));
             }

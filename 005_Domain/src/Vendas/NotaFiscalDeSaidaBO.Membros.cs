@@ -96,14 +96,14 @@ namespace Domain.Vendas
         {
             private int idNota;
             private string especie;
-            private decimal pesoBruto;
-            private decimal pesoLiquido;
+            private decimal? pesoBruto;
+            private decimal? pesoLiquido;
             private int? quantidade;
 
             public int IdNota { get => idNota; set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } }
             public string Especie { get => especie; set { if (string.Equals(especie, value, StringComparison.Ordinal)) return; especie = value; OnPropertyChanged(nameof(Especie)); } }
-            public decimal PesoBruto { get => pesoBruto; set { if (pesoBruto == value) return; pesoBruto = value; OnPropertyChanged(nameof(PesoBruto)); } }
-            public decimal PesoLiquido { get => pesoLiquido; set { if (pesoLiquido == value) return; pesoLiquido = value; OnPropertyChanged(nameof(PesoLiquido)); } }
+            public decimal? PesoBruto { get => pesoBruto; set { if (Nullable.Equals(pesoBruto, value)) return; pesoBruto = value; OnPropertyChanged(nameof(PesoBruto)); } }
+            public decimal? PesoLiquido { get => pesoLiquido; set { if (Nullable.Equals(pesoLiquido, value)) return; pesoLiquido = value; OnPropertyChanged(nameof(PesoLiquido)); } }
             public int? Quantidade { get => quantidade; set { if (Nullable.Equals(quantidade, value)) return; quantidade = value; OnPropertyChanged(nameof(Quantidade)); } }
 
             /// <summary>
