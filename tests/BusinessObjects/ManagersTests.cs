@@ -240,5 +240,45 @@ namespace Tests.BusinessObjects
             Assert.EndsWith(" É possível apenas desativá-la.", erro);
             Assert.True(naUnidade(() => OperacoesAgricolasManager.Delete(operacoes.Single(o => o.IdOperacao == operacaoLivre), out erro)));
         }
+
+        [Fact]
+        public void OperacaoAgricolaEditadaComUnidadesEContasDeServicoESalvaComNomeUnico()
+        {
+            BancoDeMoedasFixture.Insere(BancoDeManagersFixture.Banco,
+                new UnidadeDeMedidaEntity { Abreviatura = "HA", Nome = "HECTARE", Multiplo = 1m, IsAtiva = true },
+                new UnidadeDeMedidaEntity { Abreviatura = "H", Nome = "HORA", Multiplo = 1m, IsAtiva = true });
+            BancoDeMoedasFixture.Insere(BancoDeManagersFixture.Banco,
+                new ContaContabilEntity { Nome = "SERVIÇOS DE TERCEIROS", Classificacao = "3.1.1", CodigoReduzido = 311, Grau = 3, TipoDeCustoVariavel = "SERVIÇO" },
+                new ContaContabilEntity { Nome = "FRETES", Classificacao = "3.1.2", CodigoReduzido = 312, Grau = 3, TipoDeCustoVariavel = "SERVIÇO" },
+                new ContaContabilEntity { Nome = "SEMENTES", Classificacao = "3.1.3", CodigoReduzido = 313, Grau = 3, TipoDeCustoVariavel = "INSUMO" });
+
+            var nova = naUnidade(() => EditaOperacaoAgricolaManager.GetDTO(0));
+            Assert.Equal(0, nova.Operacao.IdOperacao);
+            var unidades = nova.Unidades.Select(u => u.Nome).ToList();
+            Assert.True(unidades.IndexOf("H") < unidades.IndexOf("HA"));
+            // Only service accounts, by name, after the "Nenhuma" choice.
+            Assert.Equal(new[] { "Nenhuma", "FRETES", "SERVIÇOS DE TERCEIROS" }, nova.Contas.Select(c => c.Nome));
+            Assert.Equal(0, nova.Contas[0].IdConta);
+
+            int hora = nova.Unidades.Single(u => u.Nome == "H").IdUnidade;
+            bool sucesso = false;
+            string erro = null;
+            var salva = naUnidade(() => EditaOperacaoAgricolaManager.Save(new EditaOperacaoAgricolaDTO.OperacaoDTO { Nome = "ROÇADA", IdUnidade = hora, Ativa = true }, out sucesso, out erro));
+            Assert.True(sucesso);
+            Assert.True(salva.IdOperacao > 0);
+
+            var lida = naUnidade(() => EditaOperacaoAgricolaManager.GetDTO(salva.IdOperacao)).Operacao;
+            Assert.Equal("ROÇADA", lida.Nome);
+            Assert.Equal(hora, lida.IdUnidade);
+
+            // Another operation with the same name is refused; the operation itself may keep it.
+            naUnidade(() => EditaOperacaoAgricolaManager.Save(new EditaOperacaoAgricolaDTO.OperacaoDTO { Nome = "ROÇADA", IdUnidade = hora, Ativa = true }, out sucesso, out erro));
+            Assert.False(sucesso);
+            Assert.Equal("Já existe uma operação agrícola com este nome!", erro);
+            lida.Ativa = false;
+            naUnidade(() => EditaOperacaoAgricolaManager.Save(lida, out sucesso, out erro));
+            Assert.True(sucesso);
+            Assert.False(naUnidade(() => EditaOperacaoAgricolaManager.GetDTO(salva.IdOperacao)).Operacao.Ativa);
+        }
     }
 }
