@@ -30,6 +30,35 @@ namespace Domain.Vendas
         /// </summary>
         public List<int> IdsFaturas { get; set; } = new List<int>();
 
+        public partial class DadosAgropecuariosNFeBO
+        {
+            /// <summary>
+            /// "Defensivos" or "Guia de Trânsito".
+            /// </summary>
+            public string Tipo { get; set; }
+        }
+
+        /// <summary>
+        /// Rebuilds the item's contract allocations from the DTO, keeping the instances whose Id the
+        /// DTO repeats (so their row is updated, not replaced).
+        /// </summary>
+        private void atualizaApropriacoesAContratos(Item item, DataTransfer.DTO.NotaFiscalDeSaidaDTO.ItemDTO itemDTO)
+        {
+            var existentes = item.ApropriacoesAContratos.Where(a => a.Id > 0).ToDictionary(a => a.Id);
+            item.RemoveApropriacoesAContratos(item.ApropriacoesAContratos.ToList());
+            foreach (var apropriacaoDTO in itemDTO.ApropriacoesAContratos ?? new List<DataTransfer.DTO.NotaFiscalDeSaidaDTO.ApropriacaoAContratoDTO>())
+            {
+                var apropriacao = apropriacaoDTO.Id > 0 && existentes.ContainsKey(apropriacaoDTO.Id) ? existentes[apropriacaoDTO.Id] : new ApropriacaoAContrato();
+                apropriacao.Id = apropriacaoDTO.Id;
+                apropriacao.IdNota = item.IdNota;
+                apropriacao.IdContrato = apropriacaoDTO.IdContrato;
+                apropriacao.Quantidade = apropriacaoDTO.Quantidade;
+                apropriacao.ValorTotal = apropriacaoDTO.ValorTotal;
+                apropriacao.ValorLiquido = apropriacaoDTO.ValorLiquido;
+                item.AdicionaApropriacaoAContrato(apropriacao);
+            }
+        }
+
         /// <summary>
         /// An installment of the invoice, kept as a receivable (ContaAReceber) whose Id is IdContaAReceber.
         /// </summary>
@@ -204,6 +233,23 @@ namespace Domain.Vendas
         /// </summary>
         public class LavouraDeOrigem : BasicBO
         {
+            private PlanejamentoAgricola.LavouraBO lavoura;
+
+            /// <summary>
+            /// Loaded once through the repository; an id it does not find throws.
+            /// </summary>
+            public PlanejamentoAgricola.LavouraBO Lavoura
+            {
+                get
+                {
+                    if (lavoura != null && lavoura.Id == IdLavoura) return lavoura;
+                    lavoura = repositorio.Lavouras.Consulta(IdLavoura);
+                    if (lavoura == null) throw new Exception(string.Format("Lavoura {0} não encontrada!", IdLavoura));
+                    lavoura.Repositorio = lavoura.Repositorio ?? repositorio;
+                    return lavoura;
+                }
+            }
+
             private int idItemDeNota;
             private int idNota;
             private int idLavoura;
@@ -232,6 +278,23 @@ namespace Domain.Vendas
         /// </summary>
         public class ApropriacaoAContrato : BasicBO
         {
+            private ContratoDeVendaDeGraosBO contrato;
+
+            /// <summary>
+            /// Loaded once through the repository; an id it does not find throws.
+            /// </summary>
+            public ContratoDeVendaDeGraosBO Contrato
+            {
+                get
+                {
+                    if (contrato != null && contrato.Id == IdContrato) return contrato;
+                    contrato = repositorio.ContratosDeVendaDeGraos.Consulta(IdContrato);
+                    if (contrato == null) throw new Exception(string.Format("Contrato de venda {0} não encontrado!", IdContrato));
+                    contrato.Repositorio = contrato.Repositorio ?? repositorio;
+                    return contrato;
+                }
+            }
+
             private int idItemDeNota;
             private int idNota;
             private int idContrato;
