@@ -34,6 +34,7 @@ CREATE TABLE [LocalDeArmazenagem] (
     [IdUnidadeDeNegocio] int NULL,
     [ArmazenaCombustivel] bit NOT NULL,
     [ArmazenaInsumos] bit NOT NULL,
+    [TipoLocal] nvarchar(20) NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO

@@ -107,6 +107,21 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// Kind of location; FORNECEDOR marks a location at a customer's or supplier's premises.
+		/// </summary>
+		[Column]
+		public string TipoLocal
+		{
+			get => mTipoLocal;
+			set
+			{
+				if (String.Equals(mTipoLocal, value, StringComparison.Ordinal)) return;
+				mTipoLocal = value;
+				NotifyPropertyChanged(nameof(TipoLocal));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;
@@ -115,5 +130,6 @@ namespace DataAccess.Entity
 		private int? mIdUnidadeDeNegocio;
 		private bool mArmazenaCombustivel;
 		private bool mArmazenaInsumos;
+		private string mTipoLocal;
 	}
 }

@@ -234,8 +234,10 @@ namespace DataAccess.Repository
                 var infos =
                     from produto in produtos
                     join contrato in this.QueryContratos on produto.IdContrato equals contrato.Id where contrato.Ativo == true
-                    join item in this.repositorio.ItensBO on produto.IdItemDeEstoque equals item.Id
-                    join local in this.repositorio.LocaisDeArmazenagem on contrato.IdLocalDeArmazenagem equals local.Id
+                    // The items (with their unit) and locations are read from this context: the
+                    // repositories behind IRepositorio are not query sources.
+                    join item in this.QueryItens on produto.IdItemDeEstoque equals item.Id
+                    join local in this.QueryLocais on contrato.IdLocalDeArmazenagem equals local.Id
                     where idsLocais.Contains(contrato.IdLocalDeArmazenagem) && idsItens.Contains(item.Id)
                     select new
                     {
@@ -289,6 +291,32 @@ namespace DataAccess.Repository
 
                 return saldos.ToDictionary(s => (s.IdLocal, s.IdItem), s => s.Saldo);
             }
+        }
+
+        private IQueryable<ItemComUnidade> QueryItens
+        {
+            get
+            {
+                return
+                    from ItemDeEstoqueEntity item in Db.GetTable<ItemDeEstoqueEntity>()
+                    join UnidadeDeMedidaEntity unidade in Db.GetTable<UnidadeDeMedidaEntity>() on item.IdUnidade equals unidade.Id
+                    select new ItemComUnidade { Id = item.Id, Nome = item.Nome, UnidadeDeMedida = unidade.Abreviatura };
+            }
+        }
+
+        private IQueryable<LocalDeArmazenagemEntity> QueryLocais
+        {
+            get
+            {
+                return Db.GetTable<LocalDeArmazenagemEntity>();
+            }
+        }
+
+        class ItemComUnidade
+        {
+            public int Id { get; set; }
+            public string Nome { get; set; }
+            public string UnidadeDeMedida { get; set; }
         }
 
         class Limite

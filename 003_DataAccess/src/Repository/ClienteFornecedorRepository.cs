@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using DataAccess.Entity;
+using Domain.Financeiro;
+using Domain.interfaces;
+
+namespace DataAccess.Repository
+{
+    public class ClienteFornecedorRepository : RepositoryBase, IClienteFornecedorRepository
+    {
+        private IQueryable<ClienteFornecedorBO> QueryClientesFornecedores
+        {
+            get
+            {
+                return from clienteFornecedor in Db.GetTable<ClienteFornecedorEntity>()
+                       select new ClienteFornecedorBO
+                       {
+                           Id = clienteFornecedor.Id,
+                           Nome = clienteFornecedor.Nome,
+                           NomeFantasia = clienteFornecedor.NomeFantasia,
+                           Cnpj = clienteFornecedor.Cnpj,
+                           Cpf = clienteFornecedor.Cpf,
+                           IsFornecedor = clienteFornecedor.IsFornecedor,
+                           Ativo = clienteFornecedor.Ativo,
+                           TimeStamp = clienteFornecedor.TimeStamp
+                       };
+            }
+        }
+
+        /// <summary>
+        /// Returns null when no customer or supplier has this id.
+        /// </summary>
+        public ClienteFornecedorBO Consulta(int idClienteFornecedor)
+        {
+            return QueryClientesFornecedores.Where(c => c.Id == idClienteFornecedor).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Id 0 inserts; any other Id must exist. The change is written by the next SubmitChanges,
+        /// which also hands the generated Id and TimeStamp back to the business object.
+        /// </summary>
+        public void Salva(ClienteFornecedorBO clienteFornecedor)
+        {
+            ClienteFornecedorEntity entity;
+            if (clienteFornecedor.Id == 0)
+            {
+                entity = new ClienteFornecedorEntity();
+                Db.GetTable<ClienteFornecedorEntity>().InsertOnSubmit(entity);
+            }
+            else
+            {
+                entity = Db.GetTable<ClienteFornecedorEntity>()
+                    .Cast<ClienteFornecedorEntity>()
+                    .Where(c => c.Id == clienteFornecedor.Id)
+                    .FirstOrDefault();
+                if (entity == null)
+                    throw new Exception($"Cliente/fornecedor {clienteFornecedor.Id} não encontrado!");
+            }
+            adapta(clienteFornecedor, entity);
+            entity.PropertyChanged += clienteFornecedor.EntityChanged;
+        }
+
+        private void adapta(ClienteFornecedorBO bo, ClienteFornecedorEntity entity)
+        {
+            entity.Nome = bo.Nome;
+            entity.NomeFantasia = bo.NomeFantasia;
+            entity.Cnpj = bo.Cnpj;
+            entity.Cpf = bo.Cpf;
+            entity.IsFornecedor = bo.IsFornecedor;
+            entity.Ativo = bo.Ativo;
+            Copia(bo.TimeStamp, entity.TimeStamp);
+        }
+    }
+}
