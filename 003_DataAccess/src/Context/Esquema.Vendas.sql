@@ -479,3 +479,13 @@ CREATE TABLE [ItemDeFatura] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Sales orders.
+CREATE TABLE [PedidoDeVenda] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [Numero] nvarchar(20) NULL,
+    [ValorTotal] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -10,6 +10,7 @@ namespace DataAccess.Context
         private IbsCbsRepository ibsCbs;
         private NaturezaDeOperacaoRepository naturezasDeOperacoes;
         private InscricaoEstadualRepository inscricoesEstaduais;
+        private PedidoDeVendaRepository pedidosDeVenda;
 
         public ISituacaoTributariaRepository SituacoesTributarias
         {
@@ -48,6 +49,14 @@ namespace DataAccess.Context
             get
             {
                 return inscricoesEstaduais ?? (inscricoesEstaduais = new InscricaoEstadualRepository());
+            }
+        }
+
+        public IPedidoDeVendaRepository PedidosDeVenda
+        {
+            get
+            {
+                return pedidosDeVenda ?? (pedidosDeVenda = new PedidoDeVendaRepository());
             }
         }
     }

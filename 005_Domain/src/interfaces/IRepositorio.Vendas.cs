@@ -11,5 +11,7 @@ namespace Domain.interfaces
         INaturezaDeOperacaoRepository NaturezasDeOperacoes { get; }
 
         IInscricaoEstadualRepository InscricoesEstaduais { get; }
+
+        IPedidoDeVendaRepository PedidosDeVenda { get; }
     }
 }
