@@ -1,0 +1,9 @@
+using Domain.PlanejamentoAgricola;
+
+namespace Domain.interfaces
+{
+    public interface IVersaoDeOrcamentoAgricolaRepository
+    {
+        VersaoDeOrcamentoAgricolaBO ConsultaVersao(int idVersao);
+    }
+}
