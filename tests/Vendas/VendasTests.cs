@@ -220,5 +220,27 @@ namespace Tests.Vendas
             });
             Assert.Equal(new[] { "1.0101.11.00", "1.0102.22.00" }, codigos);
         }
+            [Fact]
+        public void ConfirmacaoDaNotaTrazOsItensEAsApropriacoesPorContrato()
+        {
+            var confirmacao = naUnidade(r =>
+            {
+                var entity = new ConfirmacaoDeEntregaEntity { IdNota = 7001, DataDaEntrega = new DateTime(2026, 5, 2) };
+                r.Db.GetTable<ConfirmacaoDeEntregaEntity>().InsertOnSubmit(entity);
+                r.SubmitChanges();
+                var confirmado = new ItemDeConfirmacaoDeEntregaEntity { IdConfirmacao = entity.Id, IdItemDeNota = 1, Quantidade = 30000 };
+                var pendente = new ItemDeConfirmacaoDeEntregaEntity { IdConfirmacao = entity.Id, IdItemDeNota = 2 };
+                r.Db.GetTable<ItemDeConfirmacaoDeEntregaEntity>().InsertAllOnSubmit(new[] { confirmado, pendente });
+                r.SubmitChanges();
+                r.Db.GetTable<ApropriacaoDeEntregaAContratoDeVendaEntity>().InsertOnSubmit(new ApropriacaoDeEntregaAContratoDeVendaEntity { IdItemDeConfirmacaoDeEntrega = confirmado.Id, IdContrato = 12, Quantidade = 20000 });
+                r.SubmitChanges();
+                return r.ConfirmacoesDeEntrega.ConsultaConfirmacaoDaNota(7001);
+            });
+
+            Assert.Equal(new decimal?[] { 30000, null }, confirmacao.Itens.Select(i => i.Quantidade));
+            Assert.Equal(20000, confirmacao.Itens[0].ApropriacaoDoContrato(12).Quantidade);
+            Assert.Null(confirmacao.Itens[1].ApropriacaoDoContrato(12));
+            Assert.Null(naUnidade(r => r.ConfirmacoesDeEntrega.ConsultaConfirmacaoDaNota(7002)));
+        }
     }
 }

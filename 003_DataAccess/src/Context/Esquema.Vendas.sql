@@ -489,3 +489,22 @@ CREATE TABLE [PedidoDeVenda] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Items of the delivery confirmations and their apportionment to grain sale contracts.
+CREATE TABLE [ItemDeConfirmacaoDeEntrega] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdConfirmacao] int NOT NULL,
+    [IdItemDeNota] int NOT NULL,
+    [Quantidade] decimal(18,4) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ApropriacaoDeEntregaAContratoDeVenda] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdItemDeConfirmacaoDeEntrega] int NOT NULL,
+    [IdContrato] int NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

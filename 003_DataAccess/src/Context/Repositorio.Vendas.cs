@@ -11,6 +11,7 @@ namespace DataAccess.Context
         private NaturezaDeOperacaoRepository naturezasDeOperacoes;
         private InscricaoEstadualRepository inscricoesEstaduais;
         private PedidoDeVendaRepository pedidosDeVenda;
+        private ConfirmacaoDeEntregaRepository confirmacoesDeEntrega;
 
         public ISituacaoTributariaRepository SituacoesTributarias
         {
@@ -57,6 +58,14 @@ namespace DataAccess.Context
             get
             {
                 return pedidosDeVenda ?? (pedidosDeVenda = new PedidoDeVendaRepository());
+            }
+        }
+
+        public IConfirmacaoDeEntregaRepository ConfirmacoesDeEntrega
+        {
+            get
+            {
+                return confirmacoesDeEntrega ?? (confirmacoesDeEntrega = new ConfirmacaoDeEntregaRepository());
             }
         }
     }

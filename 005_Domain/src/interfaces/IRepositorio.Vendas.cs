@@ -13,5 +13,7 @@ namespace Domain.interfaces
         IInscricaoEstadualRepository InscricoesEstaduais { get; }
 
         IPedidoDeVendaRepository PedidosDeVenda { get; }
+
+        IConfirmacaoDeEntregaRepository ConfirmacoesDeEntrega { get; }
     }
 }
