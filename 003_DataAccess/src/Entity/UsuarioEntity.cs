@@ -5,7 +5,8 @@ using Domain.entity;
 namespace DataAccess.Entity
 {
 	/// <summary>
-	/// Maps the columns of Usuario that the readers use (the table is in the base schema).
+	/// Maps the columns of Usuario that the readers and the login use (the table is in the base
+	/// schema).
 	/// </summary>
 	[Table(Name = "Usuario")]
 	public class UsuarioEntity : BasicEntity
@@ -58,9 +59,35 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public string Senha
+		{
+			get => mSenha;
+			set
+			{
+				if (String.Equals(mSenha, value, StringComparison.Ordinal)) return;
+				mSenha = value;
+				NotifyPropertyChanged(nameof(Senha));
+			}
+		}
+
+		[Column]
+		public int IdPerfil
+		{
+			get => mIdPerfil;
+			set
+			{
+				if (mIdPerfil == value) return;
+				mIdPerfil = value;
+				NotifyPropertyChanged(nameof(IdPerfil));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;
 		private bool mAtivo;
+		private string mSenha;
+		private int mIdPerfil;
 	}
 }

@@ -39,5 +39,21 @@ namespace DataAccess.Repository
         {
             return QueryUsuarios.FirstOrDefault(u => u.Nome == nome);
         }
+
+        public UsuarioBO ConsultaUsuario(string nome, string senha)
+        {
+            return Db.GetTable<UsuarioEntity>()
+                     .Where(usuario => usuario.Nome == nome && usuario.Senha == senha)
+                     .Select(usuario => new UsuarioBO
+                     {
+                         Ativo = usuario.Ativo,
+                         Id = usuario.Id,
+                         IdPerfil = usuario.IdPerfil,
+                         Nome = usuario.Nome,
+                         Senha = usuario.Senha,
+                         TimeStamp = usuario.TimeStamp
+                     })
+                     .FirstOrDefault();
+        }
     }
 }

@@ -14,5 +14,10 @@ namespace Domain.interfaces
         /// The user with this name, or null.
         /// </summary>
         UsuarioBO Consulta(string nome);
+
+        /// <summary>
+        /// The user with this name and password, active or not, or null (the login).
+        /// </summary>
+        UsuarioBO ConsultaUsuario(string nome, string senha);
     }
 }
