@@ -258,5 +258,35 @@ namespace Tests.Packing
             dto.PesoLiquido = 0;
             Assert.Equal("O peso líquido da ficha técnica deve ser maior que zero!", Assert.Throws<Exception>(() => new FichaTecnicaPackingBO().Atualiza(dto)).Message);
         }
+
+        [Fact]
+        public void OrdemRecusaRetirarFichaComPalletsEValorDoProdutoSoComOsCustosQueOCompoem()
+        {
+            int idOrdem = naUnidade(r =>
+            {
+                var ordem = new OrdemDeProducaoPackingEntity { IdLocalDeArmazenagemEmbalagens = 1, DataDeLancamento = new DateTime(2030, 1, 1), IdFichaTecnica1 = 501 };
+                r.Db.GetTable<OrdemDeProducaoPackingEntity>().InsertOnSubmit(ordem);
+                r.SubmitChanges();
+                r.PalletDaProducaoPacking.SalvaPalletDaProducaoCabecalho(new PalletDaProducaoPackingBO { IdOrdemDeProducao = ordem.Id, IdFichaTecnica = 501, NumeroDoPallet = 1 });
+                r.SubmitChanges();
+                return ordem.Id;
+            });
+            var dto = new OrdemDeProducaoPackingDTO { Id = idOrdem, IdFichaTecnica1 = 502, NotasFiscaisDeSaida = { new OrdemDeProducaoPackingDTO.NotaFiscalDeSaidaDTO { IdNotaFiscalDeSaida = 3 } } };
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { new OrdemDeProducaoPackingBO { Id = idOrdem, Repositorio = r }.Atualiza(dto); return 0; }));
+            Assert.Equal("Não é possível remover fichas técnicas que já possuem pallets produzidos na ordem!", erro.Message);
+            dto.IdFichaTecnica2 = 501;
+            Assert.Equal(new[] { 3 }, naUnidade(r => { var ordem = new OrdemDeProducaoPackingBO { Id = idOrdem, Repositorio = r }; ordem.Atualiza(dto); return ordem.IdsNotasFiscaisDeSaida; }));
+
+            var valor = naUnidade(r =>
+            {
+                var itens = new[] { 4, 1, 5 }.Select(tipo => new ItemDeEstoqueEntity { Nome = "ITEM " + tipo, Ativo = true, IdTipo = tipo, IdUnidade = 1, IdGrupoDeEstoque = 1 }).ToArray();
+                r.Db.GetTable<ItemDeEstoqueEntity>().InsertAllOnSubmit(itens);
+                r.SubmitChanges();
+                Domain.Estoques.MovimentoDeEstoqueBO baixa(int i, decimal v) => new Domain.Estoques.MovimentoDeEstoqueBO { IdItem = itens[i].Id, Valor = v, Repositorio = r };
+                // No client: own packing, so the packaging enters the cost; a packing-house product never does.
+                return new OrdemDeProducaoPackingBO { Repositorio = r }.CalculaValorDoProdutoElaborado(baixa(0, 100), new[] { baixa(1, 20), baixa(2, 7) });
+            });
+            Assert.Equal(120m, valor);
+        }
     }
 }
