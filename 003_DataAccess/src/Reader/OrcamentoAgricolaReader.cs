@@ -17,7 +17,7 @@ namespace DataAccess.Reader
         /// </summary>
         public OrcamentoAgricolaDTO ConsultaOrcamento(FiltroOrcamentoAgricolaDTO filtro)
         {
-            var versao = Db.GetTable<VersaoDeOrcamentoAgricolaEntity>().Where(v => v.Id == filtro.IdVersao).FirstOrDefault();
+            var versao = Db.GetTable<VersaoDeOrcamentoAgricolaEntity>().Cast<VersaoDeOrcamentoAgricolaEntity>().Where(v => v.Id == filtro.IdVersao).FirstOrDefault();
             if (versao == null)
             {
                 throw new Exception("Versão de orçamento não encontrada!");
