@@ -465,6 +465,8 @@ CREATE TABLE [ContratoDeVendaDeGraos] (
     [Numero] nvarchar(20) NULL,
     [NumeroDoContratoDoCliente] nvarchar(50) NULL,
     [Criterio] nvarchar(50) NULL,
+    [Tipo] nvarchar(30) NULL,
+    [PrecoPorKg] decimal(18,6) NOT NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO
@@ -476,6 +478,7 @@ CREATE TABLE [ItemDeFatura] (
     [TipoDeOrigem] nvarchar(50) NULL,
     [IdOrigem] int NOT NULL,
     [IdContrato] int NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO

@@ -16,6 +16,8 @@ namespace DataAccess.Entity
         private string _numero;
         private string _numeroDoContratoDoCliente;
         private string _criterio;
+        private string _tipo;
+        private decimal _precoPorKg;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -74,6 +76,36 @@ namespace DataAccess.Entity
                 if (string.Equals(_criterio, value, StringComparison.Ordinal)) return;
                 _criterio = value;
                 NotifyPropertyChanged(nameof(Criterio));
+            }
+        }
+
+        /// <summary>
+        /// The kind of contract (Constants.Constants.TipoDeContratoDeVendaDeGraos).
+        /// </summary>
+        [Column]
+        public string Tipo
+        {
+            get => _tipo;
+            set
+            {
+                if (string.Equals(_tipo, value, StringComparison.Ordinal)) return;
+                _tipo = value;
+                NotifyPropertyChanged(nameof(Tipo));
+            }
+        }
+
+        /// <summary>
+        /// The agreed price per Kg (fixed-price contracts).
+        /// </summary>
+        [Column]
+        public decimal PrecoPorKg
+        {
+            get => _precoPorKg;
+            set
+            {
+                if (_precoPorKg == value) return;
+                _precoPorKg = value;
+                NotifyPropertyChanged(nameof(PrecoPorKg));
             }
         }
     }

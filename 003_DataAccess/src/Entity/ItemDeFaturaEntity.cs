@@ -17,6 +17,7 @@ namespace DataAccess.Entity
         private string _tipoDeOrigem;
         private int _idOrigem;
         private int? _idContrato;
+        private decimal _quantidade;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -87,6 +88,21 @@ namespace DataAccess.Entity
                 if (Equals(_idContrato, value)) return;
                 _idContrato = value;
                 NotifyPropertyChanged(nameof(IdContrato));
+            }
+        }
+
+        /// <summary>
+        /// The quantity of the document billed by this item.
+        /// </summary>
+        [Column]
+        public decimal Quantidade
+        {
+            get => _quantidade;
+            set
+            {
+                if (_quantidade == value) return;
+                _quantidade = value;
+                NotifyPropertyChanged(nameof(Quantidade));
             }
         }
     }
