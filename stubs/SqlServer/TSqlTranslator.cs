@@ -487,6 +487,7 @@ namespace SqlServerStandIn
         static List<Tok> Plus(List<Tok> o)
         {
             if (!o.Any(t => t.IsOp("+"))) return o;
+            o = PlusInCase(o);
             var r = new List<Tok>();
             int i = 0;
             while (i < o.Count)
@@ -531,6 +532,23 @@ namespace SqlServerStandIn
                 }
                 r.AddRange(acc);
                 i = e;
+            }
+            return r;
+        }
+
+        // A CASE is one unit of the sum around it; the "+" of its WHEN/THEN/ELSE parts (THEN @p + [Nome])
+        // are translated inside it.
+        static List<Tok> PlusInCase(List<Tok> o)
+        {
+            var r = new List<Tok>();
+            for (int i = 0; i < o.Count; i++)
+            {
+                int e = o[i].Is("CASE") ? Unit(o, i) : -1;
+                if (e < 0) { r.Add(o[i]); continue; }
+                r.Add(o[i]);
+                r.AddRange(Plus(o.GetRange(i + 1, e - i - 2)));
+                r.Add(o[e - 1]);
+                i = e - 1;
             }
             return r;
         }

@@ -2,13 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using Domain.ContabilidadeGerencial;
+using Domain.interfaces;
 
 namespace DataAccess.Repository
 {
     /// <summary>
     /// The chart of accounts (read only).
     /// </summary>
-    public class ContaContabilRepository : RepositoryBase
+    public class ContaContabilRepository : RepositoryBase, IContaContabilRepository
     {
         private IQueryable<ContaContabilBO> QueryContas
         {
@@ -32,6 +33,26 @@ namespace DataAccess.Repository
         public List<ContaContabilBO> ListaContas()
         {
             return QueryContas.OrderBy(conta => conta.Classificacao).ToList();
+        }
+
+        /// <summary>
+        /// Returns null when no account has this id.
+        /// </summary>
+        public ContaContabilBO ConsultaConta(int idConta)
+        {
+            return QueryContas.Where(conta => conta.Id == idConta).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The CONTA_CONTABIL_* parameters hold the account's reduced code; 0 (or no parameter)
+        /// means no account is set, and null is returned.
+        /// </summary>
+        public ContaContabilBO ConsultaContaParametrizada(string nomeDoParametro)
+        {
+            int codigoReduzido = new ParametroDeSistemaRepository().ValorDeParametroAsInt(nomeDoParametro);
+            if (codigoReduzido == 0)
+                return null;
+            return QueryContas.Where(conta => conta.CodigoReduzido == codigoReduzido).FirstOrDefault();
         }
     }
 }

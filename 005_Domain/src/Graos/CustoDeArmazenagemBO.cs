@@ -1,3 +1,5 @@
+using System;
+using Domain.Vendas;
 using Infra.Type;
 
 namespace Domain.Graos
@@ -41,6 +43,42 @@ namespace Domain.Graos
         {
             QuebraTecnica = 0;
         }
+
+        /// <summary>
+        /// The billable that charges this fortnight's money costs to the contract's customer: dated
+        /// on the last day of the fortnight, debiting the customers' account and crediting the
+        /// storage revenue account (both system parameters), authorized for billing. The contract
+        /// must have its customer; the object needs a repository.
+        /// </summary>
+        public FaturavelBO CriaFaturavel(ContratoDeArmazenagemBO contrato, string nomeDoLocal)
+        {
+            var contaClientes = repositorio.ContasContabeis.ConsultaContaParametrizada("CONTA_CONTABIL_CLIENTES");
+            var contaReceitas = repositorio.ContasContabeis.ConsultaContaParametrizada("CONTA_CONTABIL_RECEITAS_CUSTOS_DE_ARMAZENAGEM");
+            if (contaClientes == null || contaReceitas == null)
+                throw new Exception("Contas contábeis de clientes ou de receitas de custos de armazenagem não encontradas!");
+            return new FaturavelBO
+            {
+                Data = Quinzena.DataFinal,
+                IdEmpresa = contrato.IdEmpresa,
+                IdCliente = contrato.IdCliente.Value,
+                IdUnidadeDeNegocio = contrato.IdUnidadeDeNegocio,
+                IdAnoAgricola = contrato.IdAnoAgricola,
+                Safra = contrato.Safra,
+                Origem = OrigemDoFaturavel,
+                IdOrigem = Id,
+                Descricao = string.Format("Custos de armazenagem - {0} - {1}", nomeDoLocal, Quinzena.Descricao),
+                Valor = CustoMonetario,
+                IdContaDebito = contaClientes.Id,
+                IdContaCredito = contaReceitas.Id,
+                Situacao = Constants.Constants.SituacoesDeFaturaveis.FaturamentoAutorizado,
+                Repositorio = repositorio
+            };
+        }
+
+        /// <summary>
+        /// Origem of the billables made from storage costs.
+        /// </summary>
+        public const string OrigemDoFaturavel = "CustoDeArmazenagem";
 
         /// <summary>
         /// The hash of the key text: location with 3 digits, item with 5, year with 4, month with
