@@ -25,6 +25,10 @@ namespace DataTransfer.DTO
         public int IdLocalDeArmazenagemEmbalagens { get; set; }
         public DateTime DataDeLancamento { get; set; }
         public List<NotaFiscalDeSaidaDTO> NotasFiscaisDeSaida { get; set; } = new List<NotaFiscalDeSaidaDTO>();
+        /// <summary>
+        /// The confirmed pallets whose shipping invoice is being set (SalvaNota).
+        /// </summary>
+        public List<PalletDaProducaoPackingDTO> PalletsConfirmados { get; set; } = new List<PalletDaProducaoPackingDTO>();
 
         public class NotaFiscalDeSaidaDTO
         {

@@ -45,6 +45,60 @@ namespace DataAccess.Reader
         /// </summary>
         private const string SemParcela = "(sem parcela)";
 
+        /// <summary>
+        /// The pallets of the packing house's orders dated in the period, each counted under every
+        /// plot (field) it comes from, in full; a pallet with no matching plot falls under
+        /// "(sem parcela)". Ordered by plot code, order date, order and pallet number.
+        /// </summary>
+        public ProducaoPorParcelaDTO ListaProducao(FiltroDaProducaoPorParcelaDTO filtro)
+        {
+            var inicio = filtro.DataInicial.Date;
+            var fim = filtro.DataFinal.Date.AddDays(1);
+            var pallets = (from pallet in Db.GetTable<DataAccess.Entity.PalletDaProducaoPackingEntity>()
+                           join ordem in Db.GetTable<DataAccess.Entity.OrdemDeProducaoPackingEntity>() on pallet.IdOrdemDeProducao equals ordem.Id
+                           join ficha in Db.GetTable<DataAccess.Entity.FichaTecnicaPackingEntity>() on pallet.IdFichaTecnica equals ficha.Id
+                           join produto in Db.GetTable<DataAccess.Entity.ItemDeEstoqueEntity>() on ficha.IdProduto equals produto.Id
+                           join categoria in Db.GetTable<DataAccess.Entity.CategoriaDeProdutoPackingEntity>() on produto.Id equals categoria.IdItemDeEstoque into categorias
+                           from categoria in categorias.DefaultIfEmpty()
+                           where ordem.IdPackingHouse == filtro.IdPackingHouse && ordem.DataDeLancamento >= inicio && ordem.DataDeLancamento < fim
+                           select new PalletProduzido
+                           {
+                               IdPallet = pallet.Id,
+                               NumeroDoPallet = pallet.NumeroDoPallet,
+                               NumeroDeCaixas = pallet.Caixas,
+                               Volume = pallet.Volume,
+                               IdOrdem = ordem.Id,
+                               DataDaOrdem = ordem.DataDeLancamento,
+                               IdLavouraDeOrigem1 = ordem.IdLavouraDeOrigem1,
+                               IdLavouraDeOrigem2 = ordem.IdLavouraDeOrigem2,
+                               NomeDoProduto = produto.Nome,
+                               Categoria = categoria.Categoria,
+                               IdVariedade1 = categoria.IdVariedade1,
+                               IdVariedade2 = categoria.IdVariedade2
+                           }).ToList();
+            var lavouras = consultaLavouras(pallets);
+            var itens = pallets
+                .SelectMany(pallet => parcelasDoPallet(pallet, lavouras), (pallet, parcela) => new ProducaoPorParcelaDTO.ItemDTO
+                {
+                    IdTalhao = parcela?.IdTalhao,
+                    CodigoDoTalhao = parcela?.CodigoDoTalhao ?? SemParcela,
+                    DataDaOrdem = pallet.DataDaOrdem,
+                    IdOrdem = pallet.IdOrdem,
+                    IdPallet = pallet.IdPallet,
+                    NumeroDoPallet = pallet.NumeroDoPallet,
+                    NomeDoProduto = pallet.NomeDoProduto,
+                    Categoria = pallet.Categoria,
+                    Caixas = pallet.NumeroDeCaixas,
+                    Kg = pallet.Volume
+                })
+                .OrderBy(i => i.CodigoDoTalhao)
+                .ThenBy(i => i.DataDaOrdem)
+                .ThenBy(i => i.IdOrdem)
+                .ThenBy(i => i.NumeroDoPallet)
+                .ToList();
+            return new ProducaoPorParcelaDTO { Itens = itens };
+        }
+
         private Dictionary<int, LavouraDeOrigem> consultaLavouras(List<PalletProduzido> pallets)
         {
             // Ids are gathered across all pallets and deduplicated so the plots are fetched in one

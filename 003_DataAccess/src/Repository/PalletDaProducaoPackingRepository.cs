@@ -90,6 +90,96 @@ namespace DataAccess.Repository
             }
         }
 
+        public List<PalletDaProducaoPackingBO> ListaPalletsDaProducao(List<int> idsPallets)
+        {
+            return QueryPallets.Where(p => idsPallets.Contains(p.Id)).ToList();
+        }
+
+        public List<PalletDaProducaoPackingBO> ListaPalletsDaOrdemComCaixas(int idOrdem)
+        {
+            var pallets = QueryPallets.Where(p => p.IdOrdemDeProducao == idOrdem && p.Caixas > 0).OrderBy(p => p.NumeroDoPallet).ToList();
+            var idsPallets = pallets.Select(p => p.Id).ToList();
+            var caixas = QueryCaixas.Where(c => idsPallets.Contains(c.IdPalletDaProducao)).ToList().ToLookup(c => c.IdPalletDaProducao);
+            foreach (var pallet in pallets)
+                pallet.CaixasDetalhadas.AddRange(caixas[pallet.Id]);
+            return pallets;
+        }
+
+        public List<PalletDaProducaoPackingBO.CaixaBO> ListaCaixas(List<int> idsCaixas)
+        {
+            return QueryCaixas.Where(c => idsCaixas.Contains(c.Id)).ToList();
+        }
+
+        /// <summary>
+        /// A new pallet is inserted first, so its boxes can take its id at submit.
+        /// </summary>
+        public void SalvaPalletDaProducaoDetalhado(PalletDaProducaoPackingBO pallet)
+        {
+            SalvaPalletDaProducaoCabecalho(pallet);
+            if (pallet.Id == 0)
+            {
+                Db.SubmitChanges();
+            }
+            var tabela = Db.GetTable<CaixaPackingEntity>();
+            var existentes = tabela.Where(c => c.IdPalletDaProducao == pallet.Id).ToList();
+            var idsNovas = pallet.CaixasDetalhadas.Select(c => c.Id).ToList();
+            tabela.DeleteAllOnSubmit(existentes.Where(c => !idsNovas.Contains(c.Id)));
+            var porId = existentes.ToDictionary(c => c.Id);
+            foreach (var caixa in pallet.CaixasDetalhadas)
+            {
+                caixa.IdPalletDaProducao = pallet.Id;
+                CaixaPackingEntity entity;
+                if (!porId.TryGetValue(caixa.Id, out entity))
+                {
+                    entity = new CaixaPackingEntity { Id = caixa.Id };
+                    tabela.InsertOnSubmit(entity);
+                }
+                entity.IdPalletDaProducao = caixa.IdPalletDaProducao;
+                entity.IdEmbaladeira = caixa.IdEmbaladeira;
+                entity.DataEHoraDaBipagem = caixa.DataEHoraDaBipagem;
+            }
+        }
+
+        public void ExcluiCaixasDoPallet(int idPallet)
+        {
+            var tabela = Db.GetTable<CaixaPackingEntity>();
+            tabela.DeleteAllOnSubmit(tabela.Where(c => c.IdPalletDaProducao == idPallet).ToList());
+        }
+
+        public void ExcluiPalletDaProducao(int idPallet)
+        {
+            var tabela = Db.GetTable<PalletDaProducaoPackingEntity>();
+            var pallet = tabela.Cast<PalletDaProducaoPackingEntity>().Where(p => p.Id == idPallet).FirstOrDefault();
+            if (pallet == null)
+            {
+                throw new Exception("Pallet da produção não encontrado!");
+            }
+            tabela.DeleteOnSubmit(pallet);
+        }
+
+        public List<int> GeraIdsDeNovasCaixas(int numeroDeIds)
+        {
+            var ids = new List<int>();
+            for (var i = 0; i < numeroDeIds; i++)
+                ids.Add(IdProvider.NextId<CaixaPackingEntity>());
+            return ids;
+        }
+
+        private IQueryable<PalletDaProducaoPackingBO.CaixaBO> QueryCaixas
+        {
+            get
+            {
+                return Db.GetTable<CaixaPackingEntity>().Select(c => new PalletDaProducaoPackingBO.CaixaBO
+                {
+                    Id = c.Id,
+                    TimeStamp = c.TimeStamp,
+                    IdPalletDaProducao = c.IdPalletDaProducao,
+                    IdEmbaladeira = c.IdEmbaladeira,
+                    DataEHoraDaBipagem = c.DataEHoraDaBipagem
+                });
+            }
+        }
+
         private void adapta(PalletDaProducaoPackingBO bo, PalletDaProducaoPackingEntity entity)
         {
             entity.IdOrdemDeProducao = bo.IdOrdemDeProducao;

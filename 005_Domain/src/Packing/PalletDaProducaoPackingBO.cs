@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using DataTransfer.DTO;
 
 namespace Domain.Packing
 {
@@ -56,6 +58,34 @@ namespace Domain.Packing
                     item.Repositorio = item.Repositorio ?? fichaTecnica.Repositorio;
                 return fichaTecnica;
             }
+        }
+
+        /// <summary>
+        /// Copies the pallet's order, sheet and number and, when the request lists boxes, replaces
+        /// the detailed boxes by them. Box count and volume are left to the caller, and the delivery
+        /// and invoice columns to their own jobs. The order must exist and the sheet must be one of
+        /// its three sheets.
+        /// </summary>
+        public void Atualiza(PalletDaProducaoPackingDTO dto)
+        {
+            var ordem = repositorio.OrdemDeProducaoPacking.ConsultaOrdem(dto.IdOrdemDeProducao);
+            if (ordem == null)
+                throw new Exception(string.Format("Ordem de produção {0} não encontrada!", dto.IdOrdemDeProducao));
+            if (dto.IdFichaTecnica != ordem.IdFichaTecnica1 && dto.IdFichaTecnica != ordem.IdFichaTecnica2 && dto.IdFichaTecnica != ordem.IdFichaTecnica3)
+                throw new Exception(string.Format("Ficha técnica {0} não pertence à ordem de produção {1}!", dto.IdFichaTecnica, dto.IdOrdemDeProducao));
+            Id = dto.Id;
+            TimeStamp = dto.TimeStamp;
+            IdOrdemDeProducao = dto.IdOrdemDeProducao;
+            IdFichaTecnica = dto.IdFichaTecnica;
+            NumeroDoPallet = dto.NumeroDoPallet;
+            CaixasDetalhadas.Clear();
+            CaixasDetalhadas.AddRange((dto.CaixasDetalhadas ?? new List<PalletDaProducaoPackingDTO.CaixaDTO>()).Select(c => new CaixaBO
+            {
+                Id = c.Id,
+                IdPalletDaProducao = Id,
+                IdEmbaladeira = c.IdEmbaladeira,
+                DataEHoraDaBipagem = c.DataEHoraDaBipagem
+            }));
         }
 
         /// <summary>

@@ -27,5 +27,34 @@ namespace Domain.interfaces
         void SalvaPalletDaProducaoCabecalho(PalletDaProducaoPackingBO pallet);
 
         void SalvaPalletsDaProducaoCabecalho(IEnumerable<PalletDaProducaoPackingBO> pallets);
+
+        /// <summary>
+        /// The pallets with these ids, without their boxes.
+        /// </summary>
+        List<PalletDaProducaoPackingBO> ListaPalletsDaProducao(List<int> idsPallets);
+
+        /// <summary>
+        /// The pallets of an order that have boxes, each with its detailed boxes.
+        /// </summary>
+        List<PalletDaProducaoPackingBO> ListaPalletsDaOrdemComCaixas(int idOrdem);
+
+        /// <summary>
+        /// The stored boxes among these ids, on whatever pallet they are.
+        /// </summary>
+        List<PalletDaProducaoPackingBO.CaixaBO> ListaCaixas(List<int> idsCaixas);
+
+        /// <summary>
+        /// Saves the pallet's columns and replaces its stored boxes by CaixasDetalhadas.
+        /// </summary>
+        void SalvaPalletDaProducaoDetalhado(PalletDaProducaoPackingBO pallet);
+
+        void ExcluiCaixasDoPallet(int idPallet);
+
+        void ExcluiPalletDaProducao(int idPallet);
+
+        /// <summary>
+        /// The next free box ids (boxes take their key from the program, not the database).
+        /// </summary>
+        List<int> GeraIdsDeNovasCaixas(int numeroDeIds);
     }
 }
