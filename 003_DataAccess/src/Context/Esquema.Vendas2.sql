@@ -13,3 +13,46 @@ CREATE TABLE [Fatura] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Taxes posted on sales, per company, with their expense and provision accounts.
+CREATE TABLE [Imposto] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [Nome] nvarchar(20) NULL,
+    [IdContaDebito] int NOT NULL,
+    [IdContaProvisao] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- What the outgoing notes read of tables other areas create: the Kg factor of a unit of
+-- measure, the CMV and crops-in-formation accounts of a crop, and whether a state
+-- registration numbers its NF-e by itself.
+ALTER TABLE [UnidadeDeMedida] ADD [FatorDeConversaoParaKg] decimal(18,6) NULL
+GO
+
+ALTER TABLE [Cultura] ADD [IdContaCmv] int NULL, [IdContaCulturasEmFormacao] int NULL
+GO
+
+ALTER TABLE [InscricaoEstadual] ADD [IsNumeracaoAutomatica] bit NOT NULL DEFAULT 0
+GO
+
+-- Receipts of receivables (ContaAReceber); a receivable with receipts is not deleted.
+CREATE TABLE [RecebimentoDeTitulo] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdContaAReceber] int NOT NULL,
+    [DataRecebimento] datetime NOT NULL,
+    [IdContaCorrente] int NULL,
+    [NumeroDoCheque] nvarchar(20) NULL,
+    [IdMovimentacaoFinanceira] int NULL,
+    [ValorPrincipal] decimal(18,2) NOT NULL,
+    [ValorDosJuros] decimal(18,2) NOT NULL,
+    [ValorDaMulta] decimal(18,2) NOT NULL,
+    [ValorDeOutrosAcrescimos] decimal(18,2) NOT NULL,
+    [ValorDaVariacaoCambial] decimal(18,2) NOT NULL,
+    [ValorDosDescontos] decimal(18,2) NOT NULL,
+    [ValorRecebido] decimal(18,2) NOT NULL,
+    [CoeficienteDeRetencao] decimal(18,6) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

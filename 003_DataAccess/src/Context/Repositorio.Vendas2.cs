@@ -7,6 +7,8 @@ namespace DataAccess.Context
     {
         private FaturaRepository faturas;
         private ContratoDeVendaDeGraosRepository contratosDeVendaDeGraos;
+        private ImpostoRepository impostos;
+        private ContaAReceberRepository contasAReceber;
 
         public IFaturaRepository Faturas
         {
@@ -21,6 +23,22 @@ namespace DataAccess.Context
             get
             {
                 return contratosDeVendaDeGraos ?? (contratosDeVendaDeGraos = new ContratoDeVendaDeGraosRepository());
+            }
+        }
+
+        public IImpostoRepository Impostos
+        {
+            get
+            {
+                return impostos ?? (impostos = new ImpostoRepository());
+            }
+        }
+
+        public IContaAReceberRepository ContasAReceber
+        {
+            get
+            {
+                return contasAReceber ?? (contasAReceber = new ContaAReceberRepository());
             }
         }
     }

@@ -46,6 +46,39 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// The account debited with the cost of the crop's products when they are sold.
+		/// </summary>
+		[Column]
+		public int? IdContaCmv
+		{
+			get => mIdContaCmv;
+			set
+			{
+				if (mIdContaCmv == value) return;
+				mIdContaCmv = value;
+				NotifyPropertyChanged(nameof(IdContaCmv));
+			}
+		}
+
+		/// <summary>
+		/// The account that holds the costs of the crop's fields while they are being formed.
+		/// </summary>
+		[Column]
+		public int? IdContaCulturasEmFormacao
+		{
+			get => mIdContaCulturasEmFormacao;
+			set
+			{
+				if (mIdContaCulturasEmFormacao == value) return;
+				mIdContaCulturasEmFormacao = value;
+				NotifyPropertyChanged(nameof(IdContaCulturasEmFormacao));
+			}
+		}
+
+		private int? mIdContaCmv;
+		private int? mIdContaCulturasEmFormacao;
+
 		[Column]
 		public bool Ativo
 		{

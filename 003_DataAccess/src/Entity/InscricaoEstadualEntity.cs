@@ -95,6 +95,21 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// The NF-e numbers of this registration are given by the system, not typed in.
+		/// </summary>
+		[Column]
+		public bool IsNumeracaoAutomatica
+		{
+			get => mIsNumeracaoAutomatica;
+			set
+			{
+				if (mIsNumeracaoAutomatica == value) return;
+				mIsNumeracaoAutomatica = value;
+				NotifyPropertyChanged(nameof(IsNumeracaoAutomatica));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int mIdEmpresa;
@@ -102,5 +117,6 @@ namespace DataAccess.Entity
 		private string mNumero;
 		private bool mAtiva;
 		private bool mIsEmissaoDeNFeHabilitada;
+		private bool mIsNumeracaoAutomatica;
 	}
 }

@@ -95,7 +95,23 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// Kg in one unit (60 for a 60 kg bag); null when the unit is not a weight.
+		/// </summary>
+		[Column]
+		public decimal? FatorDeConversaoParaKg
+		{
+			get => mFatorDeConversaoParaKg;
+			set
+			{
+				if (mFatorDeConversaoParaKg == value) return;
+				mFatorDeConversaoParaKg = value;
+				NotifyPropertyChanged(nameof(FatorDeConversaoParaKg));
+			}
+		}
+
 		private int mId;
+		private decimal? mFatorDeConversaoParaKg;
 		private byte[] mTimeStamp;
 		private string mAbreviatura;
 		private string mNome;

@@ -22,6 +22,8 @@ namespace DataAccess.Repository
                     Classificacao = conta.Classificacao,
                     CodigoReduzido = conta.CodigoReduzido,
                     TipoDeCustoVariavel = conta.TipoDeCustoVariavel,
+                    ExigeCentroDeCustos = conta.ExigeCentroDeCustos,
+                    ExigeUnidadeDeNegocios = conta.ExigeUnidadeDeNegocios,
                     TimeStamp = conta.TimeStamp
                 });
             }

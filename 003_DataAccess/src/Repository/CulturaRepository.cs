@@ -19,6 +19,8 @@ namespace DataAccess.Repository
                 {
                     Id = cultura.Id,
                     Nome = cultura.Nome,
+                    IdContaCmv = cultura.IdContaCmv,
+                    IdContaCulturasEmFormacao = cultura.IdContaCulturasEmFormacao,
                     TimeStamp = cultura.TimeStamp
                 });
             }

@@ -29,7 +29,8 @@ namespace DataAccess.Repository
                            Nome = inscricao.Nome,
                            Numero = inscricao.Numero,
                            Ativa = inscricao.Ativa,
-                           IsEmissaoDeNFeHabilitada = inscricao.IsEmissaoDeNFeHabilitada
+                           IsEmissaoDeNFeHabilitada = inscricao.IsEmissaoDeNFeHabilitada,
+                           IsNumeracaoAutomatica = inscricao.IsNumeracaoAutomatica
                        };
             }
         }

@@ -22,6 +22,7 @@ namespace DataAccess.Repository
                     IdUnidadeBasica = unidade.IdUnidadeBasica,
                     IsAtiva = unidade.IsAtiva,
                     Multiplo = unidade.Multiplo,
+                    FatorDeConversaoParaKg = unidade.FatorDeConversaoParaKg,
                     Nome = unidade.Nome,
                     TimeStamp = unidade.TimeStamp
                 });

@@ -10,5 +10,7 @@ namespace Domain.ContabilidadeGerencial
         public string Classificacao { get; set; }
         public int CodigoReduzido { get; set; }
         public string TipoDeCustoVariavel { get; set; }
+        public bool ExigeCentroDeCustos { get; set; }
+        public bool ExigeUnidadeDeNegocios { get; set; }
     }
 }

@@ -83,5 +83,10 @@ namespace Domain.Estoques
                 OnPropertyChanged(nameof(IsAtiva));
             }
         }
+
+        /// <summary>
+        /// Kg in one unit (60 for a 60 kg bag); null when the unit is not a weight.
+        /// </summary>
+        public decimal? FatorDeConversaoParaKg { get; set; }
     }
 }

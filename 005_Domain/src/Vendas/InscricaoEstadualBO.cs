@@ -11,5 +11,10 @@ namespace Domain.Vendas
         public string Numero { get; set; }
         public bool Ativa { get; set; }
         public bool IsEmissaoDeNFeHabilitada { get; set; }
+
+        /// <summary>
+        /// The NF-e numbers of this registration are given by the system, not typed in.
+        /// </summary>
+        public bool IsNumeracaoAutomatica { get; set; }
     }
 }

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Text;
+using Domain.Administracao;
+using Domain.ContabilidadeGerencial;
 using Domain.Estoques;
 
 namespace Domain.Vendas
@@ -416,6 +419,89 @@ namespace Domain.Vendas
             private LocalDeArmazenagemBO localDeArmazenagem;
             private LoteDeEstoqueBO lote;
             private ConfirmacaoDeEntregaBO.Item itemDeConfirmacaoDeEntrega;
+
+            /// <summary>
+            /// The load this note delivers on the allocation's contract may not be smaller than
+            /// the minimum delivery (QTDE_MINIMA_ENTREGA_CONTRATOS, in Kg; 0 sets no minimum).
+            /// The load is the sum of the note's allocations to the contract when weight and
+            /// grading are taken at the origin, and what was confirmed of the note's load on the
+            /// contract when they are taken at the destination (nothing to check before the
+            /// delivery is confirmed). Without a Kg factor for the item's unit the quantities are
+            /// compared as they are.
+            /// </summary>
+            private void validaQuantidadeMinimaDoContrato(NotaFiscalDeSaidaBO nota, ApropriacaoAContrato apropriacao, UsuarioBO usuario, int quantidadeMinima, StringBuilder erros)
+            {
+                if (quantidadeMinima <= 0) return;
+
+                var contrato = apropriacao.Contrato;
+                decimal quantidadeDaCarga;
+                if (contrato.IsPesoEClassificacaoNaOrigem)
+                {
+                    quantidadeDaCarga = nota.Itens.Sum(i => i.ApropriacoesAContratos.Where(a => a.IdContrato == apropriacao.IdContrato).Sum(a => a.Quantidade) * (i.UnidadeDeMedida?.FatorDeConversaoParaKg ?? 1));
+                }
+                else
+                {
+                    var cargasDaNota = CargasDoContrato(contrato).Where(c => c.TipoDeDocumento == "NF DE SAÍDA" && c.IdDocumento == nota.Id).ToList();
+                    if (!cargasDaNota.Any()) return;
+                    quantidadeDaCarga = cargasDaNota.Sum(c => c.Quantidade) * (this.UnidadeDeMedida?.FatorDeConversaoParaKg ?? 1);
+                }
+
+                if (quantidadeDaCarga < quantidadeMinima)
+                {
+                    erros.AppendLine($"Contrato {contrato.Numero}: a carga ({quantidadeDaCarga:N0} Kg) é menor que a entrega mínima de {quantidadeMinima:N0} Kg!");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The account debited with the receivable of a sale: the clients' account of the system
+        /// parameter CONTA_CONTABIL_CLIENTES.
+        /// </summary>
+        private int eoj()
+        {
+            var contaClientes = repositorio.ContasContabeis.ConsultaContaParametrizada("CONTA_CONTABIL_CLIENTES");
+            if (contaClientes == null)
+                throw new Exception("Conta contábil de clientes não encontrada! Verifique o parâmetro de sistema CONTA_CONTABIL_CLIENTES.");
+            return contaClientes.Id;
+        }
+
+        /// <summary>
+        /// The debit of a tax as an expense of the sale, in the item's business unit, on the
+        /// expense account of the company's tax of that name.
+        /// </summary>
+        private LancamentoContabilBO.Partida geraDebitoDeImposto(List<ImpostoBO> impostos, string nomeDoImposto, decimal valor, int idUnidadeDeNegocio)
+        {
+            var imposto = consultaImposto(impostos, nomeDoImposto);
+            return new LancamentoContabilBO.Partida
+            {
+                Historico = nomeDoImposto,
+                IdContaContabil = imposto.IdContaDebito,
+                IdUnidadeDeNegocios = idUnidadeDeNegocio,
+                ValorDebito = valor
+            };
+        }
+
+        /// <summary>
+        /// The credit of a tax to its provision account until it is paid; it balances the debit
+        /// of geraDebitoDeImposto.
+        /// </summary>
+        private LancamentoContabilBO.Partida geraProvisaoDeImposto(List<ImpostoBO> impostos, string nomeDoImposto, decimal valor)
+        {
+            var imposto = consultaImposto(impostos, nomeDoImposto);
+            return new LancamentoContabilBO.Partida
+            {
+                Historico = "PROVISÃO " + nomeDoImposto,
+                IdContaContabil = imposto.IdContaProvisao,
+                ValorCredito = valor
+            };
+        }
+
+        private ImpostoBO consultaImposto(List<ImpostoBO> impostos, string nomeDoImposto)
+        {
+            var imposto = impostos.FirstOrDefault(i => string.Equals(i.Nome?.Trim(), nomeDoImposto, StringComparison.OrdinalIgnoreCase));
+            if (imposto == null)
+                throw new Exception($"Imposto {nomeDoImposto} não cadastrado para a empresa {IdEmpresa}!");
+            return imposto;
         }
     }
 }

@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Constants.Constants;
+using DataAccess.Context;
+using DataAccess.Entity;
+using Domain.entity;
+using Domain.Financeiro;
+using Xunit;
+
+namespace Tests.Vendas2
+{
+    /// <summary>
+    /// Recreates the database TESTE_VENDAS2 once per run; the collection runs alone.
+    /// </summary>
+    public class BancoVendas2Fixture
+    {
+        public BancoVendas2Fixture()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            string pasta = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BancosDeTeste");
+            if (Directory.Exists(pasta))
+                foreach (string arquivo in Directory.GetFiles(pasta, "TESTE_VENDAS2*"))
+                    File.Delete(arquivo);
+            AppDataContext.CheckSchemas();
+        }
+    }
+
+    [CollectionDefinition("Vendas2", DisableParallelization = true)]
+    public class Vendas2Collection : ICollectionFixture<BancoVendas2Fixture>
+    {
+    }
+
+    /// <summary>
+    /// What the outgoing notes rest on: the loads of a grain sale contract, the faturas that
+    /// bill a note, the receivables (and the receipts that keep them from being deleted) and the
+    /// taxes of a company.
+    /// </summary>
+    [Collection("Vendas2")]
+    public class Vendas2Tests
+    {
+        private const string Banco = "TESTE_VENDAS2";
+
+        private static T naUnidade<T>(Func<Repositorio, T> trabalho)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(Banco);
+                WorkingUnit.StartTransaction();
+                var resultado = trabalho(new Repositorio());
+                WorkingUnit.CommitTransaction();
+                return resultado;
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private static int itemDeNota(Repositorio r, int idNota, decimal quantidade)
+        {
+            var item = new ItemDeNotaFiscalDeSaidaEntity { IdNota = idNota, Quantidade = quantidade };
+            r.Db.GetTable<ItemDeNotaFiscalDeSaidaEntity>().InsertOnSubmit(item);
+            r.SubmitChanges();
+            return item.Id;
+        }
+
+        [Fact]
+        public void CargasDoContrato_ExpedidasPelasApropriacoesDasNotasEConfirmadasPelasEntregas()
+        {
+            int idContrato = naUnidade(r =>
+            {
+                var contrato = new ContratoDeVendaDeGraosEntity { Numero = "CV-1", Criterio = "ORIGEM", Tipo = TipoDeContratoDeVendaDeGraos.PrecoFixo, PrecoPorKg = 1.25m };
+                var outro = new ContratoDeVendaDeGraosEntity { Numero = "CV-2", Criterio = "DESTINO" };
+                r.Db.GetTable<ContratoDeVendaDeGraosEntity>().InsertAllOnSubmit(new[] { contrato, outro });
+                r.SubmitChanges();
+
+                // Note 501 ships 30000 on CV-1 and 5000 on CV-2; note 502 ships 20000 on CV-1.
+                int item1 = itemDeNota(r, 501, 35000m);
+                int item2 = itemDeNota(r, 502, 20000m);
+                r.Db.GetTable<ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity>().InsertAllOnSubmit(new[]
+                {
+                    new ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity { IdItemDeNota = item1, IdContrato = contrato.Id, Quantidade = 30000m },
+                    new ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity { IdItemDeNota = item1, IdContrato = outro.Id, Quantidade = 5000m },
+                    new ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity { IdItemDeNota = item2, IdContrato = contrato.Id, Quantidade = 20000m }
+                });
+
+                // Only note 501's delivery was confirmed: 29500 on CV-1.
+                var confirmacao = new ConfirmacaoDeEntregaEntity { IdNota = 501, DataDaEntrega = new DateTime(2026, 3, 2) };
+                r.Db.GetTable<ConfirmacaoDeEntregaEntity>().InsertOnSubmit(confirmacao);
+                r.SubmitChanges();
+                var itemConfirmado = new ItemDeConfirmacaoDeEntregaEntity { IdConfirmacao = confirmacao.Id, IdItemDeNota = item1, Quantidade = 34500m };
+                r.Db.GetTable<ItemDeConfirmacaoDeEntregaEntity>().InsertOnSubmit(itemConfirmado);
+                r.SubmitChanges();
+                r.Db.GetTable<ApropriacaoDeEntregaAContratoDeVendaEntity>().InsertAllOnSubmit(new[]
+                {
+                    new ApropriacaoDeEntregaAContratoDeVendaEntity { IdItemDeConfirmacaoDeEntrega = itemConfirmado.Id, IdContrato = contrato.Id, Quantidade = 29500m },
+                    new ApropriacaoDeEntregaAContratoDeVendaEntity { IdItemDeConfirmacaoDeEntrega = itemConfirmado.Id, IdContrato = outro.Id, Quantidade = 5000m }
+                });
+                r.SubmitChanges();
+                return contrato.Id;
+            });
+
+            var lido = naUnidade(r => r.ContratosDeVendaDeGraos.Consulta(idContrato));
+
+            Assert.True(lido.IsPesoEClassificacaoNaOrigem);
+            Assert.False(lido.IsPesoEClassificacaoNoDestino);
+            Assert.Equal(TipoDeContratoDeVendaDeGraos.PrecoFixo, lido.Tipo);
+            Assert.Equal(1.25m, lido.PrecoPorKg);
+            Assert.Equal(new[] { (501, 30000m), (502, 20000m) }, lido.CargasExpedidas.Select(c => (c.IdDocumento, c.Quantidade)).ToArray());
+            Assert.All(lido.CargasExpedidas, c => Assert.Equal("NF DE SAÍDA", c.TipoDeDocumento));
+            Assert.Equal(new[] { (501, 29500m) }, lido.CargasConfirmadas.Select(c => (c.IdDocumento, c.Quantidade)).ToArray());
+            Assert.Null(naUnidade(r => r.ContratosDeVendaDeGraos.Consulta(idContrato + 1000)));
+        }
+
+        [Fact]
+        public void FaturasDaNota_CadaFaturaUmaVezComTodosOsSeusItens()
+        {
+            var (idFatura1, idFatura2) = naUnidade(r =>
+            {
+                var f1 = new FaturaEntity { IdEmpresa = 1, IdCliente = 7, IdAnoAgricola = 1, TipoDeFatura = "Vendas", DataDeEmissao = new DateTime(2026, 3, 10), ValorTotalBruto = 1000m, ValorTotalLiquido = 950m, ValorTotalDosDescontos = 50m };
+                var f2 = new FaturaEntity { IdEmpresa = 1, IdCliente = 7, IdAnoAgricola = 1, TipoDeFatura = "Vendas", DataDeEmissao = new DateTime(2026, 3, 11), ValorTotalBruto = 400m, ValorTotalLiquido = 400m };
+                var f3 = new FaturaEntity { IdEmpresa = 1, IdCliente = 8, IdAnoAgricola = 1, TipoDeFatura = "Servicos", DataDeEmissao = new DateTime(2026, 3, 12) };
+                r.Db.GetTable<FaturaEntity>().InsertAllOnSubmit(new[] { f1, f2, f3 });
+                r.SubmitChanges();
+                r.Db.GetTable<ItemDeFaturaEntity>().InsertAllOnSubmit(new[]
+                {
+                    // Note 601 is billed twice by f1 (two contracts) and once by f2; f1 also bills note 602.
+                    new ItemDeFaturaEntity { IdFatura = f1.Id, TipoDeOrigem = "NF DE SAÍDA", IdOrigem = 601, IdContrato = 11, Quantidade = 600m },
+                    new ItemDeFaturaEntity { IdFatura = f1.Id, TipoDeOrigem = "NF DE SAÍDA", IdOrigem = 601, IdContrato = 12, Quantidade = 400m },
+                    new ItemDeFaturaEntity { IdFatura = f1.Id, TipoDeOrigem = "NF DE SAÍDA", IdOrigem = 602, Quantidade = 100m },
+                    new ItemDeFaturaEntity { IdFatura = f2.Id, TipoDeOrigem = "NF DE SAÍDA", IdOrigem = 601, Quantidade = 50m },
+                    // The same id under another origin is another document.
+                    new ItemDeFaturaEntity { IdFatura = f3.Id, TipoDeOrigem = "NOTA FISCAL DE SERVIÇOS", IdOrigem = 601, Quantidade = 1m }
+                });
+                r.SubmitChanges();
+                return (f1.Id, f2.Id);
+            });
+
+            var faturas = naUnidade(r => r.Faturas.ListaFaturasDeNotaFiscalDeSaida(601));
+
+            Assert.Equal(new[] { idFatura1, idFatura2 }, faturas.Select(f => f.Id).ToArray());
+            Assert.Equal(new[] { 601, 601, 602 }, faturas[0].Itens.Select(i => i.IdOrigem).ToArray());
+            Assert.Equal(new int?[] { 11, 12, null }, faturas[0].Itens.Select(i => i.IdContrato).ToArray());
+            Assert.Equal(950m, faturas[0].ValorTotalLiquido);
+            Assert.Equal(50m, faturas[1].Itens.Single().Quantidade);
+            Assert.Empty(naUnidade(r => r.Faturas.ListaFaturasDeNotaFiscalDeSaida(699)));
+            Assert.Equal(3, naUnidade(r => r.Faturas.ConsultaFatura(idFatura1)).Itens.Count);
+        }
+
+        private static ContaAReceber conta(int idCliente, string tipo, decimal valor, string origem = "NF Saída", int? idOrigem = null)
+        {
+            return new ContaAReceber
+            {
+                IdEmpresa = 1, IdCliente = idCliente, IdAnoAgricola = 1, IdMoeda = 1, Origem = origem, IdOrigem = idOrigem, Tipo = tipo,
+                NumeroParcela = 1, DataVencimento = new DateTime(2026, 4, 30), DataFluxoDeCaixa = new DateTime(2026, 4, 30), ValorPrincipal = valor
+            };
+        }
+
+        [Fact]
+        public void ContasAReceber_RecebidoSomaOsRecebimentosEContaRecebidaNaoEExcluida()
+        {
+            var (idRecebida, idAberta, idPrevisao) = naUnidade(r =>
+            {
+                var recebida = conta(9, "Titulo", 1000m);
+                var aberta = conta(9, "Titulo", 500m);
+                var previsao = conta(9, "Previsao", 800m);
+                r.Db.GetTable<ContaAReceber>().InsertAllOnSubmit(new[] { recebida, aberta, previsao });
+                r.SubmitChanges();
+                r.Db.GetTable<RecebimentoDeTituloEntity>().InsertAllOnSubmit(new[]
+                {
+                    new RecebimentoDeTituloEntity { IdContaAReceber = recebida.Id, DataRecebimento = new DateTime(2026, 4, 1), ValorPrincipal = 300m, ValorRecebido = 300m },
+                    new RecebimentoDeTituloEntity { IdContaAReceber = recebida.Id, DataRecebimento = new DateTime(2026, 4, 15), ValorPrincipal = 200m, ValorDosJuros = 5m, ValorRecebido = 205m }
+                });
+                r.SubmitChanges();
+                return (recebida.Id, aberta.Id, previsao.Id);
+            });
+
+            var contas = naUnidade(r => r.ContasAReceber.Lista(new[] { idPrevisao, idRecebida, idAberta, idRecebida }));
+            Assert.Equal(new[] { idRecebida, idAberta, idPrevisao }, contas.Select(c => c.Id).ToArray());
+            Assert.Equal(new[] { 505m, 0m, 0m }, contas.Select(c => c.ValorRecebido).ToArray());
+
+            // A receivable with receipts stops the whole deletion; nothing is deleted.
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => { r.ContasAReceber.Exclui(new[] { idAberta, idRecebida }); r.SubmitChanges(); return 0; }));
+            Assert.Contains(idRecebida.ToString(), erro.Message);
+            Assert.NotNull(naUnidade(r => r.ContasAReceber.Consulta(idAberta)));
+
+            // A forecast partly settled by a note keeps the rest; the open title goes.
+            naUnidade(r =>
+            {
+                var previsao = r.ContasAReceber.Consulta(idPrevisao);
+                previsao.ValorPrincipal -= 300m;
+                r.ContasAReceber.Salva(new[] { previsao });
+                r.ContasAReceber.Exclui(new[] { r.ContasAReceber.Consulta(idAberta) });
+                r.SubmitChanges();
+                return 0;
+            });
+            Assert.Equal(500m, naUnidade(r => r.ContasAReceber.Consulta(idPrevisao)).ValorPrincipal);
+            Assert.Null(naUnidade(r => r.ContasAReceber.Consulta(idAberta)));
+        }
+
+        [Fact]
+        public void ContaAReceberDeFatura_LeAFaturaDeOrigem()
+        {
+            var (idConta, idNota) = naUnidade(r =>
+            {
+                var fatura = new FaturaEntity { IdEmpresa = 1, IdCliente = 3, IdAnoAgricola = 1, TipoDeFatura = "Vendas", DataDeEmissao = new DateTime(2026, 5, 2), ValorTotalBruto = 2000m, ValorTotalLiquido = 1900m, ValorTotalDosDescontos = 100m };
+                r.Db.GetTable<FaturaEntity>().InsertOnSubmit(fatura);
+                r.SubmitChanges();
+                var daFatura = conta(3, "Titulo", 1900m, ContaAReceberBO.OrigemFatura, fatura.Id);
+                var daNota = conta(3, "Titulo", 700m, "NF Saída", fatura.Id);
+                r.Db.GetTable<ContaAReceber>().InsertAllOnSubmit(new[] { daFatura, daNota });
+                r.SubmitChanges();
+                return (daFatura.Id, daNota.Id);
+            });
+
+            Assert.Equal(1900m, naUnidade(r => { var c = r.ContasAReceber.Consulta(idConta); c.Repositorio = r; return c.Fatura.ValorTotalLiquido; }));
+            Assert.Null(naUnidade(r => { var c = r.ContasAReceber.Consulta(idNota); c.Repositorio = r; return c.Fatura; }));
+        }
+
+        [Fact]
+        public void Impostos_SoOsDaEmpresa()
+        {
+            naUnidade(r =>
+            {
+                r.Db.GetTable<ImpostoEntity>().InsertAllOnSubmit(new[]
+                {
+                    new ImpostoEntity { IdEmpresa = 4, Nome = "PIS", IdContaDebito = 41, IdContaProvisao = 42 },
+                    new ImpostoEntity { IdEmpresa = 4, Nome = "ICMS", IdContaDebito = 43, IdContaProvisao = 44 },
+                    new ImpostoEntity { IdEmpresa = 5, Nome = "ICMS", IdContaDebito = 53, IdContaProvisao = 54 }
+                });
+                r.SubmitChanges();
+                return 0;
+            });
+
+            var impostos = naUnidade(r => r.Impostos.ListaImpostos(4));
+
+            Assert.Equal(new[] { ("ICMS", 43, 44), ("PIS", 41, 42) }, impostos.Select(i => (i.Nome, i.IdContaDebito, i.IdContaProvisao)).ToArray());
+        }
+    }
+}
