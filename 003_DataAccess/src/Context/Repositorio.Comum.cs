@@ -5,7 +5,8 @@ namespace DataAccess.Context
 {
     /// <summary>
     /// Repositories several areas share: customers and suppliers, storage contracts, the chart
-    /// of accounts and the billing queue.
+    /// of accounts, the billing queue, profiles and their permissions, authorizations to post after
+    /// the deadline and rural properties.
     /// </summary>
     public partial class Repositorio
     {
@@ -13,6 +14,10 @@ namespace DataAccess.Context
         private ContratoDeArmazenagemRepository contratosDeArmazenagem;
         private ContaContabilRepository contasContabeis;
         private FaturavelRepository faturaveis;
+        private PerfilRepository perfis;
+        private PermissaoPorFuncionalidadeRepository permissoesPorFuncionalidade;
+        private AutorizacaoDeLancamentoForaDoPrazoRepository autorizacoesDeLancamentoForaDoPrazo;
+        private ImovelRuralRepository imoveisRurais;
 
         public IClienteFornecedorRepository ClientesFornecedores
         {
@@ -43,6 +48,38 @@ namespace DataAccess.Context
             get
             {
                 return faturaveis ?? (faturaveis = new FaturavelRepository());
+            }
+        }
+
+        public IPerfilRepository Perfis
+        {
+            get
+            {
+                return perfis ?? (perfis = new PerfilRepository());
+            }
+        }
+
+        public IPermissaoPorFuncionalidadeRepository PermissoesPorFuncionalidade
+        {
+            get
+            {
+                return permissoesPorFuncionalidade ?? (permissoesPorFuncionalidade = new PermissaoPorFuncionalidadeRepository());
+            }
+        }
+
+        public IAutorizacaoDeLancamentoForaDoPrazoRepository AutorizacoesDeLancamentoForaDoPrazo
+        {
+            get
+            {
+                return autorizacoesDeLancamentoForaDoPrazo ?? (autorizacoesDeLancamentoForaDoPrazo = new AutorizacaoDeLancamentoForaDoPrazoRepository());
+            }
+        }
+
+        public IImovelRuralRepository ImoveisRurais
+        {
+            get
+            {
+                return imoveisRurais ?? (imoveisRurais = new ImovelRuralRepository());
             }
         }
     }

@@ -75,5 +75,21 @@ namespace Domain.Administracao
                 OnPropertyChanged(nameof(Ativo));
             }
         }
+
+        private PerfilBO perfil;
+
+        /// <summary>
+        /// The user's profile, read through the repository on first use and again after IdPerfil
+        /// changes; null without a repository or when the profile does not exist.
+        /// </summary>
+        public PerfilBO Perfil
+        {
+            get
+            {
+                if ((perfil == null || perfil.Id != IdPerfil) && repositorio != null)
+                    perfil = repositorio.Perfis.ConsultaPerfil(IdPerfil);
+                return perfil;
+            }
+        }
     }
 }

@@ -2,7 +2,8 @@ namespace Domain.interfaces
 {
     /// <summary>
     /// Repositories several areas share: customers and suppliers, storage contracts, the chart
-    /// of accounts and the billing queue.
+    /// of accounts, the billing queue, profiles and their permissions, authorizations to post after
+    /// the deadline and rural properties.
     /// </summary>
     public partial interface IRepositorio
     {
@@ -13,5 +14,13 @@ namespace Domain.interfaces
         IContaContabilRepository ContasContabeis { get; }
 
         IFaturavelRepository Faturaveis { get; }
+
+        IPerfilRepository Perfis { get; }
+
+        IPermissaoPorFuncionalidadeRepository PermissoesPorFuncionalidade { get; }
+
+        IAutorizacaoDeLancamentoForaDoPrazoRepository AutorizacoesDeLancamentoForaDoPrazo { get; }
+
+        IImovelRuralRepository ImoveisRurais { get; }
     }
 }

@@ -1,0 +1,54 @@
+using System;
+using System.Data.Linq.Mapping;
+using Domain.entity;
+
+namespace DataAccess.Entity
+{
+	/// <summary>
+	/// Maps one row of FolhaDePagamento (payrolls). IdAnoAgricola is the
+	/// agricultural year the document is accounted in (see ReclassificacaoDeAnoAgricolaRepository).
+	/// </summary>
+	[Table(Name = "FolhaDePagamento")]
+	public class FolhaDePagamentoEntity : BasicEntity
+	{
+		[Column(IsPrimaryKey = true, IsDbGenerated = true)]
+		public override int Id
+		{
+			get => mId;
+			set
+			{
+				if (mId == value) return;
+				mId = value;
+				NotifyPropertyChanged(nameof(Id));
+			}
+		}
+
+		[Column(IsVersion = true)]
+		public override byte[] TimeStamp
+		{
+			get => mTimeStamp;
+			set
+			{
+				if (Equals(mTimeStamp, value)) return;
+				mTimeStamp = value;
+				NotifyPropertyChanged(nameof(TimeStamp));
+			}
+		}
+
+		[Column]
+		public int? IdAnoAgricola
+		{
+			get => mIdAnoAgricola;
+			set
+			{
+				if (Nullable.Equals(mIdAnoAgricola, value)) return;
+				mIdAnoAgricola = value;
+				NotifyPropertyChanged(nameof(IdAnoAgricola));
+			}
+		}
+
+		private int mId;
+		private byte[] mTimeStamp;
+		private int? mIdAnoAgricola;
+	}
+}

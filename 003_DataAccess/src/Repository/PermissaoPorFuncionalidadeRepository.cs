@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Entity;
+using Domain.Administracao;
+using Domain.interfaces;
+
+namespace DataAccess.Repository
+{
+    public class PermissaoPorFuncionalidadeRepository : RepositoryBase, IPermissaoPorFuncionalidadeRepository
+    {
+        /// <summary>
+        /// Permissions of the profiles CriaPool has run for, by profile; once a profile is in the
+        /// pool it is the only source for that profile.
+        /// </summary>
+        private readonly Dictionary<int, List<PermissaoPorFuncionalidadeBO>> pool = new Dictionary<int, List<PermissaoPorFuncionalidadeBO>>();
+
+        private IQueryable<PermissaoPorFuncionalidadeBO> QueryPermissoes
+        {
+            get
+            {
+                return from permissao in Db.GetTable<PermissaoPorFuncionalidadeEntity>()
+                       select new PermissaoPorFuncionalidadeBO
+                       {
+                           Id = permissao.Id,
+                           IdPerfil = permissao.IdPerfil,
+                           IdElementoDeInterface = permissao.IdElementoDeInterface,
+                           TimeStamp = permissao.TimeStamp
+                       };
+            }
+        }
+
+        public void CriaPool(int idPerfil)
+        {
+            pool[idPerfil] = QueryPermissoes.Where(p => p.IdPerfil == idPerfil).ToList();
+        }
+
+        public PermissaoPorFuncionalidadeBO ConsultaPermissao(int idPerfil, int idElementoDeInterface)
+        {
+            if (pool.TryGetValue(idPerfil, out var permissoes))
+                return permissoes.FirstOrDefault(p => p.IdElementoDeInterface == idElementoDeInterface);
+            return QueryPermissoes.Where(p => p.IdPerfil == idPerfil && p.IdElementoDeInterface == idElementoDeInterface).FirstOrDefault();
+        }
+
+        public List<PermissaoPorFuncionalidadeBO> ListaPermissoes(int idPerfil, List<int> idsElementosDeInterface)
+        {
+            if (pool.TryGetValue(idPerfil, out var permissoes))
+                return permissoes.Where(p => idsElementosDeInterface.Contains(p.IdElementoDeInterface)).ToList();
+            return QueryPermissoes.Where(p => p.IdPerfil == idPerfil && idsElementosDeInterface.Contains(p.IdElementoDeInterface)).ToList();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Domain.interfaces
+{
+    public interface IImovelRuralRepository
+    {
+        /// <summary>
+        /// Reads every rural property once, so validating many entries does not query them again.
+        /// </summary>
+        void CriaPool();
+    }
+}

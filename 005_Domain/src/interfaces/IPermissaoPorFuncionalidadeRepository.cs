@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Domain.Administracao;
+
+namespace Domain.interfaces
+{
+    public interface IPermissaoPorFuncionalidadeRepository
+    {
+        /// <summary>
+        /// Reads the profile's permissions once; from then on they are answered from memory.
+        /// </summary>
+        void CriaPool(int idPerfil);
+
+        /// <summary>
+        /// The profile's permission on the feature, or null when it has none.
+        /// </summary>
+        PermissaoPorFuncionalidadeBO ConsultaPermissao(int idPerfil, int idElementoDeInterface);
+
+        /// <summary>
+        /// The profile's permissions on the given features (those it lacks are left out).
+        /// </summary>
+        List<PermissaoPorFuncionalidadeBO> ListaPermissoes(int idPerfil, List<int> idsElementosDeInterface);
+    }
+}
