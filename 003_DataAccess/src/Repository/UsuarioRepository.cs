@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using DataAccess.Entity;
 using Domain.Administracao;
@@ -42,8 +43,10 @@ namespace DataAccess.Repository
 
         public UsuarioBO ConsultaUsuario(string nome, string senha)
         {
+            // The password is compared here, not in the query: SQL Server's comparison ignores
+            // case and trailing blanks, a password must match exactly.
             return Db.GetTable<UsuarioEntity>()
-                     .Where(usuario => usuario.Nome == nome && usuario.Senha == senha)
+                     .Where(usuario => usuario.Nome == nome)
                      .Select(usuario => new UsuarioBO
                      {
                          Ativo = usuario.Ativo,
@@ -53,7 +56,8 @@ namespace DataAccess.Repository
                          Senha = usuario.Senha,
                          TimeStamp = usuario.TimeStamp
                      })
-                     .FirstOrDefault();
+                     .AsEnumerable()
+                     .FirstOrDefault(usuario => senha != null && String.Equals(usuario.Senha, senha, StringComparison.Ordinal));
         }
     }
 }
