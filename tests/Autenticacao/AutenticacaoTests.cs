@@ -191,13 +191,21 @@ namespace Tests.Autenticacao
             Assert.Null(SessionController.GetSession(forcada.SessionId));
             Assert.Throws<Exception>(() => servico.EncerraSessao(forcada.SessionId, null));
 
+            var seguinte = servico.Autentica(credenciais("OPERADOR", "SENHA"), false);
+            servico.EncerraSessao(seguinte.SessionId, new List<PreferenciaDeUsuarioDTO>
+            {
+                new PreferenciaDeUsuarioDTO { NomeDaView = "ContasAPagarView", NomeDaColuna = "Observacoes", IsVisivel = true },
+                new PreferenciaDeUsuarioDTO { NomeDaView = "ContasAPagarView", NomeDaColuna = "Observacoes", IsVisivel = false }
+            });
+
             try
             {
                 WorkingUnit.InitWithoutSession(Banco);
                 var preferencias = new Repositorio().PreferenciasDeColunas.Lista(forcada.Usuario.Id, "ContasAPagarView");
-                Assert.True(preferencias.Single(p => p.NomeDaColuna == "Observacoes").IsVisivel);
+                Assert.Equal(2, preferencias.Count);
+                Assert.False(preferencias.Single(p => p.NomeDaColuna == "Observacoes").IsVisivel);
                 Assert.False(preferencias.Single(p => p.NomeDaColuna == "DataDeEmissaoDaNF").IsVisivel);
-                Assert.Equal(2, WorkingUnit.GetDb().GetTable<TransacaoRealizadaEntity>()
+                Assert.Equal(3, WorkingUnit.GetDb().GetTable<TransacaoRealizadaEntity>()
                                            .Count(t => t.Tela == "PREFERÊNCIAS DE USUÁRIO" && t.IdUsuario == forcada.Usuario.Id));
             }
             finally

@@ -100,15 +100,16 @@ namespace VeldeVik.services
                 {
                     var repositorio = new Repositorio();
                     int idUsuario = session.Usuario.Id;
-                    var ids = new List<int>();
+                    var salvas = new List<PreferenciaDeColunaBO>();
 
                     foreach (var grupo in preferenciasDoUsuario.GroupBy(p => p.NomeDaView))
                     {
-                        var salvas = repositorio.PreferenciasDeColunas.Lista(idUsuario, grupo.Key);
+                        var daView = repositorio.PreferenciasDeColunas.Lista(idUsuario, grupo.Key);
 
-                        foreach (var dto in grupo)
+                        // A column sent more than once keeps the last value sent.
+                        foreach (var dto in grupo.GroupBy(p => p.NomeDaColuna).Select(coluna => coluna.Last()))
                         {
-                            var preferencia = salvas.FirstOrDefault(p => p.NomeDaColuna == dto.NomeDaColuna);
+                            var preferencia = daView.FirstOrDefault(p => p.NomeDaColuna == dto.NomeDaColuna);
                             if (preferencia == null)
                             {
                                 preferencia = new PreferenciaDeColunaBO
@@ -117,17 +118,16 @@ namespace VeldeVik.services
                                     NomeDaView = dto.NomeDaView,
                                     NomeDaColuna = dto.NomeDaColuna
                                 };
-                                salvas.Add(preferencia);
                             }
                             preferencia.IsVisivel = dto.IsVisivel;
                             repositorio.PreferenciasDeColunas.SalvaPreferencia(preferencia);
+                            salvas.Add(preferencia);
                         }
-
-                        repositorio.SubmitChanges();
-                        ids.AddRange(salvas.Select(p => p.Id));
                     }
 
-                    new TransacaoRealizadaService().Salva(sessionId, Tela.PreferenciasDeUsuario, "ALTERAÇÃO", ids);
+                    repositorio.SubmitChanges();
+
+                    new TransacaoRealizadaService().Salva(sessionId, Tela.PreferenciasDeUsuario, "ALTERAÇÃO", salvas.Select(p => p.Id));
                 }
 
                 WorkingUnit.CommitTransaction();
