@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using DataAccess.Context;
 using DataAccess.Entity;
+using DataAccess.Repository;
+using DataTransfer.DTO;
+using Domain.ContabilidadeGerencial;
 using Domain.Estoques;
 using Domain.Graos;
 using Xunit;
@@ -178,6 +181,63 @@ namespace Tests.Comum
             Assert.Equal(new[] { faturavel.Id }, naUnidade(r => new CustoDeArmazenagemService(r).RemoveDaFilaDeFaturamento(new[] { custo.Id })));
             Assert.Empty(naUnidade(r => r.Faturaveis.Lista(new[] { faturavel.Id })));
             Assert.Null(naUnidade(r => r.CustosDeArmazenagem.ListaCustos(new[] { custo.Id }).Single().IdFaturavel));
+        }
+
+        private static ResultadoDaReclassificacaoDeAnoAgricolaDTO reclassifica(Repositorio r, int idAno, params int[] idsLancamentos) =>
+            new ReclassificacaoDeAnoAgricolaService(r) { ReclassificacaoRepository = new ReclassificacaoDeAnoAgricolaRepository() }
+                .Executa(new ReclassificacaoDeAnoAgricolaDTO { IdAnoAgricolaDestino = idAno, IdsLancamentos = idsLancamentos.ToList() });
+
+        [Fact]
+        public void ReclassificacaoDeAnoAgricolaMoveOAdiantamentoComOLancamentoEBloqueiaOrigemNaoSuportada()
+        {
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => reclassifica(r, 1, 1)));
+            Assert.Contains("Reclassificação de ano agrícola não habilitada!", erro.Message);
+
+            var (anoOrigem, anoDestino, idAdiantamento, idLancamento, idBloqueado) = naUnidade(r =>
+            {
+                parametro(r, "PERMITIR_RECLASSIFICACAO_DE_ANO_AGRICOLA", "S");
+                var anos = new[] { 2050, 2052 }.Select(a => AnoAgricolaBO.CriaPara(new DateTime(a, 3, 1), 7)).ToList();
+                anos.ForEach(r.AnosAgricolas.SalvaAno);
+                var contas = new[] { 41, 42 }.Select(codigo => new ContaContabilEntity { Nome = "C" + codigo, Classificacao = "4." + codigo, CodigoReduzido = codigo }).ToList();
+                r.Db.GetTable<ContaContabilEntity>().InsertAllOnSubmit(contas);
+                r.SubmitChanges();
+                var adiantamento = new Domain.entity.Adiantamento { IdAnoAgricola = anos[0].Id };
+                r.Db.GetTable<Domain.entity.Adiantamento>().InsertOnSubmit(adiantamento);
+                r.SubmitChanges();
+                LancamentoContabilBO lancamento(string origem, int idOrigem)
+                {
+                    var l = new LancamentoContabilBO { Repositorio = r, DataReferencia = new DateTime(2050, 3, 1), IdEmpresa = 1, IdAnoAgricola = anos[0].Id, Historico = "H", Origem = origem, IdOrigem = idOrigem, Valor = 10m };
+                    l.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = contas[0].Id, ValorDebito = 10m });
+                    l.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = contas[1].Id, ValorCredito = 10m });
+                    r.LancamentosContabeis.Salva(l);
+                    r.SubmitChanges();
+                    return l;
+                }
+                return (anos[0].Id, anos[1].Id, adiantamento.Id, lancamento("Adiantamento", adiantamento.Id).Id, lancamento("Romaneio", 1).Id);
+            });
+
+            erro = Assert.Throws<Exception>(() => naUnidade(r => reclassifica(r, anoDestino)));
+            Assert.Contains("Nenhum lançamento selecionado!", erro.Message);
+            erro = Assert.Throws<Exception>(() => naUnidade(r => reclassifica(r, 9999, idLancamento)));
+            Assert.Contains("Ano agrícola de destino não encontrado!", erro.Message);
+
+            // One blocked entry keeps the whole selection from being written.
+            var resultado = naUnidade(r => reclassifica(r, anoDestino, idLancamento, idBloqueado));
+            Assert.False(resultado.IsGravado);
+            Assert.Equal(idBloqueado, resultado.Bloqueados.Single().IdLancamento);
+            Assert.StartsWith("Origem não suportada", resultado.Bloqueados.Single().MotivoDoBloqueio);
+
+            resultado = naUnidade(r => reclassifica(r, anoDestino, idLancamento));
+            Assert.True(resultado.IsGravado);
+            Assert.Equal(anoDestino, naUnidade(r => r.Db.GetTable<Domain.entity.Adiantamento>().Cast<Domain.entity.Adiantamento>().Where(a => a.Id == idAdiantamento).Single().IdAnoAgricola));
+            Assert.Equal(anoDestino, naUnidade(r => r.Db.GetTable<LancamentoContabilEntity>().Cast<LancamentoContabilEntity>().Where(l => l.Id == idLancamento).Single().IdAnoAgricola));
+            Assert.Equal(anoOrigem, naUnidade(r => r.Db.GetTable<LancamentoContabilEntity>().Cast<LancamentoContabilEntity>().Where(l => l.Id == idBloqueado).Single().IdAnoAgricola));
+
+            // The repository refuses a document it does not know and one whose rows are missing.
+            erro = Assert.Throws<Exception>(() => naUnidade(r => new ReclassificacaoDeAnoAgricolaRepository().ListaDocumentosInexistentes("Pedido", new[] { 1 })));
+            Assert.Contains("Documento não suportado: Pedido!", erro.Message);
+            erro = Assert.Throws<Exception>(() => naUnidade(r => { new ReclassificacaoDeAnoAgricolaRepository().AlteraAnoAgricola("Adiantamento", new[] { idAdiantamento, 987654 }, anoOrigem); return 0; }));
+            Assert.Contains("não foram encontrados!", erro.Message);
         }
     }
 }
