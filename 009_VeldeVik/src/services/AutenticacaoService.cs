@@ -13,8 +13,9 @@ namespace VeldeVik.services
     /// <summary>
     /// Logins and logouts (SOAP). A login checks the user's name and password against the
     /// database the credentials name; a refused login is recorded in the audit log with its
-    /// reason and answered with the same "Acesso negado!" whatever the reason. Errors reach the
-    /// client as faults carrying their message.
+    /// reason and answered with the same "Acesso negado!" whatever the reason. Errors are thrown
+    /// as faults carrying their message (Mono's dispatcher hands the client its generic "internal
+    /// error" text instead, unless the host includes exception details).
     /// </summary>
     public class AutenticacaoService : IAutenticacaoService
     {
