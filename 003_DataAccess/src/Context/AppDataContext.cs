@@ -109,8 +109,9 @@ namespace DataAccess.Context
         /// <summary>
         /// Brings every configured database up to the schema script shipped with this assembly.
         /// The script is split into batches at its GO lines; each batch creates one table or view
-        /// (and the rows it needs) and runs only when that object is missing. All batches of one
-        /// database run in one transaction. Throws on the first failure.
+        /// (and the rows it needs) and runs only when that object is missing, or adds columns to a
+        /// table (ALTER TABLE ... ADD) and runs only when the first of them is missing. All batches
+        /// of one database run in one transaction. Throws on the first failure.
         /// </summary>
         public static void CheckSchemas()
         {
@@ -126,6 +127,9 @@ namespace DataAccess.Context
                         {
                             string objeto = objetoCriado(lote);
                             if (objeto != null && existe(conexao, transacao, objeto))
+                                continue;
+                            string[] coluna = colunaAcrescentada(lote);
+                            if (coluna != null && existeColuna(conexao, transacao, coluna[0], coluna[1]))
                                 continue;
                             using (DbCommand comando = conexao.CreateCommand())
                             {
@@ -171,6 +175,27 @@ namespace DataAccess.Context
         {
             Match m = Regex.Match(semComentarios(lote), @"\bCREATE\s+(?:TABLE|VIEW)\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase);
             return m.Success ? m.Groups[1].Value : null;
+        }
+
+        /// <summary>
+        /// Table and first column of a batch that adds columns to a table, or null.
+        /// </summary>
+        private static string[] colunaAcrescentada(string lote)
+        {
+            Match m = Regex.Match(semComentarios(lote), @"\bALTER\s+TABLE\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s+ADD\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
+            return m.Success ? new[] { m.Groups[1].Value, m.Groups[2].Value } : null;
+        }
+
+        private static bool existeColuna(DbConnection conexao, DbTransaction transacao, string tabela, string coluna)
+        {
+            using (DbCommand comando = conexao.CreateCommand())
+            {
+                comando.Transaction = transacao;
+                comando.CommandText = "SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = @p0 AND COLUMN_NAME = @p1";
+                comando.AddParameter("@p0", tabela);
+                comando.AddParameter("@p1", coluna);
+                return Convert.ToInt32(comando.ExecuteScalar()) > 0;
+            }
         }
 
         private static bool existe(DbConnection conexao, DbTransaction transacao, string objeto)
