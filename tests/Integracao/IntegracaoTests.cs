@@ -261,5 +261,13 @@ namespace Tests.Integracao
                 Assert.Equal("L", itens[0].UnidadeDeMedida.Abreviatura);
             });
         }
+
+        [Fact]
+        public void EsquemaAplicadoDeNovoNumBancoQueJaOTemNaoFalha()
+        {
+            AppDataContext.CheckSchemas();
+            AppDataContext.CheckSchemas();
+            naUnidade(r => Assert.NotNull(r.ParametrosDeSistema.ConsultaParametro("INTEGRACAO_CTASMART")));
+        }
     }
 }
