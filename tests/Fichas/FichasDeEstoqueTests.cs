@@ -136,8 +136,11 @@ namespace Tests.Fichas
                 eventos = ficha.Recalcula();
                 repositorio.FichasDeEstoque.SalvaFicha(ficha);
                 repositorio.SubmitChanges();
+                repositorio.Eventos.SalvaEventos(eventos);
+                repositorio.SubmitChanges();
             });
             var evento = Assert.Single(eventos);
+            Assert.True(evento.Id > 0);
             Assert.Equal(EventoBO.AlteracaoDeCustoMedio, evento.Tipo);
             Assert.Equal(new DateTime(2026, 5, 3), evento.DataReferencia);
             Assert.Equal(3m, evento.CustoMedioAnterior);
