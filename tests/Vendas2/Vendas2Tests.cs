@@ -6,6 +6,7 @@ using Constants.Constants;
 using DataAccess.Context;
 using DataAccess.Entity;
 using Domain.entity;
+using Domain.ContabilidadeGerencial;
 using Domain.Financeiro;
 using Xunit;
 
@@ -217,6 +218,83 @@ namespace Tests.Vendas2
 
             Assert.Equal(1900m, naUnidade(r => { var c = r.ContasAReceber.Consulta(idConta); c.Repositorio = r; return c.Fatura.ValorTotalLiquido; }));
             Assert.Null(naUnidade(r => { var c = r.ContasAReceber.Consulta(idNota); c.Repositorio = r; return c.Fatura; }));
+        }
+
+        [Fact]
+        public void BaixaDeContaAReceber_NoIRPFORecebidoSeDivideEntreOsCreditosDaVendaEOsJurosEntramAParte()
+        {
+            var ids = naUnidade(r =>
+            {
+                var caixa = new ContaIRPFEntity { Nome = "Caixa" };
+                var soja = new ContaIRPFEntity { Nome = "Receita soja" };
+                var milho = new ContaIRPFEntity { Nome = "Receita milho" };
+                var juros = new ContaIRPFEntity { Nome = "Receitas financeiras" };
+                r.Db.GetTable<ContaIRPFEntity>().InsertAllOnSubmit(new[] { caixa, soja, milho, juros });
+                r.SubmitChanges();
+                var banco = new ContaContabilEntity { Nome = "BANCO", CodigoReduzido = 11, Grau = 5, IdContaIRPF = caixa.Id };
+                var clientes = new ContaContabilEntity { Nome = "CLIENTES", CodigoReduzido = 12, Grau = 5 };
+                var vendaSoja = new ContaContabilEntity { Nome = "VENDA SOJA", CodigoReduzido = 31, Grau = 5, IdContaIRPF = soja.Id };
+                var vendaMilho = new ContaContabilEntity { Nome = "VENDA MILHO", CodigoReduzido = 32, Grau = 5, IdContaIRPF = milho.Id };
+                var receitaDeJuros = new ContaContabilEntity { Nome = "JUROS RECEBIDOS", CodigoReduzido = 35, Grau = 5, IdContaIRPF = juros.Id };
+                r.Db.GetTable<ContaContabilEntity>().InsertAllOnSubmit(new[] { banco, clientes, vendaSoja, vendaMilho, receitaDeJuros });
+
+                // The sale of note 900: clients 1000 against soybean 300 and corn 700.
+                var venda = new LancamentoContabilEntity { IdEmpresa = 1, IdAnoAgricola = 1, DataReferencia = new DateTime(2026, 6, 1), Origem = "Nota Fiscal de Saída", IdOrigem = 900, Valor = 1000m, Historico = "NF 900" };
+                r.Db.GetTable<LancamentoContabilEntity>().InsertOnSubmit(venda);
+                var titulo = conta(9, "Titulo", 1000m, "NF Saída", 900);
+                r.Db.GetTable<ContaAReceber>().InsertOnSubmit(titulo);
+                r.SubmitChanges();
+                r.Db.GetTable<PartidaContabil>().InsertAllOnSubmit(new[]
+                {
+                    new PartidaContabil { IdLancamento = venda.Id, IdContaContabil = clientes.Id, IdClienteFornecedor = 9, ValorDebito = 1000m },
+                    new PartidaContabil { IdLancamento = venda.Id, IdContaContabil = vendaSoja.Id, IdImovelRural = 3, ValorCredito = 300m, Historico = "SOJA" },
+                    new PartidaContabil { IdLancamento = venda.Id, IdContaContabil = vendaMilho.Id, IdImovelRural = 3, ValorCredito = 700m, Historico = "MILHO" }
+                });
+                r.SubmitChanges();
+                return new { IdTitulo = titulo.Id, Banco = banco.Id, Clientes = clientes.Id, Juros = receitaDeJuros.Id, Caixa = caixa.Id, Soja = soja.Id, Milho = milho.Id, IrpfJuros = juros.Id };
+            });
+
+            var irpf = naUnidade(r =>
+            {
+                // Half of the title received with 10 of interest: bank 510 against clients 500 and interest 10.
+                var baixa = new LancamentoContabilBO { Id = 77, IdEmpresa = 1, DataReferencia = new DateTime(2026, 7, 1), Historico = "RECEBIMENTO NF 900", Valor = 510m, Repositorio = r };
+                baixa.AdicionaPartida(new LancamentoContabilBO.Partida { Id = 1, IdContaContabil = ids.Banco, ValorDebito = 510m });
+                baixa.AdicionaPartida(new LancamentoContabilBO.Partida { Id = 2, IdContaContabil = ids.Clientes, IdClienteFornecedor = 9, ValorCredito = 500m });
+                baixa.AdicionaPartida(new LancamentoContabilBO.Partida { Id = 3, IdContaContabil = ids.Juros, ValorCredito = 10m });
+                var recebimento = new RecebimentoDeTituloBO { IdContaAReceber = ids.IdTitulo, ValorPrincipal = 500m, ValorDosJuros = 10m, ValorRecebido = 510m, Repositorio = r };
+                return recebimento.ContabilizaBaixaDeContaAReceberPorAdiantamento(baixa);
+            });
+
+            Assert.Equal(510m, irpf.Valor);
+            Assert.Equal(77, irpf.IdOrigem);
+            Assert.Equal(new[] { (ids.Caixa, 510m) }, irpf.Debitos.Select(p => (p.IdContaIRPF, p.ValorDebito.Value)).ToArray());
+            Assert.Equal(new[] { (ids.Soja, 150m), (ids.Milho, 350m), (ids.IrpfJuros, 10m) }, irpf.Creditos.Select(p => (p.IdContaIRPF, p.ValorCredito.Value)).ToArray());
+            Assert.All(irpf.Creditos, p => Assert.Equal(9, p.IdClienteFornecedor));
+            Assert.Equal("RECEITAS FINANCEIRAS", irpf.Creditos.Last().HistoricoComplementar);
+            Assert.Equal(irpf.Debitos.Sum(p => p.ValorDebito), irpf.Creditos.Sum(p => p.ValorCredito));
+        }
+
+        [Fact]
+        public void BaixaDeContaAReceber_SemContaIRPFNoCreditoNaoGeraLancamento()
+        {
+            var idTitulo = naUnidade(r =>
+            {
+                var semIrpf = new ContaContabilEntity { Nome = "BANCO SEM IRPF", CodigoReduzido = 19, Grau = 5 };
+                r.Db.GetTable<ContaContabilEntity>().InsertOnSubmit(semIrpf);
+                var titulo = conta(9, "Titulo", 200m, "NF Saída", 901);
+                r.Db.GetTable<ContaAReceber>().InsertOnSubmit(titulo);
+                r.SubmitChanges();
+                return (titulo.Id, semIrpf.Id);
+            });
+
+            var irpf = naUnidade(r =>
+            {
+                var baixa = new LancamentoContabilBO { IdEmpresa = 1, DataReferencia = new DateTime(2026, 7, 2), Historico = "RECEBIMENTO", Valor = 200m, Repositorio = r };
+                baixa.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = idTitulo.Item2, ValorDebito = 200m });
+                return new RecebimentoDeTituloBO { IdContaAReceber = idTitulo.Item1, ValorPrincipal = 200m, ValorRecebido = 200m, Repositorio = r }.ContabilizaBaixaDeContaAReceberPorAdiantamento(baixa);
+            });
+
+            Assert.Null(irpf);
         }
 
         [Fact]

@@ -56,3 +56,23 @@ CREATE TABLE [RecebimentoDeTitulo] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Retentions of a fatura, posted to their accounts; a receipt of the fatura's receivables
+-- takes its share of them.
+CREATE TABLE [RetencaoEmFatura] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdFatura] int NOT NULL,
+    [IdContaContabil] int NOT NULL,
+    [NomeDoDesconto] nvarchar(60) NULL,
+    [ValorDaRetencao] decimal(18,2) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Accounts of the income-tax (IRPF) book (ContaContabil.IdContaIRPF).
+CREATE TABLE [ContaIRPF] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -9,6 +9,9 @@ namespace DataAccess.Context
         private ContratoDeVendaDeGraosRepository contratosDeVendaDeGraos;
         private ImpostoRepository impostos;
         private ContaAReceberRepository contasAReceber;
+        private RecebimentoDeTituloRepository recebimentosDeTitulos;
+        private CreditoDeContaAReceberRepository creditosDeContasAReceber;
+        private ContaIRPFRepository contasIRPF;
 
         public IFaturaRepository Faturas
         {
@@ -39,6 +42,30 @@ namespace DataAccess.Context
             get
             {
                 return contasAReceber ?? (contasAReceber = new ContaAReceberRepository());
+            }
+        }
+
+        public IRecebimentoDeTituloRepository RecebimentosDeTitulos
+        {
+            get
+            {
+                return recebimentosDeTitulos ?? (recebimentosDeTitulos = new RecebimentoDeTituloRepository());
+            }
+        }
+
+        public ICreditoDeContaAReceberRepository CreditosDeContasAReceber
+        {
+            get
+            {
+                return creditosDeContasAReceber ?? (creditosDeContasAReceber = new CreditoDeContaAReceberRepository());
+            }
+        }
+
+        public IContaIRPFRepository ContasIRPF
+        {
+            get
+            {
+                return contasIRPF ?? (contasIRPF = new ContaIRPFRepository());
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DataAccess.Context;
 using DataAccess.Entity;
 using Domain.ContabilidadeGerencial;
 using Domain.interfaces;
@@ -11,6 +12,11 @@ namespace DataAccess.Repository
     /// </summary>
     public class ContaContabilRepository : RepositoryBase, IContaContabilRepository
     {
+        /// <summary>
+        /// Given to the accounts ConsultaConta returns, so that they read their IRPF account.
+        /// </summary>
+        private readonly IRepositorio repositorio = new Repositorio();
+
         private IQueryable<ContaContabilBO> QueryContas
         {
             get
@@ -24,6 +30,7 @@ namespace DataAccess.Repository
                     TipoDeCustoVariavel = conta.TipoDeCustoVariavel,
                     ExigeCentroDeCustos = conta.ExigeCentroDeCustos,
                     ExigeUnidadeDeNegocios = conta.ExigeUnidadeDeNegocios,
+                    IdContaIRPF = conta.IdContaIRPF,
                     TimeStamp = conta.TimeStamp
                 });
             }
@@ -42,7 +49,10 @@ namespace DataAccess.Repository
         /// </summary>
         public ContaContabilBO ConsultaConta(int idConta)
         {
-            return QueryContas.Where(conta => conta.Id == idConta).FirstOrDefault();
+            var contaContabil = QueryContas.Where(conta => conta.Id == idConta).FirstOrDefault();
+            if (contaContabil != null)
+                contaContabil.Repositorio = repositorio;
+            return contaContabil;
         }
 
         /// <summary>

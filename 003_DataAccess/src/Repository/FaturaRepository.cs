@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
+using DataTransfer.DTO.ContabilidadeGerencial;
+using Domain.entity;
 using Domain.interfaces;
 using Domain.Vendas;
 
@@ -58,6 +60,24 @@ namespace DataAccess.Repository
             var faturas = QueryFaturas.Where(f => idsDasFaturas.Contains(f.Id)).OrderBy(f => f.Id).ToList();
             adicionaItens(faturas);
             return faturas;
+        }
+
+        /// <summary>
+        /// The retentions of the fatura the receivable is an instalment of (Origem "Fatura");
+        /// none for a receivable of any other origin.
+        /// </summary>
+        public List<RetencaoEmRecebimentoDeTituloDTO> ListaRetencoesDeContaAReceber(int idContaAReceber)
+        {
+            return (from conta in Db.GetTable<ContaAReceber>().Cast<ContaAReceber>()
+                    join retencao in Db.GetTable<RetencaoEmFaturaEntity>().Cast<RetencaoEmFaturaEntity>() on conta.IdOrigem equals retencao.IdFatura
+                    where conta.Id == idContaAReceber && conta.Origem == Domain.Financeiro.ContaAReceberBO.OrigemFatura
+                    orderby retencao.Id
+                    select new RetencaoEmRecebimentoDeTituloDTO
+                    {
+                        IdContaContabil = retencao.IdContaContabil,
+                        NomeDoDesconto = retencao.NomeDoDesconto,
+                        ValorDaRetencao = retencao.ValorDaRetencao
+                    }).ToList();
         }
 
         private void adicionaItens(List<FaturaBO> faturas)

@@ -12,5 +12,23 @@ namespace Domain.ContabilidadeGerencial
         public string TipoDeCustoVariavel { get; set; }
         public bool ExigeCentroDeCustos { get; set; }
         public bool ExigeUnidadeDeNegocios { get; set; }
+        public int? IdContaIRPF { get; set; }
+
+        /// <summary>
+        /// The IRPF account this account posts to; null when it posts to none.
+        /// </summary>
+        public IRPF.ContaIRPFBO ContaIrpf
+        {
+            get
+            {
+                if (IdContaIRPF == null)
+                    return null;
+                if (contaIrpf == null || contaIrpf.Id != IdContaIRPF.Value)
+                    contaIrpf = repositorio.ContasIRPF.ConsultaConta(IdContaIRPF.Value);
+                return contaIrpf;
+            }
+        }
+
+        private IRPF.ContaIRPFBO contaIrpf;
     }
 }

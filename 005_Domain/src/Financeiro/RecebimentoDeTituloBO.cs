@@ -3,15 +3,11 @@ namespace Domain.Financeiro
     using Domain.ContabilidadeGerencial;
     using Domain.interfaces;
     using Domain.IRPF;
-    using Domain.Repositories.OperationResults;
     using Infra.TypeExtension;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using DataTransfer.DTO;
-    using Constants.Enum;
-    using Domain.Repositories;
-    using Domain.ContabilidadeGerencial.Repositories.Partidas;
     using DataTransfer.DTO.ContabilidadeGerencial;
 
     public class RecebimentoDeTituloBO : BasicBO

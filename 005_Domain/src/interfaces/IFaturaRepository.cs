@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DataTransfer.DTO.ContabilidadeGerencial;
 using Domain.Vendas;
 
 namespace Domain.interfaces
@@ -8,5 +9,7 @@ namespace Domain.interfaces
         FaturaBO ConsultaFatura(int idFatura);
 
         List<FaturaBO> ListaFaturasDeNotaFiscalDeSaida(int idNota);
+
+        List<RetencaoEmRecebimentoDeTituloDTO> ListaRetencoesDeContaAReceber(int idContaAReceber);
     }
 }

@@ -1,7 +1,8 @@
 namespace Domain.interfaces
 {
     /// <summary>
-    /// Repositories the outgoing notes read besides their own: faturas, grain sale contracts the taxes posted on sales and the receivables.
+    /// Repositories the outgoing notes read besides their own: faturas, grain sale contracts the taxes posted on sales, the receivables with their receipts and the credits a
+    /// receipt is split across in the IRPF book.
     /// </summary>
     public partial interface IRepositorio
     {
@@ -12,5 +13,11 @@ namespace Domain.interfaces
         IImpostoRepository Impostos { get; }
 
         IContaAReceberRepository ContasAReceber { get; }
+
+        IRecebimentoDeTituloRepository RecebimentosDeTitulos { get; }
+
+        ICreditoDeContaAReceberRepository CreditosDeContasAReceber { get; }
+
+        IContaIRPFRepository ContasIRPF { get; }
     }
 }
