@@ -1099,6 +1099,7 @@ namespace VeldeVik.services
             try
             {
                 WorkingUnit.Init(sessionId);
+                WorkingUnit.StartTransaction();
                 var repositorio = new Repositorio();
                 var palletDTO = JsonConvert.DeserializeObject<PalletDaProducaoPackingDTO>(new StreamReader(inputStream).ReadToEnd());
                 var palletBO = palletDTO.Id == 0 ? new PalletDaProducaoPackingBO() : repositorio.PalletDaProducaoPacking.ConsultaPalletDaProducao(palletDTO.Id);
