@@ -99,6 +99,11 @@ namespace Tests.Fichas
             var excesso = new FichaDeEstoqueBO { IdLocalDeArmazenagem = 1, IdItemDeEstoque = 1, QuantidadeInicial = 1, ValorInicial = 5 };
             excesso.Itens.Add(movimento("SAIDA", 5, 2));
             Assert.Contains("Saldo insuficiente", Assert.Throws<Exception>(() => excesso.Recalcula()).Message);
+
+            // A movement dated before the card's start cannot be valued.
+            var retroativo = new FichaDeEstoqueBO { IdLocalDeArmazenagem = 1, IdItemDeEstoque = 1, DataInicial = new DateTime(2026, 5, 6), QuantidadeInicial = 1, ValorInicial = 5 };
+            retroativo.Itens.Add(movimento("SAIDA", 5, 1));
+            Assert.Contains("anterior ao início", Assert.Throws<Exception>(() => retroativo.Recalcula()).Message);
         }
 
         [Fact]

@@ -156,7 +156,8 @@ namespace Domain.Estoques
         /// Recomputes, movement by movement from the opening balance, the running balance and the
         /// weighted average cost: an entry adds its quantity and value and gives the new average;
         /// an exit is valued at the average of that moment (rounded to cents; the exit that empties
-        /// the card takes the whole remaining value). Throws when an exit exceeds the balance.
+        /// the card takes the whole remaining value). Throws when an exit exceeds the balance or a
+        /// movement is dated before DataInicial.
         /// Returns one event when the card's final balance or average cost changed, none otherwise.
         /// </summary>
         public List<EventoBO> Recalcula()
@@ -183,6 +184,13 @@ namespace Domain.Estoques
             {
                 var custoSalvo = item.CustoMedio;
                 var valorSalvo = item.ValorMovimento;
+
+                // The opening balance already holds everything before DataInicial, so a movement
+                // dated earlier could not be valued in its place.
+                if (item.DataReferencia.Date < DataInicial.Date)
+                {
+                    throw new Exception($"Movimento de {item.DataReferencia:dd/MM/yyyy} anterior ao início da ficha de estoque do item {descricaoDoItem()} ({DataInicial:dd/MM/yyyy})!");
+                }
 
                 item.IdLocalDeArmazenagem = IdLocalDeArmazenagem;
                 item.IdItemDeEstoque = IdItemDeEstoque;
