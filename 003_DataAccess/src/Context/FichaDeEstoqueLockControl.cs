@@ -15,18 +15,26 @@ namespace DataAccess.Context
         private static readonly object sincronizacao = new object();
         private static readonly Dictionary<string, FichaDeEstoqueLockControl> bloqueios = new Dictionary<string, FichaDeEstoqueLockControl>();
 
+        /// <summary>
+        /// The cards this instance holds, by location, item and lot, with the database they were
+        /// taken in; so they are released even when the unit of work has been finalized since.
+        /// </summary>
+        private readonly Dictionary<string, string> fichasBloqueadas = new Dictionary<string, string>();
+
         public bool BloqueiaFichas(List<FichaDeEstoqueBO.Chave> chaves)
         {
-            var nomes = chaves.Select(c => nome(c.IdLocalDeArmazenagem, c.IdItemDeEstoque, c.IdLote)).Distinct().ToList();
+            var fichas = chaves.Select(c => ficha(c.IdLocalDeArmazenagem, c.IdItemDeEstoque, c.IdLote)).Distinct().ToList();
+            var banco = (WorkingUnit.DatabaseName ?? string.Empty) + "|";
             lock (sincronizacao)
             {
-                if (nomes.Any(n => bloqueios.ContainsKey(n)))
+                if (fichas.Any(f => bloqueios.ContainsKey(banco + f)))
                 {
                     return false;
                 }
-                foreach (var n in nomes)
+                foreach (var f in fichas)
                 {
-                    bloqueios.Add(n, this);
+                    bloqueios.Add(banco + f, this);
+                    fichasBloqueadas[f] = banco + f;
                 }
                 return true;
             }
@@ -34,14 +42,15 @@ namespace DataAccess.Context
 
         public void DesbloqueiaFichas(List<FichaDeEstoqueBO.Chave> chaves)
         {
-            var nomes = chaves.Select(c => nome(c.IdLocalDeArmazenagem, c.IdItemDeEstoque, c.IdLote)).ToList();
+            var fichas = chaves.Select(c => ficha(c.IdLocalDeArmazenagem, c.IdItemDeEstoque, c.IdLote)).ToList();
             lock (sincronizacao)
             {
-                foreach (var n in nomes)
+                foreach (var f in fichas)
                 {
-                    if (bloqueios.TryGetValue(n, out var dono) && ReferenceEquals(dono, this))
+                    if (fichasBloqueadas.TryGetValue(f, out var nome) && bloqueios.TryGetValue(nome, out var dono) && ReferenceEquals(dono, this))
                     {
-                        bloqueios.Remove(n);
+                        bloqueios.Remove(nome);
+                        fichasBloqueadas.Remove(f);
                     }
                 }
             }
@@ -75,9 +84,9 @@ namespace DataAccess.Context
             return idsItensDeEstoque.Select(idItem => new FichaDeEstoqueBO.Chave { IdLocalDeArmazenagem = idLocalDeArmazenagem, IdItemDeEstoque = idItem }).ToList();
         }
 
-        private static string nome(int idLocal, int idItem, int? idLote)
+        private static string ficha(int idLocal, int idItem, int? idLote)
         {
-            return (WorkingUnit.DatabaseName ?? string.Empty) + "|" + idLocal + "|" + idItem + "|" + (idLote.HasValue ? idLote.Value.ToString() : string.Empty);
+            return idLocal + "|" + idItem + "|" + (idLote.HasValue ? idLote.Value.ToString() : string.Empty);
         }
     }
 }
