@@ -6,6 +6,7 @@ using DataAccess.Context;
 using DataAccess.Entity;
 using DataAccess.Repository;
 using DataTransfer.DTO;
+using Domain.Administracao;
 using Domain.ContabilidadeGerencial;
 using Domain.Estoques;
 using Domain.Graos;
@@ -238,6 +239,61 @@ namespace Tests.Comum
             Assert.Contains("Documento não suportado: Pedido!", erro.Message);
             erro = Assert.Throws<Exception>(() => naUnidade(r => { new ReclassificacaoDeAnoAgricolaRepository().AlteraAnoAgricola("Adiantamento", new[] { idAdiantamento, 987654 }, anoOrigem); return 0; }));
             Assert.Contains("não foram encontrados!", erro.Message);
+        }
+
+        [Fact]
+        public void ReclassificacaoExigeAPermissaoDoPerfilDoUsuarioDaSessao()
+        {
+            var administrador = new UsuarioBO { Id = 1, Nome = "ADMINISTRADOR", IdPerfil = 1 };
+            var sessao = SessionController.CreateSession(Banco, administrador, new CredenciaisDeUsuario { NomeDoComputadorCliente = "TESTE" });
+            T naSessao<T>(Func<Repositorio, T> trabalho)
+            {
+                try
+                {
+                    WorkingUnit.Init(sessao.SessionId);
+                    WorkingUnit.StartTransaction();
+                    var resultado = trabalho(new Repositorio());
+                    WorkingUnit.CommitTransaction();
+                    return resultado;
+                }
+                finally
+                {
+                    WorkingUnit.FinalizeWork();
+                }
+            }
+            naUnidade(r =>
+            {
+                if (r.ParametrosDeSistema.ConsultaParametro("PERMITIR_RECLASSIFICACAO_DE_ANO_AGRICOLA") == null)
+                    parametro(r, "PERMITIR_RECLASSIFICACAO_DE_ANO_AGRICOLA", "S");
+                return 0;
+            });
+
+            // The administrator of a fresh database has the certificate permissions only.
+            var erro = Assert.Throws<Exception>(() => naSessao(r => reclassifica(r, 1)));
+            Assert.Contains("Sem permissão para reclassificar o ano agrícola!", erro.Message);
+
+            naSessao(r =>
+            {
+                r.Db.GetTable<PermissaoPorFuncionalidadeEntity>().InsertOnSubmit(new PermissaoPorFuncionalidadeEntity { IdPerfil = 1, IdElementoDeInterface = 1356 });
+                r.SubmitChanges();
+                return 0;
+            });
+            erro = Assert.Throws<Exception>(() => naSessao(r => reclassifica(r, 1)));
+            Assert.Contains("Nenhum lançamento selecionado!", erro.Message);
+            Assert.Equal("ADMINISTRADOR", naSessao(r => { var usuario = r.Usuarios.ConsultaUsuarioDaSessao(); usuario.Repositorio = r; return usuario.Perfil.Nome; }));
+
+            // Once the profile is in the pool, the pool answers even after the row is gone.
+            naSessao(r =>
+            {
+                r.PermissoesPorFuncionalidade.CriaPool(1);
+                var tabela = r.Db.GetTable<PermissaoPorFuncionalidadeEntity>();
+                tabela.DeleteAllOnSubmit(tabela.Where(p => p.IdElementoDeInterface == 1356).ToList());
+                r.SubmitChanges();
+                Assert.NotNull(r.PermissoesPorFuncionalidade.ConsultaPermissao(1, 1356));
+                Assert.Null(new Repositorio().PermissoesPorFuncionalidade.ConsultaPermissao(1, 1356));
+                Assert.Equal(new[] { 1352, 1353 }, r.PermissoesPorFuncionalidade.ListaPermissoes(1, new List<int> { 1352, 1353, 9999 }).Select(p => p.IdElementoDeInterface).OrderBy(i => i));
+                return 0;
+            });
         }
     }
 }

@@ -19,6 +19,7 @@ namespace DataAccess.Repository
                 {
                     Ativo = usuario.Ativo,
                     Id = usuario.Id,
+                    IdPerfil = usuario.IdPerfil,
                     Nome = usuario.Nome,
                     TimeStamp = usuario.TimeStamp
                 });
