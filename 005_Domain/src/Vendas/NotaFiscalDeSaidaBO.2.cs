@@ -4,9 +4,6 @@ using System.Linq;
 using Constants.VO;
 using DataTransfer.DTO;
 using Domain.Estoques;
-using Domain.PessoasFisicasEJuridicas;
-using Domain.RepositoriosDeBO;
-using Infra.Repositorios;
 
 namespace Domain.Vendas
 {

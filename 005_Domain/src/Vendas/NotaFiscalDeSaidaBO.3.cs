@@ -3,14 +3,10 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Constants;
-using Constants.Vendas.NotaFiscal;
-using Constants.VO.NotaFiscalDeSaida;
 
 using DataTransfer.DTO;
 
-using Domain.ApropriacaoSobreContrato;
 using Domain.ContabilidadeGerencial;
-using Domain.Estoque.Pesagem;
 using Domain.Financeiro;
 
 namespace Domain.Vendas

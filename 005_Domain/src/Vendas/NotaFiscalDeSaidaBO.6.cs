@@ -1,10 +1,5 @@
-using DataTransfer.NotasFiscaisDeSaida;
-using DataTransfer.Vendas;
 using Domain.ContabilidadeGerencial;
 using Infra;
-using Infra.ContabilidadeGerencial;
-using Infra.NotasFiscaisDeSaida;
-using Infra.Vendas;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,12 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
-using Infra.DataAccess;
 using Constants;
 using Domain.Administracao;
 using Domain.ContabilidadeGerencial;
 using Domain.Estoques;
-using Domain.Financas;
 
 namespace Domain.Vendas
 {

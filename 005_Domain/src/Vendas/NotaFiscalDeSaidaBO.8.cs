@@ -1,11 +1,7 @@
 using DataTransfer.DTO;
 using Domain.ContabilidadeGerencial;
 using Domain.Estoques;
-using Domain.Fiscal;
 using Domain.Financeiro;
-using Domain.Global;
-using Domain.Repositorios;
-using Domain.Risco;
 using System.Collections.Generic;
 using System.Linq;
 
