@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Constants.Constants;
+using Constants.VO;
 using DataAccess.Context;
 using DataAccess.Entity;
 using Domain.entity;
 using Domain.ContabilidadeGerencial;
 using Domain.Financeiro;
+using Domain.Vendas;
 using Xunit;
 
 namespace Tests.Vendas2
@@ -295,6 +297,80 @@ namespace Tests.Vendas2
             });
 
             Assert.Null(irpf);
+        }
+
+        private static void parametro(Repositorio r, string nome, string valor)
+        {
+            r.Db.GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(new ParametroDeSistemaEntity { Nome = nome, Valor = valor });
+            r.SubmitChanges();
+            // Parameters are read through the database's cache, built on first use.
+            DataAccess.Cache.CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
+        }
+
+        [Fact]
+        public void ValidaNota_ParcelasIguaisAoLiquidoMenosRetencoesEDadosObrigatorios()
+        {
+            Func<decimal[], string> erros = valores => naUnidade(r =>
+            {
+                var nota = new NotaFiscalDeSaidaBO { Repositorio = r, IdTipo = TipoDeNotaFiscalDeSaidaVO.NotaFiscalFatura.Id, NumeroNotaFiscal = "15", SerieNotaFiscal = "1", IdNaturezaDeOperacao = 1, IdEmpresa = 1, IdCliente = 2, DataDeEmissao = DateTime.Today, ValorLiquido = 1000m, ValorTotalDasRetencoes = 50m };
+                foreach (var valor in valores)
+                    nota.AdicionaDuplicata(new NotaFiscalDeSaidaBO.Duplicata { DataVencimento = DateTime.Today.AddDays(30), ValorPrincipal = valor });
+                try { nota.Valida(); return ""; }
+                catch (Exception e) { return e.Message; }
+            });
+
+            // Net 1000 less retentions 50: the instalments must add up to 950.
+            Assert.Equal("", erros(new[] { 500m, 450m }));
+            Assert.Contains("Valor das parcelas difere do valor líquido da nota!", erros(new[] { 500m, 500m }));
+            // A note without instalments passes; a zero instalment is refused by itself.
+            Assert.Equal("", erros(new decimal[0]));
+            Assert.Contains("Parcela 2 inválida", erros(new[] { 950m, 0m }));
+
+            var mensagem = naUnidade(r =>
+            {
+                var nota = new NotaFiscalDeSaidaBO { Repositorio = r, NumeroNotaFiscal = "0", SerieNotaFiscal = " ", DataDeEmissao = DateTime.Today.AddDays(1) };
+                return Assert.Throws<Exception>(() => nota.Valida()).Message;
+            });
+            foreach (var esperado in new[] { "Número de nota inválido!", "Série inválida!", "Natureza da operação não informada", "Data de emissão está no futuro!", "Emitente não informado!", "Destinatário não informado!" })
+                Assert.Contains(esperado, mensagem);
+        }
+
+        [Fact]
+        public void ContabilizaVenda_ClienteContraReceitasComRetencaoEImpostosProvisionadosFecha()
+        {
+            var lancamento = naUnidade(r =>
+            {
+                var ano = new AnoAgricolaEntity { AnoFormatado = "2025/2026", DataInicial = new DateTime(2025, 7, 1), DataFinal = new DateTime(2026, 6, 30) };
+                r.Db.GetTable<AnoAgricolaEntity>().InsertOnSubmit(ano);
+                var natureza = new NaturezaDeOperacaoEntity { Descricao = "VENDA DE PRODUÇÃO", IsAtiva = true, IsContabilizavel = true };
+                r.Db.GetTable<NaturezaDeOperacaoEntity>().InsertOnSubmit(natureza);
+                var cliente = new ClienteFornecedorEntity { Nome = "CEREALISTA", Cnpj = "11222333000181", Ativo = true };
+                r.Db.GetTable<ClienteFornecedorEntity>().InsertOnSubmit(cliente);
+                var clientes = new ContaContabilEntity { Nome = "CLIENTES NF", CodigoReduzido = 1201, Grau = 5 };
+                r.Db.GetTable<ContaContabilEntity>().InsertOnSubmit(clientes);
+                r.Db.GetTable<ImpostoEntity>().InsertOnSubmit(new ImpostoEntity { IdEmpresa = 6, Nome = "ICMS", IdContaDebito = 501, IdContaProvisao = 502 });
+                parametro(r, "CONTA_CONTABIL_CLIENTES", "1201");
+                parametro(r, "CONTABILIZAR_IMPOSTOS_NF_SAIDA", "S");
+                r.SubmitChanges();
+
+                var nota = new NotaFiscalDeSaidaBO { Repositorio = r, Id = 950, IdEmpresa = 6, IdCliente = cliente.Id, IdAnoAgricola = ano.Id, IdNaturezaDeOperacao = natureza.Id, NumeroNotaFiscal = "950", SerieNotaFiscal = "1", DataDeSaida = new DateTime(2026, 3, 5), ValorLiquido = 1000m, ValorTotalDasRetencoes = 15m };
+                nota.AdicionaItem(new NotaFiscalDeSaidaBO.Item { Especificacoes = "SOJA", Quantidade = 10m, ValorLiquido = 600m, ValorIcms = 72m, CodificacaoDoCredito = new CodificacaoContabilBO { IdContaContabil = 301, IdUnidadeDeNegocio = 7 } });
+                nota.AdicionaItem(new NotaFiscalDeSaidaBO.Item { Especificacoes = "MILHO", Quantidade = 10m, ValorLiquido = 400m, CodificacaoDoCredito = new CodificacaoContabilBO { IdContaContabil = 302, IdUnidadeDeNegocio = 7 } });
+                nota.AdicionaRetencao(new NotaFiscalDeSaidaBO.RetencaoBO { NomeDaRetencao = "Funrural", IdContaDebito = 401, Valor = 15m });
+                var resultado = nota.ContabilizaVenda();
+                return new { resultado, IdClientes = clientes.Id };
+            });
+
+            var entrada = lancamento.resultado;
+            Assert.Equal("Nota Fiscal de Saída", entrada.Origem);
+            Assert.Equal(950, entrada.IdOrigem);
+            // Clients 1000 - 15, the retention 15 and the ICMS expense 72 (in the item's unit)...
+            Assert.Equal(new[] { (lancamento.IdClientes, 985m), (401, 15m), (501, 72m) }.OrderBy(d => d.Item1), entrada.Debitos.Select(d => (d.IdContaContabil, d.ValorDebito.Value)).OrderBy(d => d.Item1));
+            Assert.Equal(7, entrada.Debitos.Single(d => d.IdContaContabil == 501).IdUnidadeDeNegocios);
+            // ...against the revenues of the items and the ICMS provision.
+            Assert.Equal(new[] { (301, 600m), (302, 400m), (502, 72m) }, entrada.Creditos.Select(c => (c.IdContaContabil, c.ValorCredito.Value)).OrderBy(c => c.Item1));
+            Assert.Equal(1072m, entrada.Valor);
+            Assert.Equal(entrada.TotalDebitos, entrada.TotalCreditos);
         }
 
         [Fact]
