@@ -390,6 +390,37 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
+        public void ProducaoPorLavouraDaVisaoRateiaDescartesEEmbaladoPelaMateriaPrimaDeCadaLavoura()
+        {
+            int segunda = le(db =>
+            {
+                var primeira = db.GetTable<Lavoura>().Cast<Lavoura>().Where(l => l.Id == f.Lavoura).Single();
+                var talhao = new Talhao { IdAnoAgricola = primeira.IdAnoAgricola, IdFazenda = primeira.IdFazenda, Codigo = "P08", Nome = "Parreiral 8", AreaUtil = 4m };
+                db.GetTable<Talhao>().InsertOnSubmit(talhao);
+                db.SubmitChanges();
+                var lavoura = new Lavoura { IdAnoAgricola = primeira.IdAnoAgricola, Safra = "2026", IdFazenda = primeira.IdFazenda, IdTalhao = talhao.Id, IdCentroDeCusto = primeira.IdCentroDeCusto, Area = 4m, IdCultura = primeira.IdCultura, IdVariedade = f.Variedade, IdEmpresa = 1, Situacao = true };
+                db.GetTable<Lavoura>().InsertOnSubmit(lavoura);
+                db.SubmitChanges();
+                return lavoura.Id;
+            });
+            int ordem = dados<IdentificadorDTO>(servico.SalvaOrdemDeProducao(f.Sessao, corpo(new OrdemDeProducaoPackingDTO
+            {
+                IdPackingHouse = f.Packing, IdLavouraDeOrigem1 = f.Lavoura, IdLavouraDeOrigem2 = segunda, IdProduto = f.Uva, IdFichaTecnica1 = f.Ficha,
+                IdLocalDeArmazenagemEmbalagens = f.LocalEmbalagens, DataDeLancamento = new DateTime(2026, 2, 25)
+            }))).Id;
+            entrada(ordem, 300);
+            Assert.True(servico.SalvaEntrada(f.Sessao, corpo(new EntradaDeMateriaPrimaPackingDTO { IdOrdemDeProducao = ordem, IdLavoura = segunda, DataDaEntrada = new DateTime(2026, 2, 24), PesoLiquido = 100 })).IsSucesso);
+            var ids = dados<List<int>>(servico.GeraIdsDeNovasCaixas(f.Sessao, "2"));
+            Assert.True(servico.SalvaPalletDaProducao(f.Sessao, corpo(new PalletDaProducaoPackingDTO { IdOrdemDeProducao = ordem, IdFichaTecnica = f.Ficha, PesoDaFichaTecnica = 10m,
+                CaixasDetalhadas = ids.Select(id => new PalletDaProducaoPackingDTO.CaixaDTO { Id = id, IdEmbaladeira = f.Ana, DataEHoraDaBipagem = new DateTime(2026, 2, 25) }).ToList() })).IsSucesso);
+            Assert.True(servico.SalvaDescartes(f.Sessao, corpo(new DescarteDeMateriaPrimaPackingDTO { IdOrdemDeProducao = ordem, DescarteDeColheita = 8m })).IsSucesso);
+
+            var producao = le(db => new DataAccess.Reader.ProducaoPackingReader().ListaProducaoPacking()).Single(p => p.CodigoDoTalhao == "P08");
+            Assert.Equal(new object[] { "2025/2026", 100, 2m, 5m, null }, new object[] { producao.Ano, producao.MateriaPrima, decimal.Round(producao.DescarteDeColheita.Value, 2), decimal.Round(producao.EmbaladoPremium.Value, 2), producao.EmbaladoCat1 });
+            Assert.Equal(new DateTime(2026, 2, 24), producao.MenorDataDeColheita);
+        }
+
+        [Fact]
         public void SessaoDesconhecidaRecusadaAntesDoTrabalho()
         {
             Assert.ThrowsAny<Exception>(() => servico.ListaPackingHouses("sessao-que-nao-existe"));
