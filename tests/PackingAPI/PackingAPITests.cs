@@ -390,7 +390,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void ProducaoPorLavouraDaVisaoRateiaDescartesEEmbaladoPelaMateriaPrimaDeCadaLavoura()
+        public void ProducaoPorLavouraRateiaDescartesEEmbaladoPelaMateriaPrimaDeCadaLavouraEOsPalletsVaoParaOBI()
         {
             int segunda = le(db =>
             {
@@ -418,6 +418,8 @@ namespace Tests.PackingAPI
             var producao = le(db => new DataAccess.Reader.ProducaoPackingReader().ListaProducaoPacking()).Single(p => p.CodigoDoTalhao == "P08");
             Assert.Equal(new object[] { "2025/2026", 100, 2m, 5m, null }, new object[] { producao.Ano, producao.MateriaPrima, decimal.Round(producao.DescarteDeColheita.Value, 2), decimal.Round(producao.EmbaladoPremium.Value, 2), producao.EmbaladoCat1 });
             Assert.Equal(new DateTime(2026, 2, 24), producao.MenorDataDeColheita);
+            var fato = le(db => new DataAccess.Reader.BIProducaoPackingReader().ListaProducao(new DateTime(2026, 2, 25), new DateTime(2026, 2, 25))).Single(p => p.IdOrdemDeProducao == ordem);
+            Assert.Equal(new object[] { "PN", "THOMPSON", "PREMIUM", "SIMPLES", 2, 20m }, new object[] { fato.SiglaDaPackingHouse, fato.Variedade, fato.Categoria, fato.TipoDeCaixa, fato.NumeroDeCaixas, fato.PesoLiquidoTotal });
         }
 
         [Fact]
