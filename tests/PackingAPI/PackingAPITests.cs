@@ -284,6 +284,9 @@ namespace Tests.PackingAPI
             Assert.Equal(new[] { "ENTRADA:" + f.UvaEmbalada + ":30:64.50", "SAIDA:" + f.Caixa + ":3:4.50", "SAIDA:" + f.Uva + ":30:60.00" }.OrderBy(s => s, StringComparer.Ordinal),
                 movimentos.Select(m => $"{m.Natureza}:{m.IdItem}:{m.Quantidade:0}:{m.Valor:0.00}").OrderBy(s => s, StringComparer.Ordinal));
             Assert.Equal(2, le(db => db.GetTable<LancamentoContabilEntity>().Count(l => l.Origem == "Pallet de produção packing" && l.IdOrigem == pallet)));
+            // Reserved ids are not handed out again, though no box was saved with them.
+            var reservados = dados<List<int>>(servico.GeraIdsDeNovasCaixas(f.Sessao, "2"));
+            Assert.Equal(reservados.Max() + 1, dados<List<int>>(servico.GeraIdsDeNovasCaixas(f.Sessao, "1")).Single());
 
             // A box already on another pallet is answered, not saved.
             var outro = new PalletDaProducaoPackingDTO { IdOrdemDeProducao = ordem, IdFichaTecnica = f.Ficha, PesoDaFichaTecnica = 10m, CaixasDetalhadas = lido.CaixasDetalhadas.Take(1).ToList() };

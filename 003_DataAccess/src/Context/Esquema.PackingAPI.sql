@@ -1,7 +1,7 @@
 -- Tables of the packing API's jobs: shipments of pallets and the pallets in each, the outgoing
--- invoices related to a production order, and the income-tax postings made from accounting
--- entries (removed with the entry they came from), and the category and varieties of packed
--- products.
+-- invoices related to a production order, the income-tax postings made from accounting
+-- entries (removed with the entry they came from), the category and varieties of packed
+-- products, and the sequence of reserved box ids.
 
 CREATE TABLE [ExpedicaoPacking] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
@@ -47,6 +47,14 @@ CREATE TABLE [CategoriaDeProdutoPacking] (
     [Categoria] nvarchar(50) NOT NULL,
     [IdVariedade1] int NULL,
     [IdVariedade2] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The last box id reserved for the scanning clients (one row, Id 1).
+CREATE TABLE [SequenciaDeCaixaPacking] (
+    [Id] int NOT NULL PRIMARY KEY,
+    [UltimoId] int NOT NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO

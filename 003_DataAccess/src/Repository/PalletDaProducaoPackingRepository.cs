@@ -157,12 +157,29 @@ namespace DataAccess.Repository
             tabela.DeleteOnSubmit(pallet);
         }
 
+        /// <summary>
+        /// Reserves the ids at once: they follow the last id handed out and the highest stored box,
+        /// and the sequence row is written before returning, so a later call (from this or another
+        /// client) gets other ids even before these boxes are saved. Two calls at the same time
+        /// conflict on the row's version and the second fails.
+        /// </summary>
         public List<int> GeraIdsDeNovasCaixas(int numeroDeIds)
         {
-            var ids = new List<int>();
-            for (var i = 0; i < numeroDeIds; i++)
-                ids.Add(IdProvider.NextId<CaixaPackingEntity>());
-            return ids;
+            if (numeroDeIds <= 0)
+            {
+                throw new Exception("Número de ids de caixas inválido!");
+            }
+            var tabela = Db.GetTable<SequenciaDeCaixaPackingEntity>();
+            var sequencia = tabela.Cast<SequenciaDeCaixaPackingEntity>().Where(s => s.Id == 1).FirstOrDefault();
+            if (sequencia == null)
+            {
+                sequencia = new SequenciaDeCaixaPackingEntity { Id = 1 };
+                tabela.InsertOnSubmit(sequencia);
+            }
+            var ultimo = Math.Max(sequencia.UltimoId, Db.GetTable<CaixaPackingEntity>().Max(c => (int?)c.Id) ?? 0);
+            sequencia.UltimoId = ultimo + numeroDeIds;
+            Db.SubmitChanges();
+            return Enumerable.Range(ultimo + 1, numeroDeIds).ToList();
         }
 
         private IQueryable<PalletDaProducaoPackingBO.CaixaBO> QueryCaixas

@@ -53,7 +53,7 @@ namespace Domain.interfaces
         void ExcluiPalletDaProducao(int idPallet);
 
         /// <summary>
-        /// The next free box ids (boxes take their key from the program, not the database).
+        /// Reserves the next box ids (boxes take their key from the program, not the database).
         /// </summary>
         List<int> GeraIdsDeNovasCaixas(int numeroDeIds);
     }
