@@ -374,6 +374,36 @@ namespace Tests.Vendas2
         }
 
         [Fact]
+        public void FaturaDeNotasDeDebito_UmItemPorNotaParcelaUnicaNoTotalENotaDesconhecidaRecusada()
+        {
+            var ids = naUnidade(r =>
+            {
+                var empresa = new EmpresaEntity { Nome = "FAZENDA D", RazaoSocial = "FAZENDA D LTDA", Ativa = true };
+                r.Db.GetTable<EmpresaEntity>().InsertOnSubmit(empresa);
+                var cliente = new ClienteFornecedorEntity { Nome = "ARMAZEM", Cnpj = "11222333000181", Ativo = true };
+                r.Db.GetTable<ClienteFornecedorEntity>().InsertOnSubmit(cliente);
+                r.SubmitChanges();
+                var n1 = new NotaDeDebitoEntity { IdEmpresa = empresa.Id, IdCliente = cliente.Id, DataDeEmissao = new DateTime(2026, 5, 1), ValorTotal = 120.50m };
+                var n2 = new NotaDeDebitoEntity { IdEmpresa = empresa.Id, IdCliente = cliente.Id, DataDeEmissao = new DateTime(2026, 5, 2), ValorTotal = 79.50m };
+                r.Db.GetTable<NotaDeDebitoEntity>().InsertAllOnSubmit(new[] { n1, n2 });
+                r.SubmitChanges();
+                return new[] { n1.Id, n2.Id };
+            });
+
+            var fatura = naUnidade(r => new FaturaFactory(r).CriaFaturaDeNotasDeDebito(ids));
+
+            Assert.Equal("Servicos", fatura.TipoDeFatura);
+            Assert.Equal("FAZENDA D LTDA", fatura.NomeDaEmpresa);
+            Assert.Equal(new[] { (ids[0], 120.50m), (ids[1], 79.50m) }, fatura.Itens.Select(i => (i.IdOrigem, i.ValorLiquido)).ToArray());
+            Assert.All(fatura.Itens, i => Assert.Equal("NOTA DE DÉBITO", i.TipoDeOrigem));
+            Assert.Equal(200m, fatura.ValorTotalLiquido);
+            Assert.Equal(new[] { ("1/1", 200m) }, fatura.Duplicatas.Select(d => (d.NumeroParcela, d.Valor)).ToArray());
+
+            var erro = Assert.Throws<Exception>(() => naUnidade(r => new FaturaFactory(r).CriaFaturaDeNotasDeDebito(new[] { ids[0], ids[1] + 1000 })));
+            Assert.Equal("Uma ou mais notas de débito não foram encontradas!", erro.Message);
+        }
+
+        [Fact]
         public void Impostos_SoOsDaEmpresa()
         {
             naUnidade(r =>

@@ -76,3 +76,31 @@ CREATE TABLE [ContaIRPF] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- The negotiated quantity (Kg) and gross value of a grain sale contract, and its instalments.
+ALTER TABLE [ContratoDeVendaDeGraos] ADD [VolumeNegociado] decimal(18,4) NOT NULL DEFAULT 0, [ValorTotalBruto] decimal(18,2) NOT NULL DEFAULT 0
+GO
+
+CREATE TABLE [ParcelaDeContratoDeVendaDeGraos] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdContrato] int NOT NULL,
+    [Data] datetime NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The value a client confirmed for a delivered item (null when only the quantity was confirmed).
+ALTER TABLE [ItemDeConfirmacaoDeEntrega] ADD [ValorTotal] decimal(18,2) NULL
+GO
+
+-- Debit notes, billed by faturas of services.
+CREATE TABLE [NotaDeDebito] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [IdCliente] int NOT NULL,
+    [DataDeEmissao] datetime NOT NULL,
+    [ValorTotal] decimal(18,2) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

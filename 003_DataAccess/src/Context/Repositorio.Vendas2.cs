@@ -12,6 +12,7 @@ namespace DataAccess.Context
         private RecebimentoDeTituloRepository recebimentosDeTitulos;
         private CreditoDeContaAReceberRepository creditosDeContasAReceber;
         private ContaIRPFRepository contasIRPF;
+        private NotaDeDebitoRepository notasDeDebito;
 
         public IFaturaRepository Faturas
         {
@@ -66,6 +67,14 @@ namespace DataAccess.Context
             get
             {
                 return contasIRPF ?? (contasIRPF = new ContaIRPFRepository());
+            }
+        }
+
+        public INotaDeDebitoRepository NotasDeDebito
+        {
+            get
+            {
+                return notasDeDebito ?? (notasDeDebito = new NotaDeDebitoRepository());
             }
         }
     }

@@ -18,6 +18,8 @@ namespace DataAccess.Entity
         private string _criterio;
         private string _tipo;
         private decimal _precoPorKg;
+        private decimal _volumeNegociado;
+        private decimal _valorTotalBruto;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -106,6 +108,33 @@ namespace DataAccess.Entity
                 if (_precoPorKg == value) return;
                 _precoPorKg = value;
                 NotifyPropertyChanged(nameof(PrecoPorKg));
+            }
+        }
+
+        /// <summary>
+        /// The quantity negotiated, in Kg.
+        /// </summary>
+        [Column]
+        public decimal VolumeNegociado
+        {
+            get => _volumeNegociado;
+            set
+            {
+                if (_volumeNegociado == value) return;
+                _volumeNegociado = value;
+                NotifyPropertyChanged(nameof(VolumeNegociado));
+            }
+        }
+
+        [Column]
+        public decimal ValorTotalBruto
+        {
+            get => _valorTotalBruto;
+            set
+            {
+                if (_valorTotalBruto == value) return;
+                _valorTotalBruto = value;
+                NotifyPropertyChanged(nameof(ValorTotalBruto));
             }
         }
     }

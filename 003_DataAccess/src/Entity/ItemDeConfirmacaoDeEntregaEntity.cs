@@ -16,6 +16,7 @@ namespace DataAccess.Entity
         private int _idConfirmacao;
         private int _idItemDeNota;
         private decimal? _quantidade;
+        private decimal? _valorTotal;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -74,6 +75,21 @@ namespace DataAccess.Entity
                 if (Equals(_quantidade, value)) return;
                 _quantidade = value;
                 NotifyPropertyChanged(nameof(Quantidade));
+            }
+        }
+
+        /// <summary>
+        /// The value the client confirmed; null when only the quantity was confirmed.
+        /// </summary>
+        [Column]
+        public decimal? ValorTotal
+        {
+            get => _valorTotal;
+            set
+            {
+                if (_valorTotal == value) return;
+                _valorTotal = value;
+                NotifyPropertyChanged(nameof(ValorTotal));
             }
         }
 

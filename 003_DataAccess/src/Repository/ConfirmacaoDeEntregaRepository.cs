@@ -41,7 +41,8 @@ namespace DataAccess.Repository
                            TimeStamp = item.TimeStamp,
                            IdConfirmacao = item.IdConfirmacao,
                            IdItemDeNota = item.IdItemDeNota,
-                           Quantidade = item.Quantidade
+                           Quantidade = item.Quantidade,
+                           ValorTotal = item.ValorTotal
                        };
             }
         }

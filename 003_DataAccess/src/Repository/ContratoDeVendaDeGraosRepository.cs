@@ -28,11 +28,18 @@ namespace DataAccess.Repository
                                 NumeroDoContratoDoCliente = entity.NumeroDoContratoDoCliente,
                                 Criterio = entity.Criterio,
                                 Tipo = entity.Tipo,
-                                PrecoPorKg = entity.PrecoPorKg
+                                PrecoPorKg = entity.PrecoPorKg,
+                                VolumeNegociado = entity.VolumeNegociado,
+                                ValorTotalBruto = entity.ValorTotalBruto
                             }).FirstOrDefault();
 
             if (contrato == null)
                 return null;
+
+            contrato.Parcelas.AddRange((from parcela in Db.GetTable<ParcelaDeContratoDeVendaDeGraosEntity>().Cast<ParcelaDeContratoDeVendaDeGraosEntity>()
+                                        where parcela.IdContrato == idContrato
+                                        orderby parcela.Data, parcela.Id
+                                        select new ContratoDeVendaDeGraosBO.Parcela { Data = parcela.Data, Quantidade = parcela.Quantidade }).ToList());
 
             var expedidas = from apropriacao in Db.GetTable<ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity>().Cast<ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity>()
                             join item in Db.GetTable<ItemDeNotaFiscalDeSaidaEntity>().Cast<ItemDeNotaFiscalDeSaidaEntity>() on apropriacao.IdItemDeNota equals item.Id

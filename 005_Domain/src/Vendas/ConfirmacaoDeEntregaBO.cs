@@ -29,12 +29,19 @@ namespace Domain.Vendas
             public int IdItemDeNota { get; set; }
             public decimal? Quantidade { get; set; }
 
+            /// <summary>
+            /// The value the client confirmed for the item; null when only the quantity was
+            /// confirmed (the value then follows the invoice item's unit value).
+            /// </summary>
+            public decimal? ValorTotal { get; set; }
+
             public List<ApropriacaoPorContrato> ApropriacoesAContratos { get; } = new List<ApropriacaoPorContrato>();
 
             /// <summary>
-            /// The apportionment to that contract, or null when the item has none.
+            /// The apportionment to that contract, or null when the item has none (or no contract
+            /// is given).
             /// </summary>
-            public ApropriacaoPorContrato ApropriacaoDoContrato(int idContrato)
+            public ApropriacaoPorContrato ApropriacaoDoContrato(int? idContrato)
             {
                 return ApropriacoesAContratos.FirstOrDefault(a => a.IdContrato == idContrato);
             }

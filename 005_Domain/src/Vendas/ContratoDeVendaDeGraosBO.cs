@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Domain.Vendas
@@ -22,9 +23,21 @@ namespace Domain.Vendas
 
         public decimal PrecoPorKg { get; set; }
 
-        public bool IsPesoEClassificacaoNaOrigem => string.Equals(Criterio?.Trim(), CriterioNaOrigem, System.StringComparison.OrdinalIgnoreCase);
+        /// <summary>
+        /// The quantity negotiated (Kg) and the contract's gross value.
+        /// </summary>
+        public decimal VolumeNegociado { get; set; }
 
-        public bool IsPesoEClassificacaoNoDestino => string.Equals(Criterio?.Trim(), CriterioNoDestino, System.StringComparison.OrdinalIgnoreCase);
+        public decimal ValorTotalBruto { get; set; }
+
+        /// <summary>
+        /// The instalments agreed in the contract, by date, each with the quantity it pays for.
+        /// </summary>
+        public List<Parcela> Parcelas { get; } = new List<Parcela>();
+
+        public bool IsPesoEClassificacaoNaOrigem => string.Equals(Criterio?.Trim(), CriterioNaOrigem, StringComparison.OrdinalIgnoreCase);
+
+        public bool IsPesoEClassificacaoNoDestino => string.Equals(Criterio?.Trim(), CriterioNoDestino, StringComparison.OrdinalIgnoreCase);
 
         /// <summary>
         /// The shipped loads: each invoice item apportioned to the contract, with the invoice as
@@ -37,6 +50,13 @@ namespace Domain.Vendas
         /// delivered invoice as its document and the apportioned quantity.
         /// </summary>
         public List<Carga> CargasConfirmadas { get; } = new List<Carga>();
+
+        public class Parcela
+        {
+            public DateTime Data { get; set; }
+
+            public decimal Quantidade { get; set; }
+        }
 
         public class Carga
         {

@@ -19,5 +19,7 @@ namespace Domain.interfaces
         ICreditoDeContaAReceberRepository CreditosDeContasAReceber { get; }
 
         IContaIRPFRepository ContasIRPF { get; }
+
+        INotaDeDebitoRepository NotasDeDebito { get; }
     }
 }
