@@ -329,6 +329,8 @@ namespace Tests.PackingAPI
             Assert.Equal(new object[] { "PACKING NORTE", "UVA THOMPSON EMBALADA", 2, 20m }, new object[] { nota.NomeDaPackingHouse, nota.Itens.Single().NomeDoProduto, nota.Sumario.NumeroDeCaixas, nota.Sumario.Volume });
             Assert.Equal("Pallet não pertence à ordem de produção da expedição!", erro(servico.SalvaExpedicao(f.Sessao, corpo(new ExpedicaoPackingDTO { IdOrdemDeProducao = novaOrdem(new DateTime(2026, 2, 12)), DataDaExpedicao = DateTime.Today, IdsPallets = { pallet } }))));
             Assert.Null(dados<NotaDeRemessaDeUvaDTO>(servico.ConsultaNotaDeRemessaDeUva(f.Sessao, "9999")));
+            Assert.Equal("Não é possível excluir pallets já expedidos!", erro(servico.DeletaPalletsDaProducao(f.Sessao, corpo(new[] { new PalletDaProducaoPackingDTO { Id = pallet } }))));
+            Assert.Equal(2, dados<PalletDaProducaoPackingDTO>(servico.ConsultaPalletDaProducao(f.Sessao, pallet.ToString())).CaixasDetalhadas.Count);
         }
 
         [Fact]

@@ -146,8 +146,15 @@ namespace DataAccess.Repository
             tabela.DeleteAllOnSubmit(tabela.Where(c => c.IdPalletDaProducao == idPallet).ToList());
         }
 
+        /// <summary>
+        /// A pallet that went in a shipment stays: its remittance note lists it.
+        /// </summary>
         public void ExcluiPalletDaProducao(int idPallet)
         {
+            if (Db.GetTable<ItemDeExpedicaoPackingEntity>().Any(i => i.IdPalletDaProducao == idPallet))
+            {
+                throw new Exception("Não é possível excluir pallets já expedidos!");
+            }
             var tabela = Db.GetTable<PalletDaProducaoPackingEntity>();
             var pallet = tabela.Cast<PalletDaProducaoPackingEntity>().Where(p => p.Id == idPallet).FirstOrDefault();
             if (pallet == null)
