@@ -14,6 +14,7 @@ namespace Tests.LowerLayers
     /// process on a free port of 127.0.0.1 with a queue of three fill-ups. The client asks for the
     /// fill-ups from 01/08/2026 00:01, so the first one (31/07) is never served.
     /// </summary>
+    [Collection("RestSharp")]
     public class BRANELORSmartClientTests : IDisposable
     {
         const string Token = "token-de-teste";
