@@ -89,6 +89,8 @@ namespace Tests.PlanejamentoAgricola
                     entity.Valor = parametro.Value;
                 }
                 r.SubmitChanges();
+                // Written past the repository, so the cached parameters are dropped as the services do.
+                DataAccess.Cache.CacheProvider.RecuperaCache(r.DatabaseName).ParametrosDeSistema = null;
                 var talhao = new Domain.entity.Talhao { IdAnoAgricola = ano.Id, IdFazenda = fazenda.Id, Codigo = "T1", Nome = "T1 - Norte", AreaUtil = 40m };
                 var variedade = new VariedadeEntity { Nome = "BRS 284", IdCultura = cultura.Id, Ativo = true, Ciclo = 120 };
                 db.GetTable<Domain.entity.Talhao>().InsertOnSubmit(talhao);
