@@ -1,20 +1,10 @@
 using DataAccess.Entity;
 using DataTransfer;
-using Domain.Vendas.NotaFiscalDeSaidaBO;
-using Domain.interfaces.DTB;
+using static Domain.Vendas.NotaFiscalDeSaidaBO;
 using System.Linq;
-using Domain.Utils;
 using Constants;
 using Domain.entity;
-using Infra.RateioPadrao;
-using DataAccess.CommandBuilders;
-using DataAccess.Utils;
 using System.Xml.Serialization;
-using Domain.exceptions;
-using Domain.DTO;
-using Dommel;
-using static Domain.Vendas.VendaBO.Pedido;
-using Domain.interfaces.Repository;
 using Domain.interfaces;
 
 namespace DataAccess.Repository

@@ -2,15 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using DataTransfer.Input;
-using Domain.Entidades.Proxy;
 using Domain.interfaces;
-using Domain.interfaces.factories;
-using Domain.Repositories;
-using Domain.Util;
-using Domain.Util.Criptografia;
 using Domain.Vendas;
-using Domain.Vendas.enums;
 
 namespace DataAccess.Repository
 {

@@ -1,5 +1,4 @@
 using Domain;
-using Domain.enums;
 using System;
 using Domain.interfaces;
 using DataAccess.Entity;

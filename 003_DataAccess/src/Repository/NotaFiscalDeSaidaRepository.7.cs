@@ -5,14 +5,10 @@ using DataAccess.Context;
 using DataAccess.Entity;
 using DataAccess.Queries;
 using Domain;
-using Domain.DTO.Vendas;
-using Domain.Exceptions;
-using Domain.Exceptions.Vendas;
 using Domain.Helper;
 using Domain.interfaces;
 using Domain.Vendas;
 using Infra.TypeExtension;
-using Remote.API.Services.WareHouse;
 
 namespace DataAccess.Repository
 {

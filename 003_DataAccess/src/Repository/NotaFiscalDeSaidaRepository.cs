@@ -1,11 +1,8 @@
 using DataAccess.Entity;
-using DataAccess.SearchParameters;
 using DataTransfer;
 using Domain;
 using Domain.interfaces;
-using Domain.interfaces.servicos;
 using Domain.Vendas;
-using Infra.CrossCutting.Tradutores;
 using Newtonsoft.Json;
 using System.Linq;
 
