@@ -55,6 +55,15 @@ namespace DataAccess.Repository
             return saldo == null ? null : comCustoMedio(saldo);
         }
 
+        /// <summary>
+        /// The same balance as ConsultaSaldoAtual, for callers that hold a repository of their own
+        /// rather than a Repositorio (the storage costs' technical losses).
+        /// </summary>
+        public SaldoDeEstoqueDTO ConsultaSaldoAtualDTO(int idLocal, int idItem)
+        {
+            return ConsultaSaldoAtual(idLocal, idItem);
+        }
+
         public List<SaldoDeEstoqueDTO> ListaSaldosAtuaisDoLocal(int idLocal, List<int> idsItens)
         {
             return QuerySaldos(Db.GetTable<MovimentoDeEstoque>().Where(m => m.IdLocal == idLocal && idsItens.Contains(m.IdItem)))
