@@ -7,7 +7,9 @@ using DataAccess.Entity;
 using DataAccess.Reader;
 using DataAccess.Repository;
 using DataTransfer.DTO;
+using Domain.Administracao;
 using Domain.entity;
+using Domain.Graos;
 using Infra.Type;
 using Xunit;
 
@@ -21,6 +23,7 @@ namespace Tests.GraosAPI
     public class BancoDeGraosFixture
     {
         public const string Banco = "TESTE_GRAOS_API";
+        public readonly string Sessao;
         public readonly int Silo, Armazem, Soja;
 
         public BancoDeGraosFixture()
@@ -66,6 +69,10 @@ namespace Tests.GraosAPI
             {
                 WorkingUnit.FinalizeWork();
             }
+
+            // The administrator the schema seeds in a fresh database.
+            var administrador = new UsuarioBO { Id = 1, Nome = "ADMINISTRADOR", IdPerfil = 1 };
+            Sessao = SessionController.CreateSession(Banco, administrador, new CredenciaisDeUsuario { NomeDoComputadorCliente = "TESTE" }).SessionId;
         }
     }
 
@@ -124,6 +131,46 @@ namespace Tests.GraosAPI
             Assert.Equal(30000m, saldo.Valor);
             Assert.Equal(1.5m, saldo.CustoMedio);
             Assert.Null(NoBanco(() => new SaldoDeEstoqueRepository().ConsultaSaldoAtualDTO(banco.Armazem, banco.Soja)));
+        }
+    
+        [Fact]
+        public void G6_quebra_tecnica_sai_do_local_no_fim_da_quinzena_pelo_custo_medio()
+        {
+            try
+            {
+                WorkingUnit.Init(banco.Sessao);
+                WorkingUnit.StartTransaction();
+                var repositorio = new Repositorio();
+                var id = new CustoDeArmazenagemReader().ListaCustos(new FiltroDeCustosDeArmazenagemDTO
+                {
+                    IdsLocaisDeArmazenagem = new List<int> { banco.Silo },
+                    QuinzenaInicial = new Quinzena(2025, 3, 1),
+                    QuinzenaFinal = new Quinzena(2025, 3, 1)
+                }).Single().Id;
+                var custo = repositorio.CustosDeArmazenagem.ListaCustos(new List<int> { id }).Single();
+                repositorio.Associa(new[] { custo });
+                var saldo = new SaldoDeEstoqueRepository().ConsultaSaldoAtualDTO(custo.IdLocalDeArmazenagem, custo.IdItemDeEstoque);
+                var movimento = custo.GeraQuebraTecnica(saldo);
+                Assert.Equal(("SAIDA", 200m, 300m, new DateTime(2025, 3, 15), CustoDeArmazenagemBO.OrigemDaQuebraTecnica, id),
+                             (movimento.Natureza, movimento.Quantidade, movimento.Valor, movimento.DataReferencia, movimento.Origem, movimento.IdOrigem));
+                repositorio.MovimentosDeEstoque.SalvaMovimentos(new List<Domain.Estoques.MovimentoDeEstoqueBO> { movimento });
+                repositorio.SubmitChanges();
+                repositorio.SaldosDeEstoque.Valida(new[] { movimento });
+                Assert.Equal(19800m, new SaldoDeEstoqueRepository().ConsultaSaldoAtualDTO(banco.Silo, banco.Soja).Quantidade);
+            }
+            finally
+            {
+                WorkingUnit.RollbackTransaction();
+                WorkingUnit.FinalizeWork();
+            }
+            Assert.Equal(20000m, NoBanco(() => new SaldoDeEstoqueRepository().ConsultaSaldoAtualDTO(banco.Silo, banco.Soja)).Quantidade);
+        }
+
+        [Fact]
+        public void G6_quinzena_sem_quebra_tecnica_nao_gera_movimento()
+        {
+            var erro = Assert.Throws<Exception>(() => new CustoDeArmazenagemBO { Ano = 2025, Mes = 3, NumeroDaQuinzena = 2 }.GeraQuebraTecnica(null));
+            Assert.Equal("Sem quebra técnica na 2ª quinzena de 03/2025!", erro.Message);
         }
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using DataTransfer.DTO;
+using Domain.Estoques;
 using Domain.Vendas;
+using Infra.TypeExtension;
 using Infra.Type;
 
 namespace Domain.Graos
@@ -74,6 +77,48 @@ namespace Domain.Graos
                 Repositorio = repositorio
             };
         }
+
+        /// <summary>
+        /// The stock withdrawal of this fortnight's technical loss: QuebraTecnica kg leave the
+        /// location on the last day of the fortnight, valued at the average cost of the balance
+        /// given (the location's current balance of the item), in the item's unit. The object
+        /// needs a repository and a session user.
+        /// </summary>
+        public MovimentoDeEstoqueBO GeraQuebraTecnica(SaldoDeEstoqueDTO saldo)
+        {
+            if (QuebraTecnica <= 0)
+                throw new Exception($"Sem quebra técnica na {Quinzena.Descricao}!");
+            var item = repositorio.ItensDeEstoque.Consulta(IdItemDeEstoque);
+            if (item == null)
+                throw new Exception($"Item de estoque {IdItemDeEstoque} não encontrado!");
+            var custoMedio = saldo?.CustoMedio ?? 0M;
+            return new MovimentoDeEstoqueBO
+            {
+                IdItem = IdItemDeEstoque,
+                IdLocal = IdLocalDeArmazenagem,
+                IdUsuario = repositorio.Usuarios.ConsultaUsuarioDaSessao().Id,
+                DataReferencia = Quinzena.DataFinal,
+                DataEHora = DateTime.Now,
+                Natureza = "SAIDA",
+                Historico = $"QUEBRA TÉCNICA DE {item.Nome} - {Quinzena.Descricao}".Truncate(150),
+                NumeroDocumento = $"Custo de armazenagem {Id}",
+                Quantidade = QuebraTecnica,
+                CustoMedio = custoMedio,
+                Valor = decimal.Round(QuebraTecnica * custoMedio, 2),
+                Origem = OrigemDaQuebraTecnica,
+                IdOrigem = Id,
+                IdUnidadeDeMedida = item.IdUnidade,
+                IdUnidadeDeVolume = item.IdUnidade,
+                Multiplo = 1M,
+                NumeroDeVolumes = QuebraTecnica,
+                Repositorio = repositorio
+            };
+        }
+
+        /// <summary>
+        /// Origem of the stock withdrawals of technical losses.
+        /// </summary>
+        public const string OrigemDaQuebraTecnica = "Quebra técnica";
 
         /// <summary>
         /// Origem of the billables made from storage costs.
