@@ -23,6 +23,7 @@ namespace DataTransfer.DTO
         public int? IdPedido { get; set; }
         public int? IdPesagem { get; set; }
         public int? IdLocalDeEntrega { get; set; }
+        public ClienteFornecedorDTO LocalDeEntrega { get; set; }
         public int? IdTransportadora { get; set; }
         public int? IdUnidadeDaFederacaoDoVeiculo { get; set; }
         public int? IdUnidadeDaFederacaoDoReboque { get; set; }

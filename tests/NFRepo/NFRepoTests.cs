@@ -4,6 +4,7 @@ using System.Linq;
 using Constants.VO;
 using DataAccess.Context;
 using DataAccess.Entity;
+using DataAccess.Reader;
 using Domain.ContabilidadeGerencial;
 using Domain.entity;
 using Domain.Vendas;
@@ -128,6 +129,51 @@ namespace Tests.NFRepo
             Assert.Equal(TipoDeNotaFiscalDeSaidaVO.NotaFiscal.Id, convertida.IdTipo);
             Assert.Empty(convertida.Duplicatas);
             Assert.Single(naUnidade(r => r.NotasFiscaisDeSaida.Consulta(recebida)).Duplicatas);
+        }
+        [Fact]
+        public void Leitor_NotaComLocalDeEntregaEContratoDoRateio()
+        {
+            int idNota = naUnidade(r =>
+            {
+                var local = new ClienteFornecedorEntity { Nome = "Armazém Sul", Cnpj = "12345678000190", Ativo = true };
+                var contrato = new ContratoDeVendaDeGraosEntity { Numero = "CV-9", NumeroDoContratoDoCliente = "A-77", Criterio = "ORIGEM" };
+                var pais = new PaisEntity { Nome = "Brasil", CodigoISO = "BRA", CodigoRFB = "1058" };
+                var uf = new UnidadeDaFederacaoEntity { Sigla = "RS", Nome = "Rio Grande do Sul" };
+                r.Db.GetTable<ClienteFornecedorEntity>().InsertOnSubmit(local);
+                r.Db.GetTable<ContratoDeVendaDeGraosEntity>().InsertOnSubmit(contrato);
+                r.Db.GetTable<PaisEntity>().InsertOnSubmit(pais);
+                r.Db.GetTable<UnidadeDaFederacaoEntity>().InsertOnSubmit(uf);
+                var natureza = new NaturezaDeOperacaoEntity { Nome = "VENDA" };
+                r.Db.GetTable<NaturezaDeOperacaoEntity>().InsertOnSubmit(natureza);
+                r.SubmitChanges();
+                var municipio = new MunicipioEntity { Nome = "Cruz Alta", IdEstado = uf.Id };
+                r.Db.GetTable<MunicipioEntity>().InsertOnSubmit(municipio);
+                r.SubmitChanges();
+                r.Db.GetTable<EnderecoDeClienteFornecedorEntity>().InsertOnSubmit(new EnderecoDeClienteFornecedorEntity
+                {
+                    IdClienteFornecedor = local.Id, InscricaoEstadual = "0123456789", Logradouro = "Rodovia 158", Numero = "km 12", Cep = "98000000",
+                    IdMunicipio = municipio.Id, IdPais = pais.Id, EmailNFe = "nfe@armazem.example"
+                });
+                var nota = new NotaFiscalDeSaidaBO
+                {
+                    IdEmpresa = 1, IdCliente = 7, IdAnoAgricola = 1, IdInscricaoEstadual = 3, IdTipo = TipoDeNotaFiscalDeSaidaVO.NotaFiscal.Id,
+                    NumeroNotaFiscal = "301", SerieNotaFiscal = "1", DataDeEmissao = new DateTime(2026, 5, 6), IdLocalDeEntrega = local.Id, IdNaturezaDeOperacao = natureza.Id
+                };
+                var item = new NotaFiscalDeSaidaBO.Item { IdItem = 5, Quantidade = 1000m, ValorUnitario = 1.5m, ValorTotal = 1500m, ValorLiquido = 1500m };
+                item.AdicionaApropriacaoAContrato(new NotaFiscalDeSaidaBO.ApropriacaoAContrato { IdContrato = contrato.Id, Quantidade = 1000m, ValorTotal = 1500m, ValorLiquido = 1500m });
+                nota.AdicionaItem(item);
+                r.NotasFiscaisDeSaida.Salva(nota);
+                r.SubmitChanges();
+                return nota.Id;
+            });
+
+            var dto = naUnidade(r => new NotaFiscalDeSaidaReader().Consulta(idNota));
+            Assert.Equal("301", dto.NumeroNotaFiscal);
+            var local = dto.LocalDeEntrega;
+            Assert.Equal(("Armazém Sul", true, true, "Rodovia 158", "Cruz Alta", "RS", "Brasil"), (local.Nome, local.Juridica, local.IsPossuiInscricaoEstadual, local.Logradouro, local.Municipio, local.Estado, local.Pais));
+            var apropriacao = Assert.Single(Assert.Single(dto.Itens).ApropriacoesAContratos);
+            Assert.Equal(("CV-9 (A-77)", 1000m), (apropriacao.DescricaoDoContrato, apropriacao.Quantidade));
+            Assert.Null(naUnidade(r => new NotaFiscalDeSaidaReader().Consulta(idNota + 1000)));
         }
     }
 }
