@@ -111,6 +111,7 @@ namespace Tests.NFRepo
             {
                 r.Db.GetTable<ContaAReceber>().Single(c => c.Origem == "NF Saída" && c.IdOrigem == recebida).Situacao = Domain.Faturamento.ContaSituacao.Recebida.Codigo;
                 r.Db.GetTable<ItemDeFaturaEntity>().InsertOnSubmit(new ItemDeFaturaEntity { IdFatura = 1, TipoDeOrigem = "NF DE SAÍDA", IdOrigem = faturada, Quantidade = 1m });
+                r.Db.GetTable<ItemDeFaturaEntity>().InsertOnSubmit(new ItemDeFaturaEntity { IdFatura = 1, TipoDeOrigem = "NF DE SAÍDA", IdOrigem = faturada, IdContrato = 4, Quantidade = 1m });
                 r.SubmitChanges();
                 return 0;
             });
@@ -119,6 +120,7 @@ namespace Tests.NFRepo
             Assert.Equal("Nota 201/1: há parcelas já recebidas!", erro.Message);
             erro = Assert.Throws<Exception>(() => naUnidade(r => { r.NotasFiscaisDeSaida.AlteraParaNaoIncluirFatura(new[] { faturada }, false); r.SubmitChanges(); return 0; }));
             Assert.Equal("Nota 202/1: já foi faturada!", erro.Message);
+            Assert.Equal(new[] { 1 }, naUnidade(r => r.NotasFiscaisDeSaida.Consulta(faturada)).IdsFaturas.ToArray());
             // With approval required, a note whose instalments are receivables is refused.
             erro = Assert.Throws<Exception>(() => naUnidade(r => { r.NotasFiscaisDeSaida.AlteraParaNaoIncluirFatura(new[] { livre }, true); r.SubmitChanges(); return 0; }));
             Assert.Equal("Nota 203/1: a alteração das duplicatas requer aprovação superior!", erro.Message);

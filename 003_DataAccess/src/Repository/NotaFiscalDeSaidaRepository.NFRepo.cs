@@ -92,9 +92,9 @@ namespace DataAccess.Repository
         });
 
         /// <summary>
-        /// One row per fatura item that bills a note, with the note's inscription, NF-e situation and issue date.
+        /// One row per fatura that bills a note (a fatura billing it in several items counts once), with the note's inscription, NF-e situation and issue date.
         /// </summary>
-        public IQueryable<Fatura> QueryFaturas => from item in Db.GetTable<ItemDeFaturaEntity>()
+        public IQueryable<Fatura> QueryFaturas => (from item in Db.GetTable<ItemDeFaturaEntity>()
                                                   join nota in Db.GetTable<NotaFiscalDeSaidaEntity>() on item.IdOrigem equals nota.Id
                                                   where item.TipoDeOrigem == OrigemDeFatura
                                                   select new Fatura
@@ -104,7 +104,7 @@ namespace DataAccess.Repository
                                                       IdInscricaoEstadual = nota.IdInscricaoEstadual ?? 0,
                                                       SituacaoNFe = nota.SituacaoNFe,
                                                       DataDeEmissao = nota.DataDeEmissao
-                                                  };
+                                                  }).Distinct();
 
         /// <summary>
         /// The notes (tracked entities) that generated the given receivables, each once.
