@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Domain.ContabilidadeGerencial;
 using DataTransfer.DTO;
 using Domain.Estoques;
 using Domain.Vendas;
@@ -114,6 +116,105 @@ namespace Domain.Graos
                 Repositorio = repositorio
             };
         }
+
+        /// <summary>
+        /// The transfer of this fortnight's reception retention (RetencaoRecepcao kg): an exit at
+        /// the transfer's origin location and an entry at this cost's location, both on the last day
+        /// of the fortnight and valued at the average cost of the origin's balance given. No
+        /// retention gives no movements. The object needs a repository and a session user.
+        /// </summary>
+        public List<MovimentoDeEstoqueBO> GeraTransferenciaDeRetencao(SaldoDeEstoqueDTO saldo, TransferenciaDeRetencaoDTO transferencia)
+        {
+            if (transferencia?.LocalDeOrigem == null)
+                throw new Exception("Local de origem da transferência de retenção não informado!");
+            if (transferencia.LocalDeOrigem.Id == IdLocalDeArmazenagem)
+                throw new Exception("O local de origem da transferência de retenção é o local do custo de armazenagem!");
+            var movimentos = new List<MovimentoDeEstoqueBO>();
+            if (RetencaoRecepcao <= 0)
+                return movimentos;
+            var item = repositorio.ItensDeEstoque.Consulta(IdItemDeEstoque);
+            if (item == null)
+                throw new Exception($"Item de estoque {IdItemDeEstoque} não encontrado!");
+            var custoMedio = saldo?.CustoMedio ?? 0M;
+            var idUsuario = repositorio.Usuarios.ConsultaUsuarioDaSessao().Id;
+            MovimentoDeEstoqueBO movimento(string natureza, int idLocal, string origem) => new MovimentoDeEstoqueBO
+            {
+                IdItem = IdItemDeEstoque,
+                IdLocal = idLocal,
+                IdUsuario = idUsuario,
+                DataReferencia = Quinzena.DataFinal,
+                DataEHora = DateTime.Now,
+                Natureza = natureza,
+                Historico = $"RETENÇÃO DE RECEPÇÃO DE {item.Nome} - {Quinzena.Descricao}".Truncate(150),
+                NumeroDocumento = $"Custo de armazenagem {Id}",
+                Quantidade = RetencaoRecepcao,
+                CustoMedio = custoMedio,
+                Valor = decimal.Round(RetencaoRecepcao * custoMedio, 2),
+                Origem = origem,
+                IdOrigem = Id,
+                IdUnidadeDeMedida = item.IdUnidade,
+                IdUnidadeDeVolume = item.IdUnidade,
+                Multiplo = 1M,
+                NumeroDeVolumes = RetencaoRecepcao,
+                Repositorio = repositorio
+            };
+            movimentos.Add(movimento("SAIDA", transferencia.LocalDeOrigem.Id, OrigemDaSaidaDeRetencao));
+            movimentos.Add(movimento("ENTRADA", IdLocalDeArmazenagem, OrigemDaEntradaDeRetencao));
+            return movimentos;
+        }
+
+        /// <summary>
+        /// The accounting of a retention entry: debits the stock account of the item's stock group
+        /// and credits the storage revenue account (system parameter), the product retained being
+        /// the reception costs paid in kind. Company, agricultural year and business unit are those
+        /// of the contract of this cost's location. The object needs a repository.
+        /// </summary>
+        public LancamentoContabilBO ContabilizaTransferenciaDeRetencao(MovimentoDeEstoqueBO entrada, TransferenciaDeRetencaoDTO transferencia)
+        {
+            var idContrato = repositorio.ContratosDeArmazenagem.ConsultaIdDoContratoDoLocal(IdLocalDeArmazenagem, 0);
+            var contrato = idContrato == null ? null : repositorio.ContratosDeArmazenagem.Consulta(idContrato.Value);
+            if (contrato == null || contrato.IdAnoAgricola == null)
+                throw new Exception($"Contrato de armazenagem com ano agrícola não encontrado para o local {IdLocalDeArmazenagem}!");
+            var contaReceitas = repositorio.ContasContabeis.ConsultaContaParametrizada("CONTA_CONTABIL_RECEITAS_CUSTOS_DE_ARMAZENAGEM");
+            if (contaReceitas == null)
+                throw new Exception("Conta contábil de receitas de custos de armazenagem não encontrada!");
+            var grupo = entrada.ItemDeEstoque.GrupoDeEstoque;
+            var lancamento = new LancamentoContabilBO()
+            {
+                DataReferencia = entrada.DataReferencia,
+                Historico = entrada.Historico,
+                IdAnoAgricola = contrato.IdAnoAgricola.Value,
+                IdEmpresa = contrato.IdEmpresa,
+                IdOrigem = Id,
+                NumeroDocumento = entrada.NumeroDocumento,
+                Origem = OrigemDaEntradaDeRetencao,
+                QuantidadeTotal = entrada.Quantidade,
+                Valor = entrada.Valor,
+                Repositorio = repositorio
+            };
+            lancamento.AdicionaPartida(new LancamentoContabilBO.Partida()
+            {
+                IdContaContabil = grupo.IdContaContabil,
+                Quantidade = entrada.Quantidade,
+                ValorDebito = entrada.Valor
+            });
+            lancamento.AdicionaPartida(new LancamentoContabilBO.Partida()
+            {
+                IdContaContabil = contaReceitas.Id,
+                IdUnidadeDeNegocios = contrato.IdUnidadeDeNegocio,
+                IdClienteFornecedor = contrato.IdCliente,
+                Quantidade = entrada.Quantidade,
+                ValorCredito = entrada.Valor
+            });
+            return lancamento;
+        }
+
+        /// <summary>
+        /// Origem of the movements (and of the accounting of the entries) of retention transfers;
+        /// GraosAPIService deletes them by these texts.
+        /// </summary>
+        public const string OrigemDaEntradaDeRetencao = "Retenção recepção entrada";
+        public const string OrigemDaSaidaDeRetencao = "Retenção recepção saída";
 
         /// <summary>
         /// Origem of the stock withdrawals of technical losses.
