@@ -1,0 +1,26 @@
+-- Grain delivery slips (romaneios): the year, harvest and product, the origin (own field or a
+-- producer, by state registration) with its slip and invoice numbers, the destination (client or
+-- storage location) with its slip and invoice numbers, the net weight and moisture observed at
+-- destination, and the net freight with its payment authorisation.
+CREATE TABLE [Romaneio] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Identificador] nvarchar(30) NULL,
+    [Data] datetime NOT NULL,
+    [IdAnoAgricola] int NOT NULL,
+    [Safra] nvarchar(20) NULL,
+    [IdItemDeEstoque] int NOT NULL,
+    [TipoDeOrigem] nvarchar(20) NULL,
+    [InscricaoEstadual] nvarchar(20) NULL,
+    [NumeroRomaneioOrigem] int NULL,
+    [NumeroNotaFiscalOrigem] nvarchar(20) NULL,
+    [IdCliente] int NULL,
+    [IdLocalDestino] int NULL,
+    [NumeroRomaneioDestino] int NULL,
+    [NumeroNotaFiscalDestino] nvarchar(20) NULL,
+    [PesoLiquidoDestino] int NOT NULL DEFAULT 0,
+    [PercentagemDeUmidade] decimal(18,4) NOT NULL DEFAULT 0,
+    [ValorLiquidoFrete] decimal(18,2) NOT NULL DEFAULT 0,
+    [IdAutorizacaoDePagamentoDoFrete] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -1,0 +1,10 @@
+namespace Domain.interfaces
+{
+    /// <summary>
+    /// Repositories of the grain delivery slips.
+    /// </summary>
+    public partial interface IRepositorio
+    {
+        IRomaneioRepository Romaneios { get; }
+    }
+}

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataAccess.Reader;
+using DataTransfer.DTO;
+using Domain.Graos;
+using Infra.Type;
+using Xunit;
+
+namespace Tests.GraosAPI
+{
+    /// <summary>
+    /// Delivery slips written in a transaction that is rolled back. GraosAPIService is not in the
+    /// build yet: these tests call the pieces its slip jobs read through (G2 duplicates and
+    /// delete, G6 moisture per slip).
+    /// </summary>
+    public class RomaneiosTests : IClassFixture<BancoDeGraosFixture>
+    {
+        private readonly BancoDeGraosFixture banco;
+
+        public RomaneiosTests(BancoDeGraosFixture banco)
+        {
+            this.banco = banco;
+        }
+
+        private RomaneioEntity Romaneio(DateTime data, int? idLocal, decimal umidade, int peso)
+        {
+            return new RomaneioEntity
+            {
+                Identificador = "R-" + data.ToString("MMdd"), Data = data, IdAnoAgricola = banco.Ano, Safra = "VERÃO",
+                IdItemDeEstoque = banco.Soja, TipoDeOrigem = "PRODUTOR", InscricaoEstadual = "123456",
+                IdLocalDestino = idLocal, PesoLiquidoDestino = peso, PercentagemDeUmidade = umidade
+            };
+        }
+
+        private void NumaTransacao(Action<Repositorio, Action<RomaneioEntity[]>> teste)
+        {
+            try
+            {
+                WorkingUnit.Init(banco.Sessao);
+                WorkingUnit.StartTransaction();
+                var db = WorkingUnit.GetDb();
+                teste(new Repositorio(), linhas =>
+                {
+                    foreach (var linha in linhas)
+                        db.GetTable<RomaneioEntity>().InsertOnSubmit(linha);
+                    db.SubmitChanges();
+                });
+            }
+            finally
+            {
+                WorkingUnit.RollbackTransaction();
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        [Fact]
+        public void G2_documentos_ja_lancados_sao_recusados_juntos_e_os_livres_passam()
+        {
+            NumaTransacao((repositorio, grava) =>
+            {
+                var r = Romaneio(new DateTime(2025, 3, 10), banco.Silo, 14m, 30000);
+                r.NumeroRomaneioOrigem = 501; r.NumeroNotaFiscalOrigem = "9001"; r.NumeroRomaneioDestino = 77;
+                var outro = Romaneio(new DateTime(2025, 3, 11), banco.Armazem, 13m, 20000);
+                outro.InscricaoEstadual = "999999"; outro.NumeroRomaneioOrigem = 502;
+                grava(new[] { r, outro });
+
+                var documentos = new DocumentosDeRomaneioDTO
+                {
+                    IdAnoAgricola = banco.Ano, InscricaoEstadual = "123456", NumeroRomaneioOrigem = 501,
+                    NumeroNotaFiscalOrigem = "9001", IdLocalDestino = banco.Silo, NumeroRomaneioDestino = 77
+                };
+                var romaneios = repositorio.Romaneios.ListaRomaneiosCoincidentes(documentos);
+                Assert.Equal(new[] { r.Id }, romaneios.Select(c => c.Id).ToArray());
+                repositorio.Associa(romaneios);
+                var erro = Assert.Throws<Exception>(() => new RomaneioValidator().VerificaDuplicidades(documentos, romaneios));
+                Assert.Equal(new[] { "Romaneio 501 já lançado em 2024/2025 - VERÃO - SOJA EM GRÃOS!", "Nota Fiscal 9001 já lançada!", "Romaneio 77 já lançado!" },
+                             erro.Message.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+
+                // The same numbers under another registration and location, or zero numbers, clash with nothing.
+                var livres = new DocumentosDeRomaneioDTO { InscricaoEstadual = "555", NumeroRomaneioOrigem = 501, IdLocalDestino = banco.Armazem, NumeroRomaneioDestino = 77 };
+                Assert.Empty(repositorio.Romaneios.ListaRomaneiosCoincidentes(livres));
+                Assert.Empty(repositorio.Romaneios.ListaRomaneiosCoincidentes(new DocumentosDeRomaneioDTO { InscricaoEstadual = "123456", NumeroRomaneioOrigem = 0 }));
+            });
+        }
+
+        [Fact]
+        public void G2_exclui_o_romaneio_e_recusa_um_desconhecido()
+        {
+            NumaTransacao((repositorio, grava) =>
+            {
+                var r = Romaneio(new DateTime(2025, 3, 10), banco.Silo, 14m, 30000);
+                grava(new[] { r });
+                repositorio.Romaneios.ExcluiRomaneio(r.Id);
+                repositorio.SubmitChanges();
+                Assert.Empty(WorkingUnit.GetDb().GetTable<RomaneioEntity>().Cast<RomaneioEntity>().Where(e => e.Id == r.Id).ToList());
+                var erro = Assert.Throws<Exception>(() => repositorio.Romaneios.ExcluiRomaneio(r.Id));
+                Assert.Equal(string.Format("Romaneio {0} não encontrado!", r.Id), erro.Message);
+            });
+        }
+
+        [Fact]
+        public void G6_umidades_dos_romaneios_do_item_nos_locais_e_datas_por_quinzena()
+        {
+            NumaTransacao((repositorio, grava) =>
+            {
+                var primeira = Romaneio(new DateTime(2025, 3, 15, 17, 0, 0), banco.Silo, 14.5m, 30000);
+                var segunda = Romaneio(new DateTime(2025, 3, 31, 8, 0, 0), banco.Silo, 18m, 25000);
+                var foraDoPeriodo = Romaneio(new DateTime(2025, 4, 1), banco.Silo, 20m, 1000);
+                var outroLocal = Romaneio(new DateTime(2025, 3, 20), banco.Armazem, 20m, 1000);
+                var semLocal = Romaneio(new DateTime(2025, 3, 20), null, 20m, 1000);
+                grava(new[] { segunda, primeira, foraDoPeriodo, outroLocal, semLocal });
+
+                var umidades = new UmidadePorRomaneioReader().ListaUmidadesPorRomaneio(new List<int> { banco.Silo }, banco.Soja,
+                                                                                         new DateTime(2025, 3, 1), new DateTime(2025, 3, 31));
+                Assert.Equal(new[] { (primeira.Id, 2025, 3, 1, 14.5m, 30000), (segunda.Id, 2025, 3, 2, 18m, 25000) },
+                             umidades.Select(u => (u.IdRomaneio, u.Ano, u.Mes, u.Quinzena, u.PercentagemObservada, u.PesoLiquidoDestino)).ToArray());
+                Assert.All(umidades, u => Assert.Equal((banco.Silo, banco.Soja), (u.IdLocalDestino, u.IdItemDeEstoque)));
+                Assert.Empty(new UmidadePorRomaneioReader().ListaUmidadesPorRomaneio(new List<int> { banco.Silo }, banco.Soja + 1,
+                                                                                       new DateTime(2025, 3, 1), new DateTime(2025, 3, 31)));
+            });
+        }
+    }
+}
