@@ -5,6 +5,7 @@ using DataAccess.Context;
 using DataAccess.Entity;
 using DataAccess.Reader;
 using DataTransfer.DTO;
+using Domain.entity;
 using Domain.Graos;
 using Infra.Type;
 using Xunit;
@@ -35,7 +36,7 @@ namespace Tests.GraosAPI
             };
         }
 
-        private void NumaTransacao(Action<Repositorio, Action<RomaneioEntity[]>> teste)
+        private void NumaTransacao(Action<Repositorio, Action<BasicEntity[]>> teste)
         {
             try
             {
@@ -45,7 +46,7 @@ namespace Tests.GraosAPI
                 teste(new Repositorio(), linhas =>
                 {
                     foreach (var linha in linhas)
-                        db.GetTable<RomaneioEntity>().InsertOnSubmit(linha);
+                        db.GetTable(linha.GetType()).InsertOnSubmit(linha);
                     db.SubmitChanges();
                 });
             }
@@ -120,6 +121,71 @@ namespace Tests.GraosAPI
                 Assert.All(umidades, u => Assert.Equal((banco.Silo, banco.Soja), (u.IdLocalDestino, u.IdItemDeEstoque)));
                 Assert.Empty(new UmidadePorRomaneioReader().ListaUmidadesPorRomaneio(new List<int> { banco.Silo }, banco.Soja + 1,
                                                                                        new DateTime(2025, 3, 1), new DateTime(2025, 3, 31)));
+            });
+        }
+
+        [Fact]
+        public void G1_fretes_do_ano_e_safra_ou_dos_romaneios_com_transportador_e_autorizacao()
+        {
+            NumaTransacao((repositorio, grava) =>
+            {
+                var transportador = new ClienteFornecedorEntity { Nome = "TRANSPORTES RÁPIDO", Cnpj = "33444555000166", Ativo = true };
+                grava(new BasicEntity[] { transportador });
+                var autorizado = Romaneio(new DateTime(2025, 3, 12), banco.Silo, 14m, 30000);
+                autorizado.IdTransportador = transportador.Id; autorizado.ValorLiquidoFrete = 1500m; autorizado.IdAutorizacaoDePagamentoDoFrete = 7;
+                var aPagar = Romaneio(new DateTime(2025, 3, 10), banco.Silo, 14m, 20000);
+                aPagar.ValorLiquidoFrete = 800.50m;
+                var semFrete = Romaneio(new DateTime(2025, 3, 11), banco.Silo, 14m, 10000);
+                var inverno = Romaneio(new DateTime(2025, 7, 1), banco.Silo, 14m, 10000);
+                inverno.Safra = "INVERNO"; inverno.ValorLiquidoFrete = 300m;
+                grava(new[] { autorizado, aPagar, semFrete, inverno });
+
+                var fretes = new FretesDeGraosReader().ListaFretes(banco.Ano, "VERÃO");
+                Assert.Equal(new[] { aPagar.Id, autorizado.Id }, fretes.Fretes.Select(f => f.IdRomaneio).ToArray());
+                Assert.Equal(2300.50m, fretes.ValorTotal);
+                Assert.Equal((null, false, "SOJA EM GRÃOS"), (fretes.Fretes[0].NomeDoTransportador, fretes.Fretes[0].PagamentoAutorizado, fretes.Fretes[0].NomeDoItemDeEstoque));
+                Assert.Equal(("TRANSPORTES RÁPIDO", true), (fretes.Fretes[1].NomeDoTransportador, fretes.Fretes[1].PagamentoAutorizado));
+
+                var identificados = new FretesDeGraosReader().ListaFretes(new List<int> { inverno.Id, semFrete.Id });
+                Assert.Equal((inverno.Id, 300m), (identificados.Fretes.Single().IdRomaneio, identificados.ValorTotal));
+                Assert.Empty(new FretesDeGraosReader().ListaFretes(banco.Ano + 1, "VERÃO").Fretes);
+            });
+        }
+
+        [Fact]
+        public void G3_cargas_por_lavoura_da_cultura_no_ano_com_sacas_por_hectare()
+        {
+            NumaTransacao((repositorio, grava) =>
+            {
+                var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda Serra", IdUnidadeDeNegocio = 1, Ativa = 1 };
+                var soja = new CulturaEntity { Nome = "SOJA", Ativo = true };
+                var milho = new CulturaEntity { Nome = "MILHO", Ativo = true };
+                grava(new BasicEntity[] { fazenda, soja, milho });
+                var norte = new Talhao { IdAnoAgricola = banco.Ano, IdFazenda = fazenda.Id, Codigo = "T1", Nome = "Norte", AreaUtil = 40m };
+                var sul = new Talhao { IdAnoAgricola = banco.Ano, IdFazenda = fazenda.Id, Codigo = "T2", Nome = "Sul", AreaUtil = 20m };
+                grava(new BasicEntity[] { norte, sul });
+                Func<Talhao, int, decimal, Lavoura> lavoura = (talhao, cultura, area) => new Lavoura
+                {
+                    IdAnoAgricola = banco.Ano, Safra = "VERÃO", IdFazenda = fazenda.Id, IdTalhao = talhao.Id, IdCentroDeCusto = 1,
+                    Area = area, IdCultura = cultura, IdEmpresa = 1, Situacao = true, Produtividade = 60m
+                };
+                var lavouraNorte = lavoura(norte, soja.Id, 40m);
+                var lavouraSul = lavoura(sul, soja.Id, 20m);
+                var lavouraMilho = lavoura(sul, milho.Id, 20m);
+                grava(new BasicEntity[] { lavouraNorte, lavouraSul, lavouraMilho });
+                Func<Lavoura, int, RomaneioEntity> carga = (l, peso) =>
+                {
+                    var r = Romaneio(new DateTime(2025, 2, 20), banco.Silo, 14m, peso);
+                    r.TipoDeOrigem = "LAVOURA"; r.IdLavoura = l.Id;
+                    return r;
+                };
+                grava(new[] { carga(lavouraNorte, 72000), carga(lavouraNorte, 72000), carga(lavouraMilho, 50000) });
+
+                var relatorio = new CargasPorLavouraReader().ConsultaRelatorio(soja.Id, banco.Ano);
+                Assert.Equal(new[] { ("Norte", 2, 144000m, 60m), ("Sul", 0, 0m, 0m) },
+                             relatorio.Lavouras.Select(l => (l.Talhao, l.NumeroDeCargas, l.PesoLiquido, l.SacasPorHectare)).ToArray());
+                Assert.Equal((2, 60m, 144000m, 40m), (relatorio.NumeroDeCargas, relatorio.Area, relatorio.PesoLiquido, relatorio.SacasPorHectare));
+                Assert.Empty(new CargasPorLavouraReader().ConsultaRelatorio(soja.Id, banco.Ano + 1).Lavouras);
             });
         }
     }

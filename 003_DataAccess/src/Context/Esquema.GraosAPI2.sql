@@ -1,7 +1,8 @@
--- Grain delivery slips (romaneios): the year, harvest and product, the origin (own field or a
--- producer, by state registration) with its slip and invoice numbers, the destination (client or
+-- Grain delivery slips (romaneios): the year, harvest and product, the origin (own field, IdLavoura,
+-- or a producer, by state registration) with its slip and invoice numbers, the destination (client or
 -- storage location) with its slip and invoice numbers, the net weight and moisture observed at
--- destination, and the net freight with its payment authorisation.
+-- destination, and the carrier (IdTransportador, a ClienteFornecedor) with the net freight and its payment
+-- authorisation.
 CREATE TABLE [Romaneio] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Identificador] nvarchar(30) NULL,
@@ -10,6 +11,7 @@ CREATE TABLE [Romaneio] (
     [Safra] nvarchar(20) NULL,
     [IdItemDeEstoque] int NOT NULL,
     [TipoDeOrigem] nvarchar(20) NULL,
+    [IdLavoura] int NULL,
     [InscricaoEstadual] nvarchar(20) NULL,
     [NumeroRomaneioOrigem] int NULL,
     [NumeroNotaFiscalOrigem] nvarchar(20) NULL,
@@ -19,6 +21,7 @@ CREATE TABLE [Romaneio] (
     [NumeroNotaFiscalDestino] nvarchar(20) NULL,
     [PesoLiquidoDestino] int NOT NULL DEFAULT 0,
     [PercentagemDeUmidade] decimal(18,4) NOT NULL DEFAULT 0,
+    [IdTransportador] int NULL,
     [ValorLiquidoFrete] decimal(18,2) NOT NULL DEFAULT 0,
     [IdAutorizacaoDePagamentoDoFrete] int NULL,
     [TimeStamp] rowversion NOT NULL

@@ -239,6 +239,30 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public int? IdLavoura
+		{
+			get => mIdLavoura;
+			set
+			{
+				if (mIdLavoura == value) return;
+				mIdLavoura = value;
+				NotifyPropertyChanged(nameof(IdLavoura));
+			}
+		}
+
+		[Column]
+		public int? IdTransportador
+		{
+			get => mIdTransportador;
+			set
+			{
+				if (mIdTransportador == value) return;
+				mIdTransportador = value;
+				NotifyPropertyChanged(nameof(IdTransportador));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mIdentificador;
@@ -258,5 +282,7 @@ namespace DataAccess.Entity
 		private decimal mPercentagemDeUmidade;
 		private decimal mValorLiquidoFrete;
 		private int? mIdAutorizacaoDePagamentoDoFrete;
+		private int? mIdLavoura;
+		private int? mIdTransportador;
 	}
 }
