@@ -27,3 +27,20 @@ CREATE TABLE [Romaneio] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Quality gradings of a product delivery: the item, the producer, the weighing it was taken
+-- from (at most one grading per weighing) and the percentages observed.
+CREATE TABLE [ClassificacaoDeProduto] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Data] datetime NOT NULL,
+    [IdItemDeEstoque] int NOT NULL,
+    [IdClienteFornecedor] int NULL,
+    [IdPesagem] int NULL,
+    [PercentagemDeUmidade] decimal(18,4) NOT NULL DEFAULT 0,
+    [PercentagemDeImpurezas] decimal(18,4) NOT NULL DEFAULT 0,
+    [PercentagemDeAvariados] decimal(18,4) NOT NULL DEFAULT 0,
+    [PercentagemDeQuebrados] decimal(18,4) NOT NULL DEFAULT 0,
+    [Observacoes] nvarchar(500) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

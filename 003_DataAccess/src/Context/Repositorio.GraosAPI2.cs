@@ -4,17 +4,26 @@ using Domain.interfaces;
 namespace DataAccess.Context
 {
     /// <summary>
-    /// Repositories of the grain delivery slips.
+    /// Repositories of the grain delivery slips and product gradings.
     /// </summary>
     public partial class Repositorio
     {
         private RomaneioRepository romaneios;
+        private ClassificacaoDeProdutoRepository classificacoesDeProdutos;
 
         public IRomaneioRepository Romaneios
         {
             get
             {
                 return romaneios ?? (romaneios = new RomaneioRepository());
+            }
+        }
+
+        public IClassificacaoDeProdutoRepository ClassificacoesDeProdutos
+        {
+            get
+            {
+                return classificacoesDeProdutos ?? (classificacoesDeProdutos = new ClassificacaoDeProdutoRepository());
             }
         }
     }
