@@ -44,3 +44,21 @@ CREATE TABLE [ClassificacaoDeProduto] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- The partidas of an IRPF entry (LancamentoIRPF): IRPF account, debit or credit, the client or
+-- supplier and rural property, and the accounting entry and partida they came from.
+CREATE TABLE [PartidaDeLancamentoIRPF] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdLancamentoIRPF] int NOT NULL,
+    [IdContaIRPF] int NOT NULL,
+    [IdClienteFornecedor] int NULL,
+    [IdImovelRural] int NULL,
+    [Historico] nvarchar(150) NULL,
+    [HistoricoComplementar] nvarchar(150) NULL,
+    [IdLancamentoProvisao] int NOT NULL DEFAULT 0,
+    [IdPartidaProvisao] int NOT NULL DEFAULT 0,
+    [ValorDebito] decimal(18,2) NULL,
+    [ValorCredito] decimal(18,2) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -9,6 +9,7 @@ namespace DataAccess.Context
     public partial class Repositorio
     {
         private RomaneioRepository romaneios;
+        private RomaneioDeEntradaRepository romaneiosDeEntrada;
         private ClassificacaoDeProdutoRepository classificacoesDeProdutos;
 
         public IRomaneioRepository Romaneios
@@ -16,6 +17,14 @@ namespace DataAccess.Context
             get
             {
                 return romaneios ?? (romaneios = new RomaneioRepository());
+            }
+        }
+
+        public IRomaneioDeEntradaRepository RomaneiosDeEntrada
+        {
+            get
+            {
+                return romaneiosDeEntrada ?? (romaneiosDeEntrada = new RomaneioDeEntradaRepository());
             }
         }
 

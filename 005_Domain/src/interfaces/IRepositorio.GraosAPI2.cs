@@ -7,6 +7,8 @@ namespace Domain.interfaces
     {
         IRomaneioRepository Romaneios { get; }
 
+        IRomaneioDeEntradaRepository RomaneiosDeEntrada { get; }
+
         IClassificacaoDeProdutoRepository ClassificacoesDeProdutos { get; }
     }
 }
