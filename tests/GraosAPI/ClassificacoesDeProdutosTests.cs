@@ -12,8 +12,7 @@ namespace Tests.GraosAPI
 {
     /// <summary>
     /// Product gradings (G4) saved in a transaction that is rolled back, through the pieces
-    /// SalvaClassificacaoDeProduto and ListaClassificacoesDeProdutos call (the service is not in
-    /// the build yet).
+    /// SalvaClassificacaoDeProduto and ListaClassificacoesDeProdutos call.
     /// </summary>
     public class ClassificacoesDeProdutosTests : IClassFixture<BancoDeGraosFixture>
     {

@@ -17,8 +17,8 @@ namespace Tests.GraosAPI
 {
     /// <summary>
     /// A fresh database with two storage locations, one grain item, five fortnights of calculated
-    /// storage costs and two stock movements. GraosAPIService is not in the build yet: these tests
-    /// call the pieces its storage cost jobs (G6) read through.
+    /// storage costs and two stock movements. These tests
+    /// call the pieces GraosAPIService's storage cost jobs (G6) read through.
     /// </summary>
     public class BancoDeGraosFixture
     {

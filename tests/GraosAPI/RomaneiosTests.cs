@@ -13,9 +13,9 @@ using Xunit;
 namespace Tests.GraosAPI
 {
     /// <summary>
-    /// Delivery slips written in a transaction that is rolled back. GraosAPIService is not in the
-    /// build yet: these tests call the pieces its slip jobs read through (G2 duplicates and
-    /// delete, G6 moisture per slip).
+    /// Delivery slips written in a transaction that is rolled back, read by the pieces
+    /// GraosAPIService's jobs read through (G1 freight, G2 duplicates and delete, G3 loads per
+    /// field, G6 moisture per slip).
     /// </summary>
     public class RomaneiosTests : IClassFixture<BancoDeGraosFixture>
     {
