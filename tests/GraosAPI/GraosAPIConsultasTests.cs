@@ -15,8 +15,8 @@ using Xunit;
 namespace Tests.GraosAPI
 {
     /// <summary>
-    /// GraosAPIService's freight (G1), loads per field (G3), gradings (G4) and estimated costs
-    /// (G9), called as the REST host calls them, on a fresh TESTE_GRAOS_API database with slips
+    /// GraosAPIService's freight (G1), loads per field (G3), gradings (G4), reception cost tables
+    /// (G5), storage costs (G6, G7), storage contracts (G8) and estimated costs (G9), called as the REST host calls them, on a fresh TESTE_GRAOS_API database with slips
     /// written past the repository.
     /// </summary>
     public class GraosAPIConsultasTests : IClassFixture<BancoDeGraosFixture>
@@ -116,6 +116,30 @@ namespace Tests.GraosAPI
             Assert.Empty(dados<List<CustoEstimadoDeProdutoAgricolaDTO>>(servico.ListaCustosEstimadosDeProdutosAgricolas(banco.Sessao, banco.Ano.ToString(), "G9")));
             Assert.Equal("Custo unitário de produto não encontrado!",
                          erro(servico.SalvaCustosEstimadosDeProdutosAgricolas(banco.Sessao, corpo(new[] { new CustoEstimadoDeProdutoAgricolaDTO { IdAnoAgricola = banco.Ano, Safra = "G9", IdProduto = banco.Soja, CustoUnitario = 1.2m } }))));
+        }
+
+        [Fact]
+        public void G5_tabelas_de_custos_de_recepcao_listadas_e_desconhecida_recusada()
+        {
+            Assert.NotNull(dados<List<DataTransfer.Proxy.TabelaDeCustosDeRecepcaoProxy>>(servico.ListaTabelasDeCustosDeRecepcao(banco.Sessao)));
+            Assert.Equal("Tabela não encontrada!", erro(servico.SalvaTabelaDeCustosDeRecepcao(banco.Sessao, corpo(new TabelaDeCustosDeRecepcaoDTO { Id = 999 }))));
+        }
+
+        [Fact]
+        public void G6_G7_custos_listados_e_custo_desconhecido_nao_vai_para_o_faturamento()
+        {
+            var custos = dados<List<CustoDeArmazenagemDTO>>(servico.ListaCustosDeArmazenagem(banco.Sessao, corpo(new FiltroDeCustosDeArmazenagemDTO { IdsLocaisDeArmazenagem = new List<int> { banco.Silo } })));
+            Assert.Equal(new[] { 10000, 20000, 30000, 40000 }, custos.Select(c => (int)c.Estoque).ToArray());
+            Assert.Equal("Falha ao recuperar os registros de custos de armazenagem!",
+                         erro(servico.EnviaCustosDeArmazenagemParaFaturamento(banco.Sessao, corpo(new[] { 99999 }))));
+        }
+
+        [Fact]
+        public void G8_contratos_listados_e_contrato_desconhecido_recusado()
+        {
+            Assert.Equal("Contrato de armazenagem não encontrado!", erro(servico.ConsultaContratoDeArmazenagem(banco.Sessao, "999")));
+            Assert.Equal("Contrato de armazenagem não encontrado!", erro(servico.ExcluiContratoDeArmazenagem(banco.Sessao, corpo(999))));
+            Assert.True(servico.ListaContratosDeArmazenagem(banco.Sessao).IsSucesso);
         }
     }
 }
