@@ -188,5 +188,49 @@ namespace Tests.GraosAPI
                 Assert.Empty(new CargasPorLavouraReader().ConsultaRelatorio(soja.Id, banco.Ano + 1).Lavouras);
             });
         }
+
+        [Fact]
+        public void G2_irpf_do_frete_pelas_contas_vinculadas_e_nao_no_periodo_encerrado()
+        {
+            try
+            {
+                NumaTransacao((repositorio, grava) =>
+                {
+                    var contaIrpf = new ContaIRPFEntity { Nome = "DESPESAS COM FRETES" };
+                    grava(new BasicEntity[] { contaIrpf, new ParametroDeSistemaEntity { Nome = "IRPF_ATIVADO", Valor = "S" },
+                                              new ParametroDeSistemaEntity { Nome = "DATA_ENCERRAMENTO_IRPF", Valor = "31/12/2024" } });
+                    var fretes = new ContaContabilEntity { Nome = "FRETES DE GRÃOS", CodigoReduzido = 4101, Grau = 5, IdContaIRPF = contaIrpf.Id };
+                    var aPagar = new ContaContabilEntity { Nome = "FRETES A PAGAR", CodigoReduzido = 2101, Grau = 5 };
+                    grava(new BasicEntity[] { fretes, aPagar });
+                    DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeGraosFixture.Banco).ParametrosDeSistema = null;
+                    Func<DateTime, Domain.ContabilidadeGerencial.LancamentoContabilBO> frete = data =>
+                    {
+                        var l = new Domain.ContabilidadeGerencial.LancamentoContabilBO { DataReferencia = data, IdEmpresa = 1, IdAnoAgricola = banco.Ano, Historico = "FRETE",
+                                                                                         Origem = "FreteDeGraos", IdOrigem = 1, Valor = 600m, Repositorio = repositorio };
+                        l.AdicionaPartida(new Domain.ContabilidadeGerencial.LancamentoContabilBO.Partida { IdContaContabil = fretes.Id, ValorDebito = 600m });
+                        l.AdicionaPartida(new Domain.ContabilidadeGerencial.LancamentoContabilBO.Partida { IdContaContabil = aPagar.Id, ValorCredito = 600m });
+                        repositorio.LancamentosContabeis.Salva(l);
+                        return l;
+                    };
+                    var aberto = frete(new DateTime(2025, 3, 20));
+                    var encerrado = frete(new DateTime(2024, 12, 1));
+                    repositorio.SubmitChanges();
+                    var servico = new Domain.IRPF.LancamentoIRPFService(repositorio);
+                    servico.AtualizaLancamentoIRPF(new List<Domain.ContabilidadeGerencial.LancamentoContabilBO> { aberto, encerrado });
+                    servico.AtualizaLancamentoIRPF(new List<Domain.ContabilidadeGerencial.LancamentoContabilBO> { aberto });
+
+                    var db = WorkingUnit.GetDb();
+                    var irpf = db.GetTable<LancamentoIRPFEntity>().Where(l => l.IdOrigem == aberto.Id || l.IdOrigem == encerrado.Id).ToList();
+                    Assert.Equal((aberto.Id, 600m), irpf.Select(l => (l.IdOrigem, l.Valor)).Single());
+                    var idIrpf = irpf.Single().Id;
+                    var partida = db.GetTable<PartidaDeLancamentoIRPFEntity>().Where(p => p.IdLancamentoIRPF == idIrpf).ToList().Single();
+                    Assert.Equal((contaIrpf.Id, (decimal?)600m, (decimal?)null, aberto.Id), (partida.IdContaIRPF, partida.ValorDebito, partida.ValorCredito, partida.IdLancamentoProvisao));
+                });
+            }
+            finally
+            {
+                DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeGraosFixture.Banco).ParametrosDeSistema = null;
+            }
+        }
     }
 }
