@@ -6,6 +6,10 @@ namespace VeldeVik.localServices
 {
   public class ValidadorDeTokenDeAutenticacao
   {
+    // Runs before any unit of work: the token is what tells which database to open. So
+    // Repositorio.TokensDeAutenticacao.Consulta does not use the thread's unit; it looks for the
+    // token in each configured database (SelleZa.xml's DatabaseName entries) and answers the one
+    // that holds it.
     public string ValidaToken(string token)
     {
       TokenDeAutenticacaoBO tokenExistente = new Repositorio().TokensDeAutenticacao.Consulta(token);

@@ -1,0 +1,7 @@
+namespace Domain.interfaces
+{
+    public partial interface IRepositorio
+    {
+        ITokenDeAutenticacaoRepository TokensDeAutenticacao { get; }
+    }
+}
