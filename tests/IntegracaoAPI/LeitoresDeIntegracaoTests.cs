@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataAccess.Reader;
+using Domain.entity;
+using Xunit;
+
+namespace Tests.IntegracaoAPI
+{
+    /// <summary>
+    /// The readers of the integration and BI endpoints (issue 5), on rows written to
+    /// TESTE_INTEGRACAO_API and dropped again by a rolled-back transaction.
+    /// </summary>
+    [Collection("IntegracaoAPI")]
+    public class LeitoresDeIntegracaoTests
+    {
+        private static void NumaTransacao(Action<Action<BasicEntity[]>> acao)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(BancoDeIntegracaoFixture.Banco);
+                WorkingUnit.StartTransaction();
+                var db = WorkingUnit.GetDb();
+                acao(linhas =>
+                {
+                    foreach (var linha in linhas)
+                        db.GetTable(linha.GetType()).InsertOnSubmit(linha);
+                    db.SubmitChanges();
+                });
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        [Fact]
+        public void I12_custos_agricolas_das_partidas_no_centro_de_custo_da_lavoura_do_ano_com_o_insumo_movimentado()
+        {
+            NumaTransacao(grava =>
+            {
+                var ano = new AnoAgricolaEntity { AnoFormatado = "2024/2025", DataInicial = new DateTime(2024, 7, 1), DataFinal = new DateTime(2025, 6, 30) };
+                var outroAno = new AnoAgricolaEntity { AnoFormatado = "2025/2026", DataInicial = new DateTime(2025, 7, 1), DataFinal = new DateTime(2026, 6, 30) };
+                var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda Boa Vista", IdUnidadeDeNegocio = 1, Ativa = 1 };
+                var soja = new CulturaEntity { Nome = "SOJA", Ativo = true };
+                var insumos = new ContaContabilEntity { Nome = "FERTILIZANTES", Classificacao = "3.1.01", CodigoReduzido = 3101, Grau = 5 };
+                var estoque = new ContaContabilEntity { Nome = "ESTOQUE DE INSUMOS", Classificacao = "1.1.04", CodigoReduzido = 1104, Grau = 5 };
+                grava(new BasicEntity[] { ano, outroAno, fazenda, soja, insumos, estoque });
+                var talhao = new Talhao { IdAnoAgricola = ano.Id, IdFazenda = fazenda.Id, Codigo = "T1", Nome = "Norte", AreaUtil = 40m };
+                var grupo = new GrupoDeEstoqueEntity { Nome = "INSUMOS", IdContaContabil = estoque.Id };
+                grava(new BasicEntity[] { talhao, grupo });
+                var adubo = new ItemDeEstoqueEntity { Nome = "ADUBO 04-14-08", Ativo = true, IdTipo = 1, IdUnidade = 1, IdGrupoDeEstoque = grupo.Id };
+                var lavoura = new Lavoura { IdAnoAgricola = ano.Id, Safra = "VERÃO", IdFazenda = fazenda.Id, IdTalhao = talhao.Id, IdCentroDeCusto = 77,
+                                            Area = 38.5m, IdCultura = soja.Id, IdEmpresa = 1, Situacao = true };
+                grava(new BasicEntity[] { adubo, lavoura });
+                var retirada = new MovimentoDeEstoque { IdItem = adubo.Id, IdLocal = 1, IdUsuario = 1, DataReferencia = new DateTime(2024, 10, 1), DataEHora = DateTime.Now,
+                                                        Natureza = "SAIDA", Quantidade = 10m, Valor = 1500m, Origem = "Integração", IdUnidadeDeMedida = 1, Multiplo = 1,
+                                                        NumeroDeVolumes = 1, IdUnidadeDeVolume = 1 };
+                grava(new BasicEntity[] { retirada });
+                Func<int, bool, string, int, LancamentoContabilEntity> lancamento = (idAno, previsao, origem, idOrigem) => new LancamentoContabilEntity
+                {
+                    IdEmpresa = 1, IdAnoAgricola = idAno, DataReferencia = new DateTime(2024, 10, 1), Historico = "CUSTO", Origem = origem, IdOrigem = idOrigem, IsPrevisao = previsao
+                };
+                var daRetirada = lancamento(ano.Id, false, "MovimentoDeEstoque", retirada.Id);
+                var manual = lancamento(ano.Id, false, "Manual", 1);
+                var previsto = lancamento(ano.Id, true, "Manual", 2);
+                var deOutroAno = lancamento(outroAno.Id, false, "Manual", 3);
+                grava(new BasicEntity[] { daRetirada, manual, previsto, deOutroAno });
+                grava(new BasicEntity[]
+                {
+                    new PartidaContabil { IdLancamento = daRetirada.Id, IdContaContabil = insumos.Id, IdCentroDeCusto = 77, ValorDebito = 1500m },
+                    new PartidaContabil { IdLancamento = daRetirada.Id, IdContaContabil = estoque.Id, ValorCredito = 1500m },
+                    new PartidaContabil { IdLancamento = manual.Id, IdContaContabil = insumos.Id, IdCentroDeCusto = 77, ValorCredito = 200m },
+                    new PartidaContabil { IdLancamento = previsto.Id, IdContaContabil = insumos.Id, IdCentroDeCusto = 77, ValorDebito = 999m },
+                    new PartidaContabil { IdLancamento = deOutroAno.Id, IdContaContabil = insumos.Id, IdCentroDeCusto = 77, ValorDebito = 888m }
+                });
+
+                var porEtapa = new BICustosAgricolasPorEtapaReader().ListaCustos().OrderBy(c => c.Valor).ToList();
+                Assert.Equal(new[] { ("2024/2025", "VERÃO", "SOJA", "Fazenda Boa Vista", "Norte", 38.5m, "3.1.01", "FERTILIZANTES", (string)null, -200m),
+                                     ("2024/2025", "VERÃO", "SOJA", "Fazenda Boa Vista", "Norte", 38.5m, "3.1.01", "FERTILIZANTES", "ADUBO 04-14-08", 1500m) },
+                             porEtapa.Select(c => (c.AnoAgricola, c.Safra, c.Cultura, c.Fazenda, c.Talhao, c.Area, c.Classificacao, c.Conta, c.Insumo, c.Valor)).ToArray());
+                Assert.All(porEtapa, c => Assert.Null(c.Variedade ?? c.Etapa ?? c.Operacao));
+                var porFase = new BICustosAgricolasPorFaseReader().ListaCustos();
+                Assert.Equal(new[] { -200m, 1500m }, porFase.Select(c => c.Valor).OrderBy(v => v).ToArray());
+                Assert.All(porFase, c => Assert.Null(c.Fase));
+            });
+        }
+    }
+}
