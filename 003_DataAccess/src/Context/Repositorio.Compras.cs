@@ -7,6 +7,8 @@ namespace DataAccess.Context
     {
         private EventoDFeRepository eventosDFe;
         private ControleNsuRepository controlesNsu;
+        private NotaFiscalDeCompraRepository notasFiscaisDeCompra;
+        private OrdemDeCompraRepository ordensDeCompras;
 
         public IEventoDFeRepository EventosDFe
         {
@@ -21,6 +23,22 @@ namespace DataAccess.Context
             get
             {
                 return controlesNsu ?? (controlesNsu = new ControleNsuRepository());
+            }
+        }
+
+        public INotaFiscalDeCompraRepository NotasFiscaisDeCompra
+        {
+            get
+            {
+                return notasFiscaisDeCompra ?? (notasFiscaisDeCompra = new NotaFiscalDeCompraRepository());
+            }
+        }
+
+        public IOrdemDeCompraRepository OrdensDeCompras
+        {
+            get
+            {
+                return ordensDeCompras ?? (ordensDeCompras = new OrdemDeCompraRepository());
             }
         }
     }

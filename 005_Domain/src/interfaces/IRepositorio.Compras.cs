@@ -8,5 +8,9 @@ namespace Domain.interfaces
         IEventoDFeRepository EventosDFe { get; }
 
         IControleNsuRepository ControlesNsu { get; }
+
+        INotaFiscalDeCompraRepository NotasFiscaisDeCompra { get; }
+
+        IOrdemDeCompraRepository OrdensDeCompras { get; }
     }
 }

@@ -1,0 +1,172 @@
+-- Schema of the purchases area (SQL Server): supplier invoices and purchase orders. Same rules as
+-- Esquema.sql: batches separated by GO lines, one table each, applied only where it is missing.
+
+-- A supplier's invoice (NF de entrada) as the purchase screen and the integrations save it; the account splits of the discount and of the credit are kept as JSON.
+CREATE TABLE [NotaFiscalDeFornecedor] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ChaveDeAcesso] nvarchar(max) NULL,
+    [CodigoDocumentoFiscalIcms] nvarchar(max) NULL,
+    [DataDeEmissao] datetime NOT NULL,
+    [DataDeEntrada] datetime NOT NULL,
+    [DataDeVencimento] datetime NULL,
+    [IdAnoAgricola] int NOT NULL,
+    [IdArquivoPdf] int NULL,
+    [IdArquivoRSE] int NULL,
+    [IdArquivoXml] int NULL,
+    [IdEmpresa] int NOT NULL,
+    [IdFornecedor] int NOT NULL,
+    [IdInscricaoEstadual] int NULL,
+    [IdNotaDeDebito] int NULL,
+    [IdPesagem] int NULL,
+    [IdRemetente] int NULL,
+    [IdTipoDeEntrada] int NOT NULL,
+    [IdUnidadeDeNegocio] int NULL,
+    [IdNotaMae] int NULL,
+    [ModalidadeFrete] int NULL,
+    [NaturezaDaOperacao] nvarchar(max) NULL,
+    [NumeroNotaFiscal] int NOT NULL,
+    [Observacao] nvarchar(max) NULL,
+    [InformacoesComplementares] nvarchar(max) NULL,
+    [SerieNotaFiscal] nvarchar(max) NULL,
+    [SiglaDoEstadoDeOrigem] nvarchar(max) NULL,
+    [SiglaDoEstadoDeDestino] nvarchar(max) NULL,
+    [SituacaoDeCompraSemOrdem] int NULL,
+    [Tag1] nvarchar(max) NULL,
+    [TipoDeOperacao] int NOT NULL,
+    [ValorDoDesconto] decimal(18,4) NOT NULL,
+    [ValorImpostosARecuperar] decimal(18,4) NOT NULL,
+    [ValorLiquido] decimal(18,4) NOT NULL,
+    [ValorTotalDasRetencoesPersistidas] decimal(18,4) NOT NULL,
+    [ValorTotalDosProdutos] decimal(18,4) NOT NULL,
+    [ClassificacaoContabilDoDesconto] nvarchar(max) NULL,
+    [ClassificacaoContabilDoCredito] nvarchar(max) NULL,
+    [PercentagemTotalDasRetencoes] decimal(18,4) NOT NULL,
+    [ValorDaBaseDeCalculoDasRetencoes] decimal(18,4) NOT NULL,
+    [ValorTotalDasRetencoes] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- An item of a supplier's invoice: product, purchase order item it delivers, values and taxes; its account split is kept as JSON.
+CREATE TABLE [ItemDeNotaFiscalDeFornecedor] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [IdItem] int NULL,
+    [IdUnidade] int NULL,
+    [IdCliente] int NULL,
+    [IdLocalDeArmazenagem] int NULL,
+    [IdLocalDeArmazenagemDeOrigem] int NULL,
+    [IdOrdemDeCompra] int NULL,
+    [IdItemDeOrdemDeCompra] int NULL,
+    [IdMoedaDaOrdemDeCompra] int NULL,
+    [IdUnidadeDeMedidaDaOrdemDeCompra] int NULL,
+    [CfopEntrada] nvarchar(max) NULL,
+    [CfopSaida] nvarchar(max) NULL,
+    [CodigoDoProduto] nvarchar(max) NULL,
+    [DataDaNotaFiscal] datetime NULL,
+    [Destino] nvarchar(max) NULL,
+    [Especificacoes] nvarchar(max) NULL,
+    [GeraCreditoIcms] bit NOT NULL,
+    [GeraCreditoIcmsSt] bit NOT NULL,
+    [GeraCreditoIpi] bit NOT NULL,
+    [NumeroDoPedido] nvarchar(max) NULL,
+    [NumeroESerieDaNotaFiscal] nvarchar(max) NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [QuantidadeDescontos] decimal(18,4) NOT NULL,
+    [QuantidadeLiquida] decimal(18,4) NOT NULL,
+    [Valor] decimal(18,4) NOT NULL,
+    [ValorAcrescimosEDescontos] decimal(18,4) NOT NULL,
+    [ValorDesconto] decimal(18,4) NOT NULL,
+    [ValorFinalLiquido] decimal(18,4) NOT NULL,
+    [ValorFrete] decimal(18,4) NOT NULL,
+    [ValorIcms] decimal(18,4) NOT NULL,
+    [ValorIcmsSt] decimal(18,4) NOT NULL,
+    [ValorIpi] decimal(18,4) NOT NULL,
+    [ValorLiquido] decimal(18,4) NOT NULL,
+    [ValorLiquidoEmMoedaEstrangeira] decimal(18,4) NULL,
+    [ValorNaoReembolsavel] decimal(18,4) NOT NULL,
+    [ValorOutrasDespesas] decimal(18,4) NOT NULL,
+    [ValorRateioFrete] decimal(18,4) NOT NULL,
+    [ValorSeguro] decimal(18,4) NOT NULL,
+    [ValorUnitario] decimal(18,4) NOT NULL,
+    [ValorUnitarioMedioDaOrdemDeCompra] decimal(18,4) NOT NULL,
+    [ValorPis] decimal(18,4) NOT NULL,
+    [ValorPisSt] decimal(18,4) NOT NULL,
+    [ValorCofins] decimal(18,4) NOT NULL,
+    [ValorCofinsSt] decimal(18,4) NOT NULL,
+    [CstIcmsOrigem] nvarchar(max) NULL,
+    [CstIcmsDestino] nvarchar(max) NULL,
+    [CstPis] nvarchar(max) NULL,
+    [CstCofins] nvarchar(max) NULL,
+    [ValorBcIcms] decimal(18,4) NOT NULL,
+    [ValorBcIcmsSt] decimal(18,4) NOT NULL,
+    [ValorBcPis] decimal(18,4) NOT NULL,
+    [ValorBcPisSt] decimal(18,4) NOT NULL,
+    [ValorBcCofins] decimal(18,4) NOT NULL,
+    [ValorBcCofinsSt] decimal(18,4) NOT NULL,
+    [AliquotaIcms] decimal(18,4) NOT NULL,
+    [AliquotaIcmsSt] decimal(18,4) NOT NULL,
+    [AliquotaPis] decimal(18,4) NOT NULL,
+    [AliquotaPisSt] decimal(18,4) NOT NULL,
+    [AliquotaCofins] decimal(18,4) NOT NULL,
+    [AliquotaCofinsSt] decimal(18,4) NOT NULL,
+    [IdClassificaoDeProduto] int NULL,
+    [IdItemDeImobilizado] int NULL,
+    [IdLote] int NULL,
+    [CodigoDeFrota] nvarchar(max) NULL,
+    [DescricaoDeItemDeImobilizado] nvarchar(max) NULL,
+    [Especialidade] nvarchar(max) NULL,
+    [LeituraHorimetro] decimal(18,4) NOT NULL,
+    [ClassificacaoContabil] nvarchar(max) NULL,
+    [MesDeReferencia] int NULL,
+    [AnoDeReferencia] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- A tax withheld on a supplier's invoice, by name.
+CREATE TABLE [RetencaoDeNotaFiscalDeFornecedor] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [NomeDoImposto] nvarchar(max) NULL,
+    [Percentagem] decimal(18,4) NOT NULL,
+    [Valor] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- A note a supplier's invoice refers to: another supplier's note or one of our outgoing notes.
+CREATE TABLE [NotaReferenciadaDeNotaFiscalDeFornecedor] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNota] int NOT NULL,
+    [IdNotaDeFornecedorReferenciada] int NULL,
+    [IdNotaDeSaidaReferenciada] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- A purchase order: company, supplier, date, situation and currency.
+CREATE TABLE [OrdemDeCompra] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [IdFornecedor] int NOT NULL,
+    [Data] datetime NOT NULL,
+    [Situacao] int NOT NULL,
+    [IdMoeda] int NULL,
+    [Observacoes] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- An item of a purchase order: product, unit, quantity and unit value.
+CREATE TABLE [ItemDeOrdemDeCompra] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdOrdem] int NOT NULL,
+    [IdItem] int NULL,
+    [Descricao] nvarchar(max) NULL,
+    [IdUnidadeDeMedida] int NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [ValorUnitario] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

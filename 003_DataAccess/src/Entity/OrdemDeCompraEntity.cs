@@ -1,0 +1,46 @@
+using System;
+using System.Data.Linq.Mapping;
+using Domain.entity;
+
+namespace DataAccess.Entity
+{
+    /// <summary>
+    /// A purchase order: company, supplier, date, situation and currency.
+    /// </summary>
+    [Table(Name = "OrdemDeCompra")]
+    public class OrdemDeCompraEntity : BasicEntity
+    {
+        private int _id;
+        private byte[] _timeStamp;
+        private int _idEmpresa;
+        private int _idFornecedor;
+        private DateTime _data;
+        private int _situacao;
+        private int? _idMoeda;
+        private string _observacoes;
+
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public override int Id { get => _id; set { if (_id == value) return; _id = value; NotifyPropertyChanged(nameof(Id)); } }
+
+        [Column(IsVersion = true)]
+        public override byte[] TimeStamp { get => _timeStamp; set { if (Equals(_timeStamp, value)) return; _timeStamp = value; NotifyPropertyChanged(nameof(TimeStamp)); } }
+
+        [Column]
+        public int IdEmpresa { get => _idEmpresa; set { if (_idEmpresa == value) return; _idEmpresa = value; NotifyPropertyChanged(nameof(IdEmpresa)); } }
+
+        [Column]
+        public int IdFornecedor { get => _idFornecedor; set { if (_idFornecedor == value) return; _idFornecedor = value; NotifyPropertyChanged(nameof(IdFornecedor)); } }
+
+        [Column]
+        public DateTime Data { get => _data; set { if (_data == value) return; _data = value; NotifyPropertyChanged(nameof(Data)); } }
+
+        [Column]
+        public int Situacao { get => _situacao; set { if (_situacao == value) return; _situacao = value; NotifyPropertyChanged(nameof(Situacao)); } }
+
+        [Column]
+        public int? IdMoeda { get => _idMoeda; set { if (Equals(_idMoeda, value)) return; _idMoeda = value; NotifyPropertyChanged(nameof(IdMoeda)); } }
+
+        [Column]
+        public string Observacoes { get => _observacoes; set { if (String.Equals(_observacoes, value, StringComparison.Ordinal)) return; _observacoes = value; NotifyPropertyChanged(nameof(Observacoes)); } }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using Domain.Compras;
+
+namespace Domain.interfaces
+{
+    public interface IOrdemDeCompraRepository
+    {
+        /// <summary>
+        /// The order with its items, or null for an unknown id.
+        /// </summary>
+        OrdemDeCompraBO Consulta(int idOrdem);
+
+        /// <summary>
+        /// The orders of the ids that exist, with their items; unknown ids are left out.
+        /// </summary>
+        List<OrdemDeCompraBO> ListaOrdens(List<int> idsOrdens);
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataTransfer.DTO;
+using VeldeVik.localServices;
+using Xunit;
+
+namespace Tests.ComprasAPI
+{
+    /// <summary>
+    /// NotaFiscalDeCompraService.SalvaNota (C7, and the no-order purchase approval of the
+    /// administration service) as SalvaNotaFiscalDeCompra calls it: session, transaction,
+    /// save, audit, commit.
+    /// </summary>
+    public class NotaFiscalDeCompraServiceTests : IClassFixture<BancoDeComprasFixture>
+    {
+        private readonly BancoDeComprasFixture banco;
+
+        public NotaFiscalDeCompraServiceTests(BancoDeComprasFixture banco)
+        {
+            this.banco = banco;
+        }
+
+        private IdentificadorDTO Salva(NotaFiscalDeCompraDTO notaDTO)
+        {
+            try
+            {
+                WorkingUnit.Init(banco.Sessao);
+                WorkingUnit.StartTransaction();
+                var identificador = new NotaFiscalDeCompraService(new Repositorio()).SalvaNota(notaDTO);
+                new TransacaoRealizadaService().Salva(banco.Sessao, "NOTAS FISCAIS DE FORNECEDORES", notaDTO.Id == 0 ? "INCLUSÃO" : "ALTERAÇÃO", identificador.Id);
+                WorkingUnit.CommitTransaction();
+                return identificador;
+            }
+            catch
+            {
+                WorkingUnit.RollbackTransaction();
+                throw;
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private T NoBanco<T>(Func<System.Data.Linq.DataContext, T> consulta)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(BancoDeComprasFixture.Banco);
+                return consulta(WorkingUnit.GetDb());
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private NotaFiscalDeCompraDTO Nota(int numero, params NotaFiscalDeCompraDTO.ItemDTO[] itens)
+        {
+            return new NotaFiscalDeCompraDTO
+            {
+                NumeroNotaFiscal = numero, SerieNotaFiscal = "1", DataDeEmissao = new DateTime(2025, 5, 10), DataDeEntrada = new DateTime(2025, 5, 12),
+                IdFornecedor = banco.Fornecedor, IdTipoDeEntrada = 1, Empresa = new NotaFiscalDeCompraDTO.EmpresaDTO { Id = 1 }, ValorLiquido = itens.Sum(i => i.ValorLiquido),
+                Itens = itens.ToList(), NotasReferenciadas = new List<NotaFiscalDeCompraDTO.NotaReferenciadaDTO>(),
+                Retencoes = new NotaFiscalDeCompraDTO.RetencoesDeImpostosDTO { Itens = new List<NotaFiscalDeCompraDTO.RetencaoDTO>() }
+            };
+        }
+
+        [Fact]
+        public void C7_nota_salva_com_itens_da_ordem_retencao_e_codigos_do_produto_depois_alterada()
+        {
+            var adubo = new NotaFiscalDeCompraDTO.ItemDTO { IdItem = banco.Adubo, IdOrdemDeCompra = banco.Ordem, IdItemDeOrdemDeCompra = banco.ItemDaOrdem, Quantidade = 60,
+                                                            ValorUnitario = 150, ValorLiquido = 9000, CfopEntrada = "1101", CodigoNcmDoProduto = "31052000",
+                                                            ClassificacaoContabil = new ClassificacaoContabilDTO { IdEmpresa = 1, Itens = new List<ClassificacaoContabilDTO.Item> { new ClassificacaoContabilDTO.Item { IdContaContabil = 5, Valor = 9000 } } } };
+            var frete = new NotaFiscalDeCompraDTO.ItemDTO { IdOrdemDeCompra = banco.Ordem, IdItemDeOrdemDeCompra = banco.OutroItemDaOrdem, Quantidade = 1, ValorLiquido = 800 };
+            var dto = Nota(5501, adubo, frete);
+            dto.Retencoes.ValorTotal = 12m;
+            dto.Retencoes.Itens.Add(new NotaFiscalDeCompraDTO.RetencaoDTO { NomeDoImposto = "INSS", Percentagem = 1.2m, Valor = 12m });
+            dto.NotasReferenciadas.Add(new NotaFiscalDeCompraDTO.NotaReferenciadaDTO { IdNotaDeSaidaReferenciada = 77 });
+
+            var id = Salva(dto).Id;
+            Assert.True(id > 0);
+            var itens = NoBanco(db => db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().Where(i => i.IdNota == id).OrderBy(i => i.Id).ToList());
+            // Each item takes the order's currency and its order item's unit.
+            Assert.Equal(new[] { (60m, (int?)1, (int?)7), (1m, (int?)1, (int?)null) }, itens.Select(i => (i.Quantidade, i.IdMoedaDaOrdemDeCompra, i.IdUnidadeDeMedidaDaOrdemDeCompra)));
+            Assert.Equal("31052000", NoBanco(db => db.GetTable<ItemDeEstoqueEntity>().Cast<ItemDeEstoqueEntity>().Where(i => i.Id == banco.Adubo).First().CodigoNcm));
+            Assert.Equal("INSS", NoBanco(db => db.GetTable<RetencaoDeNotaFiscalDeFornecedorEntity>().Single(r => r.IdNota == id).NomeDoImposto));
+            Assert.Single(NoBanco(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.IdOrigem == id && t.Acao == "INCLUSÃO").ToList()));
+
+            // Read back through the repository and saved again: the freight item dropped, the adubo item updated in place.
+            var lida = NoBanco(db => new Repositorio().NotasFiscaisDeCompra.ConsultaNota(id, null));
+            Assert.Equal((5501, 2, 12m, 5), (lida.NumeroNotaFiscal, lida.Itens.Count, lida.Retencoes.ValorTotal, lida.Itens[0].ClassificacaoContabil.Itens.Single().IdContaContabil));
+            dto.Id = id; dto.TimeStamp = lida.TimeStamp;
+            adubo.Id = lida.Itens[0].Id; adubo.TimeStamp = lida.Itens[0].TimeStamp; adubo.Quantidade = 55;
+            dto.Itens.Remove(frete);
+            dto.NotasReferenciadas.Clear();
+            Assert.Equal(id, Salva(dto).Id);
+            Assert.Equal((adubo.Id, 55m), NoBanco(db => db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().Where(i => i.IdNota == id).Select(i => new { i.Id, i.Quantidade }).ToList().Select(i => (i.Id, i.Quantidade)).Single()));
+            Assert.Empty(NoBanco(db => db.GetTable<NotaReferenciadaDeNotaFiscalDeFornecedorEntity>().Where(r => r.IdNota == id).ToList()));
+        }
+
+        [Fact]
+        public void C7_nota_desconhecida_ou_com_item_fora_das_ordens_e_recusada_sem_gravar()
+        {
+            Assert.Equal("Nota fiscal de entrada não encontrada!", Assert.Throws<Exception>(() => Salva(new NotaFiscalDeCompraDTO { Id = 9999 })).Message);
+
+            var foraDaOrdem = new NotaFiscalDeCompraDTO.ItemDTO { IdOrdemDeCompra = banco.Ordem, IdItemDeOrdemDeCompra = 4242, Quantidade = 1, ValorLiquido = 10 };
+            Assert.Equal("Item 4242 não encontrado nas ordens de compra da nota!", Assert.Throws<Exception>(() => Salva(Nota(6601, foraDaOrdem))).Message);
+            Assert.Empty(NoBanco(db => db.GetTable<NotaFiscalDeFornecedorEntity>().Where(n => n.NumeroNotaFiscal == 6601).ToList()));
+        }
+    }
+}
