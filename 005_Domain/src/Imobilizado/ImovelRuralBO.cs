@@ -1,3 +1,6 @@
+using System;
+using DataTransfer.DTO;
+
 namespace Domain.Imobilizado
 {
     /// <summary>
@@ -9,5 +12,23 @@ namespace Domain.Imobilizado
         public string Nome { get; set; }
         public int IdEmpresa { get; set; }
         public bool Ativo { get; set; }
+
+        /// <summary>
+        /// Checks the property's data and takes it; all faults are reported together.
+        /// </summary>
+        public void Atualiza(ImovelRuralDTO dto)
+        {
+            var erros = new System.Text.StringBuilder();
+            if (string.IsNullOrWhiteSpace(dto.Nome))
+                erros.AppendLine("Nome não informado!");
+            if (dto.IdEmpresa == 0 || repositorio.Empresas.ConsultaEmpresa(dto.IdEmpresa) == null)
+                erros.AppendLine("Empresa não informada!");
+            if (erros.Length > 0)
+                throw new Exception(erros.ToString().TrimEnd());
+
+            Nome = dto.Nome.Trim();
+            IdEmpresa = dto.IdEmpresa;
+            Ativo = dto.Ativo;
+        }
     }
 }

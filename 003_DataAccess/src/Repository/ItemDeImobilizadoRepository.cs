@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Entity;
+using Domain.Financeiro;
+using Domain.Imobilizado;
+using Domain.interfaces;
+
+namespace DataAccess.Repository
+{
+    /// <summary>
+    /// The items of the fixed assets, their meter resets and their depreciations.
+    /// </summary>
+    public class ItemDeImobilizadoRepository : RepositoryBase, IItemDeImobilizadoRepository
+    {
+        public ItemDeImobilizadoBO Consulta(int idItemDeImobilizado)
+        {
+            return Lista(new[] { idItemDeImobilizado }).FirstOrDefault();
+        }
+
+        public List<ItemDeImobilizadoBO> Lista(IEnumerable<int> idsItens)
+        {
+            var ids = idsItens.ToList();
+            return (from item in Db.GetTable<ItemDeImobilizadoEntity>().Cast<ItemDeImobilizadoEntity>()
+                    join proprietario in Db.GetTable<ClienteFornecedorEntity>() on item.IdProprietario equals proprietario.Id into proprietarios
+                    from proprietario in proprietarios.DefaultIfEmpty()
+                    where ids.Contains(item.Id)
+                    select new ItemDeImobilizadoBO
+                    {
+                        Id = item.Id,
+                        TimeStamp = item.TimeStamp,
+                        Descricao = item.Descricao,
+                        CodigoDeFrota = item.CodigoDeFrota,
+                        IdCategoria = item.IdCategoria,
+                        IdEmpresa = item.IdEmpresa,
+                        IdUnidadeDeNegocio = item.IdUnidadeDeNegocio,
+                        IdCentroDeCusto = item.IdCentroDeCusto,
+                        IdProprietario = item.IdProprietario,
+                        Proprietario = proprietario == null ? null : new ClienteFornecedorBO { Id = proprietario.Id, Nome = proprietario.Nome },
+                        IdItemPai = item.IdItemPai,
+                        Ativo = item.Ativo,
+                        DataDeAquisicao = item.DataDeAquisicao,
+                        ValorDeAquisicao = item.ValorDeAquisicao,
+                        TaxaDeValorResidual = item.TaxaDeValorResidual,
+                        VidaUtil = item.VidaUtil,
+                        FrequenciaDeDepreciacao = item.FrequenciaDeDepreciacao,
+                        IdCentroDeCustoDepreciacao = item.IdCentroDeCustoDepreciacao,
+                        IdContaDebitoDepreciacao = item.IdContaDebitoDepreciacao,
+                        IdContaCreditoDepreciacao = item.IdContaCreditoDepreciacao
+                    }).ToList();
+        }
+
+        public void Salva(ItemDeImobilizadoBO item)
+        {
+            var tabela = Db.GetTable<ItemDeImobilizadoEntity>();
+            ItemDeImobilizadoEntity entity;
+            if (item.Id == 0)
+            {
+                entity = new ItemDeImobilizadoEntity();
+                tabela.InsertOnSubmit(entity);
+            }
+            else
+            {
+                entity = tabela.Cast<ItemDeImobilizadoEntity>().Where(i => i.Id == item.Id).FirstOrDefault()
+                         ?? throw new Exception("Item do imobilizado não encontrado!");
+            }
+            adapta(item, entity);
+            entity.PropertyChanged += item.EntityChanged;
+        }
+
+        public void Exclui(int idItemDeImobilizado)
+        {
+            var entity = Db.GetTable<ItemDeImobilizadoEntity>().Cast<ItemDeImobilizadoEntity>().Where(i => i.Id == idItemDeImobilizado).FirstOrDefault()
+                         ?? throw new Exception("Item do imobilizado não encontrado!");
+            if (Db.GetTable<ItemDeImobilizadoEntity>().Any(i => i.IdItemPai == idItemDeImobilizado))
+                throw new Exception(string.Format("O item {0} possui componentes e não pode ser excluído!", entity.Descricao));
+            if (Db.GetTable<ManutencaoDeAtivoFixoEntity>().Any(m => m.IdItemDeImobilizado == idItemDeImobilizado))
+                throw new Exception(string.Format("O item {0} possui manutenções e não pode ser excluído!", entity.Descricao));
+            if (Db.GetTable<DepreciacaoDeItemDeImobilizadoEntity>().Any(d => d.IdItemDeImobilizado == idItemDeImobilizado))
+                throw new Exception(string.Format("O item {0} possui depreciações contabilizadas e não pode ser excluído!", entity.Descricao));
+            Db.GetTable<ZeramentoDeHorimetroOdometroEntity>().DeleteAllOnSubmit(Db.GetTable<ZeramentoDeHorimetroOdometroEntity>().Where(z => z.IdItemDeImobilizado == idItemDeImobilizado));
+            Db.GetTable<ItemDeImobilizadoEntity>().DeleteOnSubmit(entity);
+        }
+
+        public void SalvaZeramentoDeHorimetroOdometro(int idItemDeImobilizado, DateTime dataDeReferencia)
+        {
+            Db.GetTable<ZeramentoDeHorimetroOdometroEntity>().InsertOnSubmit(new ZeramentoDeHorimetroOdometroEntity
+            {
+                IdItemDeImobilizado = idItemDeImobilizado,
+                DataDeReferencia = dataDeReferencia
+            });
+        }
+
+        public List<DepreciacaoDeItemDeImobilizadoBO> ListaDepreciacoes(IEnumerable<int> idsItens, int? idAnoAgricola, DateTime? dataDeReferencia)
+        {
+            var ids = idsItens.ToList();
+            var consulta = Db.GetTable<DepreciacaoDeItemDeImobilizadoEntity>().Where(d => ids.Contains(d.IdItemDeImobilizado));
+            if (idAnoAgricola != null)
+                consulta = consulta.Where(d => d.IdAnoAgricola == idAnoAgricola);
+            if (dataDeReferencia != null)
+                consulta = consulta.Where(d => d.DataDeReferencia == dataDeReferencia.Value.Date);
+            return consulta.OrderBy(d => d.DataDeReferencia)
+                           .Select(d => new DepreciacaoDeItemDeImobilizadoBO
+                           {
+                               Id = d.Id,
+                               TimeStamp = d.TimeStamp,
+                               IdItemDeImobilizado = d.IdItemDeImobilizado,
+                               IdAnoAgricola = d.IdAnoAgricola,
+                               DataDeReferencia = d.DataDeReferencia,
+                               Valor = d.Valor
+                           }).ToList();
+        }
+
+        public void SalvaDepreciacao(DepreciacaoDeItemDeImobilizadoBO depreciacao)
+        {
+            var entity = new DepreciacaoDeItemDeImobilizadoEntity
+            {
+                IdItemDeImobilizado = depreciacao.IdItemDeImobilizado,
+                IdAnoAgricola = depreciacao.IdAnoAgricola,
+                DataDeReferencia = depreciacao.DataDeReferencia,
+                Valor = depreciacao.Valor
+            };
+            entity.PropertyChanged += depreciacao.EntityChanged;
+            Db.GetTable<DepreciacaoDeItemDeImobilizadoEntity>().InsertOnSubmit(entity);
+        }
+
+        public void ExcluiDepreciacoes(IEnumerable<int> idsDepreciacoes)
+        {
+            var ids = idsDepreciacoes.ToList();
+            var tabela = Db.GetTable<DepreciacaoDeItemDeImobilizadoEntity>();
+            tabela.DeleteAllOnSubmit(tabela.Where(d => ids.Contains(d.Id)));
+        }
+
+        private void adapta(ItemDeImobilizadoBO bo, ItemDeImobilizadoEntity entity)
+        {
+            entity.Descricao = bo.Descricao;
+            entity.CodigoDeFrota = bo.CodigoDeFrota;
+            entity.IdCategoria = bo.IdCategoria;
+            entity.IdEmpresa = bo.IdEmpresa;
+            entity.IdUnidadeDeNegocio = bo.IdUnidadeDeNegocio;
+            entity.IdCentroDeCusto = bo.IdCentroDeCusto;
+            entity.IdProprietario = bo.IdProprietario;
+            entity.IdItemPai = bo.IdItemPai;
+            entity.Ativo = bo.Ativo;
+            entity.DataDeAquisicao = bo.DataDeAquisicao;
+            entity.ValorDeAquisicao = bo.ValorDeAquisicao;
+            entity.TaxaDeValorResidual = bo.TaxaDeValorResidual;
+            entity.VidaUtil = bo.VidaUtil;
+            entity.FrequenciaDeDepreciacao = bo.FrequenciaDeDepreciacao;
+            entity.IdCentroDeCustoDepreciacao = bo.IdCentroDeCustoDepreciacao;
+            entity.IdContaDebitoDepreciacao = bo.IdContaDebitoDepreciacao;
+            entity.IdContaCreditoDepreciacao = bo.IdContaCreditoDepreciacao;
+            Copia(bo.TimeStamp, entity.TimeStamp);
+        }
+    }
+}

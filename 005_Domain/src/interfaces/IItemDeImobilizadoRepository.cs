@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using Domain.Imobilizado;
+
+namespace Domain.interfaces
+{
+    public interface IItemDeImobilizadoRepository
+    {
+        /// <summary>
+        /// Null when no item has the id.
+        /// </summary>
+        ItemDeImobilizadoBO Consulta(int idItemDeImobilizado);
+
+        List<ItemDeImobilizadoBO> Lista(IEnumerable<int> idsItens);
+
+        void Salva(ItemDeImobilizadoBO item);
+
+        /// <summary>
+        /// Refuses an item that has components, maintenances or depreciations.
+        /// </summary>
+        void Exclui(int idItemDeImobilizado);
+
+        void SalvaZeramentoDeHorimetroOdometro(int idItemDeImobilizado, DateTime dataDeReferencia);
+
+        /// <summary>
+        /// The item's depreciations, of the year and of the date when given.
+        /// </summary>
+        List<DepreciacaoDeItemDeImobilizadoBO> ListaDepreciacoes(IEnumerable<int> idsItens, int? idAnoAgricola, DateTime? dataDeReferencia);
+
+        void SalvaDepreciacao(DepreciacaoDeItemDeImobilizadoBO depreciacao);
+
+        void ExcluiDepreciacoes(IEnumerable<int> idsDepreciacoes);
+    }
+}

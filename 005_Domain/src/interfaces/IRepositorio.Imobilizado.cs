@@ -1,0 +1,10 @@
+namespace Domain.interfaces
+{
+    /// <summary>
+    /// The fixed assets.
+    /// </summary>
+    public partial interface IRepositorio
+    {
+        IItemDeImobilizadoRepository ItensDoImobilizado { get; }
+    }
+}
