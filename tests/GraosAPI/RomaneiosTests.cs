@@ -190,7 +190,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G2_irpf_do_frete_pelas_contas_vinculadas_e_nao_no_periodo_encerrado()
+        public void G2_irpf_do_frete_pelas_contas_vinculadas_substituido_na_alteracao_e_nao_no_periodo_encerrado()
         {
             try
             {
@@ -225,6 +225,20 @@ namespace Tests.GraosAPI
                     var idIrpf = irpf.Single().Id;
                     var partida = db.GetTable<PartidaDeLancamentoIRPFEntity>().Where(p => p.IdLancamentoIRPF == idIrpf).ToList().Single();
                     Assert.Equal((contaIrpf.Id, (decimal?)600m, (decimal?)null, aberto.Id), (partida.IdContaIRPF, partida.ValorDebito, partida.ValorCredito, partida.IdLancamentoProvisao));
+
+                    // A slip's update deletes its entries by origin and writes new ones: the old
+                    // IRPF entry goes with its entry, and deleting the new one leaves none.
+                    repositorio.LancamentosContabeis.Exclui("FreteDeGraos", 1);
+                    var novo = frete(new DateTime(2025, 3, 21));
+                    repositorio.SubmitChanges();
+                    servico.AtualizaLancamentoIRPF(new List<Domain.ContabilidadeGerencial.LancamentoContabilBO> { novo });
+                    Assert.Equal(novo.Id, db.GetTable<LancamentoIRPFEntity>().ToList().Single().IdOrigem);
+                    Assert.Single(db.GetTable<PartidaDeLancamentoIRPFEntity>().ToList());
+                    repositorio.LancamentosContabeis.Exclui(novo.Id);
+                    repositorio.LancamentosIRPF.ExcluiLancamentoDaOrigem(novo.Id);
+                    repositorio.SubmitChanges();
+                    Assert.Empty(db.GetTable<LancamentoIRPFEntity>().ToList());
+                    Assert.Empty(db.GetTable<PartidaDeLancamentoIRPFEntity>().ToList());
                 });
             }
             finally

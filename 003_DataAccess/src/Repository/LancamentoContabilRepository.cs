@@ -227,6 +227,15 @@ namespace DataAccess.Repository
             var partidas = Db.GetTable<PartidaContabil>();
             partidas.DeleteAllOnSubmit(partidas.Where(p => ids.Contains(p.IdLancamento)).ToList());
             Db.GetTable<LancamentoContabilEntity>().DeleteAllOnSubmit(lancamentos);
+            // Their IRPF entries go with them where LancamentoIRPFService keeps them (IRPF active,
+            // after its closing date); those of a closed period stay.
+            var parametros = new ParametroDeSistemaRepository();
+            if (parametros.IsIrpfAtivado)
+            {
+                var lancamentosIRPF = new LancamentoIRPFRepository();
+                foreach (LancamentoContabilEntity lancamento in lancamentos.Where(l => l.DataReferencia > parametros.DataDeEncerramentoIrpf))
+                    lancamentosIRPF.ExcluiLancamentoDaOrigem(lancamento.Id);
+            }
         }
 
         private void adapta(LancamentoContabilBO bo, LancamentoContabilEntity entity)
