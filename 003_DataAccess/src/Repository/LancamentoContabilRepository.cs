@@ -229,11 +229,12 @@ namespace DataAccess.Repository
             Db.GetTable<LancamentoContabilEntity>().DeleteAllOnSubmit(lancamentos);
             // Their IRPF entries go with them where LancamentoIRPFService keeps them (IRPF active,
             // after its closing date); those of a closed period stay.
+            List<int> idsComIRPF = Db.GetTable<LancamentoIRPFEntity>().Where(l => ids.Contains(l.IdOrigem)).Select(l => l.IdOrigem).Distinct().ToList();
             var parametros = new ParametroDeSistemaRepository();
-            if (parametros.IsIrpfAtivado)
+            if (idsComIRPF.Any() && parametros.IsIrpfAtivado)
             {
                 var lancamentosIRPF = new LancamentoIRPFRepository();
-                foreach (LancamentoContabilEntity lancamento in lancamentos.Where(l => l.DataReferencia > parametros.DataDeEncerramentoIrpf))
+                foreach (LancamentoContabilEntity lancamento in lancamentos.Where(l => idsComIRPF.Contains(l.Id) && l.DataReferencia > parametros.DataDeEncerramentoIrpf))
                     lancamentosIRPF.ExcluiLancamentoDaOrigem(lancamento.Id);
             }
         }
