@@ -24,6 +24,10 @@ namespace DataTransfer.DTO
         public decimal CustoMedio { get; set; }
         public decimal Valor { get; set; }
         public string Historico { get; set; }
+        /// <summary>
+        /// The entry that values the adjustment (debit and credit accounts).
+        /// </summary>
+        public LancamentoContabilDTO LancamentoContabil { get; set; }
 
         public class ItemDTO
         {

@@ -8,6 +8,7 @@ namespace DataAccess.Cache
     {
         private volatile UnidadeDaFederacaoCache unidadesDaFederacao;
         private volatile ParametroDeSistemaCache parametrosDeSistema;
+        private volatile EmpresaCache empresas;
 
         public UnidadeDaFederacaoCache UnidadesDaFederacao
         {
@@ -30,6 +31,18 @@ namespace DataAccess.Cache
             set
             {
                 parametrosDeSistema = value;
+            }
+        }
+
+        public EmpresaCache Empresas
+        {
+            get
+            {
+                return empresas;
+            }
+            set
+            {
+                empresas = value;
             }
         }
     }

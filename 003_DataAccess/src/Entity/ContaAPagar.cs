@@ -95,6 +95,12 @@ namespace Domain.entity
 			}
 		}
 
+		/// <summary>
+		/// Changed only through an approved due-date change (ContaAPagarBO.AlteraDataDeVencimento).
+		/// </summary>
+		[Column]
+		public DateTime? DataVencimento { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int? mIdAnoAgricola;

@@ -58,6 +58,12 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// The save of the permission tree that gave the permission (VersaoDePermissaoPorFuncionalidade).
+		/// </summary>
+		[Column]
+		public int? IdVersao { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int mIdPerfil;

@@ -83,6 +83,12 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// The highest value the user may approve (purchases, stock adjustments); null for none.
+		/// </summary>
+		[Column]
+		public decimal? ValorAlcadaCompras { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;

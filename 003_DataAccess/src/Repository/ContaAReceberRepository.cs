@@ -72,6 +72,16 @@ namespace DataAccess.Repository
             return contas;
         }
 
+        /// <summary>
+        /// The receivables of one origin record (e.g. the instalments of a fatura), by instalment.
+        /// </summary>
+        public List<ContaAReceberBO> ListaContasDaOrigem(string origem, int idOrigem)
+        {
+            var contas = QueryContas.Where(c => c.Origem == origem && c.IdOrigem == idOrigem).OrderBy(c => c.NumeroParcela).ThenBy(c => c.Id).ToList();
+            preencheValorRecebido(contas);
+            return contas;
+        }
+
         private void preencheValorRecebido(List<ContaAReceberBO> contas)
         {
             if (!contas.Any())

@@ -152,7 +152,7 @@ namespace DataAccess.Repository
         /// TOLERANCIA_LIMITE_CONTRATOS_DE_ARMAZENAGEM percentage. All breaches are collected into
         /// one exception message rather than stopping at the first.
         /// </summary>
-        public void ValidaLimitesDeQuantidade(IEnumerable<MovimentoDeEstoqueBO> novosMovimentos, IEnumerable<MovimentoDeEstoqueBO> movimentosOriginais)
+        public void ValidaLimitesDeQuantidade(IEnumerable<MovimentoDeEstoqueBO> novosMovimentos, IEnumerable<MovimentoDeEstoqueBO> movimentosOriginais = null)
         {
             var acrescimos = calculaAcrescimos();
 

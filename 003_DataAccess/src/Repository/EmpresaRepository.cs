@@ -9,7 +9,7 @@ namespace DataAccess.Repository
 {
     /// <summary>
     /// Reads the companies, and the companies the user of the unit of work may access (a
-    /// PermissaoDeAcessoAEmpresa row per user and company).
+    /// PermissaoDeAcessoAEmpresa row per user and company; kept in the database's cache).
     /// </summary>
     public class EmpresaRepository : RepositoryBase, IEmpresaRepository
     {
@@ -66,11 +66,13 @@ namespace DataAccess.Repository
         public List<int> ListaIdsDasEmpresasPermitidas()
         {
             int idUsuario = Db.IdUsuario;
-            return Db.GetTable<PermissaoDeAcessoAEmpresaEntity>()
-                     .Where(p => p.IdUsuario == idUsuario)
+            Cache.CacheContext context = Cache.CacheProvider.RecuperaCache(Db.Connection.Database);
+            Cache.EmpresaCache cache = context.Empresas ?? (context.Empresas = new Cache.EmpresaCache());
+            return cache.IdsDasEmpresasPermitidasPorUsuario.GetOrAdd(idUsuario, id => Db.GetTable<PermissaoDeAcessoAEmpresaEntity>()
+                     .Where(p => p.IdUsuario == id)
                      .Select(p => p.IdEmpresa)
                      .Distinct()
-                     .ToList();
+                     .ToList()).ToList();
         }
     }
 }

@@ -47,6 +47,13 @@ namespace DataAccess.Repository
             return fatura;
         }
 
+        public void SalvaFatura(FaturaBO fatura)
+        {
+            var contas = new ContaAReceberRepository();
+            contas.Exclui(fatura.DuplicatasExcluidas);
+            contas.Salva(fatura.Duplicatas);
+        }
+
         /// <summary>
         /// The faturas that bill the outgoing note, each once and with all its items (also those
         /// of other documents), in the order they were created.

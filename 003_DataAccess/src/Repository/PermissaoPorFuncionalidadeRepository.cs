@@ -47,5 +47,18 @@ namespace DataAccess.Repository
                 return permissoes.Where(p => idsElementosDeInterface.Contains(p.IdElementoDeInterface)).ToList();
             return QueryPermissoes.Where(p => p.IdPerfil == idPerfil && idsElementosDeInterface.Contains(p.IdElementoDeInterface)).ToList();
         }
+
+        public void IncluiPermissoes(List<PermissaoPorFuncionalidadeBO> permissoes)
+        {
+            var tabela = Db.GetTable<PermissaoPorFuncionalidadeEntity>();
+            tabela.DeleteAllOnSubmit(tabela.Cast<PermissaoPorFuncionalidadeEntity>().ToList());
+            foreach (var permissao in permissoes)
+            {
+                var entity = new PermissaoPorFuncionalidadeEntity { IdPerfil = permissao.IdPerfil, IdElementoDeInterface = permissao.IdElementoDeInterface, IdVersao = permissao.IdVersao };
+                entity.PropertyChanged += permissao.EntityChanged;
+                tabela.InsertOnSubmit(entity);
+            }
+            pool.Clear();
+        }
     }
 }

@@ -21,6 +21,7 @@ namespace DataAccess.Repository
                     Id = usuario.Id,
                     IdPerfil = usuario.IdPerfil,
                     Nome = usuario.Nome,
+                    ValorAlcadaCompras = usuario.ValorAlcadaCompras ?? 0m,
                     TimeStamp = usuario.TimeStamp
                 });
             }

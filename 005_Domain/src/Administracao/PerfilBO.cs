@@ -1,3 +1,5 @@
+using DataTransfer.DTO;
+
 namespace Domain.Administracao
 {
     /// <summary>
@@ -7,5 +9,16 @@ namespace Domain.Administracao
     public class PerfilBO : BasicBO
     {
         public string Nome { get; set; }
+
+        /// <summary>
+        /// Takes the name from the screen; a profile needs one.
+        /// </summary>
+        public void Atualiza(PerfilDTO perfilDTO)
+        {
+            if (string.IsNullOrWhiteSpace(perfilDTO.Nome))
+                throw new System.Exception("Nome do perfil não informado!");
+            Nome = perfilDTO.Nome.Trim();
+            TimeStamp = perfilDTO.TimeStamp ?? TimeStamp;
+        }
     }
 }

@@ -8,5 +8,6 @@ namespace Domain.Administracao
     {
         public int IdPerfil { get; set; }
         public int IdElementoDeInterface { get; set; }
+        public int? IdVersao { get; set; }
     }
 }

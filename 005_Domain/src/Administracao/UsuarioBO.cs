@@ -76,6 +76,11 @@ namespace Domain.Administracao
             }
         }
 
+        /// <summary>
+        /// The highest value the user may approve; 0 when none is set.
+        /// </summary>
+        public decimal ValorAlcadaCompras { get; set; }
+
         private PerfilBO perfil;
 
         /// <summary>

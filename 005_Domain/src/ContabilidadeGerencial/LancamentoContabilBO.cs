@@ -292,6 +292,41 @@ namespace Domain.ContabilidadeGerencial
         }
 
         /// <summary>
+        /// Takes the header and the partidas of the client's entry (its partidas replace any the
+        /// entry had) and records the session's user.
+        /// </summary>
+        public void Atualiza(DataTransfer.DTO.LancamentoContabilDTO lancamentoDTO)
+        {
+            if (lancamentoDTO == null)
+                throw new Exception("Lançamento contábil não informado!");
+            IdEmpresa = lancamentoDTO.IdEmpresa;
+            IdAnoAgricola = lancamentoDTO.IdAnoAgricola;
+            DataReferencia = lancamentoDTO.DataReferencia;
+            Historico = lancamentoDTO.Historico;
+            NumeroDocumento = lancamentoDTO.NumeroDocumento;
+            Origem = lancamentoDTO.Origem;
+            IdOrigem = lancamentoDTO.IdOrigem;
+            Valor = lancamentoDTO.Valor;
+            foreach (Partida partida in Partidas.ToList())
+                removePartida(partida);
+            foreach (var partidaDTO in lancamentoDTO.Partidas ?? new List<DataTransfer.DTO.LancamentoContabilDTO.Partida>())
+                AdicionaPartida(new Partida
+                {
+                    IdContaContabil = partidaDTO.IdContaContabil,
+                    IdCentroDeCustos = partidaDTO.IdCentroDeCustos,
+                    IdUnidadeDeNegocios = partidaDTO.IdUnidadeDeNegocios,
+                    IdClienteFornecedor = partidaDTO.IdClienteFornecedor,
+                    TipoDeVinculo = partidaDTO.TipoDeVinculo,
+                    IdVinculo = partidaDTO.IdVinculo,
+                    Historico = partidaDTO.Historico,
+                    Quantidade = partidaDTO.Quantidade,
+                    ValorDebito = partidaDTO.ValorDebito,
+                    ValorCredito = partidaDTO.ValorCredito
+                });
+            AtribuiUsuarioDaSessao(repositorio?.Usuarios.ConsultaUsuarioDaSessao());
+        }
+
+        /// <summary>
         /// Throws when the entry's agricultural year is not registered; it needs a repository.
         /// </summary>
         public void ValidaAnoAgricola()

@@ -77,5 +77,18 @@ namespace Domain.Financeiro
                 return fatura;
             }
         }
-    }
+    
+        /// <summary>
+        /// Applies an approved due-date change: nothing may have been received and the receivable
+        /// must still be due on the date the request was made against.
+        /// </summary>
+        public void AlteraDataDeVencimento(DataTransfer.DTO.AlteracaoDeVencimentoDTO alteracao)
+        {
+            if (ValorRecebido != decimal.Zero)
+                throw new Exception("Não é possível alterar o vencimento de conta a receber com recebimentos!");
+            if (DataVencimento.Date != alteracao.DataVencimentOriginal.Date)
+                throw new Exception("O vencimento da conta a receber foi alterado depois da solicitação!");
+            DataVencimento = alteracao.DataVencimentoProposta.Date;
+        }
+}
 }

@@ -9,6 +9,8 @@ namespace Domain.interfaces
 
         List<ContaAReceberBO> Lista(IEnumerable<int> idsContas);
 
+        List<ContaAReceberBO> ListaContasDaOrigem(string origem, int idOrigem);
+
         void Exclui(IEnumerable<int> idsContas);
 
         void Exclui(IEnumerable<ContaAReceberBO> contas);

@@ -16,6 +16,6 @@ namespace Domain.interfaces
 
         bool ExistemCustosCalculados(ContratoDeArmazenagemBO contrato);
 
-        void ValidaLimitesDeQuantidade(IEnumerable<MovimentoDeEstoqueBO> novosMovimentos, IEnumerable<MovimentoDeEstoqueBO> movimentosOriginais);
+        void ValidaLimitesDeQuantidade(IEnumerable<MovimentoDeEstoqueBO> novosMovimentos, IEnumerable<MovimentoDeEstoqueBO> movimentosOriginais = null);
     }
 }

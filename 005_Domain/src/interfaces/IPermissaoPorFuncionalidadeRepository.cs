@@ -19,5 +19,11 @@ namespace Domain.interfaces
         /// The profile's permissions on the given features (those it lacks are left out).
         /// </summary>
         List<PermissaoPorFuncionalidadeBO> ListaPermissoes(int idPerfil, List<int> idsElementosDeInterface);
+
+        /// <summary>
+        /// The permissions of a new version replace all the current ones (written by the next
+        /// SubmitChanges).
+        /// </summary>
+        void IncluiPermissoes(List<PermissaoPorFuncionalidadeBO> permissoes);
     }
 }

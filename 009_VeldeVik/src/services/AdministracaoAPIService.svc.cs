@@ -12,8 +12,6 @@ using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using BusinessObjects.service;
-using DataAccess.CDVNFe;
-using DataAccess.CDVSAT;
 using DataAccess.Context;
 using DataAccess.Reader;
 using DataTransfer.DTO;
@@ -22,7 +20,6 @@ using Newtonsoft.Json;
 using DataAccess.Cache;
 using System.Net;
 using System.Data.Linq;
-using Domain.Vendas.NotasFiscais.MovimentosPorChave;
 
 namespace VeldeVik.services
 {
@@ -1482,9 +1479,9 @@ namespace VeldeVik.services
                     }
                     else if (aprovacao.IsCompraSemOrdem)
                     {
-                        NotaFiscalDeCompraReader reader = new NotaFiscalDeCompraReader();
+                        NotaFiscalDeCompraReader notaReader = new NotaFiscalDeCompraReader();
 
-                        NotaFiscalDeCompraDTO nota = reader.ConsultaNota(aprovacao.IdOrigem.Value);
+                        NotaFiscalDeCompraDTO nota = notaReader.ConsultaNota(aprovacao.IdOrigem.Value);
 
                         if (nota == null)
                         {

@@ -1,0 +1,116 @@
+-- Administration (AdministracaoAPIService): approvals, documents, access permissions, permission
+-- versions, e-mail templates, notices and payments of payables. Named to run after the areas whose
+-- tables it alters (ContaAPagar, PermissaoPorFuncionalidade).
+-- Approvals: a request (operation code, the record it is about, the requester and its data as JSON)
+-- and its decision (situation 0 pending, 1 approved, 2 rejected, 3 cancelled; evaluator and date).
+CREATE TABLE [Aprovacao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CodigoDaOperacao] int NOT NULL,
+    [IdOrigem] int NULL,
+    [IdEmpresa] int NULL,
+    [IdUsuarioSolicitante] int NOT NULL,
+    [DataDaSolicitacao] datetime NOT NULL,
+    [IdUsuarioAvaliador] int NULL,
+    [DataDaAvaliacao] datetime NULL,
+    [CodigoDaSituacao] int NOT NULL DEFAULT 0,
+    [Dados] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Stored documents, in a folder and/or linked to a record (Origem, IdOrigem).
+CREATE TABLE [Arquivo] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdPasta] int NULL,
+    [Nome] nvarchar(250) NOT NULL,
+    [Extensao] nvarchar(20) NULL,
+    [Origem] nvarchar(60) NULL,
+    [IdOrigem] int NULL,
+    [DataEHora] datetime NOT NULL,
+    [IdUsuario] int NULL,
+    [Conteudo] varbinary(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [PermissaoDeAcessoACentroDeCusto] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdUsuario] int NOT NULL,
+    [IdCentroDeCusto] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The companies' bank accounts.
+CREATE TABLE [ContaCorrente] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [Descricao] nvarchar(100) NOT NULL,
+    [Situacao] nvarchar(20) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [PermissaoDeAcessoAContaCorrente] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdUsuario] int NOT NULL,
+    [IdContaCorrente] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Each save of the permission tree is a version (who and when); the permissions carry it.
+CREATE TABLE [VersaoDePermissaoPorFuncionalidade] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DataEHora] datetime NOT NULL,
+    [IdUsuario] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+ALTER TABLE [PermissaoPorFuncionalidade] ADD [IdVersao] int NULL
+GO
+
+-- E-mail templates by kind, for one company or (IdEmpresa null) for all.
+CREATE TABLE [ModeloDeEmail] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Tipo] nvarchar(60) NOT NULL,
+    [IdEmpresa] int NULL,
+    [Assunto] nvarchar(250) NULL,
+    [Corpo] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Notices to one user (IdUsuario), to a profile's users (IdPerfil) or to all (both null), shown
+-- until their expiry date.
+CREATE TABLE [NotificacaoDoSistema] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DataEHora] datetime NOT NULL,
+    [Titulo] nvarchar(100) NOT NULL,
+    [Mensagem] nvarchar(max) NULL,
+    [IdUsuario] int NULL,
+    [IdPerfil] int NULL,
+    [DataDeExpiracao] datetime NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+ALTER TABLE [ContaAPagar] ADD [DataVencimento] datetime NULL
+GO
+
+-- Payments of payables: principal, interest, fine, other surcharges and discounts.
+CREATE TABLE [PagamentoDeTitulo] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdContaAPagar] int NOT NULL,
+    [DataPagamento] datetime NOT NULL,
+    [IdContaCorrente] int NULL,
+    [ValorPrincipal] decimal(18,2) NOT NULL,
+    [ValorDosJuros] decimal(18,2) NOT NULL,
+    [ValorDaMulta] decimal(18,2) NOT NULL,
+    [ValorDeOutrosAcrescimos] decimal(18,2) NOT NULL,
+    [ValorDosDescontos] decimal(18,2) NOT NULL,
+    [ValorPago] decimal(18,2) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

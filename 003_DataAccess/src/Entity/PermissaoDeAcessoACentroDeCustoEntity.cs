@@ -1,0 +1,46 @@
+using System;
+using System.Data.Linq.Mapping;
+using Domain.entity;
+
+namespace DataAccess.Entity
+{
+	/// <summary>
+	/// Maps one row of PermissaoDeAcessoACentroDeCusto: the user may use the cost centre.
+	/// </summary>
+	[Table(Name = "PermissaoDeAcessoACentroDeCusto")]
+	public class PermissaoDeAcessoACentroDeCustoEntity : BasicEntity
+	{
+		private int mId;
+		private byte[] mTimeStamp;
+
+		[Column(IsPrimaryKey = true, IsDbGenerated = true)]
+		public override int Id
+		{
+			get => mId;
+			set
+			{
+				if (mId == value) return;
+				mId = value;
+				NotifyPropertyChanged(nameof(Id));
+			}
+		}
+
+		[Column(IsVersion = true)]
+		public override byte[] TimeStamp
+		{
+			get => mTimeStamp;
+			set
+			{
+				if (Equals(mTimeStamp, value)) return;
+				mTimeStamp = value;
+				NotifyPropertyChanged(nameof(TimeStamp));
+			}
+		}
+
+		[Column]
+		public int IdUsuario { get; set; }
+
+		[Column]
+		public int IdCentroDeCusto { get; set; }
+	}
+}

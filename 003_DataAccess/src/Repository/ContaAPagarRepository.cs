@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using DataAccess.Entity;
+using Domain.Financeiro;
+using Domain.interfaces;
+
+namespace DataAccess.Repository
+{
+    public class ContaAPagarRepository : RepositoryBase, IContaAPagarRepository
+    {
+        public ContaAPagarBO Consulta(int idConta)
+        {
+            var conta = Db.GetTable<Domain.entity.ContaAPagar>().Cast<Domain.entity.ContaAPagar>().Where(c => c.Id == idConta).Select(c => new ContaAPagarBO
+            {
+                Id = c.Id,
+                IdAnoAgricola = c.IdAnoAgricola,
+                Origem = c.Origem,
+                DataEmissao = c.DataEmissao,
+                DataVencimento = c.DataVencimento,
+                ValorPrincipal = c.ValorPrincipal,
+                Observacoes = c.Observacoes,
+                TimeStamp = c.TimeStamp
+            }).FirstOrDefault();
+            if (conta == null)
+                return null;
+            conta.Pagamentos.AddRange(Db.GetTable<PagamentoDeTituloEntity>().Cast<PagamentoDeTituloEntity>().Where(p => p.IdContaAPagar == idConta).OrderBy(p => p.Id)
+                .Select(p => new ContaAPagarBO.Pagamento
+                {
+                    Id = p.Id,
+                    IdContaAPagar = p.IdContaAPagar,
+                    DataPagamento = p.DataPagamento,
+                    IdContaCorrente = p.IdContaCorrente,
+                    ValorPrincipal = p.ValorPrincipal,
+                    ValorDosJuros = p.ValorDosJuros,
+                    ValorDaMulta = p.ValorDaMulta,
+                    ValorDeOutrosAcrescimos = p.ValorDeOutrosAcrescimos,
+                    ValorDosDescontos = p.ValorDosDescontos,
+                    ValorPago = p.ValorPago,
+                    TimeStamp = p.TimeStamp
+                }).ToList());
+            return conta;
+        }
+
+        public void Salva(ContaAPagarBO conta)
+        {
+            var tabela = Db.GetTable<Domain.entity.ContaAPagar>();
+            Domain.entity.ContaAPagar entity;
+            if (conta.Id == 0)
+            {
+                entity = new Domain.entity.ContaAPagar();
+                tabela.InsertOnSubmit(entity);
+            }
+            else
+            {
+                entity = tabela.Cast<Domain.entity.ContaAPagar>().Where(c => c.Id == conta.Id).FirstOrDefault();
+                if (entity == null)
+                    throw new Exception("Conta a pagar não encontrada!");
+                Copia(conta.TimeStamp, entity.TimeStamp);
+            }
+            entity.IdAnoAgricola = conta.IdAnoAgricola;
+            entity.Origem = conta.Origem;
+            entity.DataEmissao = conta.DataEmissao;
+            entity.DataVencimento = conta.DataVencimento;
+            entity.ValorPrincipal = conta.ValorPrincipal;
+            entity.Observacoes = conta.Observacoes;
+            entity.PropertyChanged += conta.EntityChanged;
+            foreach (var pagamento in conta.Pagamentos.Where(p => p.Id == 0))
+            {
+                var pagamentoEntity = new PagamentoDeTituloEntity
+                {
+                    IdContaAPagar = conta.Id,
+                    DataPagamento = pagamento.DataPagamento,
+                    IdContaCorrente = pagamento.IdContaCorrente,
+                    ValorPrincipal = pagamento.ValorPrincipal,
+                    ValorDosJuros = pagamento.ValorDosJuros,
+                    ValorDaMulta = pagamento.ValorDaMulta,
+                    ValorDeOutrosAcrescimos = pagamento.ValorDeOutrosAcrescimos,
+                    ValorDosDescontos = pagamento.ValorDosDescontos,
+                    ValorPago = pagamento.ValorPago
+                };
+                pagamentoEntity.PropertyChanged += pagamento.EntityChanged;
+                Db.GetTable<PagamentoDeTituloEntity>().InsertOnSubmit(pagamentoEntity);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Domain.Administracao;
+
+namespace Domain.interfaces
+{
+    public interface IArquivoRepository
+    {
+        /// <summary>
+        /// Id 0 inserts; any other Id must exist.
+        /// </summary>
+        void Salva(ArquivoBO arquivo);
+    }
+}

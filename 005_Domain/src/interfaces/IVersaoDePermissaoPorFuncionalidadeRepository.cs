@@ -1,0 +1,9 @@
+using Domain.Administracao;
+
+namespace Domain.interfaces
+{
+    public interface IVersaoDePermissaoPorFuncionalidadeRepository
+    {
+        void IncluiVersao(VersaoDePermissaoPorFuncionalidadeBO versao);
+    }
+}
