@@ -86,5 +86,50 @@ namespace Tests.IntegracaoAPI
                 Assert.All(porFase, c => Assert.Null(c.Fase));
             });
         }
+
+        [Fact]
+        public void I7_movimentos_do_periodo_com_conta_e_centro_de_custo_do_debito_e_a_lavoura_do_centro()
+        {
+            NumaTransacao(grava =>
+            {
+                var ano = new AnoAgricolaEntity { AnoFormatado = "2030/2031", DataInicial = new DateTime(2030, 7, 1), DataFinal = new DateTime(2031, 6, 30) };
+                var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda Recanto", IdUnidadeDeNegocio = 1, Ativa = 1 };
+                var milho = new CulturaEntity { Nome = "MILHO", Ativo = true };
+                var despesa = new ContaContabilEntity { Nome = "DEFENSIVOS", CodigoReduzido = 3102, Grau = 5 };
+                var centro = new CentroDeCustoEntity { Nome = "LAVOURA MILHO T9", Ativo = true, IdUnidade = 1 };
+                var usuario = new UsuarioEntity { Nome = "ALMOXARIFE", Senha = "X", IdPerfil = 1, Ativo = true };
+                var local = new LocalDeArmazenagemEntity { Nome = "ALMOXARIFADO", Ativo = true, IdEmpresa = 1 };
+                var grupo = new GrupoDeEstoqueEntity { Nome = "DEFENSIVOS", IdContaContabil = 1 };
+                grava(new BasicEntity[] { ano, fazenda, milho, despesa, centro, usuario, local, grupo });
+                var talhao = new Talhao { IdAnoAgricola = ano.Id, IdFazenda = fazenda.Id, Codigo = "T9", AreaUtil = 12m };
+                var herbicida = new ItemDeEstoqueEntity { Nome = "HERBICIDA", Ativo = true, IdTipo = 1, IdUnidade = 1, IdGrupoDeEstoque = grupo.Id };
+                grava(new BasicEntity[] { talhao, herbicida });
+                var lote = new LoteDeEstoqueEntity { IdItemDeEstoque = herbicida.Id, Numero = "L-77" };
+                grava(new BasicEntity[] { lote, new Lavoura { IdAnoAgricola = ano.Id, Safra = "SAFRINHA", IdFazenda = fazenda.Id, IdTalhao = talhao.Id, IdCentroDeCusto = centro.Id,
+                                                                  Area = 11.5m, IdCultura = milho.Id, IdEmpresa = 1, Situacao = true } });
+                Func<DateTime, MovimentoDeEstoque> movimento = data => new MovimentoDeEstoque
+                {
+                    IdItem = herbicida.Id, IdLocal = local.Id, IdLote = lote.Id, IdUsuario = usuario.Id, DataReferencia = data, DataEHora = DateTime.Now, Natureza = "SAIDA",
+                    Historico = "RETIRADA", NumeroDocumento = "RM-5", Quantidade = 4m, Valor = 100m, Origem = "Integração", IdUnidadeDeMedida = 1, Multiplo = 1, NumeroDeVolumes = 1, IdUnidadeDeVolume = 1
+                };
+                var noPeriodo = movimento(new DateTime(2030, 9, 30, 17, 0, 0));
+                var depois = movimento(new DateTime(2030, 10, 1));
+                grava(new BasicEntity[] { noPeriodo, depois });
+                var lancamento = new LancamentoContabilEntity { IdEmpresa = 1, IdAnoAgricola = ano.Id, DataReferencia = noPeriodo.DataReferencia, Historico = "RETIRADA", Origem = "MovimentoDeEstoque", IdOrigem = noPeriodo.Id };
+                grava(new BasicEntity[] { lancamento });
+                grava(new BasicEntity[] { new PartidaContabil { IdLancamento = lancamento.Id, IdContaContabil = 1, ValorCredito = 100m },
+                                          new PartidaContabil { IdLancamento = lancamento.Id, IdContaContabil = despesa.Id, IdCentroDeCusto = centro.Id, ValorDebito = 100m } });
+
+                var movimentos = new MovimentoDeEstoqueIntegracaoReader().ListaMovimentosDoPeriodo(new DateTime(2030, 9, 1), new DateTime(2030, 9, 30));
+                var lido = Assert.Single(movimentos);
+                Assert.Equal(("20300930", noPeriodo.Id, "SAIDA", "HERBICIDA", "DEFENSIVOS", "ALMOXARIFADO", "L-77", "RM-5", 4m, 25m, 100m, "ALMOXARIFE"),
+                             (lido.DataReferencia, lido.IdMovimento, lido.Natureza, lido.Item.Nome, lido.Grupo.Nome, lido.LocalDeArmazenagem.Nome, lido.Lote, lido.Documento,
+                              lido.Quantidade, lido.ValorUnitario, lido.ValorTotal, lido.Usuario));
+                Assert.Equal(("DEFENSIVOS", "LAVOURA MILHO T9", "MILHO", "Fazenda Recanto", "T9", 11.5m),
+                             (lido.Conta.Nome, lido.CentroDeCusto.Nome, lido.Cultura.Nome, lido.Fazenda.Nome, lido.Talhao.Codigo, lido.Area));
+                var seguinte = Assert.Single(new MovimentoDeEstoqueIntegracaoReader().ListaMovimentosDoPeriodo(new DateTime(2030, 10, 1), new DateTime(2030, 10, 1)));
+                Assert.Null(seguinte.Conta ?? (object)seguinte.CentroDeCusto ?? seguinte.Cultura);
+            });
+        }
     }
 }
