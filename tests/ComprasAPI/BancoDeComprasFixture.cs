@@ -9,14 +9,15 @@ using Domain.entity;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// A fresh TESTE_COMPRAS_API database with a supplier, a stock item and a purchase order of
-    /// two items, and the administrator's session.
+    /// A fresh TESTE_COMPRAS_API database with two companies (the administrator may access the
+    /// first), a supplier, a stock item, a storage location and a purchase order of two items, and
+    /// the administrator's session.
     /// </summary>
     public class BancoDeComprasFixture
     {
         public const string Banco = "TESTE_COMPRAS_API";
         public readonly string Sessao;
-        public readonly int Fornecedor, Adubo, Ordem, ItemDaOrdem, OutroItemDaOrdem;
+        public readonly int Fornecedor, Adubo, Ordem, ItemDaOrdem, OutroItemDaOrdem, Empresa, OutraEmpresa, Deposito;
 
         public BancoDeComprasFixture()
         {
@@ -36,9 +37,15 @@ namespace Tests.ComprasAPI
                         db.GetTable(linha.GetType()).InsertOnSubmit(linha);
                     db.SubmitChanges();
                 };
-                var fornecedor = new ClienteFornecedorEntity { Nome = "AGROPECUÁRIA BOA SAFRA", Cnpj = "11222333000144", Ativo = true };
+                var empresa = new EmpresaEntity { Nome = "FAZENDA SÃO JOÃO", CnpjCpf = "99888777000166", Ativa = true };
+                var outraEmpresa = new EmpresaEntity { Nome = "FAZENDA VIZINHA", CnpjCpf = "55444333000122", Ativa = true };
+                var fornecedor = new ClienteFornecedorEntity { Nome = "AGROPECUÁRIA BOA SAFRA", NomeFantasia = "BOA SAFRA", Cnpj = "11222333000144", IsFornecedor = true, Ativo = true };
                 var adubo = new ItemDeEstoqueEntity { Nome = "ADUBO NPK", Ativo = true, IdTipo = 1, IdUnidade = 1 };
-                grava(new BasicEntity[] { fornecedor, adubo });
+                grava(new BasicEntity[] { empresa, outraEmpresa, fornecedor, adubo });
+                var deposito = new LocalDeArmazenagemEntity { Nome = "DEPÓSITO DE INSUMOS", Ativo = true, IdEmpresa = empresa.Id };
+                grava(new BasicEntity[] { deposito, new LocalDeArmazenagemEntity { Nome = "GALPÃO", Ativo = true, IdEmpresa = empresa.Id },
+                                          new PermissaoDeAcessoAEmpresaEntity { IdUsuario = 1, IdEmpresa = empresa.Id } });
+                Empresa = empresa.Id; OutraEmpresa = outraEmpresa.Id; Deposito = deposito.Id;
                 var ordem = new OrdemDeCompraEntity { IdEmpresa = 1, IdFornecedor = fornecedor.Id, Data = new DateTime(2025, 5, 2), Situacao = 1, IdMoeda = 1 };
                 grava(new BasicEntity[] { ordem });
                 var item = new ItemDeOrdemDeCompraEntity { IdOrdem = ordem.Id, IdItem = adubo.Id, IdUnidadeDeMedida = 7, Quantidade = 100, ValorUnitario = 150 };

@@ -170,3 +170,57 @@ CREATE TABLE [ItemDeOrdemDeCompra] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+-- What a supplier's invoice was integrated into: a payable ("CONTA A PAGAR") or the write-off of a supplier advance ("BAIXA DE ADIANTAMENTO"), with the value.
+CREATE TABLE [IntegracaoDeNotaFiscalDeFornecedor] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdNotaFiscal] int NOT NULL,
+    [IdObjeto] int NOT NULL,
+    [TipoDeIntegracao] nvarchar(max) NULL,
+    [Valor] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+-- A purchase requisition of a company: who asked, priority, its situation in the approval workflow and whether its purchase is closed.
+CREATE TABLE [RequisicaoDeCompra] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Uid] nvarchar(max) NULL,
+    [IdEmpresa] int NOT NULL,
+    [Data] datetime NOT NULL,
+    [IdUsuario] int NULL,
+    [Prioridade] nvarchar(max) NULL,
+    [Observacoes] nvarchar(max) NULL,
+    [Situacao] nvarchar(max) NULL,
+    [IsCompraEncerrada] bit NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- An item of a purchase requisition: stock item (or a free description), unit and quantity.
+CREATE TABLE [ItemDeRequisicaoDeCompra] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdRequisicaoDeCompra] int NOT NULL,
+    [IdItemDeEstoque] int NULL,
+    [Descricao] nvarchar(max) NULL,
+    [IdUnidadeDeMedida] int NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- A version of a purchase requisition, numbered from 1 at each save: the requisition as saved, as JSON.
+CREATE TABLE [VersaoDeRequisicaoDeCompra] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdRequisicao] int NOT NULL,
+    [NumeroDaVersao] int NOT NULL,
+    [DataEHora] datetime NOT NULL,
+    [Dados] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The last version number of each purchase requisition.
+CREATE VIEW [view_ultimaVersaoDeRequisicaoDeCompra] AS
+SELECT [IdRequisicao], MAX([NumeroDaVersao]) AS [NumeroDaVersao]
+FROM [VersaoDeRequisicaoDeCompra]
+GROUP BY [IdRequisicao]
+GO

@@ -9,6 +9,8 @@ namespace DataAccess.Context
         private ControleNsuRepository controlesNsu;
         private NotaFiscalDeCompraRepository notasFiscaisDeCompra;
         private OrdemDeCompraRepository ordensDeCompras;
+        private RequisicaoDeCompraRepository requisicoesDeCompras;
+        private VersaoDeRequisicaoDeCompraRepository versoesDeRequisicoesDeCompras;
 
         public IEventoDFeRepository EventosDFe
         {
@@ -39,6 +41,22 @@ namespace DataAccess.Context
             get
             {
                 return ordensDeCompras ?? (ordensDeCompras = new OrdemDeCompraRepository());
+            }
+        }
+
+        public IRequisicaoDeCompraRepository RequisicoesDeCompras
+        {
+            get
+            {
+                return requisicoesDeCompras ?? (requisicoesDeCompras = new RequisicaoDeCompraRepository());
+            }
+        }
+
+        public IVersaoDeRequisicaoDeCompraRepository VersoesDeRequisicoesDeCompras
+        {
+            get
+            {
+                return versoesDeRequisicoesDeCompras ?? (versoesDeRequisicoesDeCompras = new VersaoDeRequisicaoDeCompraRepository());
             }
         }
     }

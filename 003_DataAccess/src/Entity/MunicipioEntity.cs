@@ -58,8 +58,21 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public string CodigoIBGE
+		{
+			get => mCodigoIBGE;
+			set
+			{
+				if (String.Equals(mCodigoIBGE, value, StringComparison.Ordinal)) return;
+				mCodigoIBGE = value;
+				NotifyPropertyChanged(nameof(CodigoIBGE));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
+		private string mCodigoIBGE;
 		private string mNome;
 		private int mIdEstado;
 	}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using DataTransfer.DTO;
@@ -57,6 +58,27 @@ namespace DataAccess.Reader
                 dto.Pais = Db.GetTable<PaisEntity>().Cast<PaisEntity>().Where(p => p.Id == idPais).Select(p => p.Nome).FirstOrDefault();
             }
             return dto;
+        }
+
+        /// <summary>
+        /// The suppliers by name; a missing CNPJ or CPF comes as an empty text, so searches on it
+        /// can compare without checking.
+        /// </summary>
+        public List<ClienteFornecedorDTO> ListaFornecedores()
+        {
+            return Db.GetTable<ClienteFornecedorEntity>()
+                     .Where(c => c.IsFornecedor)
+                     .OrderBy(c => c.Nome)
+                     .Select(c => new ClienteFornecedorDTO
+                     {
+                         Id = c.Id,
+                         Nome = c.Nome,
+                         NomeFantasia = c.NomeFantasia,
+                         Cnpj = c.Cnpj ?? "",
+                         Cpf = c.Cpf ?? "",
+                         Juridica = c.Cnpj != null
+                     })
+                     .ToList();
         }
     }
 }

@@ -1,5 +1,5 @@
 // Namespaces that some readers import (using Domain.Helpers; using Infra.Helpers;
-// using DataTransfer.Consultas; using MySql.Data.MySqlClient;) and from which they use nothing. They are declared here, in the
+// using DataTransfer.Consultas; using MySql.Data.MySqlClient; using DataAccess.Context.MySql;) and from which they use nothing. They are declared here, in the
 // assembly of those readers, so the imports resolve; no type is needed.
 namespace Domain.Helpers
 {
@@ -14,5 +14,9 @@ namespace DataTransfer.Consultas
 }
 
 namespace MySql.Data.MySqlClient
+{
+}
+
+namespace DataAccess.Context.MySql
 {
 }

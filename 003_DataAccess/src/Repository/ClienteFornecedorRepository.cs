@@ -32,7 +32,37 @@ namespace DataAccess.Repository
         /// </summary>
         public ClienteFornecedorBO Consulta(int idClienteFornecedor)
         {
-            return QueryClientesFornecedores.Where(c => c.Id == idClienteFornecedor).FirstOrDefault();
+            ClienteFornecedorBO clienteFornecedor = QueryClientesFornecedores.Where(c => c.Id == idClienteFornecedor).FirstOrDefault();
+            if (clienteFornecedor != null)
+            {
+                carregaEndereco(clienteFornecedor);
+            }
+            return clienteFornecedor;
+        }
+
+        /// <summary>
+        /// The state registration and municipality (with its state) of the first address recorded.
+        /// </summary>
+        private void carregaEndereco(ClienteFornecedorBO clienteFornecedor)
+        {
+            var endereco = Db.GetTable<EnderecoDeClienteFornecedorEntity>().Where(e => e.IdClienteFornecedor == clienteFornecedor.Id).OrderBy(e => e.Id).FirstOrDefault();
+            if (endereco == null)
+            {
+                return;
+            }
+            clienteFornecedor.InscricaoEstadual = endereco.InscricaoEstadual;
+            clienteFornecedor.IdMunicipio = endereco.IdMunicipio;
+            clienteFornecedor.Municipio = (from municipio in Db.GetTable<MunicipioEntity>()
+                                           join estado in Db.GetTable<UnidadeDaFederacaoEntity>() on municipio.IdEstado equals estado.Id
+                                           where municipio.Id == endereco.IdMunicipio
+                                           select new MunicipioBO
+                                           {
+                                               Id = municipio.Id,
+                                               Nome = municipio.Nome,
+                                               CodigoIBGE = municipio.CodigoIBGE,
+                                               IdEstado = municipio.IdEstado,
+                                               Estado = new UnidadeDaFederacaoBO { Id = estado.Id, Sigla = estado.Sigla, Nome = estado.Nome }
+                                           }).FirstOrDefault();
         }
 
         /// <summary>

@@ -13,6 +13,13 @@ namespace Domain.Financeiro
         public bool Ativo { get; set; }
 
         /// <summary>
+        /// From the first address recorded for it (none leaves them null).
+        /// </summary>
+        public string InscricaoEstadual { get; set; }
+        public int? IdMunicipio { get; set; }
+        public MunicipioBO Municipio { get; set; }
+
+        /// <summary>
         /// The CNPJ when one is given, otherwise the CPF (null when neither is).
         /// </summary>
         public string CnpjCpf

@@ -12,5 +12,9 @@ namespace Domain.interfaces
         INotaFiscalDeCompraRepository NotasFiscaisDeCompra { get; }
 
         IOrdemDeCompraRepository OrdensDeCompras { get; }
+
+        IRequisicaoDeCompraRepository RequisicoesDeCompras { get; }
+
+        IVersaoDeRequisicaoDeCompraRepository VersoesDeRequisicoesDeCompras { get; }
     }
 }

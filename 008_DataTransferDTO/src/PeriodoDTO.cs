@@ -1,0 +1,9 @@
+namespace DataTransfer.DTO
+{
+    /// <summary>
+    /// A period of dates, both bounds included.
+    /// </summary>
+    public class PeriodoDTO : BasicPeriodoDTO
+    {
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataAccess.Reader;
+using DataTransfer.DTO;
+using Domain.Compras;
+using Domain.entity;
+using Xunit;
+
+namespace Tests.ComprasAPI
+{
+    /// <summary>
+    /// The readers behind the supplier invoice lists (C7) and the requisition versions (C2), called
+    /// as ComprasAPIService calls them: within the session's unit of work.
+    /// </summary>
+    public class ComprasConsultasTests : IClassFixture<BancoDeComprasFixture>
+    {
+        private readonly BancoDeComprasFixture banco;
+
+        public ComprasConsultasTests(BancoDeComprasFixture banco)
+        {
+            this.banco = banco;
+        }
+
+        private T NaSessao<T>(Func<T> consulta)
+        {
+            try
+            {
+                WorkingUnit.Init(banco.Sessao);
+                return consulta();
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        private int Nota(int numero, DateTime entrada, decimal valor, decimal integrado, int? idEmpresa = null, int tipo = 1, int? idNotaMae = null, int? idLocal = null)
+        {
+            return NaSessao(() =>
+            {
+                var db = WorkingUnit.GetDb();
+                var nota = new NotaFiscalDeFornecedorEntity { NumeroNotaFiscal = numero, SerieNotaFiscal = "1", DataDeEmissao = entrada, DataDeEntrada = entrada, IdEmpresa = idEmpresa ?? banco.Empresa,
+                                                              IdFornecedor = banco.Fornecedor, IdTipoDeEntrada = tipo, IdNotaMae = idNotaMae, ValorLiquido = valor, ValorTotalDosProdutos = valor };
+                db.GetTable<NotaFiscalDeFornecedorEntity>().InsertOnSubmit(nota);
+                db.SubmitChanges();
+                db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().InsertOnSubmit(new ItemDeNotaFiscalDeFornecedorEntity { IdNota = nota.Id, IdItem = banco.Adubo, Quantidade = 1, ValorLiquido = valor,
+                                                                                                                         IdLocalDeArmazenagem = idLocal, IdOrdemDeCompra = idLocal == null ? (int?)null : banco.Ordem, NumeroDoPedido = idLocal == null ? null : "P-" + numero });
+                if (integrado > 0)
+                    db.GetTable<IntegracaoDeNotaFiscalDeFornecedor>().InsertOnSubmit(new IntegracaoDeNotaFiscalDeFornecedor { IdNotaFiscal = nota.Id, IdObjeto = 1, TipoDeIntegracao = "CONTA A PAGAR", Valor = integrado });
+                db.SubmitChanges();
+                return nota.Id;
+            });
+        }
+
+        [Fact]
+        public void C7_notas_de_entrada_listadas_por_periodo_lancamento_em_contas_a_pagar_busca_e_cupons_nao_acobertados()
+        {
+            var lancada = Nota(7001, new DateTime(2024, 3, 5), 1000m, 1000m, idLocal: banco.Deposito);
+            var parcial = Nota(7002, new DateTime(2024, 3, 20), 500m, 499.99m);
+            Nota(7003, new DateTime(2024, 3, 21), 300m, 0m, idEmpresa: banco.OutraEmpresa);
+
+            Func<bool, bool, List<int>> lista = (lancadas, naoLancadas) => NaSessao(() => new NotasFiscaisDeEntradaReader()
+                .ListaNotas(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), lancadas, naoLancadas).Notas.Select(n => n.NumeroNotaFiscal).ToList());
+            Assert.Equal(new[] { 7001 }, lista(true, false));
+            Assert.Equal(new[] { 7002 }, lista(false, true));
+            Assert.Equal(new[] { 7001, 7002 }, lista(true, true));
+            Assert.Empty(lista(false, false));
+
+            var notas = NaSessao(() => new NotasFiscaisDeEntradaReader().ListaNotas(new DateTime(2024, 3, 1), new DateTime(2024, 3, 10), true, true));
+            var nota = notas.Notas.Single();
+            Assert.Equal((lancada, "FAZENDA SÃO JOÃO", "AGROPECUÁRIA BOA SAFRA", 1000m), (nota.Id, nota.Empresa.Nome, nota.Fornecedor.Nome, nota.ValorContasAPagar));
+            Assert.Equal((banco.Ordem, "P-7001"), (nota.NumerosDasOrdensDeCompra.Single(), nota.NumerosDosPedidos.Single()));
+            // Only the storage locations the notes' items enter are sent.
+            Assert.Equal(new[] { "DEPÓSITO DE INSUMOS" }, notas.LocaisDeArmazenagem.Values.Select(l => l.Nome));
+
+            Func<string, string, List<int>> busca = (campo, conteudo) => NaSessao(() => new NotasFiscaisDeEntradaReader()
+                .ListaNotas(new ArgumentosParaBuscaDTO { Campo = campo, Conteudo = conteudo }).Notas.Select(n => n.Id).ToList());
+            Assert.Equal(new[] { parcial }, busca(Constants.Constants.CamposDeBuscaDeNotasFiscaisDeFornecedores.NumeroDaNotaFiscal, "7002"));
+            Assert.Equal(new[] { lancada, parcial }, busca(Constants.Constants.CamposDeBuscaDeNotasFiscaisDeFornecedores.NomeDoFornecedor, "boa safra"));
+            Assert.Equal(new[] { lancada, parcial }, busca(Constants.Constants.CamposDeBuscaDeNotasFiscaisDeFornecedores.CNPJDoFornecedor, "11.222.333/0001"));
+            Assert.Equal(new[] { lancada }, busca(Constants.Constants.CamposDeBuscaDeNotasFiscaisDeFornecedores.NumeroDaOS, "P-7001"));
+
+            // Fiscal receipts (CF-e) bought before the invoice: those up to the date and not yet covered, plus those the invoice covers.
+            var cfe = Constants.VO.TipoDeEntradaVO.CompraComCFePosteriorEmissaoDeNF.Id;
+            var cobertura = Nota(7100, new DateTime(2024, 4, 30), 90m, 0m, tipo: Constants.VO.TipoDeEntradaVO.AcobertamentoDeCF.Id);
+            var livre = Nota(7101, new DateTime(2024, 4, 2), 40m, 0m, tipo: cfe);
+            var coberto = Nota(7102, new DateTime(2024, 4, 3), 50m, 0m, tipo: cfe, idNotaMae: cobertura);
+            Nota(7103, new DateTime(2024, 5, 2), 60m, 0m, tipo: cfe);
+            var cupons = NaSessao(() => new NotasFiscaisDeEntradaReader().ListaCuponsFiscaisNaoAcobertados(banco.Empresa, banco.Fornecedor, new DateTime(2024, 4, 30), cobertura));
+            Assert.Equal(new[] { livre, coberto }, cupons.Notas.Select(n => n.Id));
+        }
+
+        [Fact]
+        public void C2_versoes_da_requisicao_guardam_cada_gravacao()
+        {
+            var dto = new RequisicaoDeCompraDTO { IdEmpresa = banco.Empresa, Data = new DateTime(2025, 2, 3), Observacoes = "PLANTIO",
+                                                  Itens = { new RequisicaoDeCompraDTO.ItemDTO { IdItemDeEstoque = banco.Adubo, Quantidade = 40 } } };
+            Func<RequisicaoDeCompraDTO, int> salva = requisicaoDTO => NaSessao(() =>
+            {
+                // As SalvaRequisicaoDeCompra does: save, then the version, then save it.
+                var repositorio = new Repositorio();
+                var requisicao = requisicaoDTO.Id != 0 ? repositorio.RequisicoesDeCompras.ConsultaRequisicao(requisicaoDTO.Id) : new RequisicaoDeCompraBO { Uid = Guid.NewGuid() };
+                requisicao.Repositorio = repositorio;
+                requisicao.Atualiza(requisicaoDTO);
+                repositorio.RequisicoesDeCompras.SalvaRequisicao(requisicao);
+                repositorio.SubmitChanges();
+                var versao = requisicao.GeraVersao();
+                repositorio.VersoesDeRequisicoesDeCompras.SalvaVersao(versao);
+                repositorio.SubmitChanges();
+                Assert.Equal(requisicao.Id, versao.IdRequisicao);
+                return versao.NumeroDaVersao;
+            });
+            Assert.Equal(1, salva(dto));
+            var id = NaSessao(() => WorkingUnit.GetDb().GetTable<RequisicaoDeCompraEntity>().Single(r => r.Observacoes == "PLANTIO").Id);
+            var primeira = NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 1));
+            Assert.Equal((1, 40m, "Aguardando solicitação de pré-aprovação"), (primeira.NumeroDaVersao, primeira.Itens[0].Quantidade, primeira.SituacaoDaRequisicao));
+            dto = NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 1));
+            dto.Itens[0].Quantidade = 55; dto.Observacoes = "PLANTIO TARDIO";
+            Assert.Equal(2, salva(dto));
+
+            var segunda = NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 2));
+            Assert.Equal((id, "PLANTIO TARDIO", 55m, primeira.Itens[0].Id), (segunda.Id, segunda.Observacoes, segunda.Itens.Single().Quantidade, segunda.Itens[0].Id));
+            Assert.Equal(40m, NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 1)).Itens.Single().Quantidade);
+            Assert.Null(NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 3)));
+        }
+    }
+}
