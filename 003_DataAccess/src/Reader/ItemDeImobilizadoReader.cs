@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using DataTransfer.DTO;
+using DataTransfer.Proxy.API;
 using Domain.entity;
 
 namespace DataAccess.Reader
@@ -18,6 +19,15 @@ namespace DataAccess.Reader
         public List<ItemDeImobilizadoDTO> ListaItens(bool incluirAtivos, bool incluirInativos, bool incluirComponentes = true)
         {
             return consulta().Where(i => ((incluirAtivos && i.Ativo) || (incluirInativos && !i.Ativo)) && (incluirComponentes || i.IdItemPai == null)).ToList();
+        }
+
+        /// <summary>
+        /// The active items by id, description and fleet code.
+        /// </summary>
+        public List<ItemDeImobilizadoProxy> ListaItensProxy()
+        {
+            return Db.GetTable<ItemDeImobilizadoEntity>().Where(i => i.Ativo).OrderBy(i => i.Descricao)
+                     .Select(i => new ItemDeImobilizadoProxy { Id = i.Id, Descricao = i.Descricao, CodigoDeFrota = i.CodigoDeFrota }).ToList();
         }
 
         /// <summary>

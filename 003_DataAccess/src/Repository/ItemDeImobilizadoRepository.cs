@@ -131,6 +131,74 @@ namespace DataAccess.Repository
             tabela.DeleteAllOnSubmit(tabela.Where(d => ids.Contains(d.Id)));
         }
 
+        public ManutencaoDeAtivoFixoBO ConsultaManutencao(int idManutencao)
+        {
+            return Db.GetTable<ManutencaoDeAtivoFixoEntity>().Cast<ManutencaoDeAtivoFixoEntity>()
+                     .Where(m => m.Id == idManutencao)
+                     .Select(m => new ManutencaoDeAtivoFixoBO
+                     {
+                         Id = m.Id,
+                         TimeStamp = m.TimeStamp,
+                         IdItemDeImobilizado = m.IdItemDeImobilizado,
+                         Data = m.Data,
+                         IdAnoAgricola = m.IdAnoAgricola,
+                         IdFazenda = m.IdFazenda,
+                         TipoDeManutencao = m.TipoDeManutencao,
+                         Especificacoes = m.Especificacoes,
+                         Especialidade = m.Especialidade,
+                         LeituraHorimetro = m.LeituraHorimetro,
+                         IdItemDeEstoque = m.IdItemDeEstoque,
+                         Quantidade = m.Quantidade,
+                         IdUnidadeDeMedida = m.IdUnidadeDeMedida,
+                         ValorLiquido = m.ValorLiquido,
+                         IdFornecedor = m.IdFornecedor,
+                         Documento = m.Documento,
+                         NumeroDoDocumento = m.NumeroDoDocumento,
+                         NumeroOS = m.NumeroOS
+                     }).FirstOrDefault();
+        }
+
+        public void SalvaManutencao(ManutencaoDeAtivoFixoBO manutencao)
+        {
+            var tabela = Db.GetTable<ManutencaoDeAtivoFixoEntity>();
+            ManutencaoDeAtivoFixoEntity entity;
+            if (manutencao.Id == 0)
+            {
+                entity = new ManutencaoDeAtivoFixoEntity();
+                tabela.InsertOnSubmit(entity);
+            }
+            else
+            {
+                entity = tabela.Cast<ManutencaoDeAtivoFixoEntity>().Where(m => m.Id == manutencao.Id).FirstOrDefault()
+                         ?? throw new Exception("Manutenção do ativo fixo não encontrada!");
+            }
+            entity.IdItemDeImobilizado = manutencao.IdItemDeImobilizado;
+            entity.Data = manutencao.Data;
+            entity.IdAnoAgricola = manutencao.IdAnoAgricola;
+            entity.IdFazenda = manutencao.IdFazenda;
+            entity.TipoDeManutencao = manutencao.TipoDeManutencao;
+            entity.Especificacoes = manutencao.Especificacoes;
+            entity.Especialidade = manutencao.Especialidade;
+            entity.LeituraHorimetro = manutencao.LeituraHorimetro;
+            entity.IdItemDeEstoque = manutencao.IdItemDeEstoque;
+            entity.Quantidade = manutencao.Quantidade;
+            entity.IdUnidadeDeMedida = manutencao.IdUnidadeDeMedida;
+            entity.ValorLiquido = manutencao.ValorLiquido;
+            entity.IdFornecedor = manutencao.IdFornecedor;
+            entity.Documento = manutencao.Documento;
+            entity.NumeroDoDocumento = manutencao.NumeroDoDocumento;
+            entity.NumeroOS = manutencao.NumeroOS;
+            Copia(manutencao.TimeStamp, entity.TimeStamp);
+            entity.PropertyChanged += manutencao.EntityChanged;
+        }
+
+        public void ExcluiManutencao(int idManutencao)
+        {
+            var tabela = Db.GetTable<ManutencaoDeAtivoFixoEntity>();
+            tabela.DeleteOnSubmit(tabela.Cast<ManutencaoDeAtivoFixoEntity>().Where(m => m.Id == idManutencao).FirstOrDefault()
+                                  ?? throw new Exception("Manutenção do ativo fixo não encontrada!"));
+        }
+
         private void adapta(ItemDeImobilizadoBO bo, ItemDeImobilizadoEntity entity)
         {
             entity.Descricao = bo.Descricao;

@@ -30,5 +30,14 @@ namespace Domain.interfaces
         void SalvaDepreciacao(DepreciacaoDeItemDeImobilizadoBO depreciacao);
 
         void ExcluiDepreciacoes(IEnumerable<int> idsDepreciacoes);
+
+        /// <summary>
+        /// Null when no maintenance has the id.
+        /// </summary>
+        ManutencaoDeAtivoFixoBO ConsultaManutencao(int idManutencao);
+
+        void SalvaManutencao(ManutencaoDeAtivoFixoBO manutencao);
+
+        void ExcluiManutencao(int idManutencao);
     }
 }
