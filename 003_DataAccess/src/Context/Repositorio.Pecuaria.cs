@@ -1,0 +1,30 @@
+using DataAccess.Repository;
+using Domain.interfaces;
+
+namespace DataAccess.Context
+{
+    /// <summary>
+    /// Repositories of the livestock area.
+    /// </summary>
+    public partial class Repositorio
+    {
+        private LoteDeAnimaisRepository lotesDeAnimais;
+        private MovimentoDeRebanhoRepository movimentosDeRebanho;
+
+        public ILoteDeAnimaisRepository LotesDeAnimais
+        {
+            get
+            {
+                return lotesDeAnimais ?? (lotesDeAnimais = new LoteDeAnimaisRepository());
+            }
+        }
+
+        public IMovimentoDeRebanhoRepository MovimentosDeRebanho
+        {
+            get
+            {
+                return movimentosDeRebanho ?? (movimentosDeRebanho = new MovimentoDeRebanhoRepository());
+            }
+        }
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataTransfer.DTO;
+using Domain.Administracao;
+using Domain.entity;
+using Newtonsoft.Json;
+using VeldeVik.services;
+using Xunit;
+
+namespace Tests.PecuariaAPI
+{
+    /// <summary>
+    /// A fresh TESTE_PECUARIA_API database with a company, two livestock locations and a session
+    /// of the administrator the schema seeds.
+    /// </summary>
+    public class BancoDePecuariaFixture
+    {
+        public const string Banco = "TESTE_PECUARIA_API";
+        public readonly string Sessao;
+        public readonly int Empresa, Pasto, Confinamento;
+
+        public BancoDePecuariaFixture()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            string pasta = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BancosDeTeste");
+            if (Directory.Exists(pasta))
+                foreach (string arquivo in Directory.GetFiles(pasta, Banco + "*"))
+                    File.Delete(arquivo);
+            AppDataContext.CheckSchemas();
+            try
+            {
+                WorkingUnit.InitWithoutSession(Banco);
+                var db = WorkingUnit.GetDb();
+                var empresa = new EmpresaEntity { Nome = "FAZENDA BOA VISTA", Ativa = true };
+                var pasto = new LocalDePecuariaEntity { Nome = "PASTO NORTE" };
+                var confinamento = new LocalDePecuariaEntity { Nome = "CONFINAMENTO" };
+                db.GetTable<EmpresaEntity>().InsertOnSubmit(empresa);
+                db.GetTable<LocalDePecuariaEntity>().InsertOnSubmit(pasto);
+                db.GetTable<LocalDePecuariaEntity>().InsertOnSubmit(confinamento);
+                db.SubmitChanges();
+                Empresa = empresa.Id; Pasto = pasto.Id; Confinamento = confinamento.Id;
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+            var administrador = new UsuarioBO { Id = 1, Nome = "ADMINISTRADOR", IdPerfil = 1 };
+            Sessao = SessionController.CreateSession(Banco, administrador, new CredenciaisDeUsuario { NomeDoComputadorCliente = "TESTE" }).SessionId;
+        }
+    }
+
+    /// <summary>
+    /// PecuariaAPIService called as the REST host calls it: lots (J7), herd movements (J4),
+    /// transfers (J5) and the animals in stock (J2).
+    /// </summary>
+    public class PecuariaAPIServiceTests : IClassFixture<BancoDePecuariaFixture>
+    {
+        private readonly BancoDePecuariaFixture banco;
+        private readonly PecuariaAPIService servico = new PecuariaAPIService();
+
+        public PecuariaAPIServiceTests(BancoDePecuariaFixture banco)
+        {
+            this.banco = banco;
+        }
+
+        private static Stream corpo(object conteudo) => new MemoryStream(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(conteudo)));
+
+        private static T dados<T>(ApiResponseDTO resposta)
+        {
+            Assert.True(resposta.IsSucesso, resposta.Mensagem);
+            return JsonConvert.DeserializeObject<T>(resposta.Dados);
+        }
+
+        private static string erro(ApiResponseDTO resposta)
+        {
+            Assert.False(resposta.IsSucesso);
+            return resposta.Mensagem;
+        }
+
+        private int Lote(int local, string numero) =>
+            dados<IdentificadorDTO>(servico.SalvaLote(banco.Sessao, corpo(new LoteDeAnimaisDTO { IdLocal = local, Numero = numero }))).Id;
+
+        private MovimentoDeRebanhoDTO Movimento(int lote, string natureza, int animais, decimal peso, DateTime data) => new MovimentoDeRebanhoDTO
+        {
+            Data = data, IdEmpresa = banco.Empresa, IdLote = lote, IdTipoDeMovimento = 1, Natureza = natureza, NumeroDeAnimais = animais, Peso = peso, NumeroDaGTA = "GTA-77"
+        };
+
+        private List<AnimaisEmEstoqueDTO> Estoque(int local, string data) =>
+            dados<List<AnimaisEmEstoqueDTO>>(servico.ListaAnimaisEmEstoque(banco.Sessao, local.ToString(), "0", data));
+
+        [Fact]
+        public void J7_lotes_salvos_consultados_pelo_numero_e_excluidos()
+        {
+            var id = Lote(banco.Pasto, "L-10");
+            Assert.Equal(("L-10", "PASTO NORTE"), dados<List<LoteDeAnimaisDTO>>(servico.ListaLotesDoLocal(banco.Sessao, banco.Pasto.ToString()))
+                                                  .Where(l => l.Id == id).Select(l => (l.Numero, l.NomeDoLocal)).Single());
+            Assert.Equal(id, dados<LoteDeAnimaisDTO>(servico.ConsultaLotePorNumero(banco.Sessao, corpo(new LoteDeAnimaisDTO { IdLocal = banco.Pasto, Numero = " l-10 " }))).Id);
+            Assert.Null(dados<LoteDeAnimaisDTO>(servico.ConsultaLotePorNumero(banco.Sessao, corpo(new LoteDeAnimaisDTO { IdLocal = banco.Confinamento, Numero = "L-10" }))));
+
+            var lote = dados<LoteDeAnimaisDTO>(servico.ConsultaLote(banco.Sessao, id.ToString()));
+            lote.Numero = "L-11";
+            Assert.Equal(id, dados<IdentificadorDTO>(servico.SalvaLote(banco.Sessao, corpo(lote))).Id);
+            Assert.Equal("L-11", dados<LoteDeAnimaisDTO>(servico.ConsultaLote(banco.Sessao, id.ToString())).Numero);
+            Assert.Equal("Lote L-11 - PASTO NORTE já cadastrado!", erro(servico.SalvaLote(banco.Sessao, corpo(new LoteDeAnimaisDTO { IdLocal = banco.Pasto, Numero = "l-11" }))));
+            Assert.Equal("Local de pecuária 999 não encontrado!", erro(servico.SalvaLote(banco.Sessao, corpo(new LoteDeAnimaisDTO { IdLocal = 999, Numero = "X" }))));
+
+            Assert.True(servico.ExcluiLote(banco.Sessao, corpo(id)).IsSucesso);
+            Assert.Equal("Lote não encontrado!", erro(servico.ConsultaLote(banco.Sessao, id.ToString())));
+            Assert.Equal($"Lote {id} não encontrado!", erro(servico.ExcluiLote(banco.Sessao, corpo(id))));
+        }
+
+        [Fact]
+        public void J4_movimento_de_rebanho_salvo_alterado_e_excluido_sem_saldo_negativo()
+        {
+            var lote = Lote(banco.Pasto, "M-1");
+            var id = dados<IdentificadorDTO>(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(Movimento(lote, "ENTRADA", 10, 3000m, new DateTime(2025, 3, 1))))).Id;
+            var lido = dados<MovimentoDeRebanhoDTO>(servico.ConsultaMovimentoDeRebanho(banco.Sessao, id.ToString()));
+            Assert.Equal((banco.Pasto, "M-1", "ENTRADA", 10, (decimal?)3000m, "GTA-77"), (lido.IdLocal, lido.NumeroDoLote, lido.Natureza, lido.NumeroDeAnimais, lido.Peso, lido.NumeroDaGTA));
+
+            lido.NumeroDeAnimais = 12;
+            Assert.Equal(id, dados<IdentificadorDTO>(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(lido))).Id);
+            Assert.Equal("Saldo de animais do lote M-1 insuficiente em 28/02/2025!",
+                         erro(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(Movimento(lote, "SAIDA", 5, 1500m, new DateTime(2025, 2, 28))))));
+            var saida = dados<IdentificadorDTO>(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(Movimento(lote, "SAIDA", 12, 3600m, new DateTime(2025, 3, 9))))).Id;
+            Assert.Equal("Lote com movimentos de rebanho. Exclusão não permitida!", erro(servico.ExcluiLote(banco.Sessao, corpo(lote))));
+
+            // The entry cannot go while the exit stands; both together can.
+            Assert.Equal("Saldo de animais do lote M-1 insuficiente em 09/03/2025!", erro(servico.ExcluiMovimentosDeRebanho(banco.Sessao, corpo(new[] { id }))));
+            Assert.True(servico.ExcluiMovimentosDeRebanho(banco.Sessao, corpo(new[] { id, saida })).IsSucesso);
+            Assert.Equal("Movimento de rebanho não encontrado!", erro(servico.ConsultaMovimentoDeRebanho(banco.Sessao, id.ToString())));
+
+            var invalido = Movimento(999, "TRANSFERENCIA", 0, -1m, default(DateTime));
+            invalido.IdEmpresa = 999;
+            Assert.Equal(new[] { "Data do movimento não informada!", "Empresa não encontrada!", "Lote não encontrado!", "Natureza do movimento deve ser ENTRADA ou SAIDA!",
+                                 "Número de animais deve ser maior que zero!", "Peso não pode ser negativo!" },
+                         erro(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(invalido))).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
+        public void J5_J2_transferencia_move_animais_em_estoque_e_sai_inteira()
+        {
+            var origem = Lote(banco.Confinamento, "T-1");
+            var destino = Lote(banco.Pasto, "T-2");
+            servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(Movimento(origem, "ENTRADA", 20, 6000m, new DateTime(2025, 5, 2))));
+            var transferencia = new TransferenciaDeAnimaisDTO { Data = new DateTime(2025, 5, 10), IdEmpresa = banco.Empresa, IdTipoDeMovimento = 2,
+                                                                IdLoteDeOrigem = origem, IdLoteDeDestino = destino, NumeroDeAnimais = 8, Peso = 2400m };
+            var saida = dados<IdentificadorDTO>(servico.SalvaTransferenciaDeAnimais(banco.Sessao, corpo(transferencia))).Id;
+
+            Assert.Equal(new[] { ("T-1", 20, 6000m) }, Estoque(banco.Confinamento, "2025-05-09").Select(a => (a.NumeroDoLote, a.NumeroDeAnimais, a.Peso)));
+            Assert.Equal(new[] { ("T-1", 12, 3600m) }, Estoque(banco.Confinamento, "2025-05-10").Select(a => (a.NumeroDoLote, a.NumeroDeAnimais, a.Peso)));
+            Assert.Equal(new[] { ("T-2", 8, 2400m) }, Estoque(banco.Pasto, "2025-05-10").Where(a => a.IdLote == destino).Select(a => (a.NumeroDoLote, a.NumeroDeAnimais, a.Peso)));
+
+            transferencia.NumeroDeAnimais = 13;
+            Assert.Equal("Saldo de animais do lote T-1 insuficiente em 10/05/2025!", erro(servico.SalvaTransferenciaDeAnimais(banco.Sessao, corpo(transferencia))));
+            transferencia.IdLoteDeDestino = origem;
+            Assert.Equal("Lote de destino igual ao lote de origem!", erro(servico.SalvaTransferenciaDeAnimais(banco.Sessao, corpo(transferencia))));
+            var lado = dados<MovimentoDeRebanhoDTO>(servico.ConsultaMovimentoDeRebanho(banco.Sessao, saida.ToString()));
+            Assert.Equal(saida, lado.IdTransferencia);
+            Assert.StartsWith("Movimento de transferência", erro(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(lado))));
+
+            // Deleting the exit takes the entry with it.
+            Assert.True(servico.ExcluiMovimentosDeRebanho(banco.Sessao, corpo(new[] { saida })).IsSucesso);
+            Assert.Empty(Estoque(banco.Pasto, "2025-05-10").Where(a => a.IdLote == destino));
+            Assert.Equal(20, Estoque(banco.Confinamento, "2025-05-10").Single().NumeroDeAnimais);
+            Assert.Equal("Data inválida!", erro(servico.ListaAnimaisEmEstoque(banco.Sessao, banco.Pasto.ToString(), "0", "ontem")));
+        }
+    }
+}
