@@ -145,6 +145,8 @@ namespace Tests.Graos
         {
             var faixas = Newtonsoft.Json.JsonConvert.DeserializeObject<Domain.Racoes.FaixasDePesoDeIngredientesParaRacoesBO>(@"{""Faixas"":[{""PesoInicial"":0,""PesoFinal"":5}]}");
             naUnidade(r => { new DataAccess.Repository.FaixasDePesoDeIngredientesParaRacoesRepository().SalvaFaixas(faixas); r.SubmitChanges(); return 0; });
+            // Saved past a service, so the cached parameters are dropped as the services do after commit.
+            DataAccess.Cache.CacheProvider.RecuperaCache(Banco).ParametrosDeSistema = null;
             var lidas = naUnidade(r => new DataAccess.Repository.FaixasDePesoDeIngredientesParaRacoesRepository().ConsultaFaixas());
             Assert.Equal(5, (int)lidas.Faixas["Faixas"][0]["PesoFinal"]);
         }
