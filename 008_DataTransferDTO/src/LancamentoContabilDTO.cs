@@ -29,6 +29,7 @@ namespace DataTransfer.DTO
             public int? IdCentroDeCustos { get; set; }
             public int? IdUnidadeDeNegocios { get; set; }
             public int? IdClienteFornecedor { get; set; }
+            public int? IdImovelRural { get; set; }
             public string TipoDeVinculo { get; set; }
             public int? IdVinculo { get; set; }
             public string Historico { get; set; }

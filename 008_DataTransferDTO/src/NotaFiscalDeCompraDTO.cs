@@ -49,6 +49,8 @@ namespace DataTransfer.DTO
         public List<ItemDTO> Itens { get; set; }
         public RetencoesDeImpostosDTO Retencoes { get; set; }
         public List<NotaReferenciadaDTO> NotasReferenciadas { get; set; }
+        public ConhecimentoDeTransporteDTO ConhecimentoDeTransporte { get; set; }
+        public LancamentoContabilDTO LancamentoContabil { get; set; }
         public string CnpjCpfDoFornecedor { get; set; }
         public string NomeDoFornecedor { get; set; }
         public string NomeFantasiaDoFornecedor { get; set; }
@@ -158,6 +160,7 @@ namespace DataTransfer.DTO
             public string NomeDoLocalDeArmazenagemDeOrigem { get; set; }
             public string DescricaoCfopEntrada { get; set; }
             public string AbreviaturaDaUnidade { get; set; }
+            public decimal? FatorDeConversaoParaKg { get; set; }
             public int? IdContaEstoque { get; set; }
             public int? IdContaCustoDespesa { get; set; }
         }

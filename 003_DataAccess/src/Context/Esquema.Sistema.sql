@@ -114,3 +114,29 @@ CREATE TABLE [PagamentoDeTitulo] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Fiscal operation codes (CFOP) and their descriptions.
+CREATE TABLE [Cfop] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Codigo] nvarchar(5) NOT NULL UNIQUE,
+    [Nome] nvarchar(250) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The document a bill of lading carried (the supplier's note it is read with).
+ALTER TABLE [ConhecimentoDeTransporte] ADD [Origem] nvarchar(60) NULL, [IdOrigem] int NULL
+GO
+
+-- Service measurements of purchase orders; a measurement above the contracted one waits for an
+-- approval, whose situation it keeps (Aprovacao, see SituacaoDeAprovacaoVO).
+CREATE TABLE [MedicaoDeServico] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdOrdemDeCompra] int NULL,
+    [Data] datetime NULL,
+    [Quantidade] decimal(18,4) NOT NULL DEFAULT 0,
+    [Valor] decimal(18,2) NOT NULL DEFAULT 0,
+    [Aprovacao] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -18,6 +18,8 @@ namespace DataAccess.Context
         private VersaoDePermissaoPorFuncionalidadeRepository versoesDePermissoesPorFuncionalidade;
         private AprovacaoRepository aprovacoes;
         private ContaAPagarRepository contasAPagar;
+        private CfopRepository cfops;
+        private MedicaoDeServicoRepository medicoesDeServicos;
 
         public IContaDeEmailRepository ContasDeEmails => contasDeEmails ?? (contasDeEmails = new ContaDeEmailRepository());
 
@@ -36,5 +38,9 @@ namespace DataAccess.Context
         public IAprovacaoRepository Aprovacoes => aprovacoes ?? (aprovacoes = new AprovacaoRepository());
 
         public IContaAPagarRepository ContasAPagar => contasAPagar ?? (contasAPagar = new ContaAPagarRepository());
+
+        public ICfopRepository Cfops => cfops ?? (cfops = new CfopRepository());
+
+        public IMedicaoDeServicoRepository MedicoesDeServicos => medicoesDeServicos ?? (medicoesDeServicos = new MedicaoDeServicoRepository());
     }
 }

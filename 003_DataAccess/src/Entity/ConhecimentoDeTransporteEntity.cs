@@ -47,6 +47,15 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// The document the bill of lading carried (e.g. "Nota Fiscal de Fornecedor" and its Id).
+		/// </summary>
+		[Column]
+		public string Origem { get; set; }
+
+		[Column]
+		public int? IdOrigem { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int? mIdAnoAgricola;

@@ -64,5 +64,14 @@ namespace DataAccess.Reader
                         Observacoes = c.Observacoes
                     }).ToList();
         }
+
+        /// <summary>
+        /// The gradings of these ids (those that exist), with the same names as the listing.
+        /// </summary>
+        public List<ClassificacaoDeProdutoDTO> Lista(IEnumerable<int> idsClassificacoes)
+        {
+            var ids = idsClassificacoes.Distinct().ToList();
+            return ListaClassificacoes(null).Where(c => ids.Contains(c.Id)).ToList();
+        }
     }
 }

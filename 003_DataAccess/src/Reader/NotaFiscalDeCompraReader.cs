@@ -4,11 +4,8 @@ using System.Linq;
 using Domain.Compras;
 using DataTransfer.DTO;
 using static DataTransfer.DTO.NotaFiscalDeCompraDTO;
-using DataTransfer.Factory;
-using DataTransfer.DTO.RegraDeAprovacaoDTO;
-using Domain.Impressao;
-using Constants.Impressao;
 using Domain.entity;
+using DataTransfer.Factory;
 using DataAccess.Entity;
 namespace DataAccess.Reader
 {
@@ -82,7 +79,7 @@ namespace DataAccess.Reader
             var idsClasificacoes = notaDTO.Itens.Where(i => i.IdClassificacaoDeProduto.HasValue).Select(i => i.IdClassificacaoDeProduto.Value);
             if (idsClasificacoes.Any())
             {
-                var classificacoes = new ClassificacaoDeProdutoReader().Lista(idsClasificacoes);
+                var classificacoes = new ClassificacoesDeProdutosReader().Lista(idsClasificacoes);
                 carregaClassificacoesDeProdutos(notaDTO, classificacoes);
             }
 
@@ -129,7 +126,7 @@ namespace DataAccess.Reader
             var idsClasificacoes = notaDTO.Itens.Where(i => i.IdClassificacaoDeProduto.HasValue).Select(i => i.IdClassificacaoDeProduto.Value);
             if (idsClasificacoes.Any())
             {
-                var classificacoes = new ClassificacaoDeProdutoReader().Lista(idsClasificacoes);
+                var classificacoes = new ClassificacoesDeProdutosReader().Lista(idsClasificacoes);
                 carregaClassificacoesDeProdutos(notaDTO, classificacoes);
             }
 
@@ -175,7 +172,7 @@ namespace DataAccess.Reader
                 var idsClasificacoes = notaDTO.Itens.Where(i => i.IdClassificacaoDeProduto.HasValue).Select(i => i.IdClassificacaoDeProduto.Value);
                 if (idsClasificacoes.Any())
                 {
-                    var classificacoes = new ClassificacaoDeProdutoReader().Lista(idsClasificacoes);
+                    var classificacoes = new ClassificacoesDeProdutosReader().Lista(idsClasificacoes);
                     carregaClassificacoesDeProdutos(notaDTO, classificacoes);
                 }
 
@@ -202,7 +199,7 @@ namespace DataAccess.Reader
                 var idsClasificacoes = notaDTO.Itens.Where(i => i.IdClassificacaoDeProduto.HasValue).Select(i => i.IdClassificacaoDeProduto.Value);
                 if (idsClasificacoes.Any())
                 {
-                    var classificacoes = new ClassificacaoDeProdutoReader().Lista(idsClasificacoes);
+                    var classificacoes = new ClassificacoesDeProdutosReader().Lista(idsClasificacoes);
                     carregaClassificacoesDeProdutos(notaDTO, classificacoes);
                 }
 

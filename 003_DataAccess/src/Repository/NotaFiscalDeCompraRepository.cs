@@ -65,6 +65,7 @@ namespace DataAccess.Repository
             nota.ValorLiquido = entity.ValorLiquido;
             nota.ValorTotalDasRetencoesPersistidas = entity.ValorTotalDasRetencoesPersistidas;
             nota.ValorTotalDosProdutos = entity.ValorTotalDosProdutos;
+            nota.ValorIntegrado = Db.GetTable<IntegracaoDeNotaFiscalDeFornecedor>().Cast<IntegracaoDeNotaFiscalDeFornecedor>().Where(i => i.IdNotaFiscal == idNota).Sum(i => (decimal?)i.Valor) ?? 0m;
 
             List<ItemDeNotaFiscalDeFornecedorEntity> itens = Db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().Where(i => i.IdNota == idNota).OrderBy(i => i.Id).ToList();
             Dictionary<int, Domain.Vendas.IbsCbsBO> ibsCbsPorItem = new IbsCbsRepository().ListaIbsCbs(OrigemIbsCbsDoItem, itens.Select(i => i.Id).ToList()).ToDictionary(i => i.IdOrigem);
@@ -180,6 +181,30 @@ namespace DataAccess.Repository
             }
 
             return nota;
+        }
+
+        public NotaFiscalDeCompraBO ConsultaNota(string chaveDeAcesso, int idFornecedor, int numeroDaNota, string serieDaNota)
+        {
+            var notas = Db.GetTable<NotaFiscalDeFornecedorEntity>().Cast<NotaFiscalDeFornecedorEntity>();
+            int? idNota = string.IsNullOrEmpty(chaveDeAcesso) ? null
+                : notas.Where(n => n.ChaveDeAcesso == chaveDeAcesso).Select(n => (int?)n.Id).FirstOrDefault();
+            if (idNota == null)
+                idNota = notas.Where(n => n.IdFornecedor == idFornecedor && n.NumeroNotaFiscal == numeroDaNota && n.SerieNotaFiscal == serieDaNota)
+                              .Select(n => (int?)n.Id).FirstOrDefault();
+            return idNota == null ? null : ConsultaNota(idNota.Value, null);
+        }
+
+        public List<NotaFiscalDeCompraBO> ListaNotas(IEnumerable<int> idsNotas)
+        {
+            return idsNotas.Distinct().OrderBy(id => id).Select(id => ConsultaNota(id, null)).Where(n => n != null).ToList();
+        }
+
+        public List<NotaFiscalDeCompraBO> ListaNotasRelacionadasAOrdensDeServicosFrotas(IEnumerable<int> idsOrdens)
+        {
+            var ordens = idsOrdens.ToList();
+            return ListaNotas(Db.GetTable<IntegracaoDeNotaFiscalDeFornecedor>().Cast<IntegracaoDeNotaFiscalDeFornecedor>()
+                                .Where(i => i.TipoDeIntegracao == "ORDEM DE SERVIÇO FROTAS" && ordens.Contains(i.IdObjeto))
+                                .Select(i => i.IdNotaFiscal).ToList());
         }
 
         public void SalvaNota(NotaFiscalDeCompraBO nota)

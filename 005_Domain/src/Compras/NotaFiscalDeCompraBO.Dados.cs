@@ -628,7 +628,7 @@ namespace Domain.Compras
         /// An item of the note. IdItem names the stock item (ItemDeEstoque, loaded on first
         /// read); an item without one is a service or an expense.
         /// </summary>
-        public class Item : BasicBO
+        public partial class Item : BasicBO
         {
             private int idNota;
             private int? idItem;

@@ -291,6 +291,52 @@ namespace Domain.ContabilidadeGerencial
             IdUsuario = usuario?.Id;
         }
 
+        private AnoAgricolaBO anoAgricola;
+
+        /// <summary>
+        /// The entry's agricultural year, read through the repository (null without one).
+        /// </summary>
+        public AnoAgricolaBO AnoAgricola
+        {
+            get
+            {
+                if ((anoAgricola == null || anoAgricola.Id != IdAnoAgricola) && repositorio != null)
+                    anoAgricola = repositorio.AnosAgricolas.ConsultaAno(IdAnoAgricola);
+                return anoAgricola;
+            }
+        }
+
+        /// <summary>
+        /// The entry as the screens show it.
+        /// </summary>
+        public DataTransfer.DTO.LancamentoContabilDTO AsLancamentoContabilDTO => new DataTransfer.DTO.LancamentoContabilDTO
+        {
+            Id = Id,
+            IdEmpresa = IdEmpresa,
+            IdAnoAgricola = IdAnoAgricola,
+            DataReferencia = DataReferencia,
+            Historico = Historico,
+            NumeroDocumento = NumeroDocumento,
+            Origem = Origem,
+            IdOrigem = IdOrigem,
+            Valor = Valor,
+            Partidas = Partidas.Select(p => new DataTransfer.DTO.LancamentoContabilDTO.Partida
+            {
+                Id = p.Id,
+                IdContaContabil = p.IdContaContabil,
+                IdCentroDeCustos = p.IdCentroDeCustos,
+                IdUnidadeDeNegocios = p.IdUnidadeDeNegocios,
+                IdClienteFornecedor = p.IdClienteFornecedor,
+                IdImovelRural = p.IdImovelRural,
+                TipoDeVinculo = p.TipoDeVinculo,
+                IdVinculo = p.IdVinculo,
+                Historico = p.Historico,
+                Quantidade = p.Quantidade,
+                ValorDebito = p.ValorDebito,
+                ValorCredito = p.ValorCredito
+            }).ToList()
+        };
+
         /// <summary>
         /// Takes the header and the partidas of the client's entry (its partidas replace any the
         /// entry had) and records the session's user.
@@ -316,6 +362,7 @@ namespace Domain.ContabilidadeGerencial
                     IdCentroDeCustos = partidaDTO.IdCentroDeCustos,
                     IdUnidadeDeNegocios = partidaDTO.IdUnidadeDeNegocios,
                     IdClienteFornecedor = partidaDTO.IdClienteFornecedor,
+                    IdImovelRural = partidaDTO.IdImovelRural,
                     TipoDeVinculo = partidaDTO.TipoDeVinculo,
                     IdVinculo = partidaDTO.IdVinculo,
                     Historico = partidaDTO.Historico,

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Domain.Compras;
 
 namespace Domain.interfaces
@@ -15,5 +16,21 @@ namespace Domain.interfaces
         /// matched by Id are updated, the others inserted and those left over deleted.
         /// </summary>
         void SalvaNota(NotaFiscalDeCompraBO nota);
+
+        /// <summary>
+        /// The supplier's invoice of that access key, or else of that number and series; null
+        /// when there is none.
+        /// </summary>
+        NotaFiscalDeCompraBO ConsultaNota(string chaveDeAcesso, int idFornecedor, int numeroDaNota, string serieDaNota);
+
+        /// <summary>
+        /// The invoices of these ids that exist, by id.
+        /// </summary>
+        List<NotaFiscalDeCompraBO> ListaNotas(IEnumerable<int> idsNotas);
+
+        /// <summary>
+        /// The invoices integrated with these fleet service orders (integration "ORDEM DE SERVIÇO FROTAS").
+        /// </summary>
+        List<NotaFiscalDeCompraBO> ListaNotasRelacionadasAOrdensDeServicosFrotas(IEnumerable<int> idsOrdens);
     }
 }

@@ -23,5 +23,9 @@ namespace Domain.interfaces
         IAprovacaoRepository Aprovacoes { get; }
 
         IContaAPagarRepository ContasAPagar { get; }
+
+        ICfopRepository Cfops { get; }
+
+        IMedicaoDeServicoRepository MedicoesDeServicos { get; }
     }
 }

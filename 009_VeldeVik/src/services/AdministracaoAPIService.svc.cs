@@ -99,7 +99,7 @@ namespace VeldeVik.services
 
                 TransacaoRealizadaService transacaoService = new TransacaoRealizadaService();
 
-                transacaoService.Salva(sessionId, "PERFIS DE USUÁRIOS", (perfilDTO.Id == 0) ? "INCLUSÃO" : "ALTERAÇÃO", perfilDTO.Id);
+                transacaoService.Salva(sessionId, "PERFIS DE USUÁRIOS", (perfilDTO.Id == 0) ? "INCLUSÃO" : "ALTERAÇÃO", perfil.Id);
 
                 WorkingUnit.CommitTransaction();
 
@@ -352,7 +352,7 @@ namespace VeldeVik.services
 
                 TransacaoRealizadaService transacaoService = new TransacaoRealizadaService();
 
-                transacaoService.Salva(sessionId, "COMPARTILHAMENTO DE DOCUMENTOS", acao, arquivoDTO.Id);
+                transacaoService.Salva(sessionId, "COMPARTILHAMENTO DE DOCUMENTOS", acao, arquivo.Id);
 
                 WorkingUnit.CommitTransaction();
 
@@ -1510,6 +1510,8 @@ namespace VeldeVik.services
 
                         repo.MedicoesDeServicos.SalvaMedicao(medicao);
 
+                        repo.SubmitChanges();
+
                         new TransacaoRealizadaService().Salva(sessionId, "NOTAS FISCAIS DE FORNECEDORES",
                             "APROVAÇÃO", aprovacao.IdOrigem.Value, "Aprovação de medição acima da contratada");
                     }
@@ -1557,6 +1559,8 @@ namespace VeldeVik.services
                         medicao.Aprovacao = aprovacao.CodigoDaSituacao;
 
                         repo.MedicoesDeServicos.SalvaMedicao(medicao);
+
+                        repo.SubmitChanges();
 
                         new TransacaoRealizadaService().Salva(sessionId, "NOTAS FISCAIS DE FORNECEDORES",
                             "APROVAÇÃO", aprovacao.IdOrigem.Value, "Indeferimento de medição acima da contratada");
@@ -1632,6 +1636,8 @@ namespace VeldeVik.services
                 }
 
                 repo.PermissoesPorFuncionalidade.IncluiPermissoes(permissao);
+
+                repo.SubmitChanges();
 
                 TransacaoRealizadaService transacaoService = new TransacaoRealizadaService();
 

@@ -1,0 +1,16 @@
+namespace DataTransfer.DTO
+{
+    /// <summary>
+    /// A bill of lading (CT-e) of a purchase, with the document it carried and the accounting
+    /// classification of its freight.
+    /// </summary>
+    public class ConhecimentoDeTransporteDTO
+    {
+        public int Id { get; set; }
+        public int? IdAnoAgricola { get; set; }
+        public string Origem { get; set; }
+        public int? IdOrigem { get; set; }
+        public ClassificacaoContabilDTO ClassificacaoContabil { get; set; }
+        public byte[] TimeStamp { get; set; }
+    }
+}
