@@ -103,6 +103,10 @@ namespace Tests.Host
             {
                 // The timers would fire again later in the run, among other tests' databases.
                 AgendaManager.Timers.ForEach(t => t.Change(Timeout.Infinite, Timeout.Infinite));
+                // The updater read the parameters of every database through the cache; the tests
+                // that follow write theirs straight into their tables.
+                foreach (var banco in AppDataContext.Parameters.DatabaseNames)
+                    CacheProvider.RecuperaCache(banco).ParametrosDeSistema = null;
                 if (servidor != null)
                 {
                     servidor.Kill();
