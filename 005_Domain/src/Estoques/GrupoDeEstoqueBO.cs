@@ -1,4 +1,5 @@
 using System;
+using Domain.ContabilidadeGerencial;
 
 namespace Domain.Estoques
 {
@@ -10,6 +11,7 @@ namespace Domain.Estoques
         private string nome;
         private int idContaContabil;
         private int? idCustoDespesa;
+        private ContaContabilBO contaCustoDespesa;
 
         public string Nome
         {
@@ -39,6 +41,28 @@ namespace Domain.Estoques
                 }
                 idCustoDespesa = value;
                 OnPropertyChanged(nameof(IdCustoDespesa));
+                contaCustoDespesa = null;
+            }
+        }
+
+        /// <summary>
+        /// The cost/expense account, read through the repository the first time; null when the
+        /// group has none.
+        /// </summary>
+        public ContaContabilBO ContaCustoDespesa
+        {
+            get
+            {
+                if (contaCustoDespesa != null || idCustoDespesa == null)
+                {
+                    return contaCustoDespesa;
+                }
+                contaCustoDespesa = repositorio.ContasContabeis.ConsultaConta(idCustoDespesa.Value);
+                if (contaCustoDespesa == null)
+                {
+                    throw new Exception($"Conta contábil {idCustoDespesa} não encontrada!");
+                }
+                return contaCustoDespesa;
             }
         }
         public int IdContaContabil

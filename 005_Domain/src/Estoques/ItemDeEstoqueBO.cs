@@ -344,6 +344,7 @@ namespace Domain.Estoques
                 {
                     throw new Exception($"Grupo de estoque {idGrupoDeEstoque} não encontrado!");
                 }
+                grupoDeEstoque.Repositorio = repositorio;
                 return grupoDeEstoque;
             }
         }
