@@ -284,6 +284,38 @@ namespace Tests.Imobilizado
             Assert.Equal(8, banco.Linhas<ItemDeImobilizadoEntity>().Single(i => i.Id == a).VidaUtil);
         }
 
+        /// <summary>
+        /// The contract opens on a SOAP host (on its own thread, as Mono needs) and its entities and
+        /// DTOs cross it both ways.
+        /// </summary>
+        [Fact]
+        public void Contrato_atende_pelo_host_soap()
+        {
+            var ouvinte = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            ouvinte.Start();
+            var endereco = new Uri("http://127.0.0.1:" + ((System.Net.IPEndPoint)ouvinte.LocalEndpoint).Port + "/ws/v1/ImobilizadoService.svc");
+            ouvinte.Stop();
+            var host = new ServiceHost(typeof(ImobilizadoService), endereco);
+            host.AddServiceEndpoint(typeof(IImobilizadoService), new BasicHttpBinding(), "");
+            var abertura = new System.Threading.Thread(() => host.Open());
+            abertura.Start();
+            abertura.Join();
+            var fabrica = new ChannelFactory<IImobilizadoService>(new BasicHttpBinding(), new EndpointAddress(endereco));
+            try
+            {
+                var cliente = fabrica.CreateChannel();
+                var categoria = cliente.SalvaCategoriaDeImobilizado(banco.Sessao, new CategoriaDeImobilizado { Nome = "GERADORES", ConsomeCombustivel = true });
+                int id = cliente.SalvaItemDeImobilizado(banco.Sessao, new ItemDeImobilizadoDTO { Descricao = "GERADOR 50KVA", IdEmpresa = banco.Empresa, Ativo = true, IdCategoria = categoria.Id }).Id;
+                Assert.Equal("GERADORES", cliente.ConsultaItemDeImobilizado(banco.Sessao, id).NomeDaCategoria);
+                Assert.Contains(cliente.ListaCategoriasDeImobilizado(banco.Sessao), c => c.Id == categoria.Id && c.ConsomeCombustivel);
+            }
+            finally
+            {
+                fabrica.Abort();
+                host.Abort();
+            }
+        }
+
         [Fact]
         public void J8_imoveis_rurais_salvos_listados_e_excluidos_mas_nao_com_lancamentos()
         {
