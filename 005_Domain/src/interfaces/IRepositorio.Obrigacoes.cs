@@ -1,0 +1,10 @@
+namespace Domain.interfaces
+{
+    /// <summary>
+    /// The agenda of obligations and its notices.
+    /// </summary>
+    public partial interface IRepositorio
+    {
+        INotificacaoDeObrigacaoRepository NotificacoesDeObrigacoes { get; }
+    }
+}
