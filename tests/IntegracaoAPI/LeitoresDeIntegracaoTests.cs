@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Context;
 using DataAccess.Entity;
@@ -129,6 +130,34 @@ namespace Tests.IntegracaoAPI
                              (lido.Conta.Nome, lido.CentroDeCusto.Nome, lido.Cultura.Nome, lido.Fazenda.Nome, lido.Talhao.Codigo, lido.Area));
                 var seguinte = Assert.Single(new MovimentoDeEstoqueIntegracaoReader().ListaMovimentosDoPeriodo(new DateTime(2030, 10, 1), new DateTime(2030, 10, 1)));
                 Assert.Null(seguinte.Conta ?? (object)seguinte.CentroDeCusto ?? seguinte.Cultura);
+            });
+        }
+
+        [Fact]
+        public void I7_saldos_por_item_e_local_e_so_os_tipos_pedidos()
+        {
+            NumaTransacao(grava =>
+            {
+                var oficina = new LocalDeArmazenagemEntity { Nome = "OFICINA", Ativo = true, IdEmpresa = 1 };
+                var grupo = new GrupoDeEstoqueEntity { Nome = "PEÇAS", IdContaContabil = 1 };
+                grava(new BasicEntity[] { oficina, grupo });
+                var filtro = new ItemDeEstoqueEntity { Nome = "FILTRO DE ÓLEO", Ativo = true, IdTipo = 3, IdUnidade = 1, IdGrupoDeEstoque = grupo.Id };
+                var semente = new ItemDeEstoqueEntity { Nome = "SEMENTE", Ativo = true, IdTipo = 1, IdUnidade = 1, IdGrupoDeEstoque = grupo.Id };
+                var zerado = new ItemDeEstoqueEntity { Nome = "CORREIA", Ativo = true, IdTipo = 3, IdUnidade = 1, IdGrupoDeEstoque = grupo.Id };
+                grava(new BasicEntity[] { filtro, semente, zerado });
+                Func<ItemDeEstoqueEntity, string, decimal, decimal, MovimentoDeEstoque> movimento = (item, natureza, quantidade, valor) => new MovimentoDeEstoque
+                {
+                    IdItem = item.Id, IdLocal = oficina.Id, IdUsuario = 1, DataReferencia = new DateTime(2031, 1, 5), DataEHora = DateTime.Now, Natureza = natureza,
+                    Quantidade = quantidade, Valor = valor, Origem = "Ajuste", IdUnidadeDeMedida = 1, Multiplo = 1, NumeroDeVolumes = 1, IdUnidadeDeVolume = 1
+                };
+                grava(new BasicEntity[] { movimento(filtro, "ENTRADA", 10m, 300m), movimento(filtro, "SAIDA", 4m, 120m), movimento(semente, "ENTRADA", 50m, 1000m),
+                                          movimento(zerado, "ENTRADA", 2m, 80m), movimento(zerado, "SAIDA", 2m, 80m) });
+
+                var daOficina = new EstoqueIntegracaoReader().ListaEstoques().Where(e => e.IdLocalDeArmazenagem == oficina.Id).ToList();
+                Assert.Equal(new[] { ("FILTRO DE ÓLEO", "Peça", "PEÇAS", 6m, 180m, 30m), ("SEMENTE", "Insumo", "PEÇAS", 50m, 1000m, 20m) },
+                             daOficina.Select(e => (e.NomeDoItem, e.TipoDeEstoque, e.GrupoDeEstoque, e.Quantidade, e.Valor, e.CustoMedio)).ToArray());
+                Assert.Equal(new[] { "FILTRO DE ÓLEO" }, new EstoqueIntegracaoReader().ListaEstoquesPorTipo(new List<int> { 3, 2 })
+                                                            .Where(e => e.IdLocalDeArmazenagem == oficina.Id).Select(e => e.NomeDoItem).ToArray());
             });
         }
     }
