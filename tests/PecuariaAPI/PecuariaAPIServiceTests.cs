@@ -44,6 +44,8 @@ namespace Tests.PecuariaAPI
                 db.GetTable<LocalDePecuariaEntity>().InsertOnSubmit(confinamento);
                 db.SubmitChanges();
                 Empresa = empresa.Id; Pasto = pasto.Id; Confinamento = confinamento.Id;
+                db.GetTable<PermissaoDeAcessoAEmpresaEntity>().InsertOnSubmit(new PermissaoDeAcessoAEmpresaEntity { IdUsuario = 1, IdEmpresa = Empresa });
+                db.SubmitChanges();
             }
             finally
             {
@@ -139,6 +141,50 @@ namespace Tests.PecuariaAPI
             Assert.Equal(new[] { "Data do movimento não informada!", "Empresa não encontrada!", "Lote não encontrado!", "Natureza do movimento deve ser ENTRADA ou SAIDA!",
                                  "Número de animais deve ser maior que zero!", "Peso não pode ser negativo!" },
                          erro(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(invalido))).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
+        public void J4_movimentos_do_local_no_periodo_com_saldo_inicial_saldos_e_notas()
+        {
+            var local = new LocalDePecuariaEntity { Nome = "RETIRO" };
+            var fornecedor = new ClienteFornecedorEntity { Nome = "PECUARISTA SILVA", Cnpj = "12345678000190", Ativo = true };
+            NoBanco(db => { db.GetTable<LocalDePecuariaEntity>().InsertOnSubmit(local); db.GetTable<ClienteFornecedorEntity>().InsertOnSubmit(fornecedor); db.SubmitChanges(); return 0; });
+            NoBanco(db =>
+            {
+                db.GetTable<NotaFiscalDeFornecedorEntity>().InsertOnSubmit(new NotaFiscalDeFornecedorEntity { NumeroNotaFiscal = 4321, SerieNotaFiscal = "1", DataDeEmissao = new DateTime(2025, 7, 3),
+                    DataDeEntrada = new DateTime(2025, 7, 3), IdEmpresa = banco.Empresa, IdFornecedor = fornecedor.Id, IdTipoDeEntrada = 1, ValorLiquido = 52000m });
+                db.SubmitChanges();
+                return 0;
+            });
+            var lote = Lote(local.Id, "R-1");
+            Func<MovimentoDeRebanhoDTO, int> salva = m => dados<IdentificadorDTO>(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(m))).Id;
+            salva(Movimento(lote, "ENTRADA", 30, 9000m, new DateTime(2025, 6, 20)));
+            var compra = Movimento(lote, "ENTRADA", 20, 6000m, new DateTime(2025, 7, 3));
+            compra.NumeroDocumento = "4321";
+            var idCompra = salva(compra);
+            var ganho = Movimento(lote, "SAIDA", 5, 1600m, new DateTime(2025, 7, 20));
+            ganho.GanhoDePeso = 400m;
+            salva(ganho);
+
+            var lista = dados<MovimentosDeRebanhoDTO>(servico.ListaMovimentosDeRebanho(banco.Sessao, local.Id.ToString(), "0", "0", "2025-07-01", "2025-07-31")).Movimentos;
+            Assert.Equal(new[] { ((int?)null, 30, 9000m), (idCompra, 50, 15000m), (lista[2].IdMovimento, 45, 13800m) },
+                         lista.Select(m => (m.IdMovimento, m.SaldoDeAnimais, m.SaldoDePeso)).ToArray());
+            Assert.Equal(("4321", "PECUARISTA SILVA", 52000m), lista[1].NotasDeFornecedores.Select(n => (n.NumeroNotaFiscal, n.NomeDoClienteFornecedor, n.ValorLiquido)).Single());
+            Assert.Null(lista[2].NotasDeFornecedores);
+            Assert.Equal("Data inicial inválida!", erro(servico.ListaMovimentosDeRebanho(banco.Sessao, local.Id.ToString(), "0", "0", "julho", "2025-07-31")));
+        }
+
+        private T NoBanco<T>(Func<System.Data.Linq.DataContext, T> consulta)
+        {
+            try
+            {
+                WorkingUnit.InitWithoutSession(BancoDePecuariaFixture.Banco);
+                return consulta(WorkingUnit.GetDb());
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
         }
 
         [Fact]

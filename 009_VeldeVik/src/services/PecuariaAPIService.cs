@@ -222,6 +222,40 @@ namespace VeldeVik.services
         #endregion
 
         #region Movimentos de rebanho
+        /// <summary>
+        /// The movements of the location in the period (yyyy-MM-dd or dd-MM-yyyy), headed by the
+        /// opening balance, with the running balances and their invoices; 0 for the lot or the
+        /// GTA company means any. Only the companies the user may access count.
+        /// </summary>
+        public ApiResponseDTO ListaMovimentosDeRebanho(string sessionId, string idLocal, string idLote, string idEmpresaGTA, string dataInicial, string dataFinal)
+        {
+            SessionController.ValidateSession(sessionId);
+
+            try
+            {
+                WorkingUnit.Init(sessionId);
+
+                var inicio = dataInicial.ToDateTime() ?? throw new Exception("Data inicial inválida!");
+                var fim = dataFinal.ToDateTime() ?? throw new Exception("Data final inválida!");
+
+                var movimentos = new MovimentosDeRebanhoReader().ListaMovimentos(idLocal.ToInt(), idLote.ToInt(), idEmpresaGTA.ToInt(), inicio, fim);
+
+                return new ApiResponseDTO
+                {
+                    IsSucesso = true,
+                    Dados = JsonConvert.SerializeObject(movimentos)
+                };
+            }
+            catch (Exception ex)
+            {
+                return new ApiResponseDTO { IsSucesso = false, Mensagem = ex.Message };
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
         public ApiResponseDTO ConsultaMovimentoDeRebanho(string sessionId, string idMovimento)
         {
             SessionController.ValidateSession(sessionId);
