@@ -20,6 +20,11 @@ namespace Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> colecoes)
         {
+            // What takes the configuration away: RestSharp encodes query values with System.Web's
+            // HttpUtility, whose first call reads HttpEncoder.Current from the web configuration,
+            // and Mono's web configuration manager then replaces the application's configuration.
+            // An encoder set beforehand is used as it is, so the configuration stays.
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
             return colecoes.OrderBy(c => c.DisplayName == "RestSharp" ? 1 : 0)
                            .ThenBy(c => c.DisplayName, StringComparer.Ordinal);
         }

@@ -15,6 +15,7 @@ INSERT INTO [ParametroDeSistema] ([Nome], [Descricao], [Valor], [Protegido]) VAL
 INSERT INTO [ParametroDeSistema] ([Nome], [Descricao], [Valor], [Protegido]) VALUES (N'ID_PASTA_ANEXOS', N'Pasta dos XMLs de notas fiscais de entrada', N'0', 1)
 INSERT INTO [ParametroDeSistema] ([Nome], [Descricao], [Valor], [Protegido]) VALUES (N'ID_TIPO_DE_DOCUMENTO_NOTA_XML', N'Tipo de documento dos XMLs de notas fiscais de entrada', N'0', 1)
 INSERT INTO [ParametroDeSistema] ([Nome], [Descricao], [Valor], [Protegido]) VALUES (N'INTEGRACAO_CTASMART', N'Parâmetros de integração BRANELORSmart (JSON)', NULL, 1)
+INSERT INTO [ParametroDeSistema] ([Nome], [Descricao], [Valor], [Protegido]) VALUES (N'INTEGRACAO_NUNTEC', N'Parâmetros de integração Nuntec (JSON)', NULL, 1)
 INSERT INTO [ParametroDeSistema] ([Nome], [Descricao], [Valor], [Protegido]) VALUES (N'FAIXAS_DE_PESO_DE_INGREDIENTES_PARA_RACOES', N'Faixas de peso de ingredientes para rações (JSON)', NULL, 1)
 GO
 

@@ -47,6 +47,27 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public DateTime DataReferencia { get; set; }
+
+		[Column]
+		public int IdLocalDeArmazenagem { get; set; }
+
+		[Column]
+		public int IdItemDeEstoque { get; set; }
+
+		[Column]
+		public int IdItemDeImobilizado { get; set; }
+
+		[Column]
+		public decimal Quantidade { get; set; }
+
+		[Column]
+		public int IdContaDebito { get; set; }
+
+		[Column]
+		public int? IdCentroDeCusto { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int? mIdAnoAgricola;

@@ -47,6 +47,33 @@ namespace Domain.entity
 			}
 		}
 
+		[Column]
+		public int IdEmpresa { get; set; }
+
+		[Column]
+		public int IdContaDeAdiantamento { get; set; }
+
+		[Column]
+		public int IdContaContabil { get; set; }
+
+		[Column]
+		public int? IdClienteFornecedor { get; set; }
+
+		[Column]
+		public DateTime Data { get; set; }
+
+		[Column]
+		public decimal Valor { get; set; }
+
+		[Column]
+		public string Historico { get; set; }
+
+		[Column]
+		public string Origem { get; set; }
+
+		[Column]
+		public int? IdOrigem { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int? mIdAnoAgricola;

@@ -18,6 +18,12 @@ namespace DataAccess.Repository
             return Lista(new[] { idItemDeImobilizado }).FirstOrDefault();
         }
 
+        public ItemDeImobilizadoBO ConsultaPorCodigoDeFrota(string codigoDeFrota)
+        {
+            var id = Db.GetTable<ItemDeImobilizadoEntity>().Where(i => i.CodigoDeFrota == codigoDeFrota).Select(i => (int?)i.Id).FirstOrDefault();
+            return id == null ? null : Consulta(id.Value);
+        }
+
         public List<ItemDeImobilizadoBO> Lista(IEnumerable<int> idsItens)
         {
             var ids = idsItens.ToList();

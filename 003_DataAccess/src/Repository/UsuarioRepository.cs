@@ -61,5 +61,28 @@ namespace DataAccess.Repository
                      .AsEnumerable()
                      .FirstOrDefault(usuario => senha != null && String.Equals(usuario.Senha, senha, StringComparison.Ordinal));
         }
+
+        public void SalvaUsuario(UsuarioBO usuario)
+        {
+            var tabela = Db.GetTable<UsuarioEntity>();
+            UsuarioEntity entity;
+            if (usuario.Id == 0)
+            {
+                entity = new UsuarioEntity();
+                tabela.InsertOnSubmit(entity);
+            }
+            else
+            {
+                entity = tabela.Cast<UsuarioEntity>().Where(u => u.Id == usuario.Id).FirstOrDefault();
+                if (entity == null)
+                    throw new Exception(string.Format("Usuário {0} não encontrado!", usuario.Id));
+            }
+            entity.Nome = usuario.Nome;
+            entity.Senha = usuario.Senha;
+            entity.IdPerfil = usuario.IdPerfil;
+            entity.Ativo = usuario.Ativo;
+            Copia(usuario.TimeStamp, entity.TimeStamp);
+            entity.PropertyChanged += usuario.EntityChanged;
+        }
     }
 }

@@ -13,6 +13,11 @@ namespace Domain.interfaces
 
         List<ItemDeImobilizadoBO> Lista(IEnumerable<int> idsItens);
 
+        /// <summary>
+        /// The item with the fleet code, or null (the fuel syncs name vehicles by it).
+        /// </summary>
+        ItemDeImobilizadoBO ConsultaPorCodigoDeFrota(string codigoDeFrota);
+
         void Salva(ItemDeImobilizadoBO item);
 
         /// <summary>

@@ -1,10 +1,21 @@
 namespace Domain.interfaces
 {
     /// <summary>
-    /// The fleet's maintenance agenda and its plan.
+    /// The fleet: the maintenance agenda and its plan, fuel fill-ups and the Nuntec integration;
+    /// the advances the fill-ups charge to the owners of third parties' assets.
     /// </summary>
     public partial interface IRepositorio
     {
         IManutencaoAgendadaRepository ManutencoesAgendadas { get; }
+
+        IAbastecimentoDeCombustivelRepository AbastecimentosDeCombustiveis { get; }
+
+        IAdiantamentoAFornecedorRepository AdiantamentosAFornecedores { get; }
+
+        IContaDeAdiantamentoRepository ContasDeAdiantamento { get; }
+
+        IEventoNuntecRepository EventosNuntec { get; }
+
+        IParametrosDeIntegracaoNuntecRepository ParametrosDeIntegracaoNuntec { get; }
     }
 }

@@ -19,5 +19,11 @@ namespace Domain.interfaces
         /// The user with this name and password, active or not, or null (the login).
         /// </summary>
         UsuarioBO ConsultaUsuario(string nome, string senha);
+
+        /// <summary>
+        /// Queues a new user for insertion (SubmitChanges gives it its Id) or the changes of a
+        /// stored one.
+        /// </summary>
+        void SalvaUsuario(UsuarioBO usuario);
     }
 }

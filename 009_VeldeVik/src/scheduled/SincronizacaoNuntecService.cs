@@ -93,7 +93,7 @@ namespace VeldeVik.scheduled
                 catch (Exception ex)
                 {
                     // Each database fails on its own; the loop goes on to the next name.
-                    LoggerWriter.Write($"Falha no agendamento de manutenções - {ex.Message}");
+                    LoggerWriter.Write($"Falha na sincronização Nuntec - {ex.Message}");
                 }
                 finally
                 {
@@ -221,10 +221,11 @@ namespace VeldeVik.scheduled
                             throw new Exception("Ficha(s) de estoque em uso. Tente novamente mais tarde!");
                         }
 
+                        var itensDeEstoque = new Dictionary<int, FichaDeEstoqueBO.Item>();
+                        try
+                        {
                         var fichas = repositorio.FichasDeEstoque.ListaFichas(chaves, dataMinimaDeReferenciaPermitida);
                         repositorio.Associa(fichas);
-
-                        var itensDeEstoque = new Dictionary<int, FichaDeEstoqueBO.Item>();
 
                         foreach (var abastecimento in abastecimentos)
                         {
@@ -250,10 +251,12 @@ namespace VeldeVik.scheduled
                         }
 
                         repositorio.SubmitChanges();
-
-                        // Unlocked only on the success path. When an exception is thrown first,
-                        // these cards stay locked.
+                        }
+                        finally
+                        {
+                        // Unlocked once the cards are saved, or their save failed.
                         fichaDeEstoqueLockControl.DesbloqueiaFichas(chaves);
+                        }
 
                         var debitarCentroDeCustoDoBemEmAbastecimentos = repositorio.ParametrosDeSistema.ValorDeParametroAsBool("DEBITAR_CENTRO_DE_CUSTO_DO_BEM_EM_ABASTECIMENTOS");
 

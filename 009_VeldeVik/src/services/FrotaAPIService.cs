@@ -4,6 +4,7 @@ using DataAccess.DAO;
 using DataAccess.Reader;
 using DataTransfer.DTO;
 using Domain.Frota;
+using Domain.Estoques;
 using VeldeVik.scheduled;
 using Infra.TypeExtension;
 using Newtonsoft.Json;
@@ -524,20 +525,27 @@ namespace VeldeVik.services
                 if (!fichaLockControl.BloqueiaFicha(bo.IdLocalDeArmazenagem, bo.IdItemDeEstoque, null))
                     throw new Exception("Ficha de estoque em uso. Aguarde alguns segundos e tente novamente!");
 
+                FichaDeEstoqueBO.Item item;
+                System.Collections.Generic.List<Domain.Evento.EventoBO> eventos;
+                try
+                {
                 var fichaDeEstoque = repositorio.FichasDeEstoque.ConsultaFicha(bo.IdLocalDeArmazenagem, bo.IdItemDeEstoque, null, bo.DataReferencia);
                 fichaDeEstoque.Repositorio = repositorio;
-                var item = bo.BaixaEstoque();
+                item = bo.BaixaEstoque();
                 fichaDeEstoque.Itens.Add(item);
                 // Adding the write-off can change the average cost of later entries on the card.
                 // Recalcula returns the events produced by that change, and those events are
                 // persisted and then dispatched after commit.
-                var eventos = fichaDeEstoque.Recalcula();
+                eventos = fichaDeEstoque.Recalcula();
                 repositorio.FichasDeEstoque.SalvaFicha(fichaDeEstoque);
                 repositorio.SubmitChanges();
-
-                // The lock is released once the card is saved, before the accounting steps, so
-                // those steps do not hold up other saves on the same card.
+                }
+                finally
+                {
+                // The lock is released once the card is saved (or its save failed), before the
+                // accounting steps, so those steps do not hold up other saves on the same card.
                 fichaLockControl.DesbloqueiaFicha(bo.IdLocalDeArmazenagem, bo.IdItemDeEstoque, null);
+                }
 
                 if (eventos.Any())
                 {
