@@ -126,5 +126,58 @@ namespace Tests.ComprasAPI
             Assert.Equal(40m, NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 1)).Itens.Single().Quantidade);
             Assert.Null(NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 3)));
         }
+
+        [Fact]
+        public void C9_equivalencias_do_fornecedor_pelos_codigos_da_classe()
+        {
+            NaSessao(() =>
+            {
+                var db = WorkingUnit.GetDb();
+                db.GetTable<EquivalenciaFornecedorEntity>().InsertAllOnSubmit(new[]
+                {
+                    new EquivalenciaFornecedorEntity { IdFornecedor = banco.Fornecedor, Classe = "ITEM DE ESTOQUE", Valor = "NPK-10", IdEquivalente = banco.Adubo },
+                    new EquivalenciaFornecedorEntity { IdFornecedor = banco.Fornecedor, Classe = "ITEM DE ESTOQUE", Valor = "UREIA", IdEquivalente = 77 },
+                    new EquivalenciaFornecedorEntity { IdFornecedor = banco.Fornecedor, Classe = "UNIDADE DE MEDIDA", Valor = "NPK-10", IdEquivalente = 7 },
+                    new EquivalenciaFornecedorEntity { IdFornecedor = banco.Fornecedor + 1, Classe = "ITEM DE ESTOQUE", Valor = "NPK-10", IdEquivalente = 99 }
+                });
+                db.SubmitChanges();
+                return 0;
+            });
+            var equivalencias = NaSessao(() => new EquivalenciaFornecedorReader().ListaEquivalencias(banco.Fornecedor, "ITEM DE ESTOQUE", new[] { "NPK-10", "SEM-CODIGO" }));
+            Assert.Equal(("NPK-10", banco.Adubo), equivalencias.Select(e => (e.Valor, e.IdEquivalente)).Single());
+        }
+
+        [Fact]
+        public void C13_compras_frotas_do_periodo_sao_os_itens_de_notas_para_bens_da_frota()
+        {
+            var oficina = NaSessao(() =>
+            {
+                var fornecedor = new ClienteFornecedorEntity { Nome = "OFICINA DIESEL", Cnpj = "33444555000166", IsFornecedor = true, Ativo = true };
+                WorkingUnit.GetDb().GetTable<ClienteFornecedorEntity>().InsertOnSubmit(fornecedor);
+                WorkingUnit.GetDb().SubmitChanges();
+                return fornecedor.Id;
+            });
+            Func<int, DateTime, int?, int> nota = (numero, entrada, idBem) => NaSessao(() =>
+            {
+                var db = WorkingUnit.GetDb();
+                var entity = new NotaFiscalDeFornecedorEntity { NumeroNotaFiscal = numero, SerieNotaFiscal = "2", DataDeEmissao = entrada, DataDeEntrada = entrada, IdEmpresa = banco.Empresa,
+                                                                IdFornecedor = oficina, IdTipoDeEntrada = 1, ValorLiquido = 350m };
+                db.GetTable<NotaFiscalDeFornecedorEntity>().InsertOnSubmit(entity);
+                db.SubmitChanges();
+                db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().InsertOnSubmit(new ItemDeNotaFiscalDeFornecedorEntity { IdNota = entity.Id, IdItem = banco.Adubo, Quantidade = 2, ValorLiquido = 350m,
+                                                                                                                           IdItemDeImobilizado = idBem, CodigoDeFrota = idBem == null ? null : "TR-0" + idBem,
+                                                                                                                           DescricaoDeItemDeImobilizado = idBem == null ? null : "TRATOR", LeituraHorimetro = 1520.5m });
+                db.SubmitChanges();
+                return entity.Id;
+            });
+            var doTrator = nota(8001, new DateTime(2023, 6, 30, 15, 0, 0), 4);
+            nota(8002, new DateTime(2023, 6, 12), null);
+            nota(8003, new DateTime(2023, 7, 1), 4);
+
+            var compras = NaSessao(() => new ComprasFrotasReader().ListaCompras(new DateTime(2023, 6, 1), new DateTime(2023, 6, 30)));
+            var compra = compras.Single();
+            Assert.Equal((doTrator, "TR-04", "ADUBO NPK", "OFICINA DIESEL", 1520.5m, 350m),
+                         (compra.IdNota, compra.CodigoDeFrota, compra.NomeDoItemDeEstoque, compra.NomeDoFornecedor, compra.LeituraHorimetro, compra.ValorLiquido));
+        }
     }
 }

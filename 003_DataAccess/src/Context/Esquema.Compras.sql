@@ -224,3 +224,61 @@ SELECT [IdRequisicao], MAX([NumeroDaVersao]) AS [NumeroDaVersao]
 FROM [VersaoDeRequisicaoDeCompra]
 GROUP BY [IdRequisicao]
 GO
+-- The summary of an NF-e issued against one of our companies, kept from the SEFAZ document distribution (or from its XML): issuer, value, situation, the recipient's manifestation and, once read, the whole XML.
+CREATE TABLE [ResumoNFe] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Uid] nvarchar(max) NULL,
+    [Nsu] nvarchar(max) NULL,
+    [ChaveDeAcesso] nvarchar(max) NULL,
+    [Cnpj] nvarchar(max) NULL,
+    [Cpf] nvarchar(max) NULL,
+    [RazaoSocial] nvarchar(max) NULL,
+    [InscricaoEstadual] nvarchar(max) NULL,
+    [DataDeEmissao] datetime NOT NULL,
+    [TipoDeOperacao] int NOT NULL,
+    [Valor] decimal(18,4) NOT NULL,
+    [DigestValue] nvarchar(max) NULL,
+    [DataDoRecebimento] datetime NULL,
+    [SituacaoNFe] int NOT NULL,
+    [CodigoManifestacao] int NOT NULL,
+    [CnpjCpfDestinatario] nvarchar(max) NULL,
+    [ArquivoXml] nvarchar(max) NULL,
+    [NumeroNotaFiscal] nvarchar(max) NULL,
+    [SerieNotaFiscal] nvarchar(max) NULL,
+    [InscricaoEstadualDestinatario] nvarchar(max) NULL,
+    [NaturezaDaOperacao] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+-- A quotation map: what a company asks of several suppliers, with the price each one quotes for each item.
+CREATE TABLE [MapaDeCotacoes] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdEmpresa] int NOT NULL,
+    [Data] datetime NOT NULL,
+    [Descricao] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- An item of a quotation map, from a purchase requisition item or typed in.
+CREATE TABLE [ItemDeMapaDeCotacoes] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdMapa] int NOT NULL,
+    [IdItemDeRequisicao] int NULL,
+    [IdItemDeEstoque] int NULL,
+    [Descricao] nvarchar(max) NULL,
+    [IdUnidadeDeMedida] int NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The unit price a supplier of the map quotes for an item.
+CREATE TABLE [CotacaoDeItemDeMapa] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdItemDoMapa] int NOT NULL,
+    [IdFornecedor] int NOT NULL,
+    [ValorUnitario] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

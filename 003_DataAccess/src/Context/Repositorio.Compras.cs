@@ -11,6 +11,9 @@ namespace DataAccess.Context
         private OrdemDeCompraRepository ordensDeCompras;
         private RequisicaoDeCompraRepository requisicoesDeCompras;
         private VersaoDeRequisicaoDeCompraRepository versoesDeRequisicoesDeCompras;
+        private ResumoNFeRepository resumosNFes;
+        private TransacaoRealizadaRepository transacoesRealizadas;
+        private MapaDeCotacoesRepository mapasDeCotacoes;
 
         public IEventoDFeRepository EventosDFe
         {
@@ -57,6 +60,30 @@ namespace DataAccess.Context
             get
             {
                 return versoesDeRequisicoesDeCompras ?? (versoesDeRequisicoesDeCompras = new VersaoDeRequisicaoDeCompraRepository());
+            }
+        }
+
+        public IResumoNFeRepository ResumosNFes
+        {
+            get
+            {
+                return resumosNFes ?? (resumosNFes = new ResumoNFeRepository());
+            }
+        }
+
+        public ITransacaoRealizadaRepository TransacoesRealizadas
+        {
+            get
+            {
+                return transacoesRealizadas ?? (transacoesRealizadas = new TransacaoRealizadaRepository());
+            }
+        }
+
+        public IMapaDeCotacoesRepository MapasDeCotacoes
+        {
+            get
+            {
+                return mapasDeCotacoes ?? (mapasDeCotacoes = new MapaDeCotacoesRepository());
             }
         }
     }

@@ -27,6 +27,17 @@ namespace Infra.TypeExtension
         }
 
         /// <summary>
+        /// Texto vazio ou nulo dá 0, como ToInt (um NSU ainda não lido, por exemplo).
+        /// </summary>
+        public static long ToLong(this string valor)
+        {
+            if (string.IsNullOrWhiteSpace(valor))
+                return 0;
+
+            return long.Parse(valor.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// Texto vazio ou nulo dá null; os demais seguem ToInt.
         /// </summary>
         public static int? ToNulableInt(this string valor)

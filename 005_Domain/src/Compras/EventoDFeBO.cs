@@ -1,4 +1,5 @@
 using System;
+using DataTransfer.DTO;
 
 namespace Domain.Compras
 {
@@ -157,6 +158,23 @@ namespace Domain.Compras
                 arquivoXml = value;
                 OnPropertyChanged(nameof(ArquivoXml));
             }
+        }
+
+        /// <summary>
+        /// Takes the document of the distribution under its NSU.
+        /// </summary>
+        public void Atualiza(ResumoNFeDTO resumo)
+        {
+            Nsu = resumo.Nsu;
+            ChaveDeAcesso = resumo.ChaveDeAcesso;
+            DataDeEmissao = resumo.DataDeEmissao;
+            TipoDeOperacao = resumo.TipoDeOperacao;
+            DataDoRecebimento = resumo.DataDoRecebimento;
+            NumeroDoProtocolo = resumo.NumeroDoProtocolo;
+            SituacaoNFe = resumo.SituacaoNFe;
+            CodigoManifestacao = resumo.CodigoManifestacao;
+            CnpjCpfDestinatario = resumo.CnpjCpfDestinatario;
+            ArquivoXml = resumo.ArquivoXml;
         }
     }
 }

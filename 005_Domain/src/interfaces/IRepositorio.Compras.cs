@@ -16,5 +16,11 @@ namespace Domain.interfaces
         IRequisicaoDeCompraRepository RequisicoesDeCompras { get; }
 
         IVersaoDeRequisicaoDeCompraRepository VersoesDeRequisicoesDeCompras { get; }
+
+        IResumoNFeRepository ResumosNFes { get; }
+
+        ITransacaoRealizadaRepository TransacoesRealizadas { get; }
+
+        IMapaDeCotacoesRepository MapasDeCotacoes { get; }
     }
 }
