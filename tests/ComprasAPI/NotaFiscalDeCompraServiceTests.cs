@@ -100,6 +100,10 @@ namespace Tests.ComprasAPI
             Assert.Equal(id, Salva(dto).Id);
             Assert.Equal((adubo.Id, 55m), NoBanco(db => db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().Where(i => i.IdNota == id).Select(i => new { i.Id, i.Quantidade }).ToList().Select(i => (i.Id, i.Quantidade)).Single()));
             Assert.Empty(NoBanco(db => db.GetTable<NotaReferenciadaDeNotaFiscalDeFornecedorEntity>().Where(r => r.IdNota == id).ToList()));
+            // Found again by supplier, number and series, and in a list by ids.
+            Assert.Equal(id, NoBanco(db => new Repositorio().NotasFiscaisDeCompra.ConsultaNota(null, banco.Fornecedor, 5501, "1")).Id);
+            Assert.Null(NoBanco(db => new Repositorio().NotasFiscaisDeCompra.ConsultaNota(null, banco.Fornecedor, 5501, "2")));
+            Assert.Equal(55m, NoBanco(db => new Repositorio().NotasFiscaisDeCompra.ListaNotas(new[] { id, 9999 })).Single().Itens.Single().Quantidade);
         }
 
         [Fact]

@@ -145,15 +145,18 @@ CREATE TABLE [NotaReferenciadaDeNotaFiscalDeFornecedor] (
 )
 GO
 
--- A purchase order: company, supplier, date, situation and currency.
+-- A purchase order: company, supplier, date, situation (Enumeradores.OrdemDeCompraSituacao), currency and who approved it.
 CREATE TABLE [OrdemDeCompra] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Uid] nvarchar(max) NULL,
     [IdEmpresa] int NOT NULL,
     [IdFornecedor] int NOT NULL,
     [Data] datetime NOT NULL,
     [Situacao] int NOT NULL,
     [IdMoeda] int NULL,
     [Observacoes] nvarchar(max) NULL,
+    [IdUsuarioAprovador] int NULL,
+    [DataDaAprovacao] datetime NULL,
     [TimeStamp] rowversion NOT NULL
 )
 GO
@@ -281,4 +284,17 @@ CREATE TABLE [CotacaoDeItemDeMapa] (
     [ValorUnitario] decimal(18,4) NOT NULL,
     [TimeStamp] rowversion NOT NULL
 )
+GO
+
+-- A purchase requisition item a purchase order item comes from, with the quantity requested.
+CREATE TABLE [ItemDeOrdemDeCompraOrigem] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdItemDeOrdem] int NOT NULL,
+    [IdItemDeRequisicao] int NOT NULL,
+    [Quantidade] decimal(18,4) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+-- Where a user receives the approval requests of purchases.
+ALTER TABLE [Usuario] ADD [Email] nvarchar(250) NULL
 GO

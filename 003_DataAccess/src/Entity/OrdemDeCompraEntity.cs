@@ -5,25 +5,31 @@ using Domain.entity;
 namespace DataAccess.Entity
 {
     /// <summary>
-    /// A purchase order: company, supplier, date, situation and currency.
+    /// A purchase order: company, supplier, date, situation (Enumeradores.OrdemDeCompraSituacao), currency and who approved it.
     /// </summary>
     [Table(Name = "OrdemDeCompra")]
     public class OrdemDeCompraEntity : BasicEntity
     {
         private int _id;
         private byte[] _timeStamp;
+        private string _uid;
         private int _idEmpresa;
         private int _idFornecedor;
         private DateTime _data;
         private int _situacao;
         private int? _idMoeda;
         private string _observacoes;
+        private int? _idUsuarioAprovador;
+        private DateTime? _dataDaAprovacao;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id { get => _id; set { if (_id == value) return; _id = value; NotifyPropertyChanged(nameof(Id)); } }
 
         [Column(IsVersion = true)]
         public override byte[] TimeStamp { get => _timeStamp; set { if (Equals(_timeStamp, value)) return; _timeStamp = value; NotifyPropertyChanged(nameof(TimeStamp)); } }
+
+        [Column]
+        public string Uid { get => _uid; set { if (String.Equals(_uid, value, StringComparison.Ordinal)) return; _uid = value; NotifyPropertyChanged(nameof(Uid)); } }
 
         [Column]
         public int IdEmpresa { get => _idEmpresa; set { if (_idEmpresa == value) return; _idEmpresa = value; NotifyPropertyChanged(nameof(IdEmpresa)); } }
@@ -42,5 +48,11 @@ namespace DataAccess.Entity
 
         [Column]
         public string Observacoes { get => _observacoes; set { if (String.Equals(_observacoes, value, StringComparison.Ordinal)) return; _observacoes = value; NotifyPropertyChanged(nameof(Observacoes)); } }
+
+        [Column]
+        public int? IdUsuarioAprovador { get => _idUsuarioAprovador; set { if (Equals(_idUsuarioAprovador, value)) return; _idUsuarioAprovador = value; NotifyPropertyChanged(nameof(IdUsuarioAprovador)); } }
+
+        [Column]
+        public DateTime? DataDaAprovacao { get => _dataDaAprovacao; set { if (Equals(_dataDaAprovacao, value)) return; _dataDaAprovacao = value; NotifyPropertyChanged(nameof(DataDaAprovacao)); } }
     }
 }

@@ -89,6 +89,12 @@ namespace DataAccess.Entity
 		[Column]
 		public decimal? ValorAlcadaCompras { get; set; }
 
+		/// <summary>
+		/// Where the approval requests addressed to the user are sent.
+		/// </summary>
+		[Column]
+		public string Email { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;

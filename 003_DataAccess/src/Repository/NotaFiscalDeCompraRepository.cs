@@ -21,11 +21,27 @@ namespace DataAccess.Repository
         public NotaFiscalDeCompraBO ConsultaNota(int idNota, IRepositorio repositorio)
         {
             NotaFiscalDeFornecedorEntity entity = Db.GetTable<NotaFiscalDeFornecedorEntity>().Cast<NotaFiscalDeFornecedorEntity>().Where(n => n.Id == idNota).FirstOrDefault();
-            if (entity == null)
-            {
-                return null;
-            }
+            return entity == null ? null : carregaNota(entity, repositorio);
+        }
 
+        public NotaFiscalDeCompraBO ConsultaNota(string chaveDeAcesso, int idFornecedor, int numeroDaNota, string serieDaNota)
+        {
+            NotaFiscalDeFornecedorEntity entity = Db.GetTable<NotaFiscalDeFornecedorEntity>()
+                .Where(n => (chaveDeAcesso == null ? n.ChaveDeAcesso == null : n.ChaveDeAcesso == chaveDeAcesso) && n.IdFornecedor == idFornecedor && n.NumeroNotaFiscal == numeroDaNota && n.SerieNotaFiscal == serieDaNota)
+                .OrderBy(n => n.Id)
+                .FirstOrDefault();
+            return entity == null ? null : carregaNota(entity, null);
+        }
+
+        public List<NotaFiscalDeCompraBO> ListaNotas(IEnumerable<int> idsNotas)
+        {
+            List<int> ids = idsNotas.ToList();
+            return Db.GetTable<NotaFiscalDeFornecedorEntity>().Where(n => ids.Contains(n.Id)).OrderBy(n => n.Id).ToList().Select(n => carregaNota(n, null)).ToList();
+        }
+
+        private NotaFiscalDeCompraBO carregaNota(NotaFiscalDeFornecedorEntity entity, IRepositorio repositorio)
+        {
+            int idNota = entity.Id;
             var nota = new NotaFiscalDeCompraBO();
             nota.Repositorio = repositorio;
             nota.Id = entity.Id;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
@@ -8,44 +9,6 @@ namespace DataAccess.Repository
 {
     public class OrdemDeCompraRepository : RepositoryBase, IOrdemDeCompraRepository
     {
-        private IQueryable<OrdemDeCompraBO> QueryOrdens
-        {
-            get
-            {
-                return from ordem in Db.GetTable<OrdemDeCompraEntity>()
-                       select new OrdemDeCompraBO
-                       {
-                           Id = ordem.Id,
-                           IdEmpresa = ordem.IdEmpresa,
-                           IdFornecedor = ordem.IdFornecedor,
-                           Data = ordem.Data,
-                           Situacao = ordem.Situacao,
-                           IdMoeda = ordem.IdMoeda,
-                           Observacoes = ordem.Observacoes,
-                           TimeStamp = ordem.TimeStamp
-                       };
-            }
-        }
-
-        private IQueryable<OrdemDeCompraBO.ItemBO> QueryItens
-        {
-            get
-            {
-                return from item in Db.GetTable<ItemDeOrdemDeCompraEntity>()
-                       select new OrdemDeCompraBO.ItemBO
-                       {
-                           Id = item.Id,
-                           IdOrdem = item.IdOrdem,
-                           IdItem = item.IdItem,
-                           Descricao = item.Descricao,
-                           IdUnidadeDeMedida = item.IdUnidadeDeMedida,
-                           Quantidade = item.Quantidade,
-                           ValorUnitario = item.ValorUnitario,
-                           TimeStamp = item.TimeStamp
-                       };
-            }
-        }
-
         public OrdemDeCompraBO Consulta(int idOrdem)
         {
             return ListaOrdens(new List<int> { idOrdem }).FirstOrDefault();
@@ -53,13 +16,142 @@ namespace DataAccess.Repository
 
         public List<OrdemDeCompraBO> ListaOrdens(List<int> idsOrdens)
         {
-            List<OrdemDeCompraBO> ordens = QueryOrdens.Where(o => idsOrdens.Contains(o.Id)).ToList();
-            ILookup<int, OrdemDeCompraBO.ItemBO> itens = QueryItens.Where(i => idsOrdens.Contains(i.IdOrdem)).OrderBy(i => i.Id).ToLookup(i => i.IdOrdem);
+            List<OrdemDeCompraEntity> ordens = Db.GetTable<OrdemDeCompraEntity>().Where(o => idsOrdens.Contains(o.Id)).OrderBy(o => o.Id).ToList();
+            List<ItemDeOrdemDeCompraEntity> itens = Db.GetTable<ItemDeOrdemDeCompraEntity>().Where(i => idsOrdens.Contains(i.IdOrdem)).OrderBy(i => i.Id).ToList();
+            List<int> idsItens = itens.Select(i => i.Id).ToList();
+            ILookup<int, ItemDeOrdemDeCompraOrigemEntity> origens = Db.GetTable<ItemDeOrdemDeCompraOrigemEntity>().Where(o => idsItens.Contains(o.IdItemDeOrdem)).OrderBy(o => o.Id).ToLookup(o => o.IdItemDeOrdem);
+            ILookup<int, ItemDeOrdemDeCompraEntity> itensDaOrdem = itens.ToLookup(i => i.IdOrdem);
+            return ordens.Select(o =>
+            {
+                var ordem = new OrdemDeCompraBO
+                {
+                    Id = o.Id,
+                    Uid = o.Uid == null ? Guid.Empty : Guid.Parse(o.Uid),
+                    IdEmpresa = o.IdEmpresa,
+                    IdFornecedor = o.IdFornecedor,
+                    Data = o.Data,
+                    Situacao = o.Situacao,
+                    IdMoeda = o.IdMoeda,
+                    Observacoes = o.Observacoes,
+                    IdUsuarioAprovador = o.IdUsuarioAprovador,
+                    DataDaAprovacao = o.DataDaAprovacao,
+                    TimeStamp = o.TimeStamp
+                };
+                foreach (ItemDeOrdemDeCompraEntity i in itensDaOrdem[o.Id])
+                {
+                    var item = new OrdemDeCompraBO.ItemBO
+                    {
+                        Id = i.Id, IdOrdem = i.IdOrdem, IdItem = i.IdItem, Descricao = i.Descricao, IdUnidadeDeMedida = i.IdUnidadeDeMedida,
+                        Quantidade = i.Quantidade, ValorUnitario = i.ValorUnitario, TimeStamp = i.TimeStamp
+                    };
+                    item.Origens.AddRange(origens[i.Id].Select(r => new OrdemDeCompraBO.OrigemBO { Id = r.Id, IdItemDeRequisicao = r.IdItemDeRequisicao, Quantidade = r.Quantidade, TimeStamp = r.TimeStamp }));
+                    ordem.Itens.Add(item);
+                }
+                return ordem;
+            }).ToList();
+        }
+
+        public void Salva(IEnumerable<OrdemDeCompraBO> ordens)
+        {
             foreach (OrdemDeCompraBO ordem in ordens)
             {
-                ordem.Itens.AddRange(itens[ordem.Id]);
+                Salva(ordem);
             }
-            return ordens;
+        }
+
+        /// <summary>
+        /// Queues the order and its items: stored items matched by Id are updated, the others
+        /// inserted and those left over deleted; the origins of each item are written anew. New
+        /// children follow the keys the database gives.
+        /// </summary>
+        public void Salva(OrdemDeCompraBO ordem)
+        {
+            OrdemDeCompraEntity entity;
+            if (ordem.Id == 0)
+            {
+                entity = new OrdemDeCompraEntity();
+                Db.GetTable<OrdemDeCompraEntity>().InsertOnSubmit(entity);
+            }
+            else
+            {
+                entity = Db.GetTable<OrdemDeCompraEntity>().Cast<OrdemDeCompraEntity>().Where(o => o.Id == ordem.Id).FirstOrDefault();
+                if (entity == null)
+                {
+                    throw new Exception("Ordem não encontrada!");
+                }
+            }
+            entity.Uid = ordem.Uid == Guid.Empty ? null : ordem.Uid.ToString();
+            entity.IdEmpresa = ordem.IdEmpresa;
+            entity.IdFornecedor = ordem.IdFornecedor;
+            entity.Data = ordem.Data;
+            entity.Situacao = ordem.Situacao;
+            entity.IdMoeda = ordem.IdMoeda;
+            entity.Observacoes = ordem.Observacoes;
+            entity.IdUsuarioAprovador = ordem.IdUsuarioAprovador;
+            entity.DataDaAprovacao = ordem.DataDaAprovacao;
+            Copia(ordem.TimeStamp, entity.TimeStamp);
+            entity.PropertyChanged += ordem.EntityChanged;
+
+            var itens = Db.GetTable<ItemDeOrdemDeCompraEntity>();
+            var origens = Db.GetTable<ItemDeOrdemDeCompraOrigemEntity>();
+            Dictionary<int, ItemDeOrdemDeCompraEntity> itensAExcluir = itens.Where(i => i.IdOrdem == ordem.Id && ordem.Id != 0).ToDictionary(i => i.Id);
+            List<int> idsItensGravados = itensAExcluir.Keys.ToList();
+            origens.DeleteAllOnSubmit(origens.Where(o => idsItensGravados.Contains(o.IdItemDeOrdem)).ToList());
+            foreach (OrdemDeCompraBO.ItemBO item in ordem.Itens)
+            {
+                if (item.Id == 0 || !itensAExcluir.TryGetValue(item.Id, out ItemDeOrdemDeCompraEntity itemEntity))
+                {
+                    item.Id = 0;
+                    itemEntity = new ItemDeOrdemDeCompraEntity();
+                    itens.InsertOnSubmit(itemEntity);
+                }
+                itensAExcluir.Remove(item.Id);
+                itemEntity.IdItem = item.IdItem;
+                itemEntity.Descricao = item.Descricao;
+                itemEntity.IdUnidadeDeMedida = item.IdUnidadeDeMedida;
+                itemEntity.Quantidade = item.Quantidade;
+                itemEntity.ValorUnitario = item.ValorUnitario;
+                ItemDeOrdemDeCompraEntity itemDaOrdem = itemEntity;
+                itemEntity.IdOrdem = entity.Id;
+                entity.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(OrdemDeCompraEntity.Id))
+                        itemDaOrdem.IdOrdem = entity.Id;
+                };
+                itemEntity.PropertyChanged += item.EntityChanged;
+                foreach (OrdemDeCompraBO.OrigemBO origem in item.Origens)
+                {
+                    var origemEntity = new ItemDeOrdemDeCompraOrigemEntity { IdItemDeOrdem = itemEntity.Id, IdItemDeRequisicao = origem.IdItemDeRequisicao, Quantidade = origem.Quantidade };
+                    itemEntity.PropertyChanged += (sender, e) =>
+                    {
+                        if (e.PropertyName == nameof(ItemDeOrdemDeCompraEntity.Id))
+                            origemEntity.IdItemDeOrdem = itemDaOrdem.Id;
+                    };
+                    origemEntity.PropertyChanged += origem.EntityChanged;
+                    origens.InsertOnSubmit(origemEntity);
+                }
+            }
+            itens.DeleteAllOnSubmit(itensAExcluir.Values);
+        }
+
+        public void ExcluiOrdem(int idOrdem)
+        {
+            OrdemDeCompraEntity entity = Db.GetTable<OrdemDeCompraEntity>().Cast<OrdemDeCompraEntity>().Where(o => o.Id == idOrdem).FirstOrDefault();
+            if (entity == null)
+            {
+                throw new Exception("Ordem não encontrada!");
+            }
+            List<int> notas = Db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().Where(i => i.IdOrdemDeCompra == idOrdem).Select(i => i.IdNota).Distinct().ToList();
+            if (notas.Any())
+            {
+                List<int> numeros = Db.GetTable<NotaFiscalDeFornecedorEntity>().Where(n => notas.Contains(n.Id)).Select(n => n.NumeroNotaFiscal).ToList();
+                throw new Exception($"A ordem de compra {idOrdem} é entregue pelas notas fiscais {string.Join(", ", numeros.OrderBy(n => n))}!");
+            }
+            List<ItemDeOrdemDeCompraEntity> itens = Db.GetTable<ItemDeOrdemDeCompraEntity>().Where(i => i.IdOrdem == idOrdem).ToList();
+            List<int> idsItens = itens.Select(i => i.Id).ToList();
+            Db.GetTable<ItemDeOrdemDeCompraOrigemEntity>().DeleteAllOnSubmit(Db.GetTable<ItemDeOrdemDeCompraOrigemEntity>().Where(o => idsItens.Contains(o.IdItemDeOrdem)).ToList());
+            Db.GetTable<ItemDeOrdemDeCompraEntity>().DeleteAllOnSubmit(itens);
+            Db.GetTable<OrdemDeCompraEntity>().DeleteOnSubmit(entity);
         }
     }
 }

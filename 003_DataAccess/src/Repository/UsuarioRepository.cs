@@ -22,9 +22,18 @@ namespace DataAccess.Repository
                     IdPerfil = usuario.IdPerfil,
                     Nome = usuario.Nome,
                     ValorAlcadaCompras = usuario.ValorAlcadaCompras ?? 0m,
+                    Email = usuario.Email,
                     TimeStamp = usuario.TimeStamp
                 });
             }
+        }
+
+        /// <summary>
+        /// Returns null when no user has this id.
+        /// </summary>
+        public UsuarioBO Consulta(int idUsuario)
+        {
+            return QueryUsuarios.FirstOrDefault(u => u.Id == idUsuario);
         }
 
         public UsuarioBO ConsultaUsuarioDaSessao()

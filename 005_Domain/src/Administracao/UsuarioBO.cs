@@ -81,6 +81,8 @@ namespace Domain.Administracao
         /// </summary>
         public decimal ValorAlcadaCompras { get; set; }
 
+        public string Email { get; set; }
+
         private PerfilBO perfil;
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Constants.Constants;
 using DataTransfer.DTO;
+using Infra.Email;
 using Newtonsoft.Json;
 
 namespace Domain.Compras
@@ -100,6 +101,28 @@ namespace Domain.Compras
                     Quantidade = i.Quantidade
                 }).ToList()
             };
+        }
+
+        /// <summary>
+        /// The e-mails asking each user to pre-approve the requisition.
+        /// </summary>
+        public List<ParametrosDeEmail> GeraSolicitacoesDePreAprovacao(List<int> idsUsuarios)
+        {
+            return SolicitacoesDeAprovacao.Gera(repositorio, idsUsuarios, $"Pré-aprovação da requisição de compra {Id}", descreve("aguarda a sua pré-aprovação"));
+        }
+
+        /// <summary>
+        /// The e-mails asking each user to approve the requisition.
+        /// </summary>
+        public List<ParametrosDeEmail> GeraSolicitacoesDeAprovacao(List<int> idsUsuarios)
+        {
+            return SolicitacoesDeAprovacao.Gera(repositorio, idsUsuarios, $"Aprovação da requisição de compra {Id}", descreve("aguarda a sua aprovação"));
+        }
+
+        private string descreve(string pedido)
+        {
+            var itens = string.Join("\r\n", Itens.Select(i => $"- {i.Quantidade:#,##0.####} {i.Descricao ?? "item de estoque " + i.IdItemDeEstoque}"));
+            return $"A requisição de compra {Id} de {Data:dd/MM/yyyy} {pedido}.\r\n\r\n{itens}\r\n\r\n{Observacoes}".TrimEnd();
         }
 
         public void PreAprova()

@@ -14,5 +14,15 @@ namespace Domain.interfaces
         /// The orders of the ids that exist, with their items; unknown ids are left out.
         /// </summary>
         List<OrdemDeCompraBO> ListaOrdens(List<int> idsOrdens);
+
+        void Salva(OrdemDeCompraBO ordem);
+
+        void Salva(IEnumerable<OrdemDeCompraBO> ordens);
+
+        /// <summary>
+        /// Queues the deletion of the order and its items; an order a supplier invoice delivers is
+        /// refused.
+        /// </summary>
+        void ExcluiOrdem(int idOrdem);
     }
 }

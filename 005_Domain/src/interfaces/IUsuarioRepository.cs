@@ -11,6 +11,11 @@ namespace Domain.interfaces
         UsuarioBO ConsultaUsuarioDaSessao();
 
         /// <summary>
+        /// Returns null when no user has this id.
+        /// </summary>
+        UsuarioBO Consulta(int idUsuario);
+
+        /// <summary>
         /// The user with this name, or null.
         /// </summary>
         UsuarioBO Consulta(string nome);

@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using DataAccess.Context;
+using DataAccess.Entity;
+using DataTransfer.DTO;
+using Domain.Compras;
+using Xunit;
+
+namespace Tests.ComprasAPI
+{
+    /// <summary>
+    /// Purchase orders (C5): approval by the purchase limit (alçada) of the session's user,
+    /// cancellation, and deletion refused while an invoice delivers the order.
+    /// </summary>
+    public class OrdensDeComprasTests : IClassFixture<BancoDeComprasFixture>
+    {
+        private readonly BancoDeComprasFixture banco;
+
+        public OrdensDeComprasTests(BancoDeComprasFixture banco)
+        {
+            this.banco = banco;
+        }
+
+        private T NaSessao<T>(Func<Repositorio, T> acao)
+        {
+            try
+            {
+                WorkingUnit.Init(banco.Sessao);
+                WorkingUnit.StartTransaction();
+                var resultado = acao(new Repositorio());
+                WorkingUnit.CommitTransaction();
+                return resultado;
+            }
+            catch
+            {
+                WorkingUnit.RollbackTransaction();
+                throw;
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        /// <summary>As SalvaOrdemDeCompra does: a new approved order is approved by the session's user.</summary>
+        private OrdemDeCompraBO Salva(OrdemDeCompraDTO dto) => NaSessao(repositorio =>
+        {
+            var usuario = repositorio.Usuarios.ConsultaUsuarioDaSessao();
+            var ordem = dto.IdOrdem != 0 ? repositorio.OrdensDeCompras.Consulta(dto.IdOrdem) : new OrdemDeCompraBO { Uid = Guid.NewGuid() };
+            if (ordem == null) throw new Exception("Ordem não encontrada!");
+            ordem.Repositorio = repositorio;
+            ordem.Atualiza(dto);
+            if (ordem.Id == 0 && ordem.IsAprovada)
+                ordem.Aprova(usuario);
+            repositorio.OrdensDeCompras.Salva(ordem);
+            repositorio.SubmitChanges();
+            return ordem;
+        });
+
+        private static OrdemDeCompraDTO Ordem(int idFornecedor, decimal quantidade, bool aprovar) => new OrdemDeCompraDTO
+        {
+            IdEmpresa = 1, IdFornecedor = idFornecedor, Data = new DateTime(2025, 6, 2), Aprovar = aprovar,
+            Itens = { new OrdemDeCompraDTO.ItemDTO { Descricao = "SEMENTE DE SOJA", Quantidade = quantidade, ValorUnitario = 300m, Origens = { new OrdemDeCompraDTO.OrigemDTO { IdItemDeRequisicao = 77, QuantidadeRequisitada = quantidade } } } }
+        };
+
+        [Fact]
+        public void C5_ordem_aprovada_dentro_da_alcada_cancelada_e_excluida_so_sem_notas()
+        {
+            NaSessao(r =>
+            {
+                var db = WorkingUnit.GetDb();
+                db.GetTable<UsuarioEntity>().Cast<UsuarioEntity>().Where(u => u.Id == 1).First().ValorAlcadaCompras = 10000m;
+                db.GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(new ParametroDeSistemaEntity { Nome = "APROVAR_ORDENS_DE_COMPRA_POR_ALCADA", Valor = "S" });
+                db.SubmitChanges();
+                DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeComprasFixture.Banco).ParametrosDeSistema = null;
+                return 0;
+            });
+
+            // 40 x 300 = 12.000 exceeds the limit of 10.000: refused, nothing saved; 30 x 300 passes.
+            Assert.Equal("Alçada insuficiente!", Assert.Throws<Exception>(() => Salva(Ordem(banco.Fornecedor, 40, true))).Message);
+            Assert.Equal(1, NaSessao(r => WorkingUnit.GetDb().GetTable<OrdemDeCompraEntity>().Count()));
+            var aprovada = Salva(Ordem(banco.Fornecedor, 30, true));
+            var lida = NaSessao(r => r.OrdensDeCompras.Consulta(aprovada.Id));
+            Assert.Equal((true, (int?)1, 9000m, 77), (lida.IsAprovada, lida.IdUsuarioAprovador, lida.ValorLiquido, lida.Itens.Single().Origens.Single().IdItemDeRequisicao));
+            var pendente = Salva(Ordem(banco.Fornecedor, 50, false));
+            Assert.False(pendente.IsAprovada);
+
+            // Cancelled once; a cancelled order is neither cancelled again nor approved.
+            NaSessao(r => { var o = r.OrdensDeCompras.Consulta(pendente.Id); o.Cancela(); r.OrdensDeCompras.Salva(o); r.SubmitChanges(); return 0; });
+            Assert.Equal($"Ordem de compra {pendente.Id} já cancelada!", Assert.Throws<Exception>(() => NaSessao(r => { r.OrdensDeCompras.Consulta(pendente.Id).Cancela(); return 0; })).Message);
+            Assert.Equal($"Ordem de compra {pendente.Id} cancelada!", Assert.Throws<Exception>(() => NaSessao(r =>
+            {
+                var o = r.OrdensDeCompras.Consulta(pendente.Id);
+                o.Repositorio = r;
+                o.Aprova(r.Usuarios.ConsultaUsuarioDaSessao());
+                return 0;
+            })).Message);
+
+            // An invoice delivering the approved order keeps it from being deleted; the cancelled one goes.
+            NaSessao(r =>
+            {
+                var db = WorkingUnit.GetDb();
+                var nota = new NotaFiscalDeFornecedorEntity { NumeroNotaFiscal = 9100, DataDeEmissao = DateTime.Today, DataDeEntrada = DateTime.Today, IdEmpresa = 1, IdFornecedor = banco.Fornecedor, IdTipoDeEntrada = 1 };
+                db.GetTable<NotaFiscalDeFornecedorEntity>().InsertOnSubmit(nota);
+                db.SubmitChanges();
+                db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().InsertOnSubmit(new ItemDeNotaFiscalDeFornecedorEntity { IdNota = nota.Id, IdOrdemDeCompra = aprovada.Id, Quantidade = 30 });
+                db.SubmitChanges();
+                return 0;
+            });
+            Assert.Equal($"A ordem de compra {aprovada.Id} é entregue pelas notas fiscais 9100!",
+                         Assert.Throws<Exception>(() => NaSessao(r => { r.OrdensDeCompras.ExcluiOrdem(aprovada.Id); r.SubmitChanges(); return 0; })).Message);
+            NaSessao(r => { r.OrdensDeCompras.ExcluiOrdem(pendente.Id); r.SubmitChanges(); return 0; });
+            Assert.Null(NaSessao(r => r.OrdensDeCompras.Consulta(pendente.Id)));
+            Assert.Empty(NaSessao(r => WorkingUnit.GetDb().GetTable<ItemDeOrdemDeCompraOrigemEntity>().Where(o => o.Quantidade == 50).ToList()));
+            Assert.Equal("Ordem não encontrada!", Assert.Throws<Exception>(() => NaSessao(r => { r.OrdensDeCompras.ExcluiOrdem(pendente.Id); return 0; })).Message);
+        }
+    }
+}
