@@ -13,9 +13,12 @@ namespace DataTransfer.DTO
         public int IdEmpresa { get; set; }
         public int IdFornecedor { get; set; }
         public DateTime Data { get; set; }
+        public string TipoDeOrdem { get; set; }
         public int? IdMoeda { get; set; }
         public string Observacoes { get; set; }
         public bool Aprovar { get; set; }
+        public int Situacao { get; set; }
+        public decimal ValorLiquido { get; set; }
         public byte[] TimeStamp { get; set; }
         public List<ItemDTO> Itens { get; set; } = new List<ItemDTO>();
 
@@ -27,6 +30,7 @@ namespace DataTransfer.DTO
             public int? IdUnidadeDeMedida { get; set; }
             public decimal Quantidade { get; set; }
             public decimal ValorUnitario { get; set; }
+            public decimal QuantidadeEntregue { get; set; }
             public List<OrigemDTO> Origens { get; set; } = new List<OrigemDTO>();
         }
 

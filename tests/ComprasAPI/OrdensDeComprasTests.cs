@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DataAccess.Context;
 using DataAccess.Entity;
+using DataAccess.Reader;
 using DataTransfer.DTO;
 using Domain.Compras;
 using Xunit;
@@ -113,6 +114,51 @@ namespace Tests.ComprasAPI
             Assert.Null(NaSessao(r => r.OrdensDeCompras.Consulta(pendente.Id)));
             Assert.Empty(NaSessao(r => WorkingUnit.GetDb().GetTable<ItemDeOrdemDeCompraOrigemEntity>().Where(o => o.Quantidade == 50).ToList()));
             Assert.Equal("Ordem não encontrada!", Assert.Throws<Exception>(() => NaSessao(r => { r.OrdensDeCompras.ExcluiOrdem(pendente.Id); return 0; })).Message);
+        }
+
+        [Fact]
+        public void C4_ordens_consultadas_e_listadas_com_o_que_as_notas_entregaram()
+        {
+            var dto = Ordem(banco.Fornecedor, 10, false);
+            dto.Data = new DateTime(2024, 2, 10); dto.TipoDeOrdem = OrdensDeComprasReader.ServicosAgricolas;
+            dto.Itens.Add(new OrdemDeCompraDTO.ItemDTO { IdItem = banco.Adubo, Quantidade = 8, ValorUnitario = 150m });
+            var ordem = Salva(dto);
+            NaSessao(r =>
+            {
+                var o = r.OrdensDeCompras.Consulta(ordem.Id);
+                o.Situacao = (int)Domain.Administracao.Enumeradores.OrdemDeCompraSituacao.Aprovada;
+                r.OrdensDeCompras.Salva(o);
+                var db = WorkingUnit.GetDb();
+                var nota = new NotaFiscalDeFornecedorEntity { NumeroNotaFiscal = 9200, SerieNotaFiscal = "1", DataDeEmissao = new DateTime(2024, 2, 20), DataDeEntrada = new DateTime(2024, 2, 21), IdEmpresa = 1, IdFornecedor = banco.Fornecedor, IdTipoDeEntrada = 1 };
+                db.GetTable<NotaFiscalDeFornecedorEntity>().InsertOnSubmit(nota);
+                db.SubmitChanges();
+                // The seed is delivered in full, the fertiliser in part (5 of 8).
+                db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().InsertAllOnSubmit(new[]
+                {
+                    new ItemDeNotaFiscalDeFornecedorEntity { IdNota = nota.Id, IdOrdemDeCompra = ordem.Id, IdItemDeOrdemDeCompra = ordem.Itens[0].Id, Quantidade = 10, ValorLiquido = 3000 },
+                    new ItemDeNotaFiscalDeFornecedorEntity { IdNota = nota.Id, IdOrdemDeCompra = ordem.Id, IdItemDeOrdemDeCompra = ordem.Itens[1].Id, Quantidade = 5, ValorLiquido = 750 }
+                });
+                db.SubmitChanges();
+                return 0;
+            });
+
+            var lida = NaSessao(r => new OrdemDeCompraReader().ConsultaOrdem(ordem.Id));
+            Assert.Equal((4200m, 2), (lida.ValorLiquido, lida.Situacao));
+            Assert.Equal(new[] { 10m, 5m }, lida.Itens.Select(i => i.QuantidadeEntregue));
+            Assert.Null(NaSessao(r => new OrdemDeCompraReader().ConsultaOrdem(9999)));
+            Assert.Equal(ordem.Id, NaSessao(r => new OrdemDeCompraReader().ConsultaUltimaOrdem(1)).IdOrdem);
+            var doPeriodo = NaSessao(r => new OrdensDeComprasReader().ListaOrdens(new DateTime(2024, 2, 1), new DateTime(2024, 2, 29))).Single();
+            Assert.Equal((ordem.Id, "AGROPECUÁRIA BOA SAFRA", 4200m), (doPeriodo.Id, doPeriodo.NomeDoFornecedor, doPeriodo.ValorLiquido));
+            Assert.Contains(ordem.Id, NaSessao(r => new OrdensDeComprasReader().ListaOrdens(banco.Fornecedor)).Select(o => o.Id));
+            Assert.Equal(new[] { ordem.Id }, NaSessao(r => new OrdensDeComprasReader().ListaOrdensDeComprasDeServicosAgricolas()).Select(o => o.Id));
+
+            // What is still to receive: only the fertiliser, 3 left; its deliveries list the invoice.
+            Assert.Contains(ordem.Id, NaSessao(r => new OrdemDeCompraComSaldoAReceberReader().ListaOrdens(banco.Fornecedor, 1)).Select(o => o.Id));
+            Assert.Empty(NaSessao(r => new OrdemDeCompraComSaldoAReceberReader().ListaOrdens(banco.Fornecedor, 2)));
+            var aVincular = NaSessao(r => new ItensDeOrdensDeCompraAVincularReader().Lista(banco.Fornecedor, banco.Adubo, null)).Single();
+            Assert.Equal((ordem.Itens[1].Id, 3m), (aVincular.IdItemDeOrdemDeCompra, aVincular.SaldoAReceber));
+            var entrega = NaSessao(r => new DetalhamentoDeEntregasReader().ListaEntregasDeItem(ordem.Itens[1].Id)).Single();
+            Assert.Equal((9200, 5m, new DateTime(2024, 2, 21)), (entrega.NumeroNotaFiscal, entrega.Quantidade, entrega.DataDeEntrada));
         }
     }
 }

@@ -145,13 +145,14 @@ CREATE TABLE [NotaReferenciadaDeNotaFiscalDeFornecedor] (
 )
 GO
 
--- A purchase order: company, supplier, date, situation (Enumeradores.OrdemDeCompraSituacao), currency and who approved it.
+-- A purchase order: company, supplier, date, kind, situation (Enumeradores.OrdemDeCompraSituacao), currency and who approved it.
 CREATE TABLE [OrdemDeCompra] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Uid] nvarchar(max) NULL,
     [IdEmpresa] int NOT NULL,
     [IdFornecedor] int NOT NULL,
     [Data] datetime NOT NULL,
+    [TipoDeOrdem] nvarchar(max) NULL,
     [Situacao] int NOT NULL,
     [IdMoeda] int NULL,
     [Observacoes] nvarchar(max) NULL,

@@ -5,7 +5,7 @@ using Domain.entity;
 namespace DataAccess.Entity
 {
     /// <summary>
-    /// A purchase order: company, supplier, date, situation (Enumeradores.OrdemDeCompraSituacao), currency and who approved it.
+    /// A purchase order: company, supplier, date, kind, situation (Enumeradores.OrdemDeCompraSituacao), currency and who approved it.
     /// </summary>
     [Table(Name = "OrdemDeCompra")]
     public class OrdemDeCompraEntity : BasicEntity
@@ -16,6 +16,7 @@ namespace DataAccess.Entity
         private int _idEmpresa;
         private int _idFornecedor;
         private DateTime _data;
+        private string _tipoDeOrdem;
         private int _situacao;
         private int? _idMoeda;
         private string _observacoes;
@@ -39,6 +40,9 @@ namespace DataAccess.Entity
 
         [Column]
         public DateTime Data { get => _data; set { if (_data == value) return; _data = value; NotifyPropertyChanged(nameof(Data)); } }
+
+        [Column]
+        public string TipoDeOrdem { get => _tipoDeOrdem; set { if (String.Equals(_tipoDeOrdem, value, StringComparison.Ordinal)) return; _tipoDeOrdem = value; NotifyPropertyChanged(nameof(TipoDeOrdem)); } }
 
         [Column]
         public int Situacao { get => _situacao; set { if (_situacao == value) return; _situacao = value; NotifyPropertyChanged(nameof(Situacao)); } }

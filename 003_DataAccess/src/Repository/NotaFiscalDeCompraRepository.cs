@@ -24,21 +24,6 @@ namespace DataAccess.Repository
             return entity == null ? null : carregaNota(entity, repositorio);
         }
 
-        public NotaFiscalDeCompraBO ConsultaNota(string chaveDeAcesso, int idFornecedor, int numeroDaNota, string serieDaNota)
-        {
-            NotaFiscalDeFornecedorEntity entity = Db.GetTable<NotaFiscalDeFornecedorEntity>()
-                .Where(n => (chaveDeAcesso == null ? n.ChaveDeAcesso == null : n.ChaveDeAcesso == chaveDeAcesso) && n.IdFornecedor == idFornecedor && n.NumeroNotaFiscal == numeroDaNota && n.SerieNotaFiscal == serieDaNota)
-                .OrderBy(n => n.Id)
-                .FirstOrDefault();
-            return entity == null ? null : carregaNota(entity, null);
-        }
-
-        public List<NotaFiscalDeCompraBO> ListaNotas(IEnumerable<int> idsNotas)
-        {
-            List<int> ids = idsNotas.ToList();
-            return Db.GetTable<NotaFiscalDeFornecedorEntity>().Where(n => ids.Contains(n.Id)).OrderBy(n => n.Id).ToList().Select(n => carregaNota(n, null)).ToList();
-        }
-
         private NotaFiscalDeCompraBO carregaNota(NotaFiscalDeFornecedorEntity entity, IRepositorio repositorio)
         {
             int idNota = entity.Id;

@@ -30,6 +30,7 @@ namespace DataAccess.Repository
                     IdEmpresa = o.IdEmpresa,
                     IdFornecedor = o.IdFornecedor,
                     Data = o.Data,
+                    TipoDeOrdem = o.TipoDeOrdem,
                     Situacao = o.Situacao,
                     IdMoeda = o.IdMoeda,
                     Observacoes = o.Observacoes,
@@ -84,6 +85,7 @@ namespace DataAccess.Repository
             entity.IdEmpresa = ordem.IdEmpresa;
             entity.IdFornecedor = ordem.IdFornecedor;
             entity.Data = ordem.Data;
+            entity.TipoDeOrdem = ordem.TipoDeOrdem;
             entity.Situacao = ordem.Situacao;
             entity.IdMoeda = ordem.IdMoeda;
             entity.Observacoes = ordem.Observacoes;

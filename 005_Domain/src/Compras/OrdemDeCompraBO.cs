@@ -19,6 +19,7 @@ namespace Domain.Compras
         public int IdEmpresa { get; set; }
         public int IdFornecedor { get; set; }
         public DateTime Data { get; set; }
+        public string TipoDeOrdem { get; set; }
         public int Situacao { get; set; }
         public int? IdMoeda { get; set; }
         public string Observacoes { get; set; }
@@ -81,6 +82,7 @@ namespace Domain.Compras
             IdEmpresa = ordemDTO.IdEmpresa;
             IdFornecedor = ordemDTO.IdFornecedor;
             Data = ordemDTO.Data;
+            TipoDeOrdem = ordemDTO.TipoDeOrdem;
             IdMoeda = ordemDTO.IdMoeda;
             Observacoes = ordemDTO.Observacoes;
             TimeStamp = ordemDTO.TimeStamp;

@@ -12,16 +12,6 @@ namespace Domain.interfaces
         NotaFiscalDeCompraBO ConsultaNota(int idNota, IRepositorio repositorio);
 
         /// <summary>
-        /// The supplier's invoice of that access key, number and series, or null.
-        /// </summary>
-        NotaFiscalDeCompraBO ConsultaNota(string chaveDeAcesso, int idFornecedor, int numeroDaNota, string serieDaNota);
-
-        /// <summary>
-        /// The invoices of the ids that exist, by id.
-        /// </summary>
-        List<NotaFiscalDeCompraBO> ListaNotas(IEnumerable<int> idsNotas);
-
-        /// <summary>
         /// Queues the invoice and its items, withheld taxes and referenced notes: stored children
         /// matched by Id are updated, the others inserted and those left over deleted.
         /// </summary>
