@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Context;
 using DataAccess.Entity;
@@ -159,6 +160,42 @@ namespace Tests.ComprasAPI
             Assert.Equal((ordem.Itens[1].Id, 3m), (aVincular.IdItemDeOrdemDeCompra, aVincular.SaldoAReceber));
             var entrega = NaSessao(r => new DetalhamentoDeEntregasReader().ListaEntregasDeItem(ordem.Itens[1].Id)).Single();
             Assert.Equal((9200, 5m, new DateTime(2024, 2, 21)), (entrega.NumeroNotaFiscal, entrega.Quantidade, entrega.DataDeEntrada));
+        }
+
+        [Fact]
+        public void C10_medicao_alem_do_contratado_aguarda_aprovacao_e_medicao_integrada_a_nota_e_listada()
+        {
+            // As SalvaMedicaoDeServico does; the fixture's order contracts 101.
+            Func<MedicaoDeServicoDTO, MedicaoDeServicoBO> salva = dto => NaSessao(r =>
+            {
+                var bo = dto.Id == 0 ? new MedicaoDeServicoBO() : r.MedicoesDeServicos.ConsultaMedicao(dto.Id);
+                bo.Repositorio = r;
+                bo.Atualiza(dto);
+                r.MedicoesDeServicos.SalvaMedicao(bo);
+                r.SubmitChanges();
+                return bo;
+            });
+            var primeira = salva(new MedicaoDeServicoDTO { IdOrdemDeCompra = banco.Ordem, Data = new DateTime(2025, 7, 1), Quantidade = 60, Valor = 9000 });
+            Assert.False(primeira.IsPendente);
+            var segunda = salva(new MedicaoDeServicoDTO { IdOrdemDeCompra = banco.Ordem, Data = new DateTime(2025, 7, 15), Quantidade = 50, Valor = 7500 });
+            Assert.True(segunda.IsPendente);
+            // Measured down to what is left, it no longer needs approval.
+            Assert.False(salva(new MedicaoDeServicoDTO { Id = segunda.Id, IdOrdemDeCompra = banco.Ordem, Quantidade = 41, Valor = 6150, TimeStamp = segunda.TimeStamp }).IsPendente);
+            Assert.Equal("Ordem de compra não encontrada!", Assert.Throws<Exception>(() => salva(new MedicaoDeServicoDTO { IdOrdemDeCompra = 9999, Quantidade = 1 })).Message);
+
+            NaSessao(r =>
+            {
+                WorkingUnit.GetDb().GetTable<IntegracaoDeNotaFiscalDeFornecedor>().InsertOnSubmit(new IntegracaoDeNotaFiscalDeFornecedor { IdNotaFiscal = 321, IdObjeto = primeira.Id, TipoDeIntegracao = MedicaoDeServicoReader.IntegracaoDeMedicao, Valor = 9000 });
+                WorkingUnit.GetDb().SubmitChanges();
+                return 0;
+            });
+            var medicoes = NaSessao(r => new MedicaoDeServicoReader().ListaMedicoes(new List<int> { primeira.Id, segunda.Id }));
+            Assert.Equal(new[] { (60m, 1), (41m, 0) }, medicoes.Select(m => (m.Quantidade, m.ItensDeNotasFiscais.Count)));
+            Assert.Null(NaSessao(r => new MedicaoDeServicoReader().ConsultaMedicao(9999)));
+
+            Assert.Equal("Medição não encontrada!", Assert.Throws<Exception>(() => NaSessao(r => { r.MedicoesDeServicos.ExcluiMedicoes(new List<int> { segunda.Id, 9999 }); return 0; })).Message);
+            NaSessao(r => { r.MedicoesDeServicos.ExcluiMedicoes(new List<int> { segunda.Id }); r.SubmitChanges(); return 0; });
+            Assert.Single(NaSessao(r => r.MedicoesDeServicos.ListaMedicoesDaOrdem(banco.Ordem)));
         }
     }
 }

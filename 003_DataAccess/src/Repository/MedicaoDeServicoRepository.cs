@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using Domain.Compras;
@@ -8,6 +9,21 @@ namespace DataAccess.Repository
 {
     public class MedicaoDeServicoRepository : RepositoryBase, IMedicaoDeServicoRepository
     {
+        public List<MedicaoDeServicoBO> ListaMedicoesDaOrdem(int idOrdemDeCompra)
+        {
+            return Db.GetTable<MedicaoDeServicoEntity>().Where(m => m.IdOrdemDeCompra == idOrdemDeCompra).OrderBy(m => m.Id)
+                     .Select(m => new MedicaoDeServicoBO { Id = m.Id, IdOrdemDeCompra = m.IdOrdemDeCompra, Data = m.Data, Quantidade = m.Quantidade, Valor = m.Valor, Aprovacao = m.Aprovacao, TimeStamp = m.TimeStamp })
+                     .ToList();
+        }
+
+        public void ExcluiMedicoes(List<int> idsMedicoes)
+        {
+            var medicoes = Db.GetTable<MedicaoDeServicoEntity>().Where(m => idsMedicoes.Contains(m.Id)).ToList();
+            if (medicoes.Count != idsMedicoes.Distinct().Count())
+                throw new Exception("Medição não encontrada!");
+            Db.GetTable<MedicaoDeServicoEntity>().DeleteAllOnSubmit(medicoes);
+        }
+
         public MedicaoDeServicoBO ConsultaMedicao(int idMedicao)
         {
             return Db.GetTable<MedicaoDeServicoEntity>().Cast<MedicaoDeServicoEntity>().Where(m => m.Id == idMedicao).Select(m => new MedicaoDeServicoBO

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Domain.Compras;
 
 namespace Domain.interfaces
@@ -13,5 +14,12 @@ namespace Domain.interfaces
         /// Id 0 inserts; any other Id must exist. Written by the next SubmitChanges.
         /// </summary>
         void SalvaMedicao(MedicaoDeServicoBO medicao);
+
+        List<MedicaoDeServicoBO> ListaMedicoesDaOrdem(int idOrdemDeCompra);
+
+        /// <summary>
+        /// Queues the deletion of the measurements; an unknown id throws.
+        /// </summary>
+        void ExcluiMedicoes(List<int> idsMedicoes);
     }
 }
