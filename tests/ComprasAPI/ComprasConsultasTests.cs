@@ -128,6 +128,30 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
+        public void C7_integracoes_da_nota_com_contas_a_pagar_listadas_por_conta_e_excluidas()
+        {
+            var ids = NaSessao(() =>
+            {
+                var db = WorkingUnit.GetDb();
+                var integracoes = new[]
+                {
+                    new IntegracaoDeNotaFiscalDeFornecedor { IdNotaFiscal = 501, IdObjeto = 40, TipoDeIntegracao = "CONTA A PAGAR", Valor = 100 },
+                    new IntegracaoDeNotaFiscalDeFornecedor { IdNotaFiscal = 502, IdObjeto = 40, TipoDeIntegracao = "CONTA A PAGAR", Valor = 50 },
+                    new IntegracaoDeNotaFiscalDeFornecedor { IdNotaFiscal = 502, IdObjeto = 40, TipoDeIntegracao = "BAIXA DE ADIANTAMENTO", Valor = 20 }
+                };
+                db.GetTable<IntegracaoDeNotaFiscalDeFornecedor>().InsertAllOnSubmit(integracoes);
+                db.SubmitChanges();
+                return integracoes.Select(i => i.Id).ToList();
+            });
+            // As ExcluiIntegracaoDeNotaFiscalDeEntrada reads them: the payable is shared by two invoices.
+            Assert.Equal(new[] { 501, 502 }, NaSessao(() => new Repositorio().IntegracoesDeNotasFiscaisDeFornecedores.ListaIntegracoesDaContaAPagar(40)).Select(i => i.IdNotaFiscal));
+            Assert.Equal("BAIXA DE ADIANTAMENTO", NaSessao(() => new Repositorio().IntegracoesDeNotasFiscaisDeFornecedores.ConsultaIntegracao(ids[2])).TipoDeIntegracao);
+            NaSessao(() => { var r = new Repositorio(); r.IntegracoesDeNotasFiscaisDeFornecedores.ExcluiIntegracao(ids[0]); r.SubmitChanges(); return 0; });
+            Assert.Null(NaSessao(() => new Repositorio().IntegracoesDeNotasFiscaisDeFornecedores.ConsultaIntegracao(ids[0])));
+            Assert.Equal("Integração não encontrada!", Assert.Throws<Exception>(() => NaSessao(() => { new Repositorio().IntegracoesDeNotasFiscaisDeFornecedores.ExcluiIntegracao(ids[0]); return 0; })).Message);
+        }
+
+        [Fact]
         public void C9_equivalencias_do_fornecedor_pelos_codigos_da_classe()
         {
             NaSessao(() =>

@@ -14,6 +14,7 @@ namespace DataAccess.Context
         private ResumoNFeRepository resumosNFes;
         private TransacaoRealizadaRepository transacoesRealizadas;
         private MapaDeCotacoesRepository mapasDeCotacoes;
+        private IntegracaoDeNotaFiscalDeFornecedorRepository integracoesDeNotasFiscaisDeFornecedores;
 
         public IEventoDFeRepository EventosDFe
         {
@@ -84,6 +85,14 @@ namespace DataAccess.Context
             get
             {
                 return mapasDeCotacoes ?? (mapasDeCotacoes = new MapaDeCotacoesRepository());
+            }
+        }
+
+        public IIntegracaoDeNotaFiscalDeFornecedorRepository IntegracoesDeNotasFiscaisDeFornecedores
+        {
+            get
+            {
+                return integracoesDeNotasFiscaisDeFornecedores ?? (integracoesDeNotasFiscaisDeFornecedores = new IntegracaoDeNotaFiscalDeFornecedorRepository());
             }
         }
     }

@@ -22,5 +22,7 @@ namespace Domain.interfaces
         ITransacaoRealizadaRepository TransacoesRealizadas { get; }
 
         IMapaDeCotacoesRepository MapasDeCotacoes { get; }
+
+        IIntegracaoDeNotaFiscalDeFornecedorRepository IntegracoesDeNotasFiscaisDeFornecedores { get; }
     }
 }
