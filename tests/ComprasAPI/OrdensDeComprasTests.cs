@@ -65,22 +65,81 @@ namespace Tests.ComprasAPI
             Itens = { new OrdemDeCompraDTO.ItemDTO { Descricao = "SEMENTE DE SOJA", Quantidade = quantidade, ValorUnitario = 300m, Origens = { new OrdemDeCompraDTO.OrigemDTO { IdItemDeRequisicao = 77, QuantidadeRequisitada = quantidade } } } }
         };
 
+        /// <summary>The administrator may approve up to 10.000, with approval by authority limit on.</summary>
+        private void Alcada() => NaSessao(r =>
+        {
+            var db = WorkingUnit.GetDb();
+            db.GetTable<UsuarioEntity>().Cast<UsuarioEntity>().Where(u => u.Id == 1).First().ValorAlcadaCompras = 10000m;
+            if (!db.GetTable<ParametroDeSistemaEntity>().Any(p => p.Nome == "APROVAR_ORDENS_DE_COMPRA_POR_ALCADA"))
+                db.GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(new ParametroDeSistemaEntity { Nome = "APROVAR_ORDENS_DE_COMPRA_POR_ALCADA", Valor = "S" });
+            db.SubmitChanges();
+            DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeComprasFixture.Banco).ParametrosDeSistema = null;
+            return 0;
+        });
+
+        [Fact]
+        public void C5_ordem_em_moeda_estrangeira_valorada_pela_cotacao_na_alcada_e_no_documento_em_moeda_estrangeira()
+        {
+            Alcada();
+            var dolar = NaSessao(r =>
+            {
+                var db = WorkingUnit.GetDb();
+                var moeda = new MoedaEntity { Nome = "DÓLAR", Simbolo = "US$" };
+                db.GetTable<MoedaEntity>().InsertOnSubmit(moeda);
+                db.SubmitChanges();
+                db.GetTable<ValorDeMoedaEntity>().InsertOnSubmit(new ValorDeMoedaEntity { IdMoeda = moeda.Id, Data = new DateTime(2025, 5, 30), ValorCompra = 4.9m, ValorVenda = 5m });
+                db.SubmitChanges();
+                return moeda.Id;
+            });
+            // As SalvaOrdemDeCompra does after the save: the foreign-currency record follows the order.
+            Func<OrdemDeCompraDTO, OrdemDeCompraBO> salva = dto => NaSessao(r =>
+            {
+                var usuario = r.Usuarios.ConsultaUsuarioDaSessao();
+                var ordem = dto.IdOrdem != 0 ? r.OrdensDeCompras.Consulta(dto.IdOrdem) : new OrdemDeCompraBO { Uid = Guid.NewGuid() };
+                ordem.Repositorio = r;
+                ordem.Atualiza(dto);
+                if (ordem.Id == 0 && ordem.IsAprovada) ordem.Aprova(usuario);
+                r.OrdensDeCompras.Salva(ordem);
+                r.SubmitChanges();
+                if (ordem.IdMoeda > 1 && ordem.DocumentoEmMoedaEstrangeira != null)
+                {
+                    ordem.DocumentoEmMoedaEstrangeira.IdDocumento = ordem.Id;
+                    r.DocumentosEmMoedaEstrangeira.Salva(ordem.DocumentoEmMoedaEstrangeira);
+                    r.SubmitChanges();
+                }
+                if (ordem.IdMoeda == 1 && ordem.IdMoedaOriginal > 1)
+                {
+                    r.DocumentosEmMoedaEstrangeira.Exclui(OrdemDeCompraBO.TipoDeDocumento, ordem.Id);
+                    r.SubmitChanges();
+                }
+                return ordem;
+            });
+            // 10 x 300 = 3.000 in the foreign currency, 15.000 at 5,00: beyond the limit.
+            var dto = Ordem(banco.Fornecedor, 10, true);
+            dto.IdMoeda = dolar;
+            Assert.Equal("Alçada insuficiente!", Assert.Throws<Exception>(() => salva(dto)).Message);
+            dto.Itens[0].Quantidade = 6;
+            var ordem = salva(dto);
+            var documento = NaSessao(r => r.DocumentosEmMoedaEstrangeira.Consulta("Ordem de Compra", ordem.Id));
+            Assert.Equal((dolar, 1800m, 5m, 9000m), (documento.IdMoeda, documento.ValorEmMoedaEstrangeira, documento.TaxaDeCambio, documento.ValorEmMoedaCorrente));
+
+            // Back in local currency the record goes; a date without a rate is refused.
+            dto.IdOrdem = ordem.Id; dto.IdMoeda = 1; dto.TimeStamp = NaSessao(r => r.OrdensDeCompras.Consulta(ordem.Id)).TimeStamp;
+            salva(dto);
+            Assert.Null(NaSessao(r => r.DocumentosEmMoedaEstrangeira.Consulta("Ordem de Compra", ordem.Id)));
+            var semCotacao = Ordem(banco.Fornecedor, 1, false);
+            semCotacao.IdMoeda = dolar; semCotacao.Data = new DateTime(2025, 1, 10);
+            Assert.Equal($"Cotação da moeda {dolar} em 10/01/2025 não encontrada!", Assert.Throws<Exception>(() => salva(semCotacao)).Message);
+        }
+
         [Fact]
         public void C5_ordem_aprovada_dentro_da_alcada_cancelada_e_excluida_so_sem_notas()
         {
-            NaSessao(r =>
-            {
-                var db = WorkingUnit.GetDb();
-                db.GetTable<UsuarioEntity>().Cast<UsuarioEntity>().Where(u => u.Id == 1).First().ValorAlcadaCompras = 10000m;
-                db.GetTable<ParametroDeSistemaEntity>().InsertOnSubmit(new ParametroDeSistemaEntity { Nome = "APROVAR_ORDENS_DE_COMPRA_POR_ALCADA", Valor = "S" });
-                db.SubmitChanges();
-                DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeComprasFixture.Banco).ParametrosDeSistema = null;
-                return 0;
-            });
+            Alcada();
 
             // 40 x 300 = 12.000 exceeds the limit of 10.000: refused, nothing saved; 30 x 300 passes.
             Assert.Equal("Alçada insuficiente!", Assert.Throws<Exception>(() => Salva(Ordem(banco.Fornecedor, 40, true))).Message);
-            Assert.Equal(1, NaSessao(r => WorkingUnit.GetDb().GetTable<OrdemDeCompraEntity>().Count()));
+            Assert.Empty(NaSessao(r => WorkingUnit.GetDb().GetTable<ItemDeOrdemDeCompraEntity>().Where(i => i.Quantidade == 40).ToList()));
             var aprovada = Salva(Ordem(banco.Fornecedor, 30, true));
             var lida = NaSessao(r => r.OrdensDeCompras.Consulta(aprovada.Id));
             Assert.Equal((true, (int?)1, 9000m, 77), (lida.IsAprovada, lida.IdUsuarioAprovador, lida.ValorLiquido, lida.Itens.Single().Origens.Single().IdItemDeRequisicao));

@@ -15,6 +15,7 @@ namespace DataAccess.Context
         private TransacaoRealizadaRepository transacoesRealizadas;
         private MapaDeCotacoesRepository mapasDeCotacoes;
         private IntegracaoDeNotaFiscalDeFornecedorRepository integracoesDeNotasFiscaisDeFornecedores;
+        private DocumentoEmMoedaEstrangeiraRepository documentosEmMoedaEstrangeira;
 
         public IEventoDFeRepository EventosDFe
         {
@@ -93,6 +94,14 @@ namespace DataAccess.Context
             get
             {
                 return integracoesDeNotasFiscaisDeFornecedores ?? (integracoesDeNotasFiscaisDeFornecedores = new IntegracaoDeNotaFiscalDeFornecedorRepository());
+            }
+        }
+
+        public IDocumentoEmMoedaEstrangeiraRepository DocumentosEmMoedaEstrangeira
+        {
+            get
+            {
+                return documentosEmMoedaEstrangeira ?? (documentosEmMoedaEstrangeira = new DocumentoEmMoedaEstrangeiraRepository());
             }
         }
     }

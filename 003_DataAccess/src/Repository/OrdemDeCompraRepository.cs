@@ -33,6 +33,7 @@ namespace DataAccess.Repository
                     TipoDeOrdem = o.TipoDeOrdem,
                     Situacao = o.Situacao,
                     IdMoeda = o.IdMoeda,
+                    IdMoedaOriginal = o.IdMoeda,
                     Observacoes = o.Observacoes,
                     IdUsuarioAprovador = o.IdUsuarioAprovador,
                     DataDaAprovacao = o.DataDaAprovacao,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DataTransfer.DTO;
 using Domain.Administracao;
+using Domain.Financeiro;
 using Infra.Email;
 
 namespace Domain.Compras
@@ -35,22 +36,48 @@ namespace Domain.Compras
         public decimal ValorLiquido => Itens.Sum(i => Math.Round(i.Quantidade * i.ValorUnitario, 2));
 
         /// <summary>
-        /// The net value; in a foreign currency, at its selling rate of the order's date (or of
-        /// the last of the ten days before it).
+        /// The currency the order had when read (its changes are followed by the foreign-currency record).
         /// </summary>
-        public decimal ValorLiquidoEmMoedaCorrente
+        public int? IdMoedaOriginal { get; set; }
+
+        public const string TipoDeDocumento = "Ordem de Compra";
+
+        private DocumentoEmMoedaEstrangeiraBO documentoEmMoedaEstrangeira;
+
+        /// <summary>
+        /// The order's value in its foreign currency and in local currency, at the selling rate of
+        /// the order's date (or of the last of the ten days before it) unless its exchange is
+        /// closed; null for an order in local currency.
+        /// </summary>
+        public DocumentoEmMoedaEstrangeiraBO DocumentoEmMoedaEstrangeira
         {
             get
             {
                 if (IdMoeda == null || IdMoeda <= 1)
-                    return ValorLiquido;
-                repositorio.ValoresDeMoedas.CriaPool(IdMoeda.Value, Data.Date.AddDays(-10), Data.Date);
-                var valor = repositorio.ValoresDeMoedas.ConsultaValorUsandoPool(Data.Date, 10);
-                if (valor == null)
-                    throw new Exception($"Cotação da moeda {IdMoeda} em {Data:dd/MM/yyyy} não encontrada!");
-                return Math.Round(ValorLiquido * valor.ValorVenda, 2);
+                    return null;
+                if (documentoEmMoedaEstrangeira == null)
+                    documentoEmMoedaEstrangeira = (Id == 0 ? null : repositorio.DocumentosEmMoedaEstrangeira.Consulta(TipoDeDocumento, Id))
+                                                  ?? new DocumentoEmMoedaEstrangeiraBO { TipoDeDocumento = TipoDeDocumento, IdDocumento = Id };
+                var documento = documentoEmMoedaEstrangeira;
+                if (!documento.CambioFechado || documento.IdMoeda != IdMoeda.Value)
+                {
+                    repositorio.ValoresDeMoedas.CriaPool(IdMoeda.Value, Data.Date.AddDays(-10), Data.Date);
+                    var valor = repositorio.ValoresDeMoedas.ConsultaValorUsandoPool(Data.Date, 10);
+                    if (valor == null)
+                        throw new Exception($"Cotação da moeda {IdMoeda} em {Data:dd/MM/yyyy} não encontrada!");
+                    documento.TaxaDeCambio = valor.ValorVenda;
+                }
+                documento.IdMoeda = IdMoeda.Value;
+                documento.ValorEmMoedaEstrangeira = ValorLiquido;
+                documento.ValorEmMoedaCorrente = Math.Round(ValorLiquido * documento.TaxaDeCambio, 2);
+                return documento;
             }
         }
+
+        /// <summary>
+        /// The net value; in a foreign currency, as its foreign-currency record values it.
+        /// </summary>
+        public decimal ValorLiquidoEmMoedaCorrente => DocumentoEmMoedaEstrangeira?.ValorEmMoedaCorrente ?? ValorLiquido;
 
         private List<RequisicaoDeCompraBO> requisicoes;
 

@@ -24,5 +24,7 @@ namespace Domain.interfaces
         IMapaDeCotacoesRepository MapasDeCotacoes { get; }
 
         IIntegracaoDeNotaFiscalDeFornecedorRepository IntegracoesDeNotasFiscaisDeFornecedores { get; }
+
+        IDocumentoEmMoedaEstrangeiraRepository DocumentosEmMoedaEstrangeira { get; }
     }
 }

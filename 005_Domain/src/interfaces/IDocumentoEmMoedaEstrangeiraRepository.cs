@@ -1,0 +1,19 @@
+using Domain.Financeiro;
+
+namespace Domain.interfaces
+{
+    public interface IDocumentoEmMoedaEstrangeiraRepository
+    {
+        /// <summary>
+        /// The document's foreign-currency record, or null when it has none.
+        /// </summary>
+        DocumentoEmMoedaEstrangeiraBO Consulta(string tipoDeDocumento, int idDocumento);
+
+        void Salva(DocumentoEmMoedaEstrangeiraBO documento);
+
+        /// <summary>
+        /// Queues the deletion of the document's foreign-currency record, if it has one.
+        /// </summary>
+        void Exclui(string tipoDeDocumento, int idDocumento);
+    }
+}
