@@ -160,5 +160,30 @@ namespace Tests.IntegracaoAPI
                                                             .Where(e => e.IdLocalDeArmazenagem == oficina.Id).Select(e => e.NomeDoItem).ToArray());
             });
         }
+
+        [Fact]
+        public void I5_I8_itens_do_imobilizado_e_manutencoes_do_periodo_com_valor_unitario()
+        {
+            NumaTransacao(grava =>
+            {
+                var categoria = new CategoriaDeImobilizado { Nome = "TRATORES", ConsomeCombustivel = true };
+                var ano = new AnoAgricolaEntity { AnoFormatado = "2032/2033", DataInicial = new DateTime(2032, 7, 1), DataFinal = new DateTime(2033, 6, 30) };
+                grava(new BasicEntity[] { categoria, ano });
+                var trator = new ItemDeImobilizadoEntity { Descricao = "TRATOR 7200", CodigoDeFrota = "TR-01", IdCategoria = categoria.Id, IdEmpresa = 1, Ativo = true };
+                grava(new BasicEntity[] { trator });
+                Func<DateTime, decimal?, decimal?, ManutencaoDeAtivoFixoEntity> manutencao = (data, quantidade, valor) => new ManutencaoDeAtivoFixoEntity
+                {
+                    IdItemDeImobilizado = trator.Id, Data = data, IdAnoAgricola = ano.Id, TipoDeManutencao = "Corretiva", Especificacoes = "TROCA DE FILTROS",
+                    Quantidade = quantidade, ValorLiquido = valor, NumeroOS = "OS-9"
+                };
+                grava(new BasicEntity[] { manutencao(new DateTime(2032, 8, 1), 3m, 150m), manutencao(new DateTime(2032, 8, 31), null, 80m), manutencao(new DateTime(2032, 9, 1), 1m, 10m) });
+
+                var item = new ItemDeImobilizadoIntegracaoReader().ListaItens().Single(i => i.Id == trator.Id);
+                Assert.Equal(("TRATOR 7200", "TR-01", "TRATORES", true), (item.Descricao, item.CodigoDeFrota, item.Categoria, item.Ativo));
+                var manutencoes = new ManutencaoDeImobilizadoIntegracaoReader().ListaManutencoes(new DateTime(2032, 8, 1), new DateTime(2032, 8, 31));
+                Assert.Equal(new[] { ("20320801", "TRATOR 7200", "TRATORES", "2032/2033", "TROCA DE FILTROS", 50m), ("20320831", "TRATOR 7200", "TRATORES", "2032/2033", "TROCA DE FILTROS", 0m) },
+                             manutencoes.OrderBy(m => m.Data).Select(m => (m.Data, m.DescricaoDoBem, m.CategoriaDoBem, m.AnoDeCompetencia, m.Discriminacao, m.ValorUnitario)).ToArray());
+            });
+        }
     }
 }
