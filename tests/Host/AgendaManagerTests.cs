@@ -101,8 +101,14 @@ namespace Tests.Host
             }
             finally
             {
-                // The timers would fire again later in the run, among other tests' databases.
-                AgendaManager.Timers.ForEach(t => t.Change(Timeout.Infinite, Timeout.Infinite));
+                // The timers would fire again later in the run, among other tests' databases; they
+                // end once the run going through the databases is over.
+                foreach (var timer in AgendaManager.Timers)
+                    using (var fim = new ManualResetEvent(false))
+                    {
+                        timer.Dispose(fim);
+                        fim.WaitOne(TimeSpan.FromSeconds(30));
+                    }
                 // The updater read the parameters of every database through the cache; the tests
                 // that follow write theirs straight into their tables.
                 foreach (var banco in AppDataContext.Parameters.DatabaseNames)

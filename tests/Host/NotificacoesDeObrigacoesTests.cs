@@ -109,7 +109,12 @@ namespace Tests.Host
             }
             finally
             {
-                Notificacoes.Timer.Change(Timeout.Infinite, Timeout.Infinite);
+                // The run goes on through the other databases: the timer ends once it is over.
+                using (var fim = new ManualResetEvent(false))
+                {
+                    Notificacoes.Timer.Dispose(fim);
+                    fim.WaitOne(TimeSpan.FromSeconds(30));
+                }
             }
 
             var historico = naUnidade(Banco, db => db.GetTable<HistoricoDeNotificacaoDeObrigacaoEntity>().Where(h => h.IdAgendaDeObrigacao != jaAvisada).OrderBy(h => h.Id).ToArray());

@@ -72,6 +72,15 @@ namespace DataAccess.Repository
                    .ToList();
         }
 
+        public List<SaldoDeEstoqueDTO> ListaSaldosNegativos()
+        {
+            return QuerySaldosPorLote(Db.GetTable<MovimentoDeEstoque>())
+                   .ToList()
+                   .Where(s => s.Quantidade < 0)
+                   .OrderBy(s => s.IdLocal).ThenBy(s => s.IdItem).ThenBy(s => s.IdLote)
+                   .ToList();
+        }
+
         /// <summary>
         /// Balances of the items at the locations, one per lot, keyed by location, item and lot
         /// number (null for the stock kept without lot).

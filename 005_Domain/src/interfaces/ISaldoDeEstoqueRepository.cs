@@ -21,6 +21,11 @@ namespace Domain.interfaces
         List<SaldoDeEstoqueDTO> ListaSaldosAtuaisDoLocal(int idLocal, List<int> idsItens);
 
         /// <summary>
+        /// Balances, per location, item and lot, that the movements leave negative.
+        /// </summary>
+        List<SaldoDeEstoqueDTO> ListaSaldosNegativos();
+
+        /// <summary>
         /// Throws when the movement left the balance of its item at its location (or its lot)
         /// negative. Call after the movement was submitted.
         /// </summary>
