@@ -141,6 +141,40 @@ namespace Tests.IntegracaoSOAP
             Assert.Single(servico.ListaRegrasDeContabilizacaoDeCompraDORNEVO(banco.Sessao));
         }
 
+        /// <summary>
+        /// The contract opens on a SOAP host (on its own thread, as Mono needs) and its nested origin,
+        /// id lists, trees and file contents cross it.
+        /// </summary>
+        [Fact]
+        public void Contrato_atende_pelo_host_soap()
+        {
+            var ouvinte = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            ouvinte.Start();
+            var endereco = new Uri("http://127.0.0.1:" + ((System.Net.IPEndPoint)ouvinte.LocalEndpoint).Port + "/ws/v1/IntegracaoService.svc");
+            ouvinte.Stop();
+            var host = new ServiceHost(typeof(IntegracaoService), endereco);
+            host.AddServiceEndpoint(typeof(IIntegracaoService), new BasicHttpBinding(), "");
+            var abertura = new System.Threading.Thread(() => host.Open());
+            abertura.Start();
+            abertura.Join();
+            var fabrica = new ChannelFactory<IIntegracaoService>(new BasicHttpBinding(), new EndpointAddress(endereco));
+            try
+            {
+                var cliente = fabrica.CreateChannel();
+                cliente.TestaConexaoComBancoDeDadosDeOrigem(banco.Sessao, banco.Origem);
+                cliente.ReprocessaExcecoesFrotas(banco.Sessao, new[] { 9999 });
+                var arquivo = Encoding.UTF8.GetBytes("Ingredient;Loaded, kg\nSOJA;40\n");
+                int id = cliente.SalvaImportacaoDeDados(banco.Sessao, new ImportacaoDeDadosDTO { Tipo = "DG8000IC", Ano = 2024, Mes = 12, NomeDoArquivo = "soja.csv", Conteudo = arquivo });
+                Assert.Equal(arquivo, cliente.ConsultaImportacaoDeDados(banco.Sessao, id).Conteudo);
+                Assert.Contains(cliente.ListaArvoreDeImportacoesDeDados(banco.Sessao).Tipos.Single().Anos, a => a.Ano == 2024 && a.Meses.SequenceEqual(new[] { 12 }));
+            }
+            finally
+            {
+                fabrica.Abort();
+                host.Abort();
+            }
+        }
+
         [Fact]
         public void J2_leitura_contabiliza_compras_e_excecao_reprocessada_apos_a_regra()
         {
@@ -175,7 +209,8 @@ namespace Tests.IntegracaoSOAP
             var arquivo = Encoding.UTF8.GetBytes("Ingredient consumption\nIngredient;Planned, kg;Loaded, kg\nMILHO;100;99.5\n");
             int id = servico.SalvaImportacaoDeDados(banco.Sessao, new ImportacaoDeDadosDTO { Tipo = "DG8000IC", Ano = 2025, Mes = 3, NomeDoArquivo = "consumo.csv", Conteudo = arquivo });
             var no = Assert.Single(servico.ListaArvoreDeImportacoesDeDados(banco.Sessao).Tipos);
-            Assert.Equal(("DG8000IC", 2025, 3), (no.Tipo, no.Anos.Single().Ano, no.Anos.Single().Meses.Single()));
+            Assert.Equal("DG8000IC", no.Tipo);
+            Assert.Equal(new[] { 3 }, no.Anos.Single(a => a.Ano == 2025).Meses);
             var listada = Assert.Single(servico.ListaImportacoesDeDados(banco.Sessao, "DG8000IC", 2025, 3).Importacoes);
             Assert.Equal((id, "consumo.csv", "ADMINISTRADOR"), (listada.Id, listada.NomeDoArquivo, listada.NomeDoUsuario));
             Assert.Equal(arquivo, servico.ConsultaImportacaoDeDados(banco.Sessao, id).Conteudo);
@@ -185,7 +220,7 @@ namespace Tests.IntegracaoSOAP
             // The feed mill's report is refused by its reader before any lookup.
             var semCarregamento = new ImportacaoDeDadosDTO { Tipo = "DG80000", Ano = 2025, Mes = 4, NomeDoArquivo = "tratos.csv", Conteudo = Encoding.UTF8.GetBytes("relatorio\n") };
             Assert.Equal("O arquivo não contém nenhum carregamento!", Assert.Throws<FaultException>(() => servico.SalvaImportacaoDeDados(banco.Sessao, semCarregamento)).Message);
-            Assert.Single(banco.Linhas<ImportacaoDeDadosEntity>());
+            Assert.DoesNotContain(banco.Linhas<ImportacaoDeDadosEntity>(), i => i.Mes == 4);
         }
 
         [Fact]
