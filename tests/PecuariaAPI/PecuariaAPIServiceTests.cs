@@ -187,6 +187,85 @@ namespace Tests.PecuariaAPI
             }
         }
 
+        /// <summary>
+        /// A feed item with 1000 kg at 2.00 in a storage location of the company.
+        /// </summary>
+        private (int racao, int armazem) Racao(string nome)
+        {
+            var armazem = new LocalDeArmazenagemEntity { Nome = "DEPÓSITO " + nome, Ativo = true, IdEmpresa = banco.Empresa };
+            var racao = new ItemDeEstoqueEntity { Nome = "RAÇÃO " + nome, Ativo = true, IdTipo = 1, IdUnidade = 1, IdGrupoDeEstoque = 1 };
+            NoBanco(db => { db.GetTable<LocalDeArmazenagemEntity>().InsertOnSubmit(armazem); db.GetTable<ItemDeEstoqueEntity>().InsertOnSubmit(racao); db.SubmitChanges(); return 0; });
+            NoBanco(db =>
+            {
+                db.GetTable<MovimentoDeEstoque>().InsertOnSubmit(new MovimentoDeEstoque { IdItem = racao.Id, IdLocal = armazem.Id, IdUsuario = 1, DataReferencia = new DateTime(2025, 8, 1),
+                    DataEHora = DateTime.Now, Natureza = "ENTRADA", Quantidade = 1000m, Valor = 2000m, Origem = "Ajuste", IdUnidadeDeMedida = 1, Multiplo = 1, NumeroDeVolumes = 1000m, IdUnidadeDeVolume = 1 });
+                db.SubmitChanges();
+                return 0;
+            });
+            return (racao.Id, armazem.Id);
+        }
+
+        [Fact]
+        public void J6_consumo_de_racoes_salvo_com_baixa_de_estoque_alterado_e_listado()
+        {
+            var lote = Lote(banco.Confinamento, "C-1");
+            var (racao, armazem) = Racao("C");
+            var dto = new ConsumoDeRacoesDTO { Data = new DateTime(2025, 8, 5), IdEmpresa = banco.Empresa, IdLote = lote, IdItemDeEstoque = racao, IdLocalDeArmazenagem = armazem, Quantidade = 200m };
+            var id = dados<IdentificadorDTO>(servico.SalvaConsumoDeRacoes(banco.Sessao, corpo(dto))).Id;
+            Func<List<MovimentoDeEstoque>> baixas = () => NoBanco(db => db.GetTable<MovimentoDeEstoque>().Where(m => m.Origem == "ConsumoDeRacoes" && m.IdOrigem == id).ToList());
+            Assert.Equal(("SAIDA", 200m, 400m, armazem), baixas().Select(m => (m.Natureza, m.Quantidade, m.Valor, m.IdLocal)).Single());
+            var lido = dados<ConsumoDeRacoesDTO>(servico.ConsultaConsumoDeRacoes(banco.Sessao, id.ToString()));
+            Assert.Equal(("C-1", "CONFINAMENTO", "RAÇÃO C", "DEPÓSITO C", 400m), (lido.NumeroDoLote, lido.NomeDoLocal, lido.NomeDoItemDeEstoque, lido.NomeDoLocalDeArmazenagem, lido.Valor));
+
+            lido.Quantidade = 300m;
+            Assert.Equal(id, dados<IdentificadorDTO>(servico.SalvaConsumoDeRacoes(banco.Sessao, corpo(lido))).Id);
+            Assert.Equal((300m, 600m), baixas().Select(m => (m.Quantidade, m.Valor)).Single());
+            var filtro = new FiltroDeConsumosDeRacoesDTO { IdLocal = banco.Confinamento, IdLote = lote, DataInicial = new DateTime(2025, 8, 1), DataFinal = new DateTime(2025, 8, 31) };
+            Assert.Equal((id, 300m, 600m), dados<List<ConsumoDeRacoesDTO>>(servico.ListaConsumosDeRacoes(banco.Sessao, corpo(filtro))).Select(c => (c.Id, c.Quantidade, c.Valor)).Single());
+
+            dto.Quantidade = 800m;
+            Assert.False(servico.SalvaConsumoDeRacoes(banco.Sessao, corpo(dto)).IsSucesso);
+            Assert.Single(dados<List<ConsumoDeRacoesDTO>>(servico.ListaConsumosDeRacoes(banco.Sessao, corpo(filtro))));
+            Assert.Equal(new[] { "Lote não encontrado!", "Ração não encontrada!", "Quantidade deve ser maior que zero!" },
+                         erro(servico.SalvaConsumoDeRacoes(banco.Sessao, corpo(new ConsumoDeRacoesDTO { Data = dto.Data, IdEmpresa = banco.Empresa, IdLocalDeArmazenagem = armazem })))
+                             .Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.Equal("Consumo de rações não encontrado!", erro(servico.ConsultaConsumoDeRacoes(banco.Sessao, "999")));
+        }
+
+        [Fact]
+        public void J1_J3_animal_pelo_codigo_desempenho_e_custos_de_racao_do_lote()
+        {
+            var lote = Lote(banco.Pasto, "A-1");
+            var mimosa = new AnimalEntity { Codigo = "BR-0001", IdLote = lote, Raca = "NELORE", Sexo = "F" };
+            var estrela = new AnimalEntity { Codigo = "BR-0002", IdLote = lote, Raca = "NELORE", Sexo = "F" };
+            NoBanco(db => { db.GetTable<AnimalEntity>().InsertOnSubmit(mimosa); db.GetTable<AnimalEntity>().InsertOnSubmit(estrela); db.SubmitChanges(); return 0; });
+            NoBanco(db =>
+            {
+                foreach (var (animal, data, peso) in new[] { (mimosa.Id, new DateTime(2025, 9, 1), 300m), (mimosa.Id, new DateTime(2025, 9, 11), 312m), (estrela.Id, new DateTime(2025, 9, 5), 280m) })
+                    db.GetTable<PesagemDeAnimalEntity>().InsertOnSubmit(new PesagemDeAnimalEntity { IdAnimal = animal, Data = data, Peso = peso });
+                db.SubmitChanges();
+                return 0;
+            });
+            var animal = dados<AnimalDTO>(servico.ConsultaAnimalPeloCodigo(banco.Sessao, " br-0001 "));
+            Assert.Equal((mimosa.Id, "A-1", "PASTO NORTE", (decimal?)312m, (DateTime?)new DateTime(2025, 9, 11)),
+                         (animal.Id, animal.NumeroDoLote, animal.NomeDoLocal, animal.UltimoPeso, animal.DataDoUltimoPeso));
+            Assert.Equal("Animal não encontrado!", erro(servico.ConsultaAnimalPeloCodigo(banco.Sessao, "BR-9999")));
+
+            var desempenho = dados<List<DesempenhoPorAnimalDTO>>(servico.ListaDesempenhoPorAnimal(banco.Sessao, corpo(new FiltroDeDesempenhoPorAnimalDTO
+                { IdLocal = banco.Pasto, IdLote = lote, DataInicial = new DateTime(2025, 9, 1), DataFinal = new DateTime(2025, 9, 30) })));
+            Assert.Equal(new[] { ("BR-0001", 10, 12m, 1.2m), ("BR-0002", 0, 0m, 0m) }, desempenho.Select(d => (d.Codigo, d.Dias, d.GanhoDePeso, d.GanhoMedioDiario)));
+
+            // Two animals in the lot on the day of a 400.00 consumption: 200.00 each.
+            servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(Movimento(lote, "ENTRADA", 2, 580m, new DateTime(2025, 9, 1))));
+            var (racao, armazem) = Racao("A");
+            Assert.True(servico.SalvaConsumoDeRacoes(banco.Sessao, corpo(new ConsumoDeRacoesDTO { Data = new DateTime(2025, 9, 10), IdEmpresa = banco.Empresa, IdLote = lote,
+                                                                                             IdItemDeEstoque = racao, IdLocalDeArmazenagem = armazem, Quantidade = 200m })).IsSucesso);
+            var custos = dados<CustosDeAnimalDTO>(servico.ConsultaCustosDeAnimal(banco.Sessao, mimosa.Id.ToString()));
+            Assert.Equal((400m, 2, 200m), custos.Custos.Select(c => (c.ValorDoLote, c.NumeroDeAnimaisDoLote, c.Valor)).Single());
+            Assert.Equal(200m, custos.ValorTotal);
+            Assert.Equal("Animal não encontrado!", erro(servico.ConsultaCustosDeAnimal(banco.Sessao, "999")));
+        }
+
         [Fact]
         public void J5_J2_transferencia_move_animais_em_estoque_e_sai_inteira()
         {

@@ -10,6 +10,7 @@ namespace DataAccess.Context
     {
         private LoteDeAnimaisRepository lotesDeAnimais;
         private MovimentoDeRebanhoRepository movimentosDeRebanho;
+        private ConsumoDeRacoesRepository consumosDeRacoes;
 
         public ILoteDeAnimaisRepository LotesDeAnimais
         {
@@ -24,6 +25,14 @@ namespace DataAccess.Context
             get
             {
                 return movimentosDeRebanho ?? (movimentosDeRebanho = new MovimentoDeRebanhoRepository());
+            }
+        }
+
+        public IConsumoDeRacoesRepository ConsumosDeRacoes
+        {
+            get
+            {
+                return consumosDeRacoes ?? (consumosDeRacoes = new ConsumoDeRacoesRepository());
             }
         }
     }

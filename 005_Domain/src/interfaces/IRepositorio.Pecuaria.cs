@@ -8,5 +8,7 @@ namespace Domain.interfaces
         ILoteDeAnimaisRepository LotesDeAnimais { get; }
 
         IMovimentoDeRebanhoRepository MovimentosDeRebanho { get; }
+
+        IConsumoDeRacoesRepository ConsumosDeRacoes { get; }
     }
 }

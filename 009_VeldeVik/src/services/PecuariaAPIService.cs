@@ -20,14 +20,160 @@ using System.Linq;
 namespace VeldeVik.services
 {
     /// <summary>
-    /// REST service of the livestock area: lots of animals, herd movements and transfers, and the
-    /// animals in stock. Every operation validates the session, binds the working unit to it and
+    /// REST service of the livestock area: animals, lots, herd movements and transfers, animals in
+    /// stock, feed consumptions, weight performance and feed costs per animal. Every operation validates the session, binds the working unit to it and
     /// answers an ApiResponseDTO; a failure comes back as IsSucesso = false with its message.
     /// </summary>
-    public class PecuariaAPIService
+    public class PecuariaAPIService : IPecuariaAPIService
     {
         private const string TelaDeLotes = Constants.Constants.Tela.LotesDeAnimais;
         private const string TelaDeMovimentos = Constants.Constants.Tela.MovimentacaoDeRebanho;
+        private const string TelaDeConsumos = Constants.Constants.Tela.ConsumosDeRacoesDaPecuaria;
+
+        /// <summary>
+        /// Runs a read on the session's unit and answers its result as JSON; a null result is
+        /// refused with the message given.
+        /// </summary>
+        private static ApiResponseDTO consulta(string sessionId, Func<object> leitura, string naoEncontrado = null)
+        {
+            SessionController.ValidateSession(sessionId);
+
+            try
+            {
+                WorkingUnit.Init(sessionId);
+
+                var resultado = leitura();
+
+                if (resultado == null && naoEncontrado != null)
+                    throw new Exception(naoEncontrado);
+
+                return new ApiResponseDTO
+                {
+                    IsSucesso = true,
+                    Dados = JsonConvert.SerializeObject(resultado)
+                };
+            }
+            catch (Exception ex)
+            {
+                return new ApiResponseDTO { IsSucesso = false, Mensagem = ex.Message };
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+
+        #region Animais
+        public ApiResponseDTO ConsultaAnimalPeloCodigo(string sessionId, string codigo)
+        {
+            return consulta(sessionId, () => new AnimaisReader().ConsultaAnimalPeloCodigo(codigo), "Animal não encontrado!");
+        }
+
+        /// <summary>
+        /// The body is a FiltroDeDesempenhoPorAnimalDTO.
+        /// </summary>
+        public ApiResponseDTO ListaDesempenhoPorAnimal(string sessionId, Stream inputStream)
+        {
+            return consulta(sessionId, () => new AnimaisReader().ListaDesempenho(
+                JsonConvert.DeserializeObject<FiltroDeDesempenhoPorAnimalDTO>(new StreamReader(inputStream).ReadToEnd())));
+        }
+
+        public ApiResponseDTO ConsultaCustosDeAnimal(string sessionId, string idAnimal)
+        {
+            return consulta(sessionId, () => new AnimaisReader().ConsultaCustos(idAnimal.ToInt()), "Animal não encontrado!");
+        }
+        #endregion
+
+        #region Consumos de rações
+        /// <summary>
+        /// The body is a FiltroDeConsumosDeRacoesDTO.
+        /// </summary>
+        public ApiResponseDTO ListaConsumosDeRacoes(string sessionId, Stream inputStream)
+        {
+            return consulta(sessionId, () => new ConsumosDeRacoesReader().ListaConsumos(
+                JsonConvert.DeserializeObject<FiltroDeConsumosDeRacoesDTO>(new StreamReader(inputStream).ReadToEnd())));
+        }
+
+        public ApiResponseDTO ConsultaConsumoDeRacoes(string sessionId, string idConsumo)
+        {
+            return consulta(sessionId, () => new ConsumosDeRacoesReader().ConsultaConsumo(idConsumo.ToInt()), "Consumo de rações não encontrado!");
+        }
+
+        /// <summary>
+        /// Creates or updates a consumption; its stock withdrawal is replaced and valued at the
+        /// storage location's current average cost, and the location's balance must cover it.
+        /// </summary>
+        public ApiResponseDTO SalvaConsumoDeRacoes(string sessionId, Stream inputStream)
+        {
+            SessionController.ValidateSession(sessionId);
+
+            try
+            {
+                WorkingUnit.Init(sessionId);
+                WorkingUnit.StartTransaction();
+
+                var repositorio = new Repositorio();
+
+                var consumoDTO = JsonConvert.DeserializeObject<ConsumoDeRacoesDTO>(new StreamReader(inputStream).ReadToEnd());
+
+                var consumo = consumoDTO.Id == 0 ? new ConsumoDeRacoesBO() : repositorio.ConsumosDeRacoes.Consulta(consumoDTO.Id);
+
+                if (consumo == null)
+                    throw new Exception("Consumo de rações não encontrado!");
+
+                consumo.Repositorio = repositorio;
+
+                consumo.Atualiza(consumoDTO);
+
+                // The old withdrawal goes first, so the average cost and the balance check see
+                // the stock without it.
+                if (consumoDTO.Id > 0)
+                {
+                    repositorio.MovimentosDeEstoque.ExcluiMovimentos(ConsumoDeRacoesBO.Origem, consumoDTO.Id);
+
+                    repositorio.SubmitChanges();
+                }
+
+                var saldo = repositorio.SaldosDeEstoque.ConsultaSaldoAtual(consumo.IdLocalDeArmazenagem, consumo.IdItemDeEstoque);
+
+                var movimento = consumo.GeraMovimentoDeEstoque(saldo);
+
+                repositorio.ConsumosDeRacoes.Salva(consumo);
+
+                // The consumption needs its Id before the withdrawal refers to it.
+                repositorio.SubmitChanges();
+
+                movimento.IdOrigem = consumo.Id;
+                movimento.NumeroDocumento = $"Consumo de rações {consumo.Id}";
+
+                repositorio.MovimentosDeEstoque.SalvaMovimento(movimento);
+
+                repositorio.SubmitChanges();
+
+                repositorio.SaldosDeEstoque.Valida(movimento);
+
+                new TransacaoRealizadaService().Salva(sessionId, TelaDeConsumos, consumoDTO.Id == 0 ? "INCLUSÃO" : "ALTERAÇÃO", consumo.Id);
+
+                WorkingUnit.CommitTransaction();
+
+                return new ApiResponseDTO
+                {
+                    IsSucesso = true,
+                    Dados = JsonConvert.SerializeObject(consumo.Identificador)
+                };
+            }
+            catch (Exception ex)
+            {
+                WorkingUnit.RollbackTransaction();
+
+                return new ApiResponseDTO { IsSucesso = false, Mensagem = ex.Message };
+            }
+            finally
+            {
+                WorkingUnit.FinalizeWork();
+            }
+        }
+        #endregion
 
         #region Lotes
         public ApiResponseDTO ListaLotesDoLocal(string sessionId, string idLocal)
