@@ -87,6 +87,20 @@ namespace Domain.Estoques
         /// <summary>
         /// Kg in one unit (60 for a 60 kg bag); null when the unit is not a weight.
         /// </summary>
+        /// <summary>
+        /// True when the other unit measures the same thing: it is this unit, or both have the same
+        /// base unit (a unit with no base unit is its own base).
+        /// </summary>
+        public bool IsCompativel(int idOutraUnidade)
+        {
+            if (idOutraUnidade == Id)
+            {
+                return true;
+            }
+            UnidadeDeMedidaBO outra = repositorio.UnidadesDeMedida.ConsultaUnidade(idOutraUnidade);
+            return outra != null && (outra.IdUnidadeBasica ?? outra.Id) == (IdUnidadeBasica ?? Id);
+        }
+
         public decimal? FatorDeConversaoParaKg { get; set; }
     }
 }

@@ -215,7 +215,7 @@ namespace VeldeVik.localServices {
 			}
 			if (string.IsNullOrWhiteSpace(ordemDTO.FormaDePagamento)) {
 				erros.Add("Forma de pagamento não informada!");
-			} else if (!Constants.Constants.FormasDePagamentoDeOrdensDeCompra.Itens.Contains(ordemDTO.FormaDePagamento)) {
+			} else if (!Constants.Constants.FormasDeCobranca.Opcoes.Contains(ordemDTO.FormaDePagamento)) {
 				erros.Add("Forma de pagamento inválida!");
 			}
 			// An empty delivery term with the parameter on reports only the missing value; the
