@@ -61,9 +61,10 @@ namespace VeldeVik {
 
                 AgendaManager.Inicializa();
 
-                // With a 2-hour offset and 24-hour period the maintenance tasks run daily at
+                // Offset to the next 02:00 and a 24-hour period: the maintenance tasks run daily at
                 // 02:00.
-                var execucoesDiariasInicioOffset = new TimeSpan(2, 0, 0); // Duas horas da manhã
+                var proximaExecucaoDiaria = DateTime.Now < DateTime.Today.AddHours(2) ? DateTime.Today.AddHours(2) : DateTime.Today.AddDays(1).AddHours(2);
+                var execucoesDiariasInicioOffset = proximaExecucaoDiaria - DateTime.Now; // Duas horas da manhã
                 var execucoesDiariasPeridicidade = new TimeSpan(24, 0, 0); // 1 dia
 
                 AgendaDeManutencoesService.Inicializa(execucoesDiariasInicioOffset, execucoesDiariasPeridicidade);
