@@ -115,5 +115,47 @@ namespace Tests.ComprasAPI
             Assert.Equal("Item 4242 não encontrado nas ordens de compra da nota!", Assert.Throws<Exception>(() => Salva(Nota(6601, foraDaOrdem))).Message);
             Assert.Empty(NoBanco(db => db.GetTable<NotaFiscalDeFornecedorEntity>().Where(n => n.NumeroNotaFiscal == 6601).ToList()));
         }
+
+        [Fact]
+        public void C7_pasta_dos_xmls_de_notas_criada_uma_vez_com_acesso_do_usuario()
+        {
+            // As ConsultaParametrosParaArquivamentoDeNotas does: the seeded parameter (0) gets a folder once.
+            Func<string> pastaDosXmls = () =>
+            {
+                try
+                {
+                    WorkingUnit.Init(banco.Sessao);
+                    WorkingUnit.StartTransaction();
+                    var repositorio = new Repositorio();
+                    var idPasta = repositorio.ParametrosDeSistema.ConsultaParametro("ID_PASTA_ANEXOS");
+                    idPasta.Repositorio = idPasta.Repositorio ?? repositorio;
+                    if (idPasta.ValorAsInt == 0)
+                    {
+                        var pasta = new Domain.Administracao.PastaBO { Nome = "Notas Fiscais de Entrada" };
+                        pasta.AdicionaPermissao(new Domain.Administracao.PastaBO.PermissaoBO { Autorizado = true, IdUsuario = repositorio.Usuarios.ConsultaUsuarioDaSessao().Id });
+                        repositorio.Pastas.Salva(pasta);
+                        repositorio.SubmitChanges();
+                        idPasta.Valor = pasta.Id.ToString();
+                        repositorio.ParametrosDeSistema.SalvaParametro(idPasta);
+                        repositorio.SubmitChanges();
+                    }
+                    WorkingUnit.CommitTransaction();
+                    return idPasta.Valor;
+                }
+                finally
+                {
+                    WorkingUnit.FinalizeWork();
+                }
+            };
+            var id = pastaDosXmls();
+            Assert.Equal(id, pastaDosXmls());
+            Assert.Equal(("Notas Fiscais de Entrada", 1, true), NoBanco(db =>
+            {
+                var pasta = db.GetTable<PastaEntity>().Single();
+                var permissao = db.GetTable<PermissaoDePastaEntity>().Single(p => p.IdPasta == pasta.Id);
+                return (pasta.Nome, permissao.IdUsuario, permissao.Autorizado);
+            }));
+            Assert.Equal(id, NoBanco(db => db.GetTable<PastaEntity>().Single().Id.ToString()));
+        }
     }
 }

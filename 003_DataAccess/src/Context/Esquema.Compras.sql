@@ -299,3 +299,20 @@ GO
 -- Where a user receives the approval requests of purchases.
 ALTER TABLE [Usuario] ADD [Email] nvarchar(250) NULL
 GO
+-- A folder of the document manager.
+CREATE TABLE [Pasta] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Whether a user may open a folder of the document manager.
+CREATE TABLE [PermissaoDePasta] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdPasta] int NOT NULL,
+    [IdUsuario] int NOT NULL,
+    [Autorizado] bit NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -16,6 +16,7 @@ namespace DataAccess.Context
         private MapaDeCotacoesRepository mapasDeCotacoes;
         private IntegracaoDeNotaFiscalDeFornecedorRepository integracoesDeNotasFiscaisDeFornecedores;
         private DocumentoEmMoedaEstrangeiraRepository documentosEmMoedaEstrangeira;
+        private PastaRepository pastas;
 
         public IEventoDFeRepository EventosDFe
         {
@@ -102,6 +103,14 @@ namespace DataAccess.Context
             get
             {
                 return documentosEmMoedaEstrangeira ?? (documentosEmMoedaEstrangeira = new DocumentoEmMoedaEstrangeiraRepository());
+            }
+        }
+
+        public IPastaRepository Pastas
+        {
+            get
+            {
+                return pastas ?? (pastas = new PastaRepository());
             }
         }
     }

@@ -26,5 +26,7 @@ namespace Domain.interfaces
         IIntegracaoDeNotaFiscalDeFornecedorRepository IntegracoesDeNotasFiscaisDeFornecedores { get; }
 
         IDocumentoEmMoedaEstrangeiraRepository DocumentosEmMoedaEstrangeira { get; }
+
+        IPastaRepository Pastas { get; }
     }
 }

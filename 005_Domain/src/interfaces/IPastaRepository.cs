@@ -1,0 +1,12 @@
+using Domain.Administracao;
+
+namespace Domain.interfaces
+{
+    public interface IPastaRepository
+    {
+        /// <summary>
+        /// Queues the folder with its permissions (a new folder's permissions follow its key).
+        /// </summary>
+        void Salva(PastaBO pasta);
+    }
+}
