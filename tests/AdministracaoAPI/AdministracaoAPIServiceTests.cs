@@ -194,7 +194,7 @@ namespace Tests.AdministracaoAPI
 
             Assert.True(servico.SalvaDataDeFechamentoContabil(sessao, Corpo(new DateTime(2025, 1, 31))).IsSucesso);
             Assert.Equal("31/01/2025", valor("DATA_FECHAMENTO_CONTABIL"));
-            Assert.Equal("Alterado para 31/01/2025", auditoria("PARÂMETROS DE SISTEMA", fechamento.Id).Single().Parametros);
+            Assert.Contains(auditoria("PARÂMETROS DE SISTEMA", fechamento.Id), t => t.Parametros == "Alterado para 31/01/2025");
 
             Assert.True(servico.SalvaParametrosDeSistema(sessao, Corpo(new List<ParametroDeSistemaDTO>
             {

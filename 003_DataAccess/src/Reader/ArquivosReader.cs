@@ -49,5 +49,23 @@ namespace DataAccess.Reader
         {
             return QueryArquivos.Where(a => ids.Contains(a.Id)).OrderBy(a => a.Id).ToList();
         }
+
+        /// <summary>
+        /// The file with its content, or null.
+        /// </summary>
+        public ArquivoDTO ConsultaArquivo(int idArquivo)
+        {
+            return QueryArquivos.Where(a => a.Id == idArquivo).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The files of the folder, by name, without their content.
+        /// </summary>
+        public List<ArquivoDTO> ListaArquivosDaPasta(int idPasta)
+        {
+            var arquivos = QueryArquivos.Where(a => a.IdPasta == idPasta).OrderBy(a => a.Nome).ThenBy(a => a.Id).ToList();
+            arquivos.ForEach(a => a.Conteudo = null);
+            return arquivos;
+        }
     }
 }

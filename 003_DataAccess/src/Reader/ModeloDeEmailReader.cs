@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using DataTransfer.DTO;
@@ -17,6 +18,17 @@ namespace DataAccess.Reader
                      .OrderBy(m => m.IdEmpresa == null ? 1 : 0)
                      .Select(m => new ModeloDeEmailDTO { Id = m.Id, Tipo = m.Tipo, IdEmpresa = m.IdEmpresa, Assunto = m.Assunto, Corpo = m.Corpo })
                      .FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Every template, by kind and company (the general one first).
+        /// </summary>
+        public List<ModeloDeEmailDTO> ListaModelos()
+        {
+            return Db.GetTable<ModeloDeEmailEntity>().Cast<ModeloDeEmailEntity>()
+                     .OrderBy(m => m.Tipo).ThenBy(m => m.IdEmpresa)
+                     .Select(m => new ModeloDeEmailDTO { Id = m.Id, Tipo = m.Tipo, IdEmpresa = m.IdEmpresa, Assunto = m.Assunto, Corpo = m.Corpo })
+                     .ToList();
         }
     }
 }

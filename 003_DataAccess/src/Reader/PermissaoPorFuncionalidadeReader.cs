@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using DataTransfer.DTO;
@@ -16,6 +17,18 @@ namespace DataAccess.Reader
                 .Where(p => p.IdPerfil == idPerfil && p.IdElementoDeInterface == idElementoDeInterface)
                 .Select(p => new PermissaoPorFuncionalidadeDTO { Id = p.Id, IdPerfil = p.IdPerfil, IdElementoDeInterface = p.IdElementoDeInterface })
                 .FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The profile's permissions, by interface element.
+        /// </summary>
+        public List<PermissaoPorFuncionalidadeDTO> ListaPermissoesDoPerfil(int idPerfil)
+        {
+            return this.Db.GetTable<PermissaoPorFuncionalidadeEntity>().Cast<PermissaoPorFuncionalidadeEntity>()
+                .Where(p => p.IdPerfil == idPerfil)
+                .OrderBy(p => p.IdElementoDeInterface)
+                .Select(p => new PermissaoPorFuncionalidadeDTO { Id = p.Id, IdPerfil = p.IdPerfil, IdElementoDeInterface = p.IdElementoDeInterface })
+                .ToList();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Linq;
 using DataAccess.Entity;
@@ -33,6 +34,20 @@ namespace DataAccess.Repository
             entity.IdUsuario = arquivo.IdUsuario;
             entity.Conteudo = arquivo.Conteudo;
             entity.PropertyChanged += arquivo.EntityChanged;
+        }
+
+        public void Exclui(IEnumerable<int> idsArquivos)
+        {
+            var ids = idsArquivos.ToList();
+            var tabela = Db.GetTable<ArquivoEntity>();
+            tabela.DeleteAllOnSubmit(tabela.Cast<ArquivoEntity>().Where(a => ids.Contains(a.Id)).ToList());
+        }
+
+        public void AlteraPasta(IEnumerable<int> idsArquivos, int idPasta)
+        {
+            var ids = idsArquivos.ToList();
+            foreach (var arquivo in Db.GetTable<ArquivoEntity>().Cast<ArquivoEntity>().Where(a => ids.Contains(a.Id)).ToList())
+                arquivo.IdPasta = idPasta;
         }
     }
 }

@@ -61,5 +61,18 @@ namespace DataAccess.Repository
             Copia(perfil.TimeStamp, entity.TimeStamp);
             entity.PropertyChanged += perfil.EntityChanged;
         }
+
+        public void ExcluiPerfil(int idPerfil)
+        {
+            var tabela = Db.GetTable<PerfilEntity>();
+            var entity = tabela.Cast<PerfilEntity>().Where(p => p.Id == idPerfil).FirstOrDefault();
+            if (entity == null)
+                throw new Exception($"Perfil {idPerfil} não encontrado!");
+            if (Db.GetTable<UsuarioEntity>().Cast<UsuarioEntity>().Any(u => u.IdPerfil == idPerfil))
+                throw new Exception("Não é possível excluir o perfil porque há usuários com ele!");
+            var permissoes = Db.GetTable<PermissaoPorFuncionalidadeEntity>();
+            permissoes.DeleteAllOnSubmit(permissoes.Cast<PermissaoPorFuncionalidadeEntity>().Where(p => p.IdPerfil == idPerfil).ToList());
+            tabela.DeleteOnSubmit(entity);
+        }
     }
 }

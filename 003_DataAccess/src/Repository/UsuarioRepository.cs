@@ -71,6 +71,11 @@ namespace DataAccess.Repository
                      .FirstOrDefault(usuario => senha != null && String.Equals(usuario.Senha, senha, StringComparison.Ordinal));
         }
 
+        public UsuarioBO Consulta(int idUsuario)
+        {
+            return QueryUsuarios.FirstOrDefault(u => u.Id == idUsuario);
+        }
+
         public void SalvaUsuario(UsuarioBO usuario)
         {
             var tabela = Db.GetTable<UsuarioEntity>();
@@ -84,14 +89,25 @@ namespace DataAccess.Repository
             {
                 entity = tabela.Cast<UsuarioEntity>().Where(u => u.Id == usuario.Id).FirstOrDefault();
                 if (entity == null)
-                    throw new Exception(string.Format("Usuário {0} não encontrado!", usuario.Id));
+                    throw new Exception("Usuário não encontrado!");
+                Copia(usuario.TimeStamp, entity.TimeStamp);
             }
             entity.Nome = usuario.Nome;
-            entity.Senha = usuario.Senha;
             entity.IdPerfil = usuario.IdPerfil;
             entity.Ativo = usuario.Ativo;
-            Copia(usuario.TimeStamp, entity.TimeStamp);
+            entity.ValorAlcadaCompras = usuario.ValorAlcadaCompras == 0m ? (decimal?)null : usuario.ValorAlcadaCompras;
+            if (usuario.Senha != null)
+                entity.Senha = usuario.Senha;
             entity.PropertyChanged += usuario.EntityChanged;
+        }
+
+        public void ExcluiUsuario(int idUsuario)
+        {
+            var tabela = Db.GetTable<UsuarioEntity>();
+            var entity = tabela.Cast<UsuarioEntity>().Where(u => u.Id == idUsuario).FirstOrDefault();
+            if (entity == null)
+                throw new Exception("Usuário não encontrado!");
+            tabela.DeleteOnSubmit(entity);
         }
     }
 }

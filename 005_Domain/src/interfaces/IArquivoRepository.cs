@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Domain.Administracao;
 
 namespace Domain.interfaces
@@ -8,5 +9,9 @@ namespace Domain.interfaces
         /// Id 0 inserts; any other Id must exist.
         /// </summary>
         void Salva(ArquivoBO arquivo);
+
+        void Exclui(IEnumerable<int> idsArquivos);
+
+        void AlteraPasta(IEnumerable<int> idsArquivos, int idPasta);
     }
 }

@@ -10,5 +10,10 @@ namespace Domain.interfaces
         List<PerfilBO> ListaPerfis();
 
         void SalvaPerfil(PerfilBO perfil);
+
+        /// <summary>
+        /// Refused while a user has the profile; its permissions go with it.
+        /// </summary>
+        void ExcluiPerfil(int idPerfil);
     }
 }

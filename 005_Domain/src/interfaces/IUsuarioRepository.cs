@@ -26,9 +26,15 @@ namespace Domain.interfaces
         UsuarioBO ConsultaUsuario(string nome, string senha);
 
         /// <summary>
-        /// Queues a new user for insertion (SubmitChanges gives it its Id) or the changes of a
-        /// stored one.
+        /// The user with this id, or null.
+        /// </summary>
+        UsuarioBO Consulta(int idUsuario);
+
+        /// <summary>
+        /// Id 0 inserts; any other Id must exist. The password is written only when it is set.
         /// </summary>
         void SalvaUsuario(UsuarioBO usuario);
+
+        void ExcluiUsuario(int idUsuario);
     }
 }
