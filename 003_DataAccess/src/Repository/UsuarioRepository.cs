@@ -71,11 +71,6 @@ namespace DataAccess.Repository
                      .FirstOrDefault(usuario => senha != null && String.Equals(usuario.Senha, senha, StringComparison.Ordinal));
         }
 
-        public UsuarioBO Consulta(int idUsuario)
-        {
-            return QueryUsuarios.FirstOrDefault(u => u.Id == idUsuario);
-        }
-
         public void SalvaUsuario(UsuarioBO usuario)
         {
             var tabela = Db.GetTable<UsuarioEntity>();

@@ -26,11 +26,6 @@ namespace Domain.interfaces
         UsuarioBO ConsultaUsuario(string nome, string senha);
 
         /// <summary>
-        /// The user with this id, or null.
-        /// </summary>
-        UsuarioBO Consulta(int idUsuario);
-
-        /// <summary>
         /// Id 0 inserts; any other Id must exist. The password is written only when it is set.
         /// </summary>
         void SalvaUsuario(UsuarioBO usuario);
