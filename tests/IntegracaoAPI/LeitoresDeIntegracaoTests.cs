@@ -185,5 +185,32 @@ namespace Tests.IntegracaoAPI
                              manutencoes.OrderBy(m => m.Data).Select(m => (m.Data, m.DescricaoDoBem, m.CategoriaDoBem, m.AnoDeCompetencia, m.Discriminacao, m.ValorUnitario)).ToArray());
             });
         }
+
+        [Fact]
+        public void I8_abastecimentos_do_periodo_com_bem_combustivel_local_e_valor_do_movimento()
+        {
+            NumaTransacao(grava =>
+            {
+                var posto = new LocalDeArmazenagemEntity { Nome = "POSTO", Ativo = true, IdEmpresa = 1 };
+                var centro = new CentroDeCustoEntity { Nome = "FROTA", Ativo = true, IdUnidade = 1 };
+                var diesel = new ItemDeEstoqueEntity { Nome = "ÓLEO DIESEL", Ativo = true, IdTipo = 2, IdUnidade = 1, IdGrupoDeEstoque = 1 };
+                var trator = new ItemDeImobilizadoEntity { Descricao = "TRATOR 6110", CodigoDeFrota = "TR-02", IdEmpresa = 1, Ativo = true };
+                grava(new BasicEntity[] { posto, centro, diesel, trator });
+                Func<DateTime, AbastecimentoDeCombustivelEntity> abastecimento = data => new AbastecimentoDeCombustivelEntity
+                {
+                    DataReferencia = data, IdLocalDeArmazenagem = posto.Id, IdItemDeEstoque = diesel.Id, IdItemDeImobilizado = trator.Id, Quantidade = 100m, IdContaDebito = 1, IdCentroDeCusto = centro.Id
+                };
+                var noPeriodo = abastecimento(new DateTime(2034, 3, 31, 18, 0, 0));
+                grava(new BasicEntity[] { noPeriodo, abastecimento(new DateTime(2034, 4, 1)) });
+                grava(new BasicEntity[] { new MovimentoDeEstoque { IdItem = diesel.Id, IdLocal = posto.Id, IdUsuario = 1, DataReferencia = noPeriodo.DataReferencia, DataEHora = DateTime.Now,
+                                                                   Natureza = "SAIDA", Quantidade = 100m, Valor = 550m, CustoMedio = 5.5m, Origem = "AbastecimentoDeCombustivel",
+                                                                   IdOrigem = noPeriodo.Id, IdUnidadeDeMedida = 1, Multiplo = 1, NumeroDeVolumes = 1, IdUnidadeDeVolume = 1 } });
+
+                var lido = Assert.Single(new AbastecimentoDeCombustivelIntegracaoReader().ListaAbastecimentos(new DateTime(2034, 3, 1), new DateTime(2034, 3, 31)));
+                Assert.Equal((noPeriodo.Id, "20340331", "TR-02", "TRATOR 6110", "ÓLEO DIESEL", "POSTO", "FROTA", 100m, 5.5m, 550m),
+                             (lido.IdAbastecimento, lido.Data, lido.CodigoDeFrota, lido.DescricaoDoBem, lido.Combustivel, lido.LocalDeArmazenagem, lido.CentroDeCusto,
+                              lido.Quantidade, lido.CustoMedio, lido.ValorTotal));
+            });
+        }
     }
 }
