@@ -162,7 +162,7 @@ namespace Tests.AdministracaoAPI
             int operador = usuario("OPERADOR CONTAS");
             int c1 = Grava(new ContaCorrenteEntity { IdEmpresa = 1, Descricao = "BANCO 1 - 123" }).Id, c2 = Grava(new ContaCorrenteEntity { IdEmpresa = 1, Descricao = "BANCO 2 - 456" }).Id;
             int permissao = Grava(new PermissaoDeAcessoAContaCorrenteEntity { IdUsuario = operador, IdContaCorrente = c2 }).Id;
-            var contas = Dados<PermissoesDeAcessoAContasCorrentesDTO>(servico.ListaPermissoesDeAcessoAContasCorrentes(sessao, operador.ToString())).ContasCorrentes;
+            var contas = Dados<PermissoesDeAcessoAContasCorrentesDTO>(servico.ListaPermissoesDeAcessoAContasCorrentes(sessao, operador.ToString())).ContasCorrentes.Where(c => c.IdContaCorrente == c1 || c.IdContaCorrente == c2);
             Assert.Equal(new[] { (c1, false, (int?)null), (c2, true, (int?)permissao) }, contas.Select(c => (c.IdContaCorrente, c.IsAcessoPermitido, c.IdPermissao)));
         }
 

@@ -100,5 +100,21 @@ namespace Tests.AdministracaoAPI
             Grava(new ModeloDeEmailEntity { Tipo = "SOAP", Assunto = "Teste" });
             Assert.Contains(servico.ListaModelosDeEmail(sessao), m => m.Tipo == "SOAP" && m.Assunto == "Teste");
         }
+
+        [Fact]
+        public void Acesso_a_contas_correntes_concedido_pelo_soap_e_lido_pela_api()
+        {
+            int usuario = Grava(new UsuarioEntity { Nome = "OPERADOR SOAP CONTAS", Senha = "S", IdPerfil = 1, Ativo = true }).Id;
+            int conta = Grava(new ContaCorrenteEntity { IdEmpresa = 1, Descricao = "BANCO SOAP" }).Id;
+            var api = new AdministracaoAPIService();
+            var permissoes = Dados<PermissoesDeAcessoAContasCorrentesDTO>(api.ListaPermissoesDeAcessoAContasCorrentes(sessao, usuario.ToString()));
+            permissoes.ContasCorrentes.Single(c => c.IdContaCorrente == conta).IsAcessoPermitido = true;
+            servico.SalvaPermissoesDeAcessoAContasCorrentes(sessao, permissoes);
+            permissoes = Dados<PermissoesDeAcessoAContasCorrentesDTO>(api.ListaPermissoesDeAcessoAContasCorrentes(sessao, usuario.ToString()));
+            Assert.Equal(new[] { conta }, permissoes.ContasCorrentes.Where(c => c.IsAcessoPermitido).Select(c => c.IdContaCorrente));
+            permissoes.ContasCorrentes.ForEach(c => c.IsAcessoPermitido = false);
+            servico.SalvaPermissoesDeAcessoAContasCorrentes(sessao, permissoes);
+            Assert.Empty(NoBanco(db => db.GetTable<PermissaoDeAcessoAContaCorrenteEntity>().Where(p => p.IdUsuario == usuario).ToList()));
+        }
     }
 }

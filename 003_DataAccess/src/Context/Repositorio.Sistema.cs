@@ -20,6 +20,7 @@ namespace DataAccess.Context
         private ContaAPagarRepository contasAPagar;
         private CfopRepository cfops;
         private MedicaoDeServicoRepository medicoesDeServicos;
+        private PermissaoDeAcessoAContaCorrenteRepository permissoesDeAcessoAContasCorrentes;
 
         public IContaDeEmailRepository ContasDeEmails => contasDeEmails ?? (contasDeEmails = new ContaDeEmailRepository());
 
@@ -42,5 +43,7 @@ namespace DataAccess.Context
         public ICfopRepository Cfops => cfops ?? (cfops = new CfopRepository());
 
         public IMedicaoDeServicoRepository MedicoesDeServicos => medicoesDeServicos ?? (medicoesDeServicos = new MedicaoDeServicoRepository());
+
+        public IPermissaoDeAcessoAContaCorrenteRepository PermissoesDeAcessoAContasCorrentes => permissoesDeAcessoAContasCorrentes ?? (permissoesDeAcessoAContasCorrentes = new PermissaoDeAcessoAContaCorrenteRepository());
     }
 }

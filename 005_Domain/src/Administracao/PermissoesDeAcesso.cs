@@ -35,4 +35,13 @@ namespace Domain.Administracao
         public int IdUsuario { get; set; }
         public int IdNatureza { get; set; }
     }
+
+    /// <summary>
+    /// The user may move the bank account.
+    /// </summary>
+    public class PermissaoDeAcessoAContaCorrenteBO : BasicBO
+    {
+        public int IdUsuario { get; set; }
+        public int IdContaCorrente { get; set; }
+    }
 }

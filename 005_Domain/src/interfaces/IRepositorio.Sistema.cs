@@ -27,5 +27,7 @@ namespace Domain.interfaces
         ICfopRepository Cfops { get; }
 
         IMedicaoDeServicoRepository MedicoesDeServicos { get; }
+
+        IPermissaoDeAcessoAContaCorrenteRepository PermissoesDeAcessoAContasCorrentes { get; }
     }
 }

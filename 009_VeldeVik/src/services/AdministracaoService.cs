@@ -303,6 +303,29 @@ namespace VeldeVik.services
 
         #endregion
 
+        #region Permissões de acesso
+
+        /// <summary>
+        /// The accounts marked as permitted become the user's; kept permissions keep their row.
+        /// </summary>
+        public void SalvaPermissoesDeAcessoAContasCorrentes(string sessionId, PermissoesDeAcessoAContasCorrentesDTO permissoesDTO)
+        {
+            altera(sessionId, repo =>
+            {
+                var atuais = repo.PermissoesDeAcessoAContasCorrentes.ListaPermissoesDoUsuario(permissoesDTO.IdUsuario).ToDictionary(p => p.Id);
+                var permissoes = permissoesDTO.ContasCorrentes.Where(c => c.IsAcessoPermitido)
+                    .Select(c => c.IdPermissao.HasValue && atuais.ContainsKey(c.IdPermissao.Value) ? atuais[c.IdPermissao.Value]
+                                 : new PermissaoDeAcessoAContaCorrenteBO { IdContaCorrente = c.IdContaCorrente, IdUsuario = permissoesDTO.IdUsuario, Repositorio = repo })
+                    .ToList();
+                repo.PermissoesDeAcessoAContasCorrentes.SalvaPermissoesDoUsuario(permissoesDTO.IdUsuario, permissoes);
+                repo.SubmitChanges();
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.PermissoesDeUsuarioDeAcessoAContaCorrente, "ALTERAÇÃO", permissoesDTO.IdUsuario);
+                return 0;
+            });
+        }
+
+        #endregion
+
         #region Modelos de e-mail
 
         public List<ModeloDeEmailDTO> ListaModelosDeEmail(string sessionId)
