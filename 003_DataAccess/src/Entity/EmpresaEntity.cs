@@ -83,11 +83,53 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// The CRT of the NF-e (RegimeTributarioVO), 0 while not defined.
+		/// </summary>
+		[Column]
+		public int CodigoRegimeTributario
+		{
+			get => mCodigoRegimeTributario;
+			set
+			{
+				if (mCodigoRegimeTributario == value) return;
+				mCodigoRegimeTributario = value;
+				NotifyPropertyChanged(nameof(CodigoRegimeTributario));
+			}
+		}
+
+		[Column]
+		public string Telefone
+		{
+			get => mTelefone;
+			set
+			{
+				if (String.Equals(mTelefone, value, StringComparison.Ordinal)) return;
+				mTelefone = value;
+				NotifyPropertyChanged(nameof(Telefone));
+			}
+		}
+
+		[Column]
+		public byte[] Logotipo
+		{
+			get => mLogotipo;
+			set
+			{
+				if (Equals(mLogotipo, value)) return;
+				mLogotipo = value;
+				NotifyPropertyChanged(nameof(Logotipo));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;
 		private string mRazaoSocial;
 		private string mCnpjCpf;
 		private bool mAtiva;
+		private int mCodigoRegimeTributario;
+		private string mTelefone;
+		private byte[] mLogotipo;
 	}
 }

@@ -167,6 +167,18 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public string InscricaoMunicipal
+		{
+			get => mInscricaoMunicipal;
+			set
+			{
+				if (String.Equals(mInscricaoMunicipal, value, StringComparison.Ordinal)) return;
+				mInscricaoMunicipal = value;
+				NotifyPropertyChanged(nameof(InscricaoMunicipal));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int mIdClienteFornecedor;
@@ -180,5 +192,6 @@ namespace DataAccess.Entity
 		private int? mIdPais;
 		private string mTelefone;
 		private string mEmailNFe;
+		private string mInscricaoMunicipal;
 	}
 }

@@ -110,6 +110,120 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// "Produção" or "Homologação": the SEFAZ environment the NF-e of this registration go to.
+		/// </summary>
+		[Column]
+		public string AmbienteNFe
+		{
+			get => mAmbienteNFe;
+			set
+			{
+				if (String.Equals(mAmbienteNFe, value, StringComparison.Ordinal)) return;
+				mAmbienteNFe = value;
+				NotifyPropertyChanged(nameof(AmbienteNFe));
+			}
+		}
+
+		/// <summary>
+		/// "Normal", or a contingency mode.
+		/// </summary>
+		[Column]
+		public string ModoNFe
+		{
+			get => mModoNFe;
+			set
+			{
+				if (String.Equals(mModoNFe, value, StringComparison.Ordinal)) return;
+				mModoNFe = value;
+				NotifyPropertyChanged(nameof(ModoNFe));
+			}
+		}
+
+		[Column]
+		public DateTime? DataEHoraContingencia
+		{
+			get => mDataEHoraContingencia;
+			set
+			{
+				if (Equals(mDataEHoraContingencia, value)) return;
+				mDataEHoraContingencia = value;
+				NotifyPropertyChanged(nameof(DataEHoraContingencia));
+			}
+		}
+
+		[Column]
+		public string Logradouro
+		{
+			get => mLogradouro;
+			set
+			{
+				if (String.Equals(mLogradouro, value, StringComparison.Ordinal)) return;
+				mLogradouro = value;
+				NotifyPropertyChanged(nameof(Logradouro));
+			}
+		}
+
+		[Column]
+		public string NumeroDoEndereco
+		{
+			get => mNumeroDoEndereco;
+			set
+			{
+				if (String.Equals(mNumeroDoEndereco, value, StringComparison.Ordinal)) return;
+				mNumeroDoEndereco = value;
+				NotifyPropertyChanged(nameof(NumeroDoEndereco));
+			}
+		}
+
+		[Column]
+		public string Complemento
+		{
+			get => mComplemento;
+			set
+			{
+				if (String.Equals(mComplemento, value, StringComparison.Ordinal)) return;
+				mComplemento = value;
+				NotifyPropertyChanged(nameof(Complemento));
+			}
+		}
+
+		[Column]
+		public string Bairro
+		{
+			get => mBairro;
+			set
+			{
+				if (String.Equals(mBairro, value, StringComparison.Ordinal)) return;
+				mBairro = value;
+				NotifyPropertyChanged(nameof(Bairro));
+			}
+		}
+
+		[Column]
+		public string Cep
+		{
+			get => mCep;
+			set
+			{
+				if (String.Equals(mCep, value, StringComparison.Ordinal)) return;
+				mCep = value;
+				NotifyPropertyChanged(nameof(Cep));
+			}
+		}
+
+		[Column]
+		public int? IdMunicipio
+		{
+			get => mIdMunicipio;
+			set
+			{
+				if (Equals(mIdMunicipio, value)) return;
+				mIdMunicipio = value;
+				NotifyPropertyChanged(nameof(IdMunicipio));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int mIdEmpresa;
@@ -118,5 +232,14 @@ namespace DataAccess.Entity
 		private bool mAtiva;
 		private bool mIsEmissaoDeNFeHabilitada;
 		private bool mIsNumeracaoAutomatica;
+		private string mAmbienteNFe;
+		private string mModoNFe;
+		private DateTime? mDataEHoraContingencia;
+		private string mLogradouro;
+		private string mNumeroDoEndereco;
+		private string mComplemento;
+		private string mBairro;
+		private string mCep;
+		private int? mIdMunicipio;
 	}
 }

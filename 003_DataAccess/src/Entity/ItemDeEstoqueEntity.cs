@@ -239,6 +239,18 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public decimal? AliquotaIcmsAdRem
+		{
+			get => mAliquotaIcmsAdRem;
+			set
+			{
+				if (Equals(mAliquotaIcmsAdRem, value)) return;
+				mAliquotaIcmsAdRem = value;
+				NotifyPropertyChanged(nameof(AliquotaIcmsAdRem));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;
@@ -258,5 +270,6 @@ namespace DataAccess.Entity
 		private string mOrigemMercadoria;
 		private string mCodigoAnp;
 		private string mNomeAnp;
+		private decimal? mAliquotaIcmsAdRem;
 	}
 }

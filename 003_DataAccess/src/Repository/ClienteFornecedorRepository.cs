@@ -41,7 +41,7 @@ namespace DataAccess.Repository
         }
 
         /// <summary>
-        /// The state registration and municipality (with its state) of the first address recorded.
+        /// The state registration and municipality (with its state) of the first address recorded, and the rest of that address (the client's on the NF-e).
         /// </summary>
         private void carregaEndereco(ClienteFornecedorBO clienteFornecedor)
         {
@@ -63,6 +63,20 @@ namespace DataAccess.Repository
                                                IdEstado = municipio.IdEstado,
                                                Estado = new UnidadeDaFederacaoBO { Id = estado.Id, Sigla = estado.Sigla, Nome = estado.Nome }
                                            }).FirstOrDefault();
+            clienteFornecedor.InscricaoMunicipal = endereco.InscricaoMunicipal;
+            clienteFornecedor.Logradouro = endereco.Logradouro;
+            clienteFornecedor.Numero = endereco.Numero;
+            clienteFornecedor.Complemento = endereco.Complemento;
+            clienteFornecedor.Bairro = endereco.Bairro;
+            clienteFornecedor.Cep = endereco.Cep;
+            clienteFornecedor.Telefone = endereco.Telefone;
+            clienteFornecedor.EmailNFe = endereco.EmailNFe;
+            if (endereco.IdPais.HasValue)
+            {
+                var idPais = endereco.IdPais.Value;
+                clienteFornecedor.Pais = Db.GetTable<PaisEntity>().Cast<PaisEntity>().Where(p => p.Id == idPais)
+                    .Select(p => new PaisBO { Id = p.Id, Nome = p.Nome, CodigoISO = p.CodigoISO, CodigoRFB = p.CodigoRFB }).FirstOrDefault();
+            }
         }
 
         /// <summary>

@@ -24,6 +24,9 @@ namespace DataAccess.Repository
                     RazaoSocial = empresa.RazaoSocial,
                     CnpjCpf = empresa.CnpjCpf,
                     Ativa = empresa.Ativa,
+                    CodigoRegimeTributario = empresa.CodigoRegimeTributario,
+                    Telefone = empresa.Telefone,
+                    Logotipo = empresa.Logotipo,
                     TimeStamp = empresa.TimeStamp
                 });
             }

@@ -30,7 +30,19 @@ namespace DataAccess.Repository
                            Numero = inscricao.Numero,
                            Ativa = inscricao.Ativa,
                            IsEmissaoDeNFeHabilitada = inscricao.IsEmissaoDeNFeHabilitada,
-                           IsNumeracaoAutomatica = inscricao.IsNumeracaoAutomatica
+                           IsNumeracaoAutomatica = inscricao.IsNumeracaoAutomatica,
+                           AmbienteNFe = inscricao.AmbienteNFe,
+                           ModoNFe = inscricao.ModoNFe,
+                           DataEHoraContingencia = inscricao.DataEHoraContingencia,
+                           Endereco = new EnderecoBO
+                           {
+                               Logradouro = inscricao.Logradouro,
+                               Numero = inscricao.NumeroDoEndereco,
+                               Complemento = inscricao.Complemento,
+                               Bairro = inscricao.Bairro,
+                               Cep = inscricao.Cep,
+                               IdMunicipio = inscricao.IdMunicipio
+                           }
                        };
             }
         }
@@ -40,7 +52,7 @@ namespace DataAccess.Repository
         /// </summary>
         public void CriaPool()
         {
-            pool = QueryInscricoes.ToDictionary(i => i.Id);
+            pool = QueryInscricoes.ToList().Select(carregaMunicipio).ToDictionary(i => i.Id);
         }
 
         /// <summary>
@@ -50,7 +62,15 @@ namespace DataAccess.Repository
         {
             if (pool != null)
                 return pool.TryGetValue(idInscricaoEstadual, out var inscricao) ? inscricao : null;
-            return QueryInscricoes.FirstOrDefault(i => i.Id == idInscricaoEstadual);
+            var consultada = QueryInscricoes.FirstOrDefault(i => i.Id == idInscricaoEstadual);
+            return consultada == null ? null : carregaMunicipio(consultada);
+        }
+
+        private InscricaoEstadualBO carregaMunicipio(InscricaoEstadualBO inscricao)
+        {
+            if (inscricao.Endereco.IdMunicipio.HasValue)
+                inscricao.Endereco.Municipio = new MunicipioRepository().Consulta(inscricao.Endereco.IdMunicipio.Value);
+            return inscricao;
         }
     }
 }

@@ -25,6 +25,7 @@ namespace DataAccess.Repository
                     OrigemMercadoria = item.OrigemMercadoria,
                     CodigoAnp = item.CodigoAnp,
                     NomeAnp = item.NomeAnp,
+                    AliquotaIcmsAdRem = item.AliquotaIcmsAdRem,
                     Ativo = item.Ativo,
                     Id = item.Id,
                     IdCultura = item.IdCultura,
@@ -84,6 +85,7 @@ namespace DataAccess.Repository
             entity.Cest = bo.Cest;
             entity.OrigemMercadoria = bo.OrigemMercadoria;
             entity.CodigoAnp = bo.CodigoAnp;
+            entity.AliquotaIcmsAdRem = bo.AliquotaIcmsAdRem;
             entity.NomeAnp = bo.NomeAnp;
             entity.Ativo = bo.Ativo;
             entity.IdCultura = bo.IdCultura;

@@ -102,5 +102,12 @@ namespace Domain.ContabilidadeGerencial
                 NotifyPropertyChanged(nameof(Ativa));
             }
         }
+
+        /// <summary>
+        /// The tax regime code (CRT) of the NF-e, a RegimeTributarioVO code; 0 while not defined.
+        /// </summary>
+        public int CodigoRegimeTributario { get; set; }
+        public string Telefone { get; set; }
+        public byte[] Logotipo { get; set; }
     }
 }

@@ -277,12 +277,18 @@ namespace Domain.Estoques
         /// The ANP (fuel agency) product of a fuel, or null when the item has no ANP code.
         /// </summary>
         [JsonIgnore]
-        public InformacoesDeCombustivel InfoCombustivel => string.IsNullOrWhiteSpace(codigoAnp) ? null : new InformacoesDeCombustivel { CodigoAnp = codigoAnp, NomeAnp = nomeAnp };
+        public InformacoesDeCombustivel InfoCombustivel => string.IsNullOrWhiteSpace(codigoAnp) ? null : new InformacoesDeCombustivel { CodigoAnp = codigoAnp, NomeAnp = nomeAnp, AliquotaIcmsAdRem = AliquotaIcmsAdRem };
+
+        /// <summary>
+        /// The fuel's ad rem ICMS rate (per unit), for the single-phase ICMS of the NF-e.
+        /// </summary>
+        public decimal? AliquotaIcmsAdRem { get; set; }
 
         public class InformacoesDeCombustivel
         {
             public string CodigoAnp { get; set; }
             public string NomeAnp { get; set; }
+            public decimal? AliquotaIcmsAdRem { get; set; }
         }
 
         #region Objetos Compostos

@@ -12,6 +12,32 @@ namespace Domain.Financeiro
         public bool IsFornecedor { get; set; }
         public bool Ativo { get; set; }
 
+        // The rest of the address the client is known by on the notes (its first EnderecoDeClienteFornecedor).
+        public string InscricaoMunicipal { get; set; }
+        public string Logradouro { get; set; }
+        public string Numero { get; set; }
+        public string Complemento { get; set; }
+        public string Bairro { get; set; }
+        public string Cep { get; set; }
+        public PaisBO Pais { get; set; }
+        public string Telefone { get; set; }
+        public string EmailNFe { get; set; }
+
+        public bool Juridica => !string.IsNullOrWhiteSpace(Cnpj);
+
+        /// <summary>
+        /// A client abroad (a country other than Brazil, RFB code 1058).
+        /// </summary>
+        public bool IsEstrangeiro => Pais != null && Pais.CodigoRFB != "1058";
+
+        public bool IsIsentoDeInscricaoEstadual => string.Equals(InscricaoEstadual?.Trim(), "ISENTO", System.StringComparison.OrdinalIgnoreCase);
+        public bool IsPossuiInscricaoEstadual => !string.IsNullOrWhiteSpace(InscricaoEstadual) && !IsIsentoDeInscricaoEstadual;
+
+        /// <summary>
+        /// Neither registered nor exempt: not an ICMS taxpayer (indIEDest 9).
+        /// </summary>
+        public bool IsNaoContribuinteInscricaoEstadual => !IsPossuiInscricaoEstadual && !IsIsentoDeInscricaoEstadual;
+
         /// <summary>
         /// From the first address recorded for it (none leaves them null).
         /// </summary>

@@ -1,7 +1,7 @@
 namespace Domain.Financeiro
 {
     /// <summary>
-    /// A municipality, with its IBGE code and its state.
+    /// A municipality, with its IBGE code (the first two digits are its state's code) and its state.
     /// </summary>
     public class MunicipioBO : BasicBO
     {

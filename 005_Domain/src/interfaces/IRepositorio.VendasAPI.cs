@@ -1,0 +1,8 @@
+namespace Domain.interfaces
+{
+    public partial interface IRepositorio
+    {
+        /// <summary>The database of the unit of work (NFeService keeps its files per database).</summary>
+        string DatabaseName { get; }
+    }
+}
