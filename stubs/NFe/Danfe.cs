@@ -87,7 +87,7 @@ namespace NFeX
     }
 
     /// <summary>A PDF of text lines (Helvetica 9, A4, 60 lines a page), text in WinAnsi.</summary>
-    static class Pdf
+    public static class Pdf
     {
         public static byte[] Gera(IList<string> linhas)
         {

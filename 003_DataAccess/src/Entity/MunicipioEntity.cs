@@ -70,10 +70,23 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public string DescricaoNFSe
+		{
+			get => mDescricaoNFSe;
+			set
+			{
+				if (String.Equals(mDescricaoNFSe, value, StringComparison.Ordinal)) return;
+				mDescricaoNFSe = value;
+				NotifyPropertyChanged(nameof(DescricaoNFSe));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mCodigoIBGE;
 		private string mNome;
 		private int mIdEstado;
+		private string mDescricaoNFSe;
 	}
 }

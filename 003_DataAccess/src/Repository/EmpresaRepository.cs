@@ -37,7 +37,16 @@ namespace DataAccess.Repository
         /// </summary>
         public EmpresaBO ConsultaEmpresa(int idEmpresa)
         {
-            return QueryEmpresas.FirstOrDefault(e => e.Id == idEmpresa);
+            var empresa = QueryEmpresas.FirstOrDefault(e => e.Id == idEmpresa);
+            if (empresa == null)
+                return null;
+            // The head office is the company's first address.
+            empresa.EnderecoDaSede = Db.GetTable<EnderecoDeEmpresaEntity>().Where(e => e.IdEmpresa == idEmpresa).OrderBy(e => e.Id)
+                .Select(e => new Domain.Vendas.EnderecoBO { Logradouro = e.Logradouro, Numero = e.Numero, Complemento = e.Complemento, Bairro = e.Bairro, Cep = e.Cep, IdMunicipio = e.IdMunicipio })
+                .FirstOrDefault();
+            if (empresa.EnderecoDaSede?.IdMunicipio != null)
+                empresa.EnderecoDaSede.Municipio = new MunicipioRepository().Consulta(empresa.EnderecoDaSede.IdMunicipio.Value);
+            return empresa;
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace DataAccess.Repository
                         Id = municipio.Id,
                         Nome = municipio.Nome,
                         CodigoIBGE = municipio.CodigoIBGE,
+                        DescricaoNFSe = municipio.DescricaoNFSe,
                         IdEstado = municipio.IdEstado,
                         Estado = new UnidadeDaFederacaoBO
                         {

@@ -109,5 +109,10 @@ namespace Domain.ContabilidadeGerencial
         public int CodigoRegimeTributario { get; set; }
         public string Telefone { get; set; }
         public byte[] Logotipo { get; set; }
+
+        /// <summary>
+        /// The address of the head office (the company's first EnderecoDeEmpresa).
+        /// </summary>
+        public Domain.Vendas.EnderecoBO EnderecoDaSede { get; set; }
     }
 }

@@ -7,6 +7,11 @@ namespace Domain.Financeiro
     {
         public string Nome { get; set; }
         public string CodigoIBGE { get; set; }
+
+        /// <summary>
+        /// The name of the municipality's NFS-e authority, printed on the DANFSe.
+        /// </summary>
+        public string DescricaoNFSe { get; set; }
         public int IdEstado { get; set; }
         public UnidadeDaFederacaoBO Estado { get; set; }
     }
