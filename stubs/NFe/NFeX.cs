@@ -87,9 +87,9 @@ namespace NFeX
 
         X509Certificate2 certificado()
         {
-            if (string.IsNullOrEmpty(CaminhoCertificado) || !File.Exists(CaminhoCertificado))
+            if (string.IsNullOrEmpty(CaminhoCertificado) || !File.Exists(caminho(CaminhoCertificado)))
                 throw new InvalidOperationException("Certificado digital não encontrado: " + CaminhoCertificado);
-            return new X509Certificate2(CaminhoCertificado, SenhaCertificado, X509KeyStorageFlags.Exportable);
+            return new X509Certificate2(caminho(CaminhoCertificado), SenhaCertificado, X509KeyStorageFlags.Exportable);
         }
 
         /// <summary>Signs each infNFe of the given XML (enveloped XML-DSig, C14N, RSA-SHA1, as the NF-e manual asks).</summary>
@@ -178,23 +178,26 @@ namespace NFeX
 
         void salvaNoDestinatario(string nome, XElement conteudo)
         {
-            Directory.CreateDirectory(DiretorioXmlDestinatario);
-            File.WriteAllText(DiretorioXmlDestinatario + "\\" + nome, conteudo.ToString(SaveOptions.DisableFormatting));
+            Directory.CreateDirectory(caminho(DiretorioXmlDestinatario));
+            File.WriteAllText(caminho(DiretorioXmlDestinatario + "\\" + nome), conteudo.ToString(SaveOptions.DisableFormatting));
         }
 
-        public void ExportarDanfe(string numeroLote, string xml, string impressora, int copias, string caminho)
+        /// <summary>The component takes Windows paths: a backslash separates folders.</summary>
+        static string caminho(string windows) => windows?.Replace('\\', Path.DirectorySeparatorChar);
+
+        public void ExportarDanfe(string numeroLote, string xml, string impressora, int copias, string destino)
         {
-            File.WriteAllBytes(caminho, Danfe.Gera(xml, FraseHomologacao, FraseContingencia, false));
+            File.WriteAllBytes(caminho(destino), Danfe.Gera(xml, FraseHomologacao, FraseContingencia, false));
         }
 
-        public void ExportarPreverDanfe(string xml, string impressora, string caminho)
+        public void ExportarPreverDanfe(string xml, string impressora, string destino)
         {
-            File.WriteAllBytes(caminho, Danfe.Gera(xml, FraseHomologacao, FraseContingencia, true));
+            File.WriteAllBytes(caminho(destino), Danfe.Gera(xml, FraseHomologacao, FraseContingencia, true));
         }
 
-        public void ExportarCCe(string xml, string caminho)
+        public void ExportarCCe(string xml, string destino)
         {
-            File.WriteAllBytes(caminho, Danfe.GeraCartaDeCorrecao(xml));
+            File.WriteAllBytes(caminho(destino), Danfe.GeraCartaDeCorrecao(xml));
         }
     }
 }

@@ -12,6 +12,11 @@ namespace Domain.interfaces
         NotaFiscalDeCompraBO ConsultaNota(int idNota, IRepositorio repositorio);
 
         /// <summary>
+        /// The supplier's note with this access key (a return of it names the key), loaded as above; null when there is none.
+        /// </summary>
+        NotaFiscalDeCompraBO ConsultaNota(int idFornecedor, string chaveDeAcesso);
+
+        /// <summary>
         /// Queues the invoice and its items, withheld taxes and referenced notes: stored children
         /// matched by Id are updated, the others inserted and those left over deleted.
         /// </summary>

@@ -35,7 +35,7 @@ public class NFeService
 
     public spdNFeDataSetX NFeDataSet { get; } = new spdNFeDataSetX();
 
-    public string UtcOffset => $"{System.TimeZoneInfo.Local.BaseUtcOffset.Hours:00}:00";
+    public string UtcOffset => $"{System.TimeZoneInfo.Local.BaseUtcOffset.Hours:+00;-00}:00";
 
     /// <summary>
     /// The directory is created on first read, so any later path built from it exists.
