@@ -43,7 +43,7 @@ namespace Tests.VendasAPI
     [Collection("VendasAPI")]
     public class NFeEmissaoTests
     {
-        private static T naUnidade<T>(Func<Repositorio, T> trabalho)
+        internal static T naUnidade<T>(Func<Repositorio, T> trabalho)
         {
             try
             {
@@ -166,6 +166,59 @@ namespace Tests.VendasAPI
                 Assert.Equal("573", nfe.CancelaNFe(chave, protocolo.nProt, "Venda desfeita pelo cliente.").retEvento[0].infEvento.cStat);
                 return 0;
             });
+        }
+    }
+}
+
+namespace Tests.VendasAPI
+{
+    /// <summary>
+    /// The return of a purchase (a note whose purpose is devolução naming the supplier's note):
+    /// with the parameter DEVOLUCAO_COM_TRIBUTACAO_DA_NOTA_DE_ORIGEM on, what the returns of the
+    /// supplier's note give back may not pass what it bought, item by item.
+    /// </summary>
+    [Collection("VendasAPI")]
+    public class SaldoDeDevolucaoTests
+    {
+        [Fact]
+        public void DevolucaoAcimaDoSaldoDaNotaDeOrigemERecusada()
+        {
+            var mensagens = NFeEmissaoTests.naUnidade(r =>
+            {
+                var c = NFeEmissaoTests.cadastros(r);
+                r.Db.ExecuteCommand("INSERT INTO ParametroDeSistema (Nome, Valor, Protegido) VALUES ('DEVOLUCAO_COM_TRIBUTACAO_DA_NOTA_DE_ORIGEM', 'S', 0)");
+                const string chave = "51260144555666000199550010000007771000007770";
+                var compra = new NotaFiscalDeFornecedorEntity { IdEmpresa = c.IdEmpresa, IdFornecedor = c.IdCliente, ChaveDeAcesso = chave, NumeroNotaFiscal = 777, DataDeEmissao = DateTime.Today, DataDeEntrada = DateTime.Today, IdAnoAgricola = 1, IdTipoDeEntrada = 1 };
+                r.Db.GetTable<NotaFiscalDeFornecedorEntity>().InsertOnSubmit(compra);
+                r.SubmitChanges();
+                r.Db.GetTable<ItemDeNotaFiscalDeFornecedorEntity>().InsertOnSubmit(new ItemDeNotaFiscalDeFornecedorEntity { IdNota = compra.Id, IdItem = c.IdItem, Especificacoes = "SOJA EM GRAOS", Quantidade = 100m, QuantidadeLiquida = 100m, Valor = 250m, ValorFinalLiquido = 250m });
+                r.SubmitChanges();
+
+                Func<decimal, NotaFiscalDeSaidaBO> devolucao = quantidade =>
+                {
+                    var nota = NFeEmissaoTests.nota(r, c, quantidade, 2.5m);
+                    nota.Finalidade = 4;
+                    nota.IdTipo = Constants.VO.TipoDeNotaFiscalDeSaidaVO.NotaFiscalFatura.Id;
+                    nota.AdicionaNotaReferenciada(new NotaFiscalDeSaidaBO.NotaReferenciada { ChaveDeAcesso = chave });
+                    return nota;
+                };
+                Func<NotaFiscalDeSaidaBO, string> valida = nota =>
+                {
+                    try { new SaldoDeDevolucaoValidator(r).Valida(nota); return ""; }
+                    catch (Exception e) { return e.Message; }
+                };
+                var anterior = devolucao(40m);
+                var antes = valida(anterior);
+                r.NotasFiscaisDeSaida.Salva(anterior);
+                r.SubmitChanges();
+                // 40 returned already: 60 more still fit, 61 do not; a plain sale is not checked.
+                var venda = NFeEmissaoTests.nota(r, c, 500m, 2.5m);
+                return new[] { antes, valida(devolucao(60m)), valida(devolucao(61m)), valida(venda) };
+            });
+            Assert.Equal("", mensagens[0]);
+            Assert.Equal("", mensagens[1]);
+            Assert.Equal("Quantidade devolvida maior que a da nota de compra 777:\nItem 1 - SOJA EM GRAOS: comprado 100, devolvido em outras notas 40, saldo 60, nesta nota 61", mensagens[2]);
+            Assert.Equal("", mensagens[3]);
         }
     }
 }
