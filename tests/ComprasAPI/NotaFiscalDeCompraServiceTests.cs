@@ -91,7 +91,7 @@ namespace Tests.ComprasAPI
             Assert.Single(NoBanco(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.IdOrigem == id && t.Acao == "INCLUSÃO").ToList()));
 
             // Read back through the repository and saved again: the freight item dropped, the adubo item updated in place.
-            var lida = NoBanco(db => new Repositorio().NotasFiscaisDeCompra.ConsultaNota(id, (Domain.interfaces.IRepositorio)null));
+            var lida = NoBanco(db => new Repositorio().NotasFiscaisDeCompra.ConsultaNota(id, null));
             Assert.Equal((5501, 2, 12m, 5), (lida.NumeroNotaFiscal, lida.Itens.Count, lida.Retencoes.ValorTotal, lida.Itens[0].ClassificacaoContabil.Itens.Single().IdContaContabil));
             dto.Id = id; dto.TimeStamp = lida.TimeStamp;
             adubo.Id = lida.Itens[0].Id; adubo.TimeStamp = lida.Itens[0].TimeStamp; adubo.Quantidade = 55;

@@ -18,14 +18,6 @@ namespace DataAccess.Repository
     {
         public const string OrigemIbsCbsDoItem = "Item de NFe de entrada";
 
-        public NotaFiscalDeCompraBO ConsultaNota(int idFornecedor, string chaveDeAcesso)
-        {
-            var idNota = Db.GetTable<NotaFiscalDeFornecedorEntity>().Cast<NotaFiscalDeFornecedorEntity>()
-                .Where(n => n.IdFornecedor == idFornecedor && n.ChaveDeAcesso == chaveDeAcesso)
-                .Select(n => (int?)n.Id).FirstOrDefault();
-            return idNota == null ? null : ConsultaNota(idNota.Value, new Context.Repositorio());
-        }
-
         public NotaFiscalDeCompraBO ConsultaNota(int idNota, IRepositorio repositorio)
         {
             NotaFiscalDeFornecedorEntity entity = Db.GetTable<NotaFiscalDeFornecedorEntity>().Cast<NotaFiscalDeFornecedorEntity>().Where(n => n.Id == idNota).FirstOrDefault();

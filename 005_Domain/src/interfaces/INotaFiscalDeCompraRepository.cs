@@ -12,11 +12,6 @@ namespace Domain.interfaces
         NotaFiscalDeCompraBO ConsultaNota(int idNota, IRepositorio repositorio);
 
         /// <summary>
-        /// The supplier's note with this access key (a return of it names the key), loaded as above; null when there is none.
-        /// </summary>
-        NotaFiscalDeCompraBO ConsultaNota(int idFornecedor, string chaveDeAcesso);
-
-        /// <summary>
         /// Queues the invoice and its items, withheld taxes and referenced notes: stored children
         /// matched by Id are updated, the others inserted and those left over deleted.
         /// </summary>
@@ -37,5 +32,21 @@ namespace Domain.interfaces
         /// The invoices integrated with these fleet service orders (integration "ORDEM DE SERVIÇO FROTAS").
         /// </summary>
         List<NotaFiscalDeCompraBO> ListaNotasRelacionadasAOrdensDeServicosFrotas(IEnumerable<int> idsOrdens);
+    }
+
+    public static class NotaFiscalDeCompraRepositoryExtensions
+    {
+        /// <summary>
+        /// The supplier's note with this access key (a return of it names the key); null when the
+        /// key is unknown or belongs to another supplier's note. An extension, so a call
+        /// ConsultaNota(id, null) keeps meaning the note by id.
+        /// </summary>
+        public static NotaFiscalDeCompraBO ConsultaNota(this INotaFiscalDeCompraRepository notas, int idFornecedor, string chaveDeAcesso)
+        {
+            if (string.IsNullOrWhiteSpace(chaveDeAcesso))
+                return null;
+            var nota = notas.ConsultaNota(chaveDeAcesso, idFornecedor, 0, null);
+            return nota != null && nota.IdFornecedor == idFornecedor && nota.ChaveDeAcesso == chaveDeAcesso ? nota : null;
+        }
     }
 }
