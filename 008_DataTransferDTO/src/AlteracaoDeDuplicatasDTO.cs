@@ -12,6 +12,11 @@ namespace DataTransfer.DTO
         public List<DuplicataDTO> DuplicatasPropostas { get; set; }
 
         /// <summary>
+        /// The document whose instalments change (the note or the fatura); 0 for one not saved yet.
+        /// </summary>
+        public int IdOrigem { get; set; }
+
+        /// <summary>
         /// A proposed installment; Id is the receivable it replaces, 0 for a new one.
         /// </summary>
         public class DuplicataDTO

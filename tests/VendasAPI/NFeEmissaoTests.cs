@@ -17,6 +17,7 @@ namespace Tests.VendasAPI
     public class BancoVendasAPIFixture
     {
         public const string Banco = "TESTE_VENDAS_API";
+        public readonly string Sessao;
 
         public BancoVendasAPIFixture()
         {
@@ -27,6 +28,9 @@ namespace Tests.VendasAPI
                     File.Delete(arquivo);
             Environment.SetEnvironmentVariable("SEFAZ_STANDIN", Path.Combine(Path.GetTempPath(), "SefazStandIn-" + Guid.NewGuid().ToString("N")));
             AppDataContext.CheckSchemas();
+            // The administrator the schema seeds in a fresh database.
+            var administrador = new Domain.Administracao.UsuarioBO { Id = 1, Nome = "ADMINISTRADOR", IdPerfil = 1 };
+            Sessao = SessionController.CreateSession(Banco, administrador, new DataTransfer.DTO.CredenciaisDeUsuario { NomeDoComputadorCliente = "TESTE" }).SessionId;
         }
     }
 
@@ -187,6 +191,7 @@ namespace Tests.VendasAPI
             {
                 var c = NFeEmissaoTests.cadastros(r);
                 r.Db.ExecuteCommand("INSERT INTO ParametroDeSistema (Nome, Valor, Protegido) VALUES ('DEVOLUCAO_COM_TRIBUTACAO_DA_NOTA_DE_ORIGEM', 'S', 0)");
+                DataAccess.Cache.CacheProvider.RecuperaCache(BancoVendasAPIFixture.Banco).ParametrosDeSistema = null;
                 const string chave = "51260144555666000199550010000007771000007770";
                 var compra = new NotaFiscalDeFornecedorEntity { IdEmpresa = c.IdEmpresa, IdFornecedor = c.IdCliente, ChaveDeAcesso = chave, NumeroNotaFiscal = 777, DataDeEmissao = DateTime.Today, DataDeEntrada = DateTime.Today, IdAnoAgricola = 1, IdTipoDeEntrada = 1 };
                 r.Db.GetTable<NotaFiscalDeFornecedorEntity>().InsertOnSubmit(compra);

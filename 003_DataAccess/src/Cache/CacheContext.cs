@@ -9,6 +9,23 @@ namespace DataAccess.Cache
         private volatile UnidadeDaFederacaoCache unidadesDaFederacao;
         private volatile ParametroDeSistemaCache parametrosDeSistema;
         private volatile EmpresaCache empresas;
+        private volatile System.Collections.Generic.List<Domain.Financeiro.ClienteFornecedorBO> clientesFornecedores;
+
+        /// <summary>
+        /// The clients and suppliers of the database; a service that registers or changes them
+        /// clears it (null), so the next reader loads them again.
+        /// </summary>
+        public System.Collections.Generic.List<Domain.Financeiro.ClienteFornecedorBO> ClientesFornecedores
+        {
+            get
+            {
+                return clientesFornecedores;
+            }
+            set
+            {
+                clientesFornecedores = value;
+            }
+        }
 
         public UnidadeDaFederacaoCache UnidadesDaFederacao
         {

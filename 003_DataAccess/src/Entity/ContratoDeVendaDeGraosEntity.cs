@@ -20,6 +20,11 @@ namespace DataAccess.Entity
         private decimal _precoPorKg;
         private decimal _volumeNegociado;
         private decimal _valorTotalBruto;
+        private int? _idEmpresa;
+        private int? _idCliente;
+        private int? _idAnoAgricola;
+        private int? _idItemDeEstoque;
+        private bool _isEntregaAutorizada;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -135,6 +140,66 @@ namespace DataAccess.Entity
                 if (_valorTotalBruto == value) return;
                 _valorTotalBruto = value;
                 NotifyPropertyChanged(nameof(ValorTotalBruto));
+            }
+        }
+
+        [Column]
+        public int? IdEmpresa
+        {
+            get => _idEmpresa;
+            set
+            {
+                if (Equals(_idEmpresa, value)) return;
+                _idEmpresa = value;
+                NotifyPropertyChanged(nameof(IdEmpresa));
+            }
+        }
+
+        [Column]
+        public int? IdCliente
+        {
+            get => _idCliente;
+            set
+            {
+                if (Equals(_idCliente, value)) return;
+                _idCliente = value;
+                NotifyPropertyChanged(nameof(IdCliente));
+            }
+        }
+
+        [Column]
+        public int? IdAnoAgricola
+        {
+            get => _idAnoAgricola;
+            set
+            {
+                if (Equals(_idAnoAgricola, value)) return;
+                _idAnoAgricola = value;
+                NotifyPropertyChanged(nameof(IdAnoAgricola));
+            }
+        }
+
+        [Column]
+        public int? IdItemDeEstoque
+        {
+            get => _idItemDeEstoque;
+            set
+            {
+                if (Equals(_idItemDeEstoque, value)) return;
+                _idItemDeEstoque = value;
+                NotifyPropertyChanged(nameof(IdItemDeEstoque));
+            }
+        }
+
+        [Column]
+        public bool IsEntregaAutorizada
+        {
+            get => _isEntregaAutorizada;
+            set
+            {
+                if (_isEntregaAutorizada == value) return;
+                _isEntregaAutorizada = value;
+                NotifyPropertyChanged(nameof(IsEntregaAutorizada));
             }
         }
     }

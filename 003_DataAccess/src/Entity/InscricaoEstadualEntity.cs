@@ -224,6 +224,30 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public bool IsNumeracaoAutomaticaMDFe
+		{
+			get => mIsNumeracaoAutomaticaMDFe;
+			set
+			{
+				if (mIsNumeracaoAutomaticaMDFe == value) return;
+				mIsNumeracaoAutomaticaMDFe = value;
+				NotifyPropertyChanged(nameof(IsNumeracaoAutomaticaMDFe));
+			}
+		}
+
+		[Column]
+		public bool IsNumeracaoAutomaticaCTe
+		{
+			get => mIsNumeracaoAutomaticaCTe;
+			set
+			{
+				if (mIsNumeracaoAutomaticaCTe == value) return;
+				mIsNumeracaoAutomaticaCTe = value;
+				NotifyPropertyChanged(nameof(IsNumeracaoAutomaticaCTe));
+			}
+		}
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int mIdEmpresa;
@@ -241,5 +265,7 @@ namespace DataAccess.Entity
 		private string mBairro;
 		private string mCep;
 		private int? mIdMunicipio;
+		private bool mIsNumeracaoAutomaticaMDFe;
+		private bool mIsNumeracaoAutomaticaCTe;
 	}
 }

@@ -53,6 +53,7 @@ namespace DataAccess.Entity
         private int? _modalidadeFrete;
         private string _situacaoNFe;
         private string _dadosAgropecuarios;
+        private DateTime? _dataDeLiquidacaoDoFrete;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -555,6 +556,18 @@ namespace DataAccess.Entity
                 if (string.Equals(_dadosAgropecuarios, value, StringComparison.Ordinal)) return;
                 _dadosAgropecuarios = value;
                 NotifyPropertyChanged(nameof(DadosAgropecuarios));
+            }
+        }
+
+        [Column]
+        public DateTime? DataDeLiquidacaoDoFrete
+        {
+            get => _dataDeLiquidacaoDoFrete;
+            set
+            {
+                if (Equals(_dataDeLiquidacaoDoFrete, value)) return;
+                _dataDeLiquidacaoDoFrete = value;
+                NotifyPropertyChanged(nameof(DataDeLiquidacaoDoFrete));
             }
         }
     }

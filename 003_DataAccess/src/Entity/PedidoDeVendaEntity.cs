@@ -16,6 +16,8 @@ namespace DataAccess.Entity
         private int _idEmpresa;
         private string _numero;
         private decimal _valorTotal;
+        private int? _idCliente;
+        private DateTime? _dataDoPedido;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public override int Id
@@ -74,6 +76,30 @@ namespace DataAccess.Entity
                 if (_valorTotal == value) return;
                 _valorTotal = value;
                 NotifyPropertyChanged(nameof(ValorTotal));
+            }
+        }
+
+        [Column]
+        public int? IdCliente
+        {
+            get => _idCliente;
+            set
+            {
+                if (Equals(_idCliente, value)) return;
+                _idCliente = value;
+                NotifyPropertyChanged(nameof(IdCliente));
+            }
+        }
+
+        [Column]
+        public DateTime? DataDoPedido
+        {
+            get => _dataDoPedido;
+            set
+            {
+                if (Equals(_dataDoPedido, value)) return;
+                _dataDoPedido = value;
+                NotifyPropertyChanged(nameof(DataDoPedido));
             }
         }
     }

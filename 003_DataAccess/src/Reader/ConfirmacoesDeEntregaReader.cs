@@ -64,7 +64,7 @@ namespace DataAccess.Reader
             var dataFinal = isConsiderarDataFinal ? filtro.Periodo.DataFinal : DateTime.MaxValue;
             // With no contract filter, idContrato stays 0 and these subqueries are only evaluated
             // behind !isFiltrarContrato. They matter only when a contract is given.
-            var queryItensApropriadosAoContrato = Db.GetTable<ApropriacaoDeEntregaAContratoDeVendaEntity>().Where(apropriacao => apropriacao.IdContrato == idContrato).Select(apropriacao => apropriacao.IdItemDeConfirmacaoDeEntrega);
+            var queryItensApropriadosAoContrato = Db.GetTable<ApropriacaoDeEntregaAContratoDeVendaEntity>().Where(apropriacao => apropriacao.IdContrato == idContrato).Select(apropriacao => (int?)apropriacao.IdItemDeConfirmacaoDeEntrega);
             var queryItensRateadosAoContrato = Db.GetTable<ApropriacaoDeItemDeNotaFiscalDeSaidaAContratoDeVendaEntity>().Where(rateio => rateio.IdContrato == idContrato).Select(rateio => rateio.IdItemDeNota);
             var confirmacoesFiltradas = from confirmacao in QueryConfirmacoes
                                         where idsEmpresas.Contains(confirmacao.IdEmpresa) &&

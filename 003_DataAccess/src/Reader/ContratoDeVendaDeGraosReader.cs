@@ -38,5 +38,35 @@ namespace DataAccess.Reader
                 })
                 .ToList();
         }
+
+        /// <summary>
+        /// The contracts of a client with a company for a crop year and product.
+        /// </summary>
+        public List<Contrato> ListaContratos(int idEmpresa, int idCliente, int idAnoAgricola, int idItemDeEstoque)
+        {
+            return ListaContratos(Db.GetTable<ContratoDeVendaDeGraosEntity>()
+                .Where(c => c.IdEmpresa == idEmpresa && c.IdCliente == idCliente && c.IdAnoAgricola == idAnoAgricola && c.IdItemDeEstoque == idItemDeEstoque)
+                .Select(c => c.Id).ToList());
+        }
+
+        /// <summary>
+        /// The contracts of a client for a crop year and product whose delivery is authorised.
+        /// </summary>
+        public List<Contrato> ListaContratosComEntregaAutorizada(int idItemDeEstoque, int idCliente, int idAnoAgricola)
+        {
+            return ListaContratos(Db.GetTable<ContratoDeVendaDeGraosEntity>()
+                .Where(c => c.IsEntregaAutorizada && c.IdCliente == idCliente && c.IdAnoAgricola == idAnoAgricola && c.IdItemDeEstoque == idItemDeEstoque)
+                .Select(c => c.Id).ToList());
+        }
+
+        /// <summary>
+        /// Every contract of a client with a company.
+        /// </summary>
+        public List<Contrato> ListaContratosDaEmpresaECliente(int idEmpresa, int idCliente)
+        {
+            return ListaContratos(Db.GetTable<ContratoDeVendaDeGraosEntity>()
+                .Where(c => c.IdEmpresa == idEmpresa && c.IdCliente == idCliente)
+                .Select(c => c.Id).ToList());
+        }
     }
 }

@@ -79,6 +79,21 @@ namespace DataAccess.Repository
             }
         }
 
+        public ClienteFornecedorBO ConsultaPeloCnpjCpfInscricaoEstadual(string cnpj, string cpf, string inscricaoEstadual)
+        {
+            cnpj = string.IsNullOrWhiteSpace(cnpj) ? null : cnpj.Trim();
+            cpf = string.IsNullOrWhiteSpace(cpf) ? null : cpf.Trim();
+            if (cnpj == null && cpf == null)
+                return null;
+            var ie = string.IsNullOrWhiteSpace(inscricaoEstadual) ? null : inscricaoEstadual.Trim();
+            var enderecos = Db.GetTable<EnderecoDeClienteFornecedorEntity>();
+            var id = Db.GetTable<ClienteFornecedorEntity>()
+                .Where(c => (cnpj != null ? c.Cnpj == cnpj : c.Cpf == cpf)
+                            && (ie == null || enderecos.Any(e => e.IdClienteFornecedor == c.Id && e.InscricaoEstadual == ie)))
+                .OrderBy(c => c.Id).Select(c => (int?)c.Id).FirstOrDefault();
+            return id == null ? null : Consulta(id.Value);
+        }
+
         /// <summary>
         /// Id 0 inserts; any other Id must exist. The change is written by the next SubmitChanges,
         /// which also hands the generated Id and TimeStamp back to the business object.
@@ -102,6 +117,26 @@ namespace DataAccess.Repository
             }
             adapta(clienteFornecedor, entity);
             entity.PropertyChanged += clienteFornecedor.EntityChanged;
+            salvaInscricaoEstadual(clienteFornecedor, entity);
+        }
+
+        /// <summary>
+        /// A state registration given to a client without an address gets it on a first address;
+        /// one that differs from its first address's is written there.
+        /// </summary>
+        private void salvaInscricaoEstadual(ClienteFornecedorBO bo, ClienteFornecedorEntity entity)
+        {
+            if (string.IsNullOrWhiteSpace(bo.InscricaoEstadual))
+                return;
+            var endereco = bo.Id == 0 ? null : Db.GetTable<EnderecoDeClienteFornecedorEntity>().Where(e => e.IdClienteFornecedor == bo.Id).OrderBy(e => e.Id).FirstOrDefault();
+            if (endereco == null)
+            {
+                endereco = new EnderecoDeClienteFornecedorEntity { IdClienteFornecedor = bo.Id };
+                var novo = endereco;
+                entity.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(ClienteFornecedorEntity.Id)) novo.IdClienteFornecedor = ((ClienteFornecedorEntity)sender).Id; };
+                Db.GetTable<EnderecoDeClienteFornecedorEntity>().InsertOnSubmit(endereco);
+            }
+            endereco.InscricaoEstadual = bo.InscricaoEstadual.Trim();
         }
 
         private void adapta(ClienteFornecedorBO bo, ClienteFornecedorEntity entity)

@@ -31,6 +31,8 @@ namespace DataAccess.Repository
                            Ativa = inscricao.Ativa,
                            IsEmissaoDeNFeHabilitada = inscricao.IsEmissaoDeNFeHabilitada,
                            IsNumeracaoAutomatica = inscricao.IsNumeracaoAutomatica,
+                           IsNumeracaoAutomaticaMDFe = inscricao.IsNumeracaoAutomaticaMDFe,
+                           IsNumeracaoAutomaticaCTe = inscricao.IsNumeracaoAutomaticaCTe,
                            AmbienteNFe = inscricao.AmbienteNFe,
                            ModoNFe = inscricao.ModoNFe,
                            DataEHoraContingencia = inscricao.DataEHoraContingencia,

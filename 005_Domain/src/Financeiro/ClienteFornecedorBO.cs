@@ -46,6 +46,24 @@ namespace Domain.Financeiro
         public MunicipioBO Municipio { get; set; }
 
         /// <summary>
+        /// Registers (or updates) a participant of a transport bill as an active client: its name,
+        /// CNPJ or CPF and state registration.
+        /// </summary>
+        public void Atualiza(DataTransfer.DTO.CTeDTO.ParticipanteDTO participante)
+        {
+            if (string.IsNullOrWhiteSpace(participante.Cnpj) && string.IsNullOrWhiteSpace(participante.Cpf))
+                throw new System.Exception("CNPJ/CPF do participante não informado!");
+            if (string.IsNullOrWhiteSpace(participante.Nome))
+                throw new System.Exception("Nome do participante não informado!");
+            Nome = participante.Nome.Trim();
+            Cnpj = string.IsNullOrWhiteSpace(participante.Cnpj) ? null : participante.Cnpj.Trim();
+            Cpf = Cnpj != null || string.IsNullOrWhiteSpace(participante.Cpf) ? null : participante.Cpf.Trim();
+            if (!string.IsNullOrWhiteSpace(participante.InscricaoEstadual))
+                InscricaoEstadual = participante.InscricaoEstadual.Trim();
+            Ativo = true;
+        }
+
+        /// <summary>
         /// The CNPJ when one is given, otherwise the CPF (null when neither is).
         /// </summary>
         public string CnpjCpf

@@ -18,6 +18,12 @@ namespace Domain.Vendas
         public bool IsNumeracaoAutomatica { get; set; }
 
         /// <summary>
+        /// The MDF-e and CT-e numbers of this registration are given by the system.
+        /// </summary>
+        public bool IsNumeracaoAutomaticaMDFe { get; set; }
+        public bool IsNumeracaoAutomaticaCTe { get; set; }
+
+        /// <summary>
         /// "Produção" or "Homologação": the SEFAZ environment the NF-e of this registration go to.
         /// </summary>
         public string AmbienteNFe { get; set; }

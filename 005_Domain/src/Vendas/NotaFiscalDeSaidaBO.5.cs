@@ -419,5 +419,51 @@ namespace Domain.Vendas
             lancamento.Valida();
             return lancamento;
         }
+
+        /// <summary>
+        /// The entry of an entry note (a purchase the company documents itself): each item debits
+        /// its stock group's account when stocked, else the account of its coding, against the
+        /// supplier on the clients' account, for the note's net value.
+        /// </summary>
+        public Domain.ContabilidadeGerencial.LancamentoContabilBO ContabilizaEntradas()
+        {
+            var lancamento = new ContabilidadeGerencial.LancamentoContabilBO
+            {
+                DataReferencia = DataDeSaida.Date,
+                Historico = ("NF " + NumeroNotaFiscal + "/" + SerieNotaFiscal.Trim() + " " + NaturezaDeOperacao.Descricao.Trim() + " DE " + Cliente.Nome.Trim()).Truncate(150),
+                IdAnoAgricola = IdAnoAgricola.Value,
+                IdEmpresa = IdEmpresa,
+                IdOrigem = this.Id,
+                Origem = "Nota Fiscal de Saída",
+                Repositorio = repositorio
+            };
+
+            foreach (var item in Itens)
+            {
+                var idConta = item.IdLocalDeArmazenagem.HasValue ? item.ItemDeEstoque.GrupoDeEstoque.IdContaContabil : (item.CodificacaoDoDebito?.IdContaContabil ?? 0);
+                if (idConta == 0)
+                    throw new Exception("Conta de débito " + item.Especificacoes + " não informada!");
+                lancamento.AdicionaPartida(new ContabilidadeGerencial.LancamentoContabilBO.Partida
+                {
+                    IdContaContabil = idConta,
+                    IdCentroDeCustos = item.IdLocalDeArmazenagem.HasValue ? null : item.CodificacaoDoDebito.IdCentroDeCusto,
+                    IdUnidadeDeNegocios = item.IdLocalDeArmazenagem.HasValue ? null : item.CodificacaoDoDebito.IdUnidadeDeNegocio,
+                    IdImovelRural = item.IdImovelRural,
+                    ValorDebito = item.ValorLiquido
+                });
+            }
+            lancamento.ConsolidaDebitos();
+
+            lancamento.AdicionaPartida(new ContabilidadeGerencial.LancamentoContabilBO.Partida
+            {
+                IdContaContabil = eoj(),
+                IdClienteFornecedor = IdCliente,
+                ValorCredito = lancamento.TotalDebitos
+            });
+            lancamento.Valor = lancamento.TotalDebitos;
+            lancamento.Valida();
+
+            return lancamento;
+        }
     }
 }

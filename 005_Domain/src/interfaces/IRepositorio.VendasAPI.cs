@@ -4,5 +4,11 @@ namespace Domain.interfaces
     {
         /// <summary>The database of the unit of work (NFeService keeps its files per database).</summary>
         string DatabaseName { get; }
+
+        IMDFeRepository MDFes { get; }
+
+        ICTeRepository CTes { get; }
+
+        IContabilistaRepository Contabilistas { get; }
     }
 }

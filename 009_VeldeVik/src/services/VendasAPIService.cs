@@ -170,6 +170,8 @@ namespace VeldeVik.services
         {
             SessionController.ValidateSession(sessionId);
             List<EventoBO> eventos = null;
+            var lockControl = new FichaDeEstoqueLockControl();
+            List<FichaDeEstoqueBO.Chave> chaves = null;
             try
             {
                 WorkingUnit.Init(sessionId);
@@ -177,7 +179,6 @@ namespace VeldeVik.services
 
                 var repositorio = new Repositorio();
                 var usuario = SessionController.GetSession(sessionId).Usuario;
-                var lockControl = new FichaDeEstoqueLockControl();
                 var dto = JsonConvert.DeserializeObject<NotaFiscalDeSaidaDTO>(new StreamReader(inputStream).ReadToEnd());
 
                 #region Exclusão de lançamentos contábeis
@@ -268,7 +269,7 @@ namespace VeldeVik.services
                 {
                     // Stock cards are keyed by storage location, item and lot. Items without
                     // IdItem are ignored, and repeated keys collapse into one card.
-                    var chaves = nota.ItensComIndicacaoDeLocalDeArmazenagem
+                    chaves = nota.ItensComIndicacaoDeLocalDeArmazenagem
                         .Where(i => i.IdItem.HasValue)
                         .GroupBy(i => new { IdLocal = i.IdLocalDeArmazenagem.Value, IdItem = i.IdItem.Value, i.IdLote })
                         .Select(grupo => new FichaDeEstoqueBO.Chave
@@ -448,6 +449,9 @@ namespace VeldeVik.services
             }
             finally
             {
+                // The cards are released whatever happened (the entry branch and a failure kept them).
+                if (chaves != null)
+                    lockControl.DesbloqueiaFichas(chaves);
                 WorkingUnit.FinalizeWork();
             }
         }
