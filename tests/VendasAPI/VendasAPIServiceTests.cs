@@ -308,6 +308,11 @@ namespace Tests.VendasAPI
             Assert.Equal("100", retorno.CStat);
             Assert.Equal("Operação não permitida para nota autorizada!", erro(servico.TransmiteNFe(sessao, corpo(new EnvelopeArquivoXmlDTO { Id = idNota, ArquivoXml = assinado }))));
             Assert.Contains(retorno.ChaveDeAcesso, Encoding.GetEncoding("ISO-8859-1").GetString(servico.GeraDanfe(sessao, corpo(idNota)).DadosAsByteArray));
+            // Signing a cancellation on the server needs the issuer's certificate from the vault, which has none here.
+            Assert.False(servico.AssinaETransmiteCancelamentoDeNFe(sessao, corpo(new SolicitacaoDeEventoDeNFeDTO { IdNota = idNota, Texto = "Venda desfeita pelo cliente." })).IsSucesso);
+            // A cancellation the client obtained from SEFAZ is recorded.
+            Assert.True(servico.RegistraCancelamentoDeNFe(sessao, corpo(new NotaFiscalDeSaidaDTO.EventoDTO { IdNota = idNota, CodigoSituacao = "135", NomeEvento = "Cancelamento", DataEHora = DateTime.Now })).IsSucesso);
+            Assert.Equal("Cancelada", grava(r => r.NotasFiscaisDeSaida.Consulta(idNota).SituacaoNFe));
         }
 
         [Fact]
