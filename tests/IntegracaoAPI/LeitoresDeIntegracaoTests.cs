@@ -16,7 +16,7 @@ namespace Tests.IntegracaoAPI
     [Collection("IntegracaoAPI")]
     public class LeitoresDeIntegracaoTests
     {
-        private static void NumaTransacao(Action<Action<BasicEntity[]>> acao)
+        internal static void NumaTransacao(Action<Action<BasicEntity[]>> acao)
         {
             try
             {

@@ -74,3 +74,60 @@ LEFT JOIN [MovimentoDeEstoque] [movimento] ON [lancamento].[Origem] = 'Movimento
 LEFT JOIN [ItemDeEstoque] [insumo] ON [insumo].[Id] = [movimento].[IdItem]
 WHERE [lancamento].[IsPrevisao] = 0
 GO
+
+-- Data origins offered to the integrators (OrigemDeIntegracaoReader, /OrigensDeIntegracao).
+CREATE TABLE [OrigemDeIntegracao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Field expenses (BIDespesaDBView, BI): every posted (not forecast) accounting entry line on the
+-- cost centre of a field (Lavoura.IdCentroDeCusto) of the entry's agricultural year, with its
+-- date, history and account, as debit minus credit.
+CREATE VIEW [viewBI_Despesa] AS
+SELECT [lancamento].[Id] AS [IdLancamento],
+       [lancamento].[DataReferencia],
+       [lancamento].[Historico],
+       [ano].[AnoFormatado] AS [AnoAgricola],
+       [lavoura].[Safra],
+       [cultura].[Nome] AS [Cultura],
+       [fazenda].[Nome] AS [Fazenda],
+       [talhao].[Nome] AS [Talhao],
+       [conta].[Classificacao],
+       [conta].[Nome] AS [Conta],
+       ISNULL([partida].[ValorDebito], 0) - ISNULL([partida].[ValorCredito], 0) AS [Valor]
+FROM [PartidaContabil] [partida]
+INNER JOIN [LancamentoContabil] [lancamento] ON [lancamento].[Id] = [partida].[IdLancamento]
+INNER JOIN [Lavoura] [lavoura] ON [lavoura].[IdCentroDeCusto] = [partida].[IdCentroDeCusto] AND [lavoura].[IdAnoAgricola] = [lancamento].[IdAnoAgricola]
+INNER JOIN [AnoAgricola] [ano] ON [ano].[Id] = [lavoura].[IdAnoAgricola]
+INNER JOIN [Cultura] [cultura] ON [cultura].[Id] = [lavoura].[IdCultura]
+INNER JOIN [Fazenda] [fazenda] ON [fazenda].[Id] = [lavoura].[IdFazenda]
+INNER JOIN [Talhao] [talhao] ON [talhao].[Id] = [lavoura].[IdTalhao]
+INNER JOIN [ContaContabil] [conta] ON [conta].[Id] = [partida].[IdContaContabil]
+WHERE [lancamento].[IsPrevisao] = 0
+GO
+
+-- Budgets (OrcamentoReader, /OrcadoRealizado): a budget is known by its number and version and
+-- covers a period; each of its amounts (VerbaDeOrcamento) is budgeted for an account in the
+-- month of Competencia.
+CREATE TABLE [Orcamento] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Numero] int NOT NULL,
+    [Versao] int NOT NULL,
+    [DataInicial] datetime NOT NULL,
+    [DataFinal] datetime NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [VerbaDeOrcamento] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdOrcamento] int NOT NULL REFERENCES [Orcamento] ([Id]),
+    [IdContaContabil] int NOT NULL,
+    [Competencia] datetime NOT NULL,
+    [Valor] decimal(18,2) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
