@@ -99,6 +99,13 @@ GO
 ALTER TABLE [ContaAPagar] ADD [DataVencimento] datetime NULL
 GO
 
+ALTER TABLE [ContaAPagar] ADD [IdFornecedor] int NULL, [NumeroDocumento] nvarchar(30) NULL, [NumeroParcela] nvarchar(10) NULL, [ValorDosJurosProvisionados] decimal(18,2) NOT NULL DEFAULT 0
+GO
+
+-- Purchase orders committed by approved requisitions (OrdemDeCompraBO.ValidaEmpenho).
+ALTER TABLE [Empresa] ADD [ControlarComprasPorEmpenho] bit NOT NULL DEFAULT 0
+GO
+
 -- Payments of payables: principal, interest, fine, other surcharges and discounts.
 CREATE TABLE [PagamentoDeTitulo] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,

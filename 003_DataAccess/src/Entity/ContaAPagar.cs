@@ -101,6 +101,18 @@ namespace Domain.entity
 		[Column]
 		public DateTime? DataVencimento { get; set; }
 
+		[Column]
+		public int? IdFornecedor { get; set; }
+
+		[Column]
+		public string NumeroDocumento { get; set; }
+
+		[Column]
+		public string NumeroParcela { get; set; }
+
+		[Column]
+		public decimal ValorDosJurosProvisionados { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int? mIdAnoAgricola;

@@ -122,6 +122,9 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public bool ControlarComprasPorEmpenho { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;

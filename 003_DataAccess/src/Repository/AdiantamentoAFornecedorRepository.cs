@@ -8,10 +8,20 @@ namespace DataAccess.Repository
 {
     public class AdiantamentoAFornecedorRepository : RepositoryBase, IAdiantamentoAFornecedorRepository
     {
+        public AdiantamentoAFornecedorBO Consulta(int idAdiantamento)
+        {
+            return adapta(Db.GetTable<Adiantamento>().Where(a => a.Id == idAdiantamento));
+        }
+
         public AdiantamentoAFornecedorBO ConsultaAdiantamentoVinculadoAAbastecimentoDeCombustivel(int idAbastecimento)
         {
-            return Db.GetTable<Adiantamento>()
-                     .Where(a => a.Origem == "AbastecimentoDeCombustivel" && a.IdOrigem == idAbastecimento)
+            return adapta(Db.GetTable<Adiantamento>()
+                     .Where(a => a.Origem == "AbastecimentoDeCombustivel" && a.IdOrigem == idAbastecimento));
+        }
+
+        private static AdiantamentoAFornecedorBO adapta(IQueryable<Adiantamento> adiantamentos)
+        {
+            return adiantamentos
                      .Select(a => new AdiantamentoAFornecedorBO
                      {
                          Id = a.Id,

@@ -19,10 +19,17 @@ namespace DataAccess.Repository
                 DataVencimento = c.DataVencimento,
                 ValorPrincipal = c.ValorPrincipal,
                 Observacoes = c.Observacoes,
+                IdFornecedor = c.IdFornecedor,
+                NumeroDocumento = c.NumeroDocumento,
+                NumeroParcela = c.NumeroParcela,
+                ValorDosJurosProvisionados = c.ValorDosJurosProvisionados,
                 TimeStamp = c.TimeStamp
             }).FirstOrDefault();
             if (conta == null)
                 return null;
+            if (conta.IdFornecedor.HasValue)
+                conta.Fornecedor = Db.GetTable<ClienteFornecedorEntity>().Where(f => f.Id == conta.IdFornecedor.Value)
+                    .Select(f => new ClienteFornecedorBO { Id = f.Id, Nome = f.Nome, NomeFantasia = f.NomeFantasia, Cnpj = f.Cnpj, Cpf = f.Cpf }).FirstOrDefault();
             conta.Pagamentos.AddRange(Db.GetTable<PagamentoDeTituloEntity>().Cast<PagamentoDeTituloEntity>().Where(p => p.IdContaAPagar == idConta).OrderBy(p => p.Id)
                 .Select(p => new ContaAPagarBO.Pagamento
                 {
@@ -63,6 +70,10 @@ namespace DataAccess.Repository
             entity.DataVencimento = conta.DataVencimento;
             entity.ValorPrincipal = conta.ValorPrincipal;
             entity.Observacoes = conta.Observacoes;
+            entity.IdFornecedor = conta.IdFornecedor;
+            entity.NumeroDocumento = conta.NumeroDocumento;
+            entity.NumeroParcela = conta.NumeroParcela;
+            entity.ValorDosJurosProvisionados = conta.ValorDosJurosProvisionados;
             entity.PropertyChanged += conta.EntityChanged;
             foreach (var pagamento in conta.Pagamentos.Where(p => p.Id == 0))
             {
@@ -81,6 +92,15 @@ namespace DataAccess.Repository
                 pagamentoEntity.PropertyChanged += pagamento.EntityChanged;
                 Db.GetTable<PagamentoDeTituloEntity>().InsertOnSubmit(pagamentoEntity);
             }
+        }
+    
+        public void ExcluiContaAPagar(int idConta)
+        {
+            var tabela = Db.GetTable<Domain.entity.ContaAPagar>();
+            var entity = tabela.Cast<Domain.entity.ContaAPagar>().Where(c => c.Id == idConta).FirstOrDefault();
+            if (entity == null)
+                throw new Exception("Conta a pagar não encontrada!");
+            tabela.DeleteOnSubmit(entity);
         }
     }
 }

@@ -27,6 +27,7 @@ namespace DataAccess.Repository
                     CodigoRegimeTributario = empresa.CodigoRegimeTributario,
                     Telefone = empresa.Telefone,
                     Logotipo = empresa.Logotipo,
+                    ControlarComprasPorEmpenho = empresa.ControlarComprasPorEmpenho,
                     TimeStamp = empresa.TimeStamp
                 });
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DataTransfer.DTO;
 using Domain.Administracao;
+using Domain.ContabilidadeGerencial;
 using Domain.Financeiro;
 using Infra.Email;
 
@@ -160,6 +161,27 @@ namespace Domain.Compras
             var itens = string.Join("\r\n", Itens.Select(i => $"- {i.Quantidade:#,##0.####} {i.Descricao ?? "item de estoque " + i.IdItem} a {i.ValorUnitario:#,##0.00}"));
             return SolicitacoesDeAprovacao.Gera(repositorio, idsUsuarios, $"Aprovação da ordem de compra {Id}",
                 $"A ordem de compra {Id} de {Data:dd/MM/yyyy}, no valor de {ValorLiquido:#,##0.00}, aguarda a sua aprovação.\r\n\r\n{itens}");
+        }
+
+        public EmpresaBO Empresa => repositorio.Empresas.ConsultaEmpresa(IdEmpresa);
+
+        /// <summary>
+        /// Purchases controlled by commitment (Empresa.ControlarComprasPorEmpenho): every item is
+        /// committed by approved requisition items and orders no more than their quantity.
+        /// </summary>
+        public void ValidaEmpenho()
+        {
+            foreach (var item in Itens)
+            {
+                var origens = Requisicoes.SelectMany(r => r.Itens.Select(i => new { Requisicao = r, Item = i }))
+                                         .Where(o => item.Origens.Any(origem => origem.IdItemDeRequisicao == o.Item.Id)).ToList();
+                if (!origens.Any())
+                    throw new Exception($"Item {item.Descricao ?? item.IdItem?.ToString()} da ordem de compra {Id} sem requisição de compra empenhada!");
+                if (origens.Any(o => !o.Requisicao.IsAprovada))
+                    throw new Exception($"Item {item.Descricao ?? item.IdItem?.ToString()} da ordem de compra {Id} com requisição de compra não aprovada!");
+                if (item.Quantidade > origens.Sum(o => o.Item.Quantidade))
+                    throw new Exception($"Quantidade do item {item.Descricao ?? item.IdItem?.ToString()} da ordem de compra {Id} maior que a empenhada!");
+            }
         }
 
         public void Cancela()

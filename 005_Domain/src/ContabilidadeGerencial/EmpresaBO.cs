@@ -114,5 +114,10 @@ namespace Domain.ContabilidadeGerencial
         /// The address of the head office (the company's first EnderecoDeEmpresa).
         /// </summary>
         public Domain.Vendas.EnderecoBO EnderecoDaSede { get; set; }
+
+        /// <summary>
+        /// Purchase orders must be committed by approved requisitions (OrdemDeCompraBO.ValidaEmpenho).
+        /// </summary>
+        public bool ControlarComprasPorEmpenho { get; set; }
     }
 }

@@ -16,6 +16,11 @@ namespace Domain.Financeiro
         public DateTime? DataVencimento { get; set; }
         public decimal ValorPrincipal { get; set; }
         public string Observacoes { get; set; }
+        public int? IdFornecedor { get; set; }
+        public ClienteFornecedorBO Fornecedor { get; set; }
+        public string NumeroDocumento { get; set; }
+        public string NumeroParcela { get; set; }
+        public decimal ValorDosJurosProvisionados { get; set; }
 
         public List<Pagamento> Pagamentos { get; } = new List<Pagamento>();
 

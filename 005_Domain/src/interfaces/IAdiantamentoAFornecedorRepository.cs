@@ -9,6 +9,11 @@ namespace Domain.interfaces
         /// </summary>
         AdiantamentoAFornecedorBO ConsultaAdiantamentoVinculadoAAbastecimentoDeCombustivel(int idAbastecimento);
 
+        /// <summary>
+        /// The advance, or null.
+        /// </summary>
+        AdiantamentoAFornecedorBO Consulta(int idAdiantamento);
+
         void Salva(AdiantamentoAFornecedorBO adiantamento);
 
         void Exclui(int idAdiantamento);

@@ -13,5 +13,7 @@ namespace Domain.interfaces
         /// Writes the payable and its new payments (Id 0).
         /// </summary>
         void Salva(ContaAPagarBO conta);
+
+        void ExcluiContaAPagar(int idConta);
     }
 }
