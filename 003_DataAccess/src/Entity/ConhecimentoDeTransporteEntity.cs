@@ -56,6 +56,30 @@ namespace DataAccess.Entity
 		[Column]
 		public int? IdOrigem { get; set; }
 
+		[Column]
+		public int IdEmpresa { get; set; }
+
+		[Column]
+		public int IdTransportador { get; set; }
+
+		[Column]
+		public string Numero { get; set; }
+
+		[Column]
+		public DateTime DataDeEmissao { get; set; }
+
+		[Column]
+		public decimal Valor { get; set; }
+
+		[Column]
+		public int? IdItemDeOrdemDeCompra { get; set; }
+
+		[Column]
+		public decimal Quantidade { get; set; }
+
+		[Column]
+		public DateTime? DataDeLiquidacao { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int? mIdAnoAgricola;

@@ -106,6 +106,18 @@ namespace DataAccess.Entity
 			}
 		}
 
+		[Column]
+		public int? IdCliente { get; set; }
+
+		[Column]
+		public int? IdFornecedor { get; set; }
+
+		[Column]
+		public decimal Valor { get; set; }
+
+		[Column]
+		public decimal PercentualDeRebate { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int mIdEmpresa;

@@ -53,6 +53,15 @@ namespace DataAccess.Repository
             }).ToList();
         }
 
+        public OrdemDeCompraBO.ItemBO ConsultaItem(int idItem)
+        {
+            return Db.GetTable<ItemDeOrdemDeCompraEntity>().Where(i => i.Id == idItem).Select(i => new OrdemDeCompraBO.ItemBO
+            {
+                Id = i.Id, IdOrdem = i.IdOrdem, IdItem = i.IdItem, Descricao = i.Descricao, IdUnidadeDeMedida = i.IdUnidadeDeMedida,
+                Quantidade = i.Quantidade, ValorUnitario = i.ValorUnitario, TimeStamp = i.TimeStamp
+            }).FirstOrDefault();
+        }
+
         public void Salva(IEnumerable<OrdemDeCompraBO> ordens)
         {
             foreach (OrdemDeCompraBO ordem in ordens)

@@ -200,6 +200,16 @@ namespace Domain.Compras
             public decimal Quantidade { get; set; }
             public decimal ValorUnitario { get; set; }
             public List<OrigemBO> Origens { get; } = new List<OrigemBO>();
+
+            /// <summary>
+            /// The supplier invoices and bills of lading may not deliver more than was ordered.
+            /// </summary>
+            public void ValidaQuantidadeEntregue()
+            {
+                var entregue = repositorio.EntregasDeCompras.ConsultaQuantidadeEntregue(Id);
+                if (entregue > Quantidade)
+                    throw new Exception($"Quantidade entregue do item {Descricao ?? IdItem?.ToString()} ({entregue:#,##0.####}) maior que a da ordem de compra ({Quantidade:#,##0.####})!");
+            }
         }
 
         public class OrigemBO : BasicBO

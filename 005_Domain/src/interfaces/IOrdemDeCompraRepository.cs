@@ -15,6 +15,11 @@ namespace Domain.interfaces
         /// </summary>
         List<OrdemDeCompraBO> ListaOrdens(List<int> idsOrdens);
 
+        /// <summary>
+        /// An item of an order, or null.
+        /// </summary>
+        OrdemDeCompraBO.ItemBO ConsultaItem(int idItem);
+
         void Salva(OrdemDeCompraBO ordem);
 
         void Salva(IEnumerable<OrdemDeCompraBO> ordens);

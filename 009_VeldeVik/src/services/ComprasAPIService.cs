@@ -2402,7 +2402,7 @@ namespace VeldeVik.services
                 // are removed first, so that the new entry does not duplicate them.
                 if (conhecimentoDto.Id > 0)
                 {
-                    repositorio.LancamentosContabeis.Exclui("FreteDeVenda", conhecimentoBo.Id);
+                    repositorio.LancamentosContabeis.Exclui("FreteDeCompra", conhecimentoBo.Id);
                 } 
                 
                 var lancamento = conhecimentoBo.Contabiliza(conhecimentoDto.ClassificacaoContabil);
