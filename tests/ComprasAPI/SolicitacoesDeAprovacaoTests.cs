@@ -52,7 +52,7 @@ namespace Tests.ComprasAPI
         /// <summary>
         /// Accepts one SMTP session and answers the recipients and the message's text.
         /// </summary>
-        private static Task<(List<string> destinatarios, string texto)> ServidorSmtp(TcpListener servidor)
+        internal static Task<(List<string> destinatarios, string texto)> ServidorSmtp(TcpListener servidor)
         {
             return Task.Run(() =>
             {

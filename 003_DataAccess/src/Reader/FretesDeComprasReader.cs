@@ -8,8 +8,8 @@ namespace DataAccess.Reader
     public class FretesDeComprasReader : BasicReader
     {
         private IQueryable<FreteDeCompraDTO> QueryFretes =>
-            from conhecimento in Db.GetTable<ConhecimentoDeTransporteEntity>()
-            join transportador in Db.GetTable<ClienteFornecedorEntity>() on conhecimento.IdTransportador equals transportador.Id
+            from conhecimento in Db.GetTable<ConhecimentoDeTransporteEntity>().Cast<ConhecimentoDeTransporteEntity>()
+            join transportador in Db.GetTable<ClienteFornecedorEntity>().Cast<ClienteFornecedorEntity>() on conhecimento.IdTransportador equals transportador.Id
             orderby conhecimento.DataDeEmissao, conhecimento.Id
             select new FreteDeCompraDTO
             {

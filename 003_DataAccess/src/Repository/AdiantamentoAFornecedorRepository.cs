@@ -10,7 +10,7 @@ namespace DataAccess.Repository
     {
         public AdiantamentoAFornecedorBO Consulta(int idAdiantamento)
         {
-            return adapta(Db.GetTable<Adiantamento>().Where(a => a.Id == idAdiantamento));
+            return adapta(Db.GetTable<Adiantamento>().Cast<Adiantamento>().Where(a => a.Id == idAdiantamento));
         }
 
         public AdiantamentoAFornecedorBO ConsultaAdiantamentoVinculadoAAbastecimentoDeCombustivel(int idAbastecimento)

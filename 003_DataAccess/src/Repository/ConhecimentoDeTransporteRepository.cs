@@ -10,7 +10,7 @@ namespace DataAccess.Repository
     {
         public ConhecimentoDeTransporteBO ConsultaConhecimento(int idConhecimento)
         {
-            return Db.GetTable<ConhecimentoDeTransporteEntity>().Where(c => c.Id == idConhecimento).Select(c => new ConhecimentoDeTransporteBO
+            return Db.GetTable<ConhecimentoDeTransporteEntity>().Cast<ConhecimentoDeTransporteEntity>().Where(c => c.Id == idConhecimento).Select(c => new ConhecimentoDeTransporteBO
             {
                 Id = c.Id,
                 IdEmpresa = c.IdEmpresa,
@@ -39,7 +39,7 @@ namespace DataAccess.Repository
             }
             else
             {
-                entity = tabela.Where(c => c.Id == conhecimento.Id).FirstOrDefault();
+                entity = tabela.Cast<ConhecimentoDeTransporteEntity>().Where(c => c.Id == conhecimento.Id).FirstOrDefault();
                 if (entity == null)
                     throw new Exception("Conhecimento de transporte não encontrado!");
                 Copia(conhecimento.TimeStamp, entity.TimeStamp);

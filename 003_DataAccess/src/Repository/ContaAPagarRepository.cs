@@ -28,7 +28,7 @@ namespace DataAccess.Repository
             if (conta == null)
                 return null;
             if (conta.IdFornecedor.HasValue)
-                conta.Fornecedor = Db.GetTable<ClienteFornecedorEntity>().Where(f => f.Id == conta.IdFornecedor.Value)
+                conta.Fornecedor = Db.GetTable<ClienteFornecedorEntity>().Cast<ClienteFornecedorEntity>().Where(f => f.Id == conta.IdFornecedor.Value)
                     .Select(f => new ClienteFornecedorBO { Id = f.Id, Nome = f.Nome, NomeFantasia = f.NomeFantasia, Cnpj = f.Cnpj, Cpf = f.Cpf }).FirstOrDefault();
             conta.Pagamentos.AddRange(Db.GetTable<PagamentoDeTituloEntity>().Cast<PagamentoDeTituloEntity>().Where(p => p.IdContaAPagar == idConta).OrderBy(p => p.Id)
                 .Select(p => new ContaAPagarBO.Pagamento

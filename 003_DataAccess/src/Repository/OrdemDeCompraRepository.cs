@@ -55,7 +55,7 @@ namespace DataAccess.Repository
 
         public OrdemDeCompraBO.ItemBO ConsultaItem(int idItem)
         {
-            return Db.GetTable<ItemDeOrdemDeCompraEntity>().Where(i => i.Id == idItem).Select(i => new OrdemDeCompraBO.ItemBO
+            return Db.GetTable<ItemDeOrdemDeCompraEntity>().Cast<ItemDeOrdemDeCompraEntity>().Where(i => i.Id == idItem).Select(i => new OrdemDeCompraBO.ItemBO
             {
                 Id = i.Id, IdOrdem = i.IdOrdem, IdItem = i.IdItem, Descricao = i.Descricao, IdUnidadeDeMedida = i.IdUnidadeDeMedida,
                 Quantidade = i.Quantidade, ValorUnitario = i.ValorUnitario, TimeStamp = i.TimeStamp

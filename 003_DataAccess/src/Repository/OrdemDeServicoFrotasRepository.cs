@@ -11,7 +11,7 @@ namespace DataAccess.Repository
     {
         public List<OrdemDeServicoFrotasBO> ListaOrdensIdentificadas(List<int> idsOrdens)
         {
-            var ordens = Db.GetTable<OrdemDeServicoFrotasEntity>().Where(o => idsOrdens.Contains(o.Id)).OrderBy(o => o.Id).Select(o => new OrdemDeServicoFrotasBO
+            var ordens = Db.GetTable<OrdemDeServicoFrotasEntity>().Cast<OrdemDeServicoFrotasEntity>().Where(o => idsOrdens.Contains(o.Id)).OrderBy(o => o.Id).Select(o => new OrdemDeServicoFrotasBO
             {
                 Id = o.Id,
                 IdEmpresa = o.IdEmpresa,
@@ -34,7 +34,7 @@ namespace DataAccess.Repository
 
         public void SalvaOrdem(OrdemDeServicoFrotasBO ordem)
         {
-            var entity = Db.GetTable<OrdemDeServicoFrotasEntity>().Where(o => o.Id == ordem.Id).FirstOrDefault();
+            var entity = Db.GetTable<OrdemDeServicoFrotasEntity>().Cast<OrdemDeServicoFrotasEntity>().Where(o => o.Id == ordem.Id).FirstOrDefault();
             if (entity == null)
                 throw new Exception($"Ordem de serviço {ordem.Numero} não encontrada!");
             Copia(ordem.TimeStamp, entity.TimeStamp);
