@@ -40,5 +40,11 @@ namespace Domain.Administracao
                 throw new Exception("Cliente não informado!");
             return solicitacao(OperacaoAAprovarVO.VendaAInadimplente, venda.IdEmpresa == 0 ? (int?)null : venda.IdEmpresa, idUsuario, venda.IdOrigem, venda);
         }
+
+        /// <summary>A service measurement above the contracted one, accepted once approved.</summary>
+        public AprovacaoBO GeraMedicaoAcimaDaContratada(int idEmpresa, int idUsuario, int idMedicao, MedicaoDeServicoDTO medicao)
+        {
+            return solicitacao(OperacaoAAprovarVO.MedicaoAcimaDaContratada, idEmpresa, idUsuario, idMedicao, medicao);
+        }
     }
 }
