@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SqlTypes;
 using System.Linq;
+using DataTransfer.DTO;
 using DataAccess.Entity;
 using DataAccess.Reader;
 using Domain.entity;
@@ -127,6 +130,56 @@ namespace Tests.IntegracaoAPI
                 Assert.Equal((1000m, 800m, -200m, 80m), (verba.ValorOrcado07, verba.ValorRealizado07, verba.ValorDiferenca07, verba.PercentagemRealizada07));
                 Assert.Equal((500m, 0m, -500m, 0m), (verba.ValorOrcado08, verba.ValorRealizado08, verba.ValorDiferenca08, verba.PercentagemRealizada08));
                 Assert.Equal((0m, 0m), (verba.ValorOrcado06, verba.PercentagemRealizada06));
+            });
+        }
+
+        /// <summary>
+        /// A loan of company A with two instalments (one due in the period, half paid through its
+        /// payable) and one of company B: filtered by company, lender and due date.
+        /// </summary>
+        [Fact]
+        public void I9_parcelas_de_financiamentos_do_filtro_com_o_contrato_e_o_pagamento()
+        {
+            NumaTransacao(grava =>
+            {
+                var empresa = new EmpresaEntity { Nome = "AGRO A", Ativa = true };
+                var outraEmpresa = new EmpresaEntity { Nome = "AGRO B", Ativa = true };
+                var banco = new ClienteFornecedorEntity { Nome = "BANCO RURAL", Cnpj = "00111222000133", Ativo = true };
+                var categoria = new CategoriaDeFinanciamentoEntity { Nome = "CUSTEIO" };
+                var conta = new ContaAPagar { Origem = "Financiamento", ValorPrincipal = 10500m, DataVencimento = new DateTime(2060, 3, 10) };
+                grava(new BasicEntity[] { empresa, outraEmpresa, banco, categoria, conta });
+                var imovel = new ImovelRuralEntity { Nome = "SÍTIO ALEGRE", IdEmpresa = empresa.Id, Ativo = true, Matricula = "M-123" };
+                grava(new BasicEntity[] { imovel, new PagamentoDeTituloEntity { IdContaAPagar = conta.Id, DataPagamento = new DateTime(2060, 3, 9), ValorPrincipal = 5000m, ValorPago = 5250m } });
+                Func<EmpresaEntity, ContratoDeFinanciamentoEntity> contrato = e => new ContratoDeFinanciamentoEntity
+                {
+                    Numero = "CT-" + e.Nome, IdEmpresa = e.Id, IdFornecedor = banco.Id, IdCategoria = categoria.Id, DataDaContratacao = new DateTime(2059, 8, 1),
+                    Garantia = "PENHOR", TaxaEfetivaDeJuros = 8.5m, ValorTomado = 20000m, ValorTotalDoInvestimento = 25000m, IdImovelRural = imovel.Id
+                };
+                var doA = contrato(empresa);
+                var doB = contrato(outraEmpresa);
+                grava(new BasicEntity[] { doA, doB });
+                Func<ContratoDeFinanciamentoEntity, string, DateTime, int?, ParcelaDeContratoDeFinanciamentoEntity> parcela = (c, numero, vencimento, idConta) => new ParcelaDeContratoDeFinanciamentoEntity
+                {
+                    IdContrato = c.Id, NumeroParcela = numero, DataVencimento = vencimento, ValorPrincipal = 10000m, ValorDosJuros = 500m, IdContaAPagar = idConta
+                };
+                grava(new BasicEntity[] { parcela(doA, "1/2", new DateTime(2060, 3, 10), conta.Id), parcela(doA, "2/2", new DateTime(2061, 3, 10), null),
+                                          parcela(doB, "1/1", new DateTime(2060, 3, 10), null) });
+
+                var filtro = new FiltroDoRelatorioDeFinanciamentosDTO
+                {
+                    IdsEmpresas = new List<int> { empresa.Id }, IdsFornecedores = new List<int>(), IsIncluirQualquerFornecedor = true,
+                    PeriodoDeVencimento = new BasicPeriodoDTO(new DateTime(2060, 1, 1), new DateTime(2060, 12, 31))
+                };
+                var lida = Assert.Single(new RelatorioDeFinanciamentosReader().GeraRelatorio(filtro).Parcelas);
+                Assert.Equal(("CT-AGRO A", "1/2", "AGRO A", "BANCO RURAL", "00111222000133", "CUSTEIO", "SÍTIO ALEGRE", "M-123", 10500m, 5250m, new DateTime(2060, 3, 9)),
+                             (lida.NumeroDoContrato, lida.NumeroParcela, lida.NomeDaEmpresa, lida.NomeDoFornecedor, lida.CnpjDoFornecedor, lida.NomeDaCategoria,
+                              lida.NomeDoImovel, lida.MatriculaDoImovel, lida.ValorTotalDaContaAPagar, lida.ValorPago, lida.DataPagamento.Value));
+                filtro.IsIncluirQualquerEmpresa = true;
+                filtro.IsIncluirQualquerFornecedor = false;
+                filtro.IdsFornecedores.Add(banco.Id);
+                filtro.PeriodoDeVencimento = new BasicPeriodoDTO(SqlDateTime.MinValue.Value, SqlDateTime.MaxValue.Value);
+                Assert.Equal(new[] { ("CT-AGRO A", "1/2"), ("CT-AGRO B", "1/1"), ("CT-AGRO A", "2/2") },
+                             new RelatorioDeFinanciamentosReader().GeraRelatorio(filtro).Parcelas.Where(p => p.IdFornecedor == banco.Id).Select(p => (p.NumeroDoContrato, p.NumeroParcela)).ToArray());
             });
         }
     }

@@ -131,3 +131,47 @@ CREATE TABLE [VerbaDeOrcamento] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- Financing contracts (RelatorioDeFinanciamentosReader, /ParcelasDeFinanciamentos): the lender
+-- (IdFornecedor), the terms, and one row per instalment, each paid through its payable.
+CREATE TABLE [ContratoDeFinanciamento] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Numero] nvarchar(30) NOT NULL,
+    [IdEmpresa] int NOT NULL,
+    [IdFornecedor] int NOT NULL,
+    [IdCategoria] int NULL,
+    [DataDaContratacao] datetime NOT NULL,
+    [Objeto] nvarchar(250) NULL,
+    [Garantia] nvarchar(250) NULL,
+    [TipoDeRecurso] nvarchar(50) NULL,
+    [TaxaEfetivaDeJuros] decimal(18,6) NOT NULL,
+    [ValorTomado] decimal(18,2) NOT NULL,
+    [ValorTotalDoInvestimento] decimal(18,2) NOT NULL,
+    [IdMoeda] int NULL,
+    [TaxaDeCambioInicial] decimal(18,6) NULL,
+    [IdSituacaoDoCambio] int NULL,
+    [IdAnoAgricola] int NULL,
+    [IdUnidadeDeNegocio] int NULL,
+    [IdImovelRural] int NULL,
+    [IdContaCredito] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [ParcelaDeContratoDeFinanciamento] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdContrato] int NOT NULL REFERENCES [ContratoDeFinanciamento] ([Id]),
+    [NumeroParcela] nvarchar(10) NOT NULL,
+    [DataVencimento] datetime NOT NULL,
+    [ValorPrincipal] decimal(18,2) NOT NULL,
+    [ValorDosJuros] decimal(18,2) NOT NULL,
+    [ValorOutrosAcrescimosEDescontos] decimal(18,2) NOT NULL,
+    [ValorPrincipalEmMoedaEstrangeira] decimal(18,2) NULL,
+    [ValorDosJurosEmMoedaEstrangeira] decimal(18,2) NULL,
+    [IdContaAPagar] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+ALTER TABLE [ImovelRural] ADD [Matricula] nvarchar(30) NULL
+GO

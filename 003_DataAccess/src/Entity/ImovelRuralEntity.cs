@@ -70,6 +70,12 @@ namespace DataAccess.Entity
 			}
 		}
 
+		/// <summary>
+		/// The registry number of the property (financing report).
+		/// </summary>
+		[Column]
+		public string Matricula { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private string mNome;
