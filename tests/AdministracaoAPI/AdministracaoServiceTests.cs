@@ -116,5 +116,52 @@ namespace Tests.AdministracaoAPI
             servico.SalvaPermissoesDeAcessoAContasCorrentes(sessao, permissoes);
             Assert.Empty(NoBanco(db => db.GetTable<PermissaoDeAcessoAContaCorrenteEntity>().Where(p => p.IdUsuario == usuario).ToList()));
         }
+
+        [Fact]
+        public void Tipos_de_documentos_salvos_e_excluidos_so_os_que_existem()
+        {
+            var tipo = servico.SalvaTipoDeDocumento(sessao, new Domain.entity.TipoDeDocumento { Tipo = "LAUDO SOAP" });
+            Assert.NotEqual(0, tipo.Id);
+            Assert.Equal("LAUDO SOAP", servico.ConsultaTipoDeDocumento(sessao, tipo.Id).Tipo);
+            Assert.Contains(servico.ListaTiposDeDocumentos(sessao), t => t.Id == tipo.Id);
+            Assert.Equal("Informe o tipo de documento.", erro(() => servico.SalvaTipoDeDocumento(sessao, new Domain.entity.TipoDeDocumento())));
+            Assert.True(servico.ExcluiTipoDeDocumento(sessao, tipo.Id));
+            Assert.False(servico.ExcluiTipoDeDocumento(sessao, tipo.Id));
+            Assert.Null(servico.ConsultaTipoDeDocumento(sessao, tipo.Id));
+        }
+
+        [Fact]
+        public void Cache_atualizado_le_o_parametro_alterado_fora_do_servico()
+        {
+            string valor() => NoBanco(db => new DataAccess.Context.Repositorio().ParametrosDeSistema.ValorDeParametro("DATA_FECHAMENTO_CONTABIL"));
+            string antes = valor();
+            NoBanco(db => { db.GetTable<ParametroDeSistemaEntity>().Cast<ParametroDeSistemaEntity>().Single(p => p.Nome == "DATA_FECHAMENTO_CONTABIL").Valor = "01/01/2001"; db.SubmitChanges(); return 0; });
+            Assert.Equal(antes, valor());
+            servico.AtualizaCache(sessao);
+            Assert.Equal("01/01/2001", valor());
+        }
+
+        [Fact]
+        public void Tags_salvas_com_valores_e_telas_alteradas_e_excluidas()
+        {
+            var id = servico.SalvaTag(sessao, new TagDTO
+            {
+                Nome = "SAFRA",
+                Valores = new List<TagDTO.ValorDeTag> { new TagDTO.ValorDeTag { Valor = "24/25" }, new TagDTO.ValorDeTag { Valor = "25/26" } },
+                Associacoes = new List<TagDTO.Associacao> { new TagDTO.Associacao { Tela = Constants.Constants.TelasAssociaveisATags.ContasAPagarTag1, Rotulo = "Safra", Obrigatorio = true } }
+            }).Id;
+            var tag = servico.ConsultaTag(sessao, id);
+            Assert.Equal(new[] { "24/25", "25/26" }, tag.Valores.Select(v => v.Valor).OrderBy(v => v));
+            tag.Valores.RemoveAll(v => v.Valor == "24/25");
+            tag.Valores.Single().Valor = "25/26 B";
+            tag.Associacoes.Clear();
+            servico.SalvaTag(sessao, tag);
+            tag = servico.ListaTags(sessao).Single(t => t.Id == id);
+            Assert.Equal(("25/26 B", 0), (tag.Valores.Single().Valor, tag.Associacoes.Count));
+            Assert.Contains(servico.ListaTagsProxy(sessao), t => t.Id == id && t.Nome == "SAFRA");
+            servico.ExcluiTag(sessao, id);
+            Assert.Null(servico.ConsultaTag(sessao, id));
+            Assert.Empty(NoBanco(db => db.GetTable<ValorDeTagEntity>().Where(v => v.IdTag == id).ToList()));
+        }
     }
 }

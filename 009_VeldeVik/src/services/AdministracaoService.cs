@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BusinessObjects.manager;
 using DataAccess.Cache;
 using DataAccess.Context;
+using DataAccess.DAO;
 using DataAccess.Reader;
 using DataTransfer.DTO;
+using DataTransfer.Proxy;
 using Domain.Administracao;
+using Domain.entity;
 
 namespace VeldeVik.services
 {
@@ -331,6 +335,115 @@ namespace VeldeVik.services
         public List<ModeloDeEmailDTO> ListaModelosDeEmail(string sessionId)
         {
             return consulta(sessionId, () => new ModeloDeEmailReader().ListaModelos());
+        }
+
+                #endregion
+
+        #region Tipos de documentos
+
+        public TipoDeDocumento ConsultaTipoDeDocumento(string sessionId, int id)
+        {
+            return consulta(sessionId, () => new TipoDeDocumentoManager().Consulta(id));
+        }
+
+        public IEnumerable<TipoDeDocumento> ListaTiposDeDocumentos(string sessionId)
+        {
+            return consulta(sessionId, () => new TipoDeDocumentoManager().Lista());
+        }
+
+        public TipoDeDocumento SalvaTipoDeDocumento(string sessionId, TipoDeDocumento tipoDeDocumento)
+        {
+            return altera(sessionId, repo =>
+            {
+                bool novo = tipoDeDocumento.Id == 0;
+                new TipoDeDocumentoManager().Salva(tipoDeDocumento);
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.TipoDeDocumento, novo ? "INCLUSÃO" : "ALTERAÇÃO", tipoDeDocumento.Id);
+                return tipoDeDocumento;
+            });
+        }
+
+        /// <summary>
+        /// False when the type does not exist or documents still use it.
+        /// </summary>
+        public bool ExcluiTipoDeDocumento(string sessionId, int id)
+        {
+            try
+            {
+                altera(sessionId, repo =>
+                {
+                    new TipoDeDocumentoManager().Exclui(id);
+                    new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.TipoDeDocumento, "EXCLUSÃO", id);
+                    return 0;
+                });
+                return true;
+            }
+            catch (Exception e)
+            {
+                LoggerWriter.Write(e.Message);
+                return false;
+            }
+        }
+
+        #endregion
+
+        #region Cache
+
+        /// <summary>
+        /// Drops every cached list of the session's database, so the next use reads it again.
+        /// </summary>
+        public void AtualizaCache(string sessionId)
+        {
+            consulta(sessionId, () =>
+            {
+                var cache = CacheProvider.RecuperaCache(WorkingUnit.DatabaseName);
+                cache.ParametrosDeSistema = null;
+                cache.Empresas = null;
+                cache.UnidadesDaFederacao = null;
+                cache.ClientesFornecedores = null;
+                return 0;
+            });
+        }
+
+        #endregion
+
+        #region Tags
+
+        public List<TagDTO> ListaTags(string sessionId)
+        {
+            return consulta(sessionId, () => new TagReader().ListaTags());
+        }
+
+        public List<TagProxy> ListaTagsProxy(string sessionId)
+        {
+            return consulta(sessionId, () => new TagReader().ListaTagsProxy());
+        }
+
+        public TagDTO ConsultaTag(string sessionId, int idTag)
+        {
+            return consulta(sessionId, () => new TagReader().ConsultaTag(idTag));
+        }
+
+        /// <summary>
+        /// Saves the tag with its values and screen associations; those it no longer lists go.
+        /// </summary>
+        public IdentificadorDTO SalvaTag(string sessionId, TagDTO tag)
+        {
+            return altera(sessionId, repo =>
+            {
+                var salva = new TagDAO().Salva(tag);
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.Tags, tag.Id == 0 ? "INCLUSÃO" : "ALTERAÇÃO", salva.Id);
+                return new IdentificadorDTO { Id = salva.Id, TimeStamp = salva.TimeStamp };
+            });
+        }
+
+        public void ExcluiTag(string sessionId, int idTag)
+        {
+            altera(sessionId, repo =>
+            {
+                new TagDAO().Exclui(idTag);
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.Tags, "EXCLUSÃO", idTag);
+                return 0;
+            });
         }
 
         #endregion
