@@ -5,15 +5,18 @@ using DataAccess.Context;
 using DataAccess.Entity;
 using DataAccess.Reader;
 using DataTransfer.DTO;
+using DataTransfer.Requests;
 using Domain.Compras;
 using Domain.entity;
+using Newtonsoft.Json;
+using VeldeVik.services;
 using Xunit;
 
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// The readers behind the supplier invoice lists (C7) and the requisition versions (C2), called
-    /// as ComprasAPIService calls them: within the session's unit of work.
+    /// The supplier invoice lists (C7), the requisition versions (C2), the supplier equivalences (C9)
+    /// and the fleet purchases (C13) through ComprasAPIService.
     /// </summary>
     public class ComprasConsultasTests : IClassFixture<BancoDeComprasFixture>
     {
@@ -22,6 +25,16 @@ namespace Tests.ComprasAPI
         public ComprasConsultasTests(BancoDeComprasFixture banco)
         {
             this.banco = banco;
+        }
+
+        private readonly ComprasAPIService servico = new ComprasAPIService();
+
+        private static System.IO.Stream corpo(object conteudo) => new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(conteudo)));
+
+        private static T dados<T>(ApiResponseDTO resposta)
+        {
+            Assert.True(resposta.IsSucesso, resposta.Mensagem);
+            return JsonConvert.DeserializeObject<T>(resposta.Dados);
         }
 
         private T NaSessao<T>(Func<T> consulta)
@@ -62,22 +75,22 @@ namespace Tests.ComprasAPI
             var parcial = Nota(7002, new DateTime(2024, 3, 20), 500m, 499.99m);
             Nota(7003, new DateTime(2024, 3, 21), 300m, 0m, idEmpresa: banco.OutraEmpresa);
 
-            Func<bool, bool, List<int>> lista = (lancadas, naoLancadas) => NaSessao(() => new NotasFiscaisDeEntradaReader()
-                .ListaNotas(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), lancadas, naoLancadas).Notas.Select(n => n.NumeroNotaFiscal).ToList());
+            Func<bool, bool, List<int>> lista = (lancadas, naoLancadas) => dados<NotasFiscaisDeEntradaDTO>(servico.ListaNotasFiscaisDeEntrada(banco.Sessao, "2024-03-01", "2024-03-31",
+                lancadas ? "S" : "N", naoLancadas ? "S" : "N")).Notas.Select(n => n.NumeroNotaFiscal).ToList();
             Assert.Equal(new[] { 7001 }, lista(true, false));
             Assert.Equal(new[] { 7002 }, lista(false, true));
             Assert.Equal(new[] { 7001, 7002 }, lista(true, true));
             Assert.Empty(lista(false, false));
 
-            var notas = NaSessao(() => new NotasFiscaisDeEntradaReader().ListaNotas(new DateTime(2024, 3, 1), new DateTime(2024, 3, 10), true, true));
+            var notas = dados<NotasFiscaisDeEntradaDTO>(servico.ListaNotasFiscaisDeEntrada(banco.Sessao, "2024-03-01", "2024-03-10", "S", "S"));
             var nota = notas.Notas.Single();
             Assert.Equal((lancada, "FAZENDA SÃO JOÃO", "AGROPECUÁRIA BOA SAFRA", 1000m), (nota.Id, nota.Empresa.Nome, nota.Fornecedor.Nome, nota.ValorContasAPagar));
             Assert.Equal((banco.Ordem, "P-7001"), (nota.NumerosDasOrdensDeCompra.Single(), nota.NumerosDosPedidos.Single()));
             // Only the storage locations the notes' items enter are sent.
             Assert.Equal(new[] { "DEPÓSITO DE INSUMOS" }, notas.LocaisDeArmazenagem.Values.Select(l => l.Nome));
 
-            Func<string, string, List<int>> busca = (campo, conteudo) => NaSessao(() => new NotasFiscaisDeEntradaReader()
-                .ListaNotas(new ArgumentosParaBuscaDTO { Campo = campo, Conteudo = conteudo }).Notas.Select(n => n.Id).ToList());
+            Func<string, string, List<int>> busca = (campo, conteudo) => dados<NotasFiscaisDeEntradaDTO>(servico.ListaNotasFiscaisDeEntradaContendo(banco.Sessao,
+                corpo(new ArgumentosParaBuscaDTO { Campo = campo, Conteudo = conteudo }))).Notas.Select(n => n.Id).ToList();
             Assert.Equal(new[] { parcial }, busca(Constants.Constants.CamposDeBuscaDeNotasFiscaisDeFornecedores.NumeroDaNotaFiscal, "7002"));
             Assert.Equal(new[] { lancada, parcial }, busca(Constants.Constants.CamposDeBuscaDeNotasFiscaisDeFornecedores.NomeDoFornecedor, "boa safra"));
             Assert.Equal(new[] { lancada, parcial }, busca(Constants.Constants.CamposDeBuscaDeNotasFiscaisDeFornecedores.CNPJDoFornecedor, "11.222.333/0001"));
@@ -89,7 +102,7 @@ namespace Tests.ComprasAPI
             var livre = Nota(7101, new DateTime(2024, 4, 2), 40m, 0m, tipo: cfe);
             var coberto = Nota(7102, new DateTime(2024, 4, 3), 50m, 0m, tipo: cfe, idNotaMae: cobertura);
             Nota(7103, new DateTime(2024, 5, 2), 60m, 0m, tipo: cfe);
-            var cupons = NaSessao(() => new NotasFiscaisDeEntradaReader().ListaCuponsFiscaisNaoAcobertados(banco.Empresa, banco.Fornecedor, new DateTime(2024, 4, 30), cobertura));
+            var cupons = dados<NotasFiscaisDeEntradaDTO>(servico.ListaCuponsFiscaisNaoAcobertados(banco.Sessao, banco.Empresa.ToString(), banco.Fornecedor.ToString(), "2024-04-30", cobertura.ToString()));
             Assert.Equal(new[] { livre, coberto }, cupons.Notas.Select(n => n.Id));
         }
 
@@ -98,33 +111,23 @@ namespace Tests.ComprasAPI
         {
             var dto = new RequisicaoDeCompraDTO { IdEmpresa = banco.Empresa, Data = new DateTime(2025, 2, 3), Observacoes = "PLANTIO",
                                                   Itens = { new RequisicaoDeCompraDTO.ItemDTO { IdItemDeEstoque = banco.Adubo, Quantidade = 40 } } };
-            Func<RequisicaoDeCompraDTO, int> salva = requisicaoDTO => NaSessao(() =>
+            Func<RequisicaoDeCompraDTO, int> salva = requisicaoDTO =>
             {
-                // As SalvaRequisicaoDeCompra does: save, then the version, then save it.
-                var repositorio = new Repositorio();
-                var requisicao = requisicaoDTO.Id != 0 ? repositorio.RequisicoesDeCompras.ConsultaRequisicao(requisicaoDTO.Id) : new RequisicaoDeCompraBO { Uid = Guid.NewGuid() };
-                requisicao.Repositorio = repositorio;
-                requisicao.Atualiza(requisicaoDTO);
-                repositorio.RequisicoesDeCompras.SalvaRequisicao(requisicao);
-                repositorio.SubmitChanges();
-                var versao = requisicao.GeraVersao();
-                repositorio.VersoesDeRequisicoesDeCompras.SalvaVersao(versao);
-                repositorio.SubmitChanges();
-                Assert.Equal(requisicao.Id, versao.IdRequisicao);
-                return versao.NumeroDaVersao;
-            });
+                var id = dados<IdentificadorDTO>(servico.SalvaRequisicaoDeCompra(banco.Sessao, corpo(requisicaoDTO))).Id;
+                return Enumerable.Range(1, 3).Last(n => dados<RequisicaoDeCompraDTO>(servico.ConsultaVersaoDeRequisicaoDeCompra(banco.Sessao, id.ToString(), n.ToString())) != null);
+            };
             Assert.Equal(1, salva(dto));
             var id = NaSessao(() => WorkingUnit.GetDb().GetTable<RequisicaoDeCompraEntity>().Single(r => r.Observacoes == "PLANTIO").Id);
-            var primeira = NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 1));
+            var primeira = dados<RequisicaoDeCompraDTO>(servico.ConsultaVersaoDeRequisicaoDeCompra(banco.Sessao, id.ToString(), "1"));
             Assert.Equal((1, 40m, "Aguardando solicitação de pré-aprovação"), (primeira.NumeroDaVersao, primeira.Itens[0].Quantidade, primeira.SituacaoDaRequisicao));
-            dto = NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 1));
+            dto = dados<RequisicaoDeCompraDTO>(servico.ConsultaVersaoDeRequisicaoDeCompra(banco.Sessao, id.ToString(), "1"));
             dto.Itens[0].Quantidade = 55; dto.Observacoes = "PLANTIO TARDIO";
             Assert.Equal(2, salva(dto));
 
-            var segunda = NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 2));
+            var segunda = dados<RequisicaoDeCompraDTO>(servico.ConsultaVersaoDeRequisicaoDeCompra(banco.Sessao, id.ToString(), "2"));
             Assert.Equal((id, "PLANTIO TARDIO", 55m, primeira.Itens[0].Id), (segunda.Id, segunda.Observacoes, segunda.Itens.Single().Quantidade, segunda.Itens[0].Id));
-            Assert.Equal(40m, NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 1)).Itens.Single().Quantidade);
-            Assert.Null(NaSessao(() => new VersaoDeRequisicaoDeCompraReader().ConsultaVersaoDeRequisicao(id, 3)));
+            Assert.Equal(40m, dados<RequisicaoDeCompraDTO>(servico.ConsultaVersaoDeRequisicaoDeCompra(banco.Sessao, id.ToString(), "1")).Itens.Single().Quantidade);
+            Assert.Null(dados<RequisicaoDeCompraDTO>(servico.ConsultaVersaoDeRequisicaoDeCompra(banco.Sessao, id.ToString(), "3")));
         }
 
         [Fact]
@@ -167,7 +170,8 @@ namespace Tests.ComprasAPI
                 db.SubmitChanges();
                 return 0;
             });
-            var equivalencias = NaSessao(() => new EquivalenciaFornecedorReader().ListaEquivalencias(banco.Fornecedor, "ITEM DE ESTOQUE", new[] { "NPK-10", "SEM-CODIGO" }));
+            var equivalencias = dados<List<EquivalenciaFornecedorDTO>>(servico.ListaEquivalenciasDeFornecedorPorClasseEValor(banco.Sessao,
+                corpo(new EquivalenciasDeFornecedorPorClasseEValorRequest { IdFornecedor = banco.Fornecedor, Classe = "ITEM DE ESTOQUE", Valores = { "NPK-10", "SEM-CODIGO" } })));
             Assert.Equal(("NPK-10", banco.Adubo), equivalencias.Select(e => (e.Valor, e.IdEquivalente)).Single());
         }
 
@@ -198,7 +202,7 @@ namespace Tests.ComprasAPI
             nota(8002, new DateTime(2023, 6, 12), null);
             nota(8003, new DateTime(2023, 7, 1), 4);
 
-            var compras = NaSessao(() => new ComprasFrotasReader().ListaCompras(new DateTime(2023, 6, 1), new DateTime(2023, 6, 30)));
+            var compras = dados<List<CompraFrotasDTO>>(servico.ListaComprasFrotas(banco.Sessao, "2023-06-01", "2023-06-30"));
             var compra = compras.Single();
             Assert.Equal((doTrator, "TR-04", "ADUBO NPK", "OFICINA DIESEL", 1520.5m, 350m),
                          (compra.IdNota, compra.CodigoDeFrota, compra.NomeDoItemDeEstoque, compra.NomeDoFornecedor, compra.LeituraHorimetro, compra.ValorLiquido));

@@ -44,17 +44,22 @@ namespace Tests.ComprasAPI
             }
         }
 
-        /// <summary>As SalvaMapaDeCotacoes does.</summary>
-        private int Salva(MapaDeCotacoesDTO dto) => NaSessao(repositorio =>
+        private readonly VeldeVik.services.ComprasAPIService servico = new VeldeVik.services.ComprasAPIService();
+
+        private static System.IO.Stream corpo(object conteudo) => new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(conteudo)));
+
+        /// <summary>The service's answer, its refusal thrown.</summary>
+        private static T dados<T>(ApiResponseDTO resposta)
         {
-            var bo = dto.Id == 0 ? new MapaDeCotacoesBO() : repositorio.MapasDeCotacoes.ConsultaMapa(dto.Id);
-            if (bo == null) throw new Exception("Mapa não encontrado!");
-            bo.Repositorio = repositorio;
-            bo.Atualiza(dto);
-            repositorio.MapasDeCotacoes.SalvaMapa(bo);
-            repositorio.SubmitChanges();
-            return bo.Identificador.Id;
-        });
+            if (!resposta.IsSucesso)
+                throw new Exception(resposta.Mensagem);
+            return resposta.Dados == null ? default(T) : Newtonsoft.Json.JsonConvert.DeserializeObject<T>(resposta.Dados);
+        }
+
+        private int Salva(MapaDeCotacoesDTO dto) => dados<IdentificadorDTO>(servico.SalvaMapaDeCotacoes(banco.Sessao, corpo(dto))).Id;
+
+        private OrdemDeCompraDTO GeraOrdem(int idMapa, int idFornecedor) =>
+            dados<OrdemDeCompraDTO>(servico.GeraOrdemDeCompra(banco.Sessao, corpo(new MapaDeCotacoesDTO.FornecedorDTO { IdMapa = idMapa, IdFornecedor = idFornecedor })));
 
         [Fact]
         public void C12_mapa_salvo_lido_listado_alterado_gera_ordem_e_excluido()
@@ -80,21 +85,21 @@ namespace Tests.ComprasAPI
             var id = Salva(dto);
             Salva(new MapaDeCotacoesDTO { IdEmpresa = banco.Empresa, Data = new DateTime(2025, 9, 1), Descricao = "PEÇAS" });
 
-            var lido = NaSessao(r => new MapaDeCotacoesReader().ConsultaMapa(id));
+            var lido = dados<MapaDeCotacoesDTO>(servico.ConsultaMapaDeCotacoes(banco.Sessao, id.ToString()));
             Assert.Equal(new[] { ("AGROPECUÁRIA BOA SAFRA", 1), ("COMERCIAL CAMPO VERDE", 2) }, lido.Fornecedores.Select(f => (f.NomeDoFornecedor, f.Sequencia)));
             Assert.Equal(new[] { 150m, 142m }, lido.Itens[0].Cotacoes.Select(c => c.ValorUnitario));
-            var arvore = NaSessao(r => new MapasDeCotacoesReader().ListaArvore());
+            var arvore = dados<List<MapasDeCotacoesDTO.Ano>>(servico.ListaArvoreDeMapasDeCotacoes(banco.Sessao));
             Assert.Equal(2025, arvore.Single().Numero);
             Assert.Equal(new[] { (9, 1), (8, 1) }, arvore.Single().Meses.Select(m => (m.Numero, m.NumeroDeMapas)));
-            Assert.Equal(2, NaSessao(r => new MapasDeCotacoesReader().ListaMapasDoAno(2025)).Count);
-            Assert.Equal((id, 2, 2), NaSessao(r => new MapasDeCotacoesReader().ListaMapasDoMes(2025, 8)).Select(m => (m.Id, m.NumeroDeFornecedores, m.NumeroDeItens)).Single());
+            Assert.Equal(2, dados<List<MapasDeCotacoesDTO.Mapa>>(servico.ListaMapasDeCotacoesDoAno(banco.Sessao, "2025")).Count);
+            Assert.Equal((id, 2, 2), dados<List<MapasDeCotacoesDTO.Mapa>>(servico.ListaMapasDeCotacoesDoMes(banco.Sessao, "2025", "8")).Select(m => (m.Id, m.NumeroDeFornecedores, m.NumeroDeItens)).Single());
 
             // The order to a supplier takes the items it quoted, at its prices, tied to the requisition item.
-            var ordem = NaSessao(r => r.MapasDeCotacoes.ConsultaMapa(id).GeraOrdemDeCompra(outro));
+            var ordem = GeraOrdem(id, outro);
             var item = ordem.Itens.Single();
             Assert.Equal((outro, banco.Adubo, 100m, 142m, 41), (ordem.IdFornecedor, item.IdItem.Value, item.Quantidade, item.ValorUnitario, item.Origens.Single().IdItemDeRequisicao));
-            Assert.Equal(2, NaSessao(r => r.MapasDeCotacoes.ConsultaMapa(id).GeraOrdemDeCompra(banco.Fornecedor)).Itens.Count);
-            Assert.Equal($"Fornecedor 9999 não participa do mapa de cotações {id}!", Assert.Throws<Exception>(() => NaSessao(r => r.MapasDeCotacoes.ConsultaMapa(id).GeraOrdemDeCompra(9999))).Message);
+            Assert.Equal(2, GeraOrdem(id, banco.Fornecedor).Itens.Count);
+            Assert.Equal($"Fornecedor 9999 não participa do mapa de cotações {id}!", Assert.Throws<Exception>(() => GeraOrdem(id, 9999)).Message);
 
             // Updated: the second supplier dropped with its quotes no longer ordering anything.
             lido.Fornecedores.RemoveAt(1);
@@ -103,13 +108,13 @@ namespace Tests.ComprasAPI
             var alterado = NaSessao(r => r.MapasDeCotacoes.ConsultaMapa(id));
             Assert.Equal((1, 2, 1), (alterado.Fornecedores.Count, alterado.Itens.Count, alterado.Itens[0].Cotacoes.Count));
             Assert.Equal((lido.Fornecedores[0].Id, lido.Itens[0].Id), (alterado.Fornecedores[0].Id, alterado.Itens[0].Id));
-            Assert.Equal($"Fornecedor {outro} não participa do mapa de cotações {id}!", Assert.Throws<Exception>(() => NaSessao(r => r.MapasDeCotacoes.ConsultaMapa(id).GeraOrdemDeCompra(outro))).Message);
+            Assert.Equal($"Fornecedor {outro} não participa do mapa de cotações {id}!", Assert.Throws<Exception>(() => GeraOrdem(id, outro)).Message);
 
             // Deleted with its children; a map no longer there is refused.
-            NaSessao(r => { r.MapasDeCotacoes.ExcluiMapa(id); r.SubmitChanges(); return 0; });
+            dados<object>(servico.ExcluiMapaDeCotacoes(banco.Sessao, corpo(id)));
             Assert.Null(NaSessao(r => r.MapasDeCotacoes.ConsultaMapa(id)));
             Assert.Empty(NaSessao(r => WorkingUnit.GetDb().GetTable<CotacaoDeItemDeMapaEntity>().ToList()));
-            Assert.Equal("Mapa não encontrado!", Assert.Throws<Exception>(() => NaSessao(r => { r.MapasDeCotacoes.ExcluiMapa(id); return 0; })).Message);
+            Assert.Equal("Mapa não encontrado!", Assert.Throws<Exception>(() => dados<object>(servico.ExcluiMapaDeCotacoes(banco.Sessao, corpo(id)))).Message);
             Assert.Equal("Mapa não encontrado!", Assert.Throws<Exception>(() => Salva(new MapaDeCotacoesDTO { Id = id })).Message);
         }
     }

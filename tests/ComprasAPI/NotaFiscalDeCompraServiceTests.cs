@@ -23,26 +23,14 @@ namespace Tests.ComprasAPI
             this.banco = banco;
         }
 
+        /// <summary>SalvaNotaFiscalDeCompra, its refusal thrown.</summary>
         private IdentificadorDTO Salva(NotaFiscalDeCompraDTO notaDTO)
         {
-            try
-            {
-                WorkingUnit.Init(banco.Sessao);
-                WorkingUnit.StartTransaction();
-                var identificador = new NotaFiscalDeCompraService(new Repositorio()).SalvaNota(notaDTO);
-                new TransacaoRealizadaService().Salva(banco.Sessao, "NOTAS FISCAIS DE FORNECEDORES", notaDTO.Id == 0 ? "INCLUSÃO" : "ALTERAÇÃO", identificador.Id);
-                WorkingUnit.CommitTransaction();
-                return identificador;
-            }
-            catch
-            {
-                WorkingUnit.RollbackTransaction();
-                throw;
-            }
-            finally
-            {
-                WorkingUnit.FinalizeWork();
-            }
+            var resposta = new VeldeVik.services.ComprasAPIService().SalvaNotaFiscalDeCompra(banco.Sessao,
+                new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(notaDTO))));
+            if (!resposta.IsSucesso)
+                throw new Exception(resposta.Mensagem);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<IdentificadorDTO>(resposta.Dados);
         }
 
         private T NoBanco<T>(Func<System.Data.Linq.DataContext, T> consulta)

@@ -44,20 +44,25 @@ namespace Tests.ComprasAPI
             }
         }
 
-        /// <summary>As SalvaOrdemDeCompra does: a new approved order is approved by the session's user.</summary>
-        private OrdemDeCompraBO Salva(OrdemDeCompraDTO dto) => NaSessao(repositorio =>
+        private readonly VeldeVik.services.ComprasAPIService servico = new VeldeVik.services.ComprasAPIService();
+
+        private static System.IO.Stream corpo(object conteudo) => new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(conteudo)));
+
+        private static T dados<T>(ApiResponseDTO resposta)
         {
-            var usuario = repositorio.Usuarios.ConsultaUsuarioDaSessao();
-            var ordem = dto.IdOrdem != 0 ? repositorio.OrdensDeCompras.Consulta(dto.IdOrdem) : new OrdemDeCompraBO { Uid = Guid.NewGuid() };
-            if (ordem == null) throw new Exception("Ordem não encontrada!");
-            ordem.Repositorio = repositorio;
-            ordem.Atualiza(dto);
-            if (ordem.Id == 0 && ordem.IsAprovada)
-                ordem.Aprova(usuario);
-            repositorio.OrdensDeCompras.Salva(ordem);
-            repositorio.SubmitChanges();
-            return ordem;
-        });
+            Assert.True(resposta.IsSucesso, resposta.Mensagem);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(resposta.Dados);
+        }
+
+        /// <summary>SalvaOrdemDeCompra, its refusal thrown, answering the order saved.</summary>
+        private OrdemDeCompraBO Salva(OrdemDeCompraDTO dto)
+        {
+            var resposta = servico.SalvaOrdemDeCompra(banco.Sessao, corpo(dto));
+            if (!resposta.IsSucesso)
+                throw new Exception(resposta.Mensagem);
+            var id = Newtonsoft.Json.JsonConvert.DeserializeObject<IdentificadorDTO>(resposta.Dados).Id;
+            return NaSessao(r => r.OrdensDeCompras.Consulta(id));
+        }
 
         private static OrdemDeCompraDTO Ordem(int idFornecedor, decimal quantidade, bool aprovar) => new OrdemDeCompraDTO
         {
@@ -91,29 +96,7 @@ namespace Tests.ComprasAPI
                 db.SubmitChanges();
                 return moeda.Id;
             });
-            // As SalvaOrdemDeCompra does after the save: the foreign-currency record follows the order.
-            Func<OrdemDeCompraDTO, OrdemDeCompraBO> salva = dto => NaSessao(r =>
-            {
-                var usuario = r.Usuarios.ConsultaUsuarioDaSessao();
-                var ordem = dto.IdOrdem != 0 ? r.OrdensDeCompras.Consulta(dto.IdOrdem) : new OrdemDeCompraBO { Uid = Guid.NewGuid() };
-                ordem.Repositorio = r;
-                ordem.Atualiza(dto);
-                if (ordem.Id == 0 && ordem.IsAprovada) ordem.Aprova(usuario);
-                r.OrdensDeCompras.Salva(ordem);
-                r.SubmitChanges();
-                if (ordem.IdMoeda > 1 && ordem.DocumentoEmMoedaEstrangeira != null)
-                {
-                    ordem.DocumentoEmMoedaEstrangeira.IdDocumento = ordem.Id;
-                    r.DocumentosEmMoedaEstrangeira.Salva(ordem.DocumentoEmMoedaEstrangeira);
-                    r.SubmitChanges();
-                }
-                if (ordem.IdMoeda == 1 && ordem.IdMoedaOriginal > 1)
-                {
-                    r.DocumentosEmMoedaEstrangeira.Exclui(OrdemDeCompraBO.TipoDeDocumento, ordem.Id);
-                    r.SubmitChanges();
-                }
-                return ordem;
-            });
+            Func<OrdemDeCompraDTO, OrdemDeCompraBO> salva = Salva;
             // 10 x 300 = 3.000 in the foreign currency, 15.000 at 5,00: beyond the limit.
             var dto = Ordem(banco.Fornecedor, 10, true);
             dto.IdMoeda = dolar;
@@ -202,22 +185,22 @@ namespace Tests.ComprasAPI
                 return 0;
             });
 
-            var lida = NaSessao(r => new OrdemDeCompraReader().ConsultaOrdem(ordem.Id));
+            var lida = dados<OrdemDeCompraDTO>(servico.ConsultaOrdemDeCompra(banco.Sessao, ordem.Id.ToString()));
             Assert.Equal((4200m, 2), (lida.ValorLiquido, lida.Situacao));
             Assert.Equal(new[] { 10m, 5m }, lida.Itens.Select(i => i.QuantidadeEntregue));
-            Assert.Null(NaSessao(r => new OrdemDeCompraReader().ConsultaOrdem(9999)));
-            Assert.Equal(ordem.Id, NaSessao(r => new OrdemDeCompraReader().ConsultaUltimaOrdem(1)).IdOrdem);
-            var doPeriodo = NaSessao(r => new OrdensDeComprasReader().ListaOrdens(new DateTime(2024, 2, 1), new DateTime(2024, 2, 29))).Single();
+            Assert.Null(dados<OrdemDeCompraDTO>(servico.ConsultaOrdemDeCompra(banco.Sessao, "9999")));
+            Assert.Equal(ordem.Id, dados<OrdemDeCompraDTO>(servico.ConsultaUltimaOrdemDeCompraDaEmpresa(banco.Sessao, "1")).IdOrdem);
+            var doPeriodo = dados<List<OrdensDeComprasDTO.Ordem>>(servico.ListaOrdensDeComprasDoPeriodo(banco.Sessao, "2024-02-01", "2024-02-29")).Single();
             Assert.Equal((ordem.Id, "AGROPECUÁRIA BOA SAFRA", 4200m), (doPeriodo.Id, doPeriodo.NomeDoFornecedor, doPeriodo.ValorLiquido));
-            Assert.Contains(ordem.Id, NaSessao(r => new OrdensDeComprasReader().ListaOrdens(banco.Fornecedor)).Select(o => o.Id));
-            Assert.Equal(new[] { ordem.Id }, NaSessao(r => new OrdensDeComprasReader().ListaOrdensDeComprasDeServicosAgricolas()).Select(o => o.Id));
+            Assert.Contains(ordem.Id, dados<List<OrdensDeComprasDTO.Ordem>>(servico.ListaItensDeOrdensDeComprasDoFornecedor(banco.Sessao, banco.Fornecedor.ToString())).Select(o => o.Id));
+            Assert.Equal(new[] { ordem.Id }, dados<List<OrdensDeComprasDTO.Ordem>>(servico.ListaOrdensDeComprasDeServicosAgricolas(banco.Sessao)).Select(o => o.Id));
 
             // What is still to receive: only the fertiliser, 3 left; its deliveries list the invoice.
-            Assert.Contains(ordem.Id, NaSessao(r => new OrdemDeCompraComSaldoAReceberReader().ListaOrdens(banco.Fornecedor, 1)).Select(o => o.Id));
-            Assert.Empty(NaSessao(r => new OrdemDeCompraComSaldoAReceberReader().ListaOrdens(banco.Fornecedor, 2)));
-            var aVincular = NaSessao(r => new ItensDeOrdensDeCompraAVincularReader().Lista(banco.Fornecedor, banco.Adubo, null)).Single();
+            Assert.Contains(ordem.Id, dados<List<OrdensDeComprasDTO.Ordem>>(servico.ListaOrdensDeCompraComSaldoAReceber(banco.Sessao, banco.Fornecedor.ToString(), "1")).Select(o => o.Id));
+            Assert.Empty(dados<List<OrdensDeComprasDTO.Ordem>>(servico.ListaOrdensDeCompraComSaldoAReceber(banco.Sessao, banco.Fornecedor.ToString(), "2")));
+            var aVincular = dados<List<OrdensDeComprasDTO.Item>>(servico.ListaItensDeOrdensDeComprasComSaldoAReceber(banco.Sessao, banco.Fornecedor.ToString(), banco.Adubo.ToString(), null)).Single();
             Assert.Equal((ordem.Itens[1].Id, 3m), (aVincular.IdItemDeOrdemDeCompra, aVincular.SaldoAReceber));
-            var entrega = NaSessao(r => new DetalhamentoDeEntregasReader().ListaEntregasDeItem(ordem.Itens[1].Id)).Single();
+            var entrega = dados<List<OrdensDeComprasDTO.Entrega>>(servico.ListaEntregasDeItemDeOrdem(banco.Sessao, ordem.Itens[1].Id.ToString())).Single();
             Assert.Equal((9200, 5m, new DateTime(2024, 2, 21)), (entrega.NumeroNotaFiscal, entrega.Quantidade, entrega.DataDeEntrada));
         }
 

@@ -66,6 +66,24 @@ namespace Tests.ComprasAPI
             return 0;
         });
 
+        private readonly VeldeVik.services.ComprasAPIService servico = new VeldeVik.services.ComprasAPIService();
+
+        private static System.IO.Stream corpo(object conteudo) => new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(conteudo)));
+
+        private static T dados<T>(ApiResponseDTO resposta)
+        {
+            Assert.True(resposta.IsSucesso, resposta.Mensagem);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(resposta.Dados);
+        }
+
+        /// <summary>A batch operation of the service on the ids, its refusal thrown.</summary>
+        private void Lote(Func<string, System.IO.Stream, ApiResponseDTO> operacao, List<int> ids)
+        {
+            var resposta = operacao(banco.Sessao, corpo(ids));
+            if (!resposta.IsSucesso)
+                throw new Exception(resposta.Mensagem);
+        }
+
         [Fact]
         public void C3_requisicao_segue_o_fluxo_de_aprovacao_e_passos_fora_de_ordem_sao_recusados()
         {
@@ -73,23 +91,23 @@ namespace Tests.ComprasAPI
             var ids = new List<int> { id };
             Func<string> situacao = () => NaSessao(r => r.RequisicoesDeCompras.ConsultaRequisicao(id).SituacaoDaRequisicao);
 
-            Assert.Equal($"Requisição {id} não está aguardando pré-aprovação!", Assert.Throws<Exception>(() => EmLote(ids, r => r.PreAprova())).Message);
-            Assert.Equal($"Requisição {id} não aprovada!", Assert.Throws<Exception>(() => EmLote(ids, r => r.AtribuiSituacaoDeCompraEncerrada())).Message);
+            Assert.Equal($"Requisição {id} não está aguardando pré-aprovação!", Assert.Throws<Exception>(() => Lote(servico.PreAprovaRequisicoesDeCompras, ids)).Message);
+            Assert.Equal($"Requisição {id} não aprovada!", Assert.Throws<Exception>(() => Lote(servico.AtribuiSituacaoDeCompraEncerradaEmRequisicoes, ids)).Message);
             // The pre-approval request sets the next state (SolicitaPreAprovacaoDeRequisicaoDeCompra).
             EmLote(ids, r => r.SituacaoDaRequisicao = "Aguardando pré-aprovação");
-            EmLote(ids, r => r.PreAprova());
+            Lote(servico.PreAprovaRequisicoesDeCompras, ids);
             Assert.True(NaSessao(r => r.RequisicoesDeCompras.ConsultaRequisicao(id).IsAguardandoProvidenciasParaAprovacao));
-            Assert.Equal($"Requisição {id} não está aguardando aprovação!", Assert.Throws<Exception>(() => EmLote(ids, r => r.Aprova())).Message);
+            Assert.Equal($"Requisição {id} não está aguardando aprovação!", Assert.Throws<Exception>(() => Lote(servico.AprovaRequisicoesDeCompras, ids)).Message);
             EmLote(ids, r => r.SituacaoDaRequisicao = "Aguardando aprovação");
-            EmLote(ids, r => r.Aprova());
+            Lote(servico.AprovaRequisicoesDeCompras, ids);
             Assert.Equal("Aprovada", situacao());
 
             // An unknown id refuses the whole batch.
-            Assert.Equal("Requisição não encontrada!", Assert.Throws<Exception>(() => EmLote(new List<int> { id, 9999 }, r => r.AtribuiSituacaoDeCompraEncerrada())).Message);
+            Assert.Equal("Requisição não encontrada!", Assert.Throws<Exception>(() => Lote(servico.AtribuiSituacaoDeCompraEncerradaEmRequisicoes, new List<int> { id, 9999 })).Message);
             Assert.False(NaSessao(r => r.RequisicoesDeCompras.ConsultaRequisicao(id).IsCompraEncerrada));
-            EmLote(ids, r => r.AtribuiSituacaoDeCompraEncerrada());
+            Lote(servico.AtribuiSituacaoDeCompraEncerradaEmRequisicoes, ids);
             Assert.True(NaSessao(r => r.RequisicoesDeCompras.ConsultaRequisicao(id).IsCompraEncerrada));
-            EmLote(ids, r => r.DesfazSituacaoDeCompraEncerrada());
+            Lote(servico.DesfazSituacaoDeCompraEncerradaEmRequisicoes, ids);
             Assert.False(NaSessao(r => r.RequisicoesDeCompras.ConsultaRequisicao(id).IsCompraEncerrada));
         }
 
@@ -102,17 +120,17 @@ namespace Tests.ComprasAPI
 
             // Only this test's requisitions, dated in November.
             var filtro = new FiltroDeRequisicoesDeComprasDTO { DataInicial = new DateTime(2025, 11, 1), DataFinal = new DateTime(2025, 11, 30) };
-            Assert.Equal(new[] { aprovada, pendente }, NaSessao(r => new RequisicoesDeComprasReader().ListaRequisicoes(filtro)).Select(q => q.Id));
+            Assert.Equal(new[] { aprovada, pendente }, dados<List<RequisicaoDeCompraDTO>>(servico.ListaRequisicoesDeCompras(banco.Sessao, corpo(filtro))).Select(q => q.Id));
             filtro.SituacaoDaRequisicao = "Aprovada";
-            Assert.Equal(new[] { aprovada }, NaSessao(r => new RequisicoesDeComprasReader().ListaRequisicoes(filtro)).Select(q => q.Id));
-            var emAberto = NaSessao(r => new RequisicaoDeCompraReader().ListaRequisicoesEmAberto(banco.Empresa)).Select(q => q.Id).ToList();
+            Assert.Equal(new[] { aprovada }, dados<List<RequisicaoDeCompraDTO>>(servico.ListaRequisicoesDeCompras(banco.Sessao, corpo(filtro))).Select(q => q.Id));
+            var emAberto = dados<List<RequisicaoDeCompraDTO>>(servico.ListaRequisicoesDeComprasEmAberto(banco.Sessao, banco.Empresa.ToString())).Select(q => q.Id).ToList();
             Assert.Contains(aprovada, emAberto);
             Assert.DoesNotContain(pendente, emAberto);
-            Assert.Empty(NaSessao(r => new RequisicaoDeCompraReader().ListaRequisicoesEmAberto(banco.OutraEmpresa)));
-            Assert.Null(NaSessao(r => new RequisicaoDeCompraReader().ConsultaRequisicao(9999)));
+            Assert.Empty(dados<List<RequisicaoDeCompraDTO>>(servico.ListaRequisicoesDeComprasEmAberto(banco.Sessao, banco.OutraEmpresa.ToString())));
+            Assert.Null(dados<RequisicaoDeCompraDTO>(servico.ConsultaRequisicaoDeCompra(banco.Sessao, "9999")));
 
             // Once a map holds one of its items, only the other item is still without a map.
-            var itens = NaSessao(r => new RequisicaoDeCompraReader().ConsultaRequisicao(aprovada)).Itens;
+            var itens = dados<RequisicaoDeCompraDTO>(servico.ConsultaRequisicaoDeCompra(banco.Sessao, aprovada.ToString())).Itens;
             NaSessao(r =>
             {
                 var mapa = new MapaDeCotacoesBO { Repositorio = r };
@@ -121,7 +139,7 @@ namespace Tests.ComprasAPI
                 r.SubmitChanges();
                 return 0;
             });
-            var semMapa = NaSessao(r => new RequisicoesDeComprasProxyReader().ListaRequisicoesSemMapa()).Single(q => q.Id == aprovada || q.Id == pendente);
+            var semMapa = dados<List<RequisicaoDeCompraDTO>>(servico.ListaRequisicoesDeComprasSemMapa(banco.Sessao)).Single(q => q.Id == aprovada || q.Id == pendente);
             Assert.Equal((aprovada, itens[1].Id), (semMapa.Id, semMapa.Itens.Single().Id));
         }
     }
