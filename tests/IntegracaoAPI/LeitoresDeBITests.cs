@@ -182,5 +182,39 @@ namespace Tests.IntegracaoAPI
                              new RelatorioDeFinanciamentosReader().GeraRelatorio(filtro).Parcelas.Where(p => p.IdFornecedor == banco.Id).Select(p => (p.NumeroDoContrato, p.NumeroParcela)).ToArray());
             });
         }
+
+        /// <summary>
+        /// Open payables of incoming invoices: a paid one and one of no invoice stay out; the bank
+        /// account is the supplier's latest and the advances count over the CNPJ root.
+        /// </summary>
+        [Fact]
+        public void I6_contas_a_pagar_de_notas_em_aberto_com_conta_bancaria_e_adiantamentos_da_raiz_do_cnpj()
+        {
+            NumaTransacao(grava =>
+            {
+                var matriz = new ClienteFornecedorEntity { Nome = "INSUMOS SUL", Cnpj = "77888999000101", Ativo = true };
+                var filial = new ClienteFornecedorEntity { Nome = "INSUMOS SUL FILIAL", Cnpj = "77888999000282", Ativo = true };
+                var banco = new Banco { Codigo = "001", Nome = "BANCO DO BRASIL" };
+                grava(new BasicEntity[] { matriz, filial, banco });
+                Func<decimal, ContaAPagar> conta = valor => new ContaAPagar { IdFornecedor = matriz.Id, NumeroDocumento = "NF 55", NumeroParcela = "1", ValorPrincipal = valor, DataVencimento = new DateTime(2070, 5, 1) };
+                var aberta = conta(1000m);
+                var paga = conta(300m);
+                var semNota = conta(700m);
+                grava(new BasicEntity[] { aberta, paga, semNota,
+                                          new ContaCorrenteDeClienteFornecedorEntity { IdClienteFornecedor = matriz.Id, IdBanco = banco.Id, CodigoAgencia = "1", Numero = "111" },
+                                          new ContaCorrenteDeClienteFornecedorEntity { IdClienteFornecedor = matriz.Id, IdBanco = banco.Id, CodigoAgencia = "2", Numero = "222" },
+                                          new Adiantamento { IdClienteFornecedor = filial.Id, Valor = 150m, Data = new DateTime(2070, 1, 1) },
+                                          new Adiantamento { IdClienteFornecedor = matriz.Id, Valor = 50m, Data = new DateTime(2070, 1, 2) } });
+                grava(new BasicEntity[] { new IntegracaoDeNotaFiscalDeFornecedor { IdNotaFiscal = 9, IdObjeto = aberta.Id, TipoDeIntegracao = "CONTA A PAGAR", Valor = 1000m },
+                                          new IntegracaoDeNotaFiscalDeFornecedor { IdNotaFiscal = 9, IdObjeto = paga.Id, TipoDeIntegracao = "CONTA A PAGAR", Valor = 300m },
+                                          new PagamentoDeTituloEntity { IdContaAPagar = paga.Id, DataPagamento = new DateTime(2070, 4, 1), ValorPrincipal = 300m, ValorPago = 300m },
+                                          new PagamentoDeTituloEntity { IdContaAPagar = aberta.Id, DataPagamento = new DateTime(2070, 4, 1), ValorPrincipal = 400m, ValorPago = 400m } });
+
+                var lida = Assert.Single(new ContasAPagarIntegracaoReader().ListaContasAPagar(), c => c.IdFornecedor == matriz.Id);
+                Assert.Equal((aberta.Id, 9, "INSUMOS SUL", "NF 55", 1000m, 600m, 200m, "001", "BANCO DO BRASIL", "2", "222"),
+                             (lida.IdContaAPagar, lida.IdNotaFiscal, lida.NomeFornecedor, lida.NumeroDocumento, lida.ValorPrincipal, lida.ValorEmAberto,
+                              lida.SaldoDeAdiantamentos, lida.CodigoBanco, lida.NomeBanco, lida.CodigoAgencia, lida.NumeroContaCorrente));
+            });
+        }
     }
 }

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using MySql.Data.MySqlClient;
 
 namespace DataAccess.Reader
 {
