@@ -163,5 +163,108 @@ namespace Tests.AdministracaoAPI
             Assert.Null(servico.ConsultaTag(sessao, id));
             Assert.Empty(NoBanco(db => db.GetTable<ValorDeTagEntity>().Where(v => v.IdTag == id).ToList()));
         }
+
+        [Fact]
+        public void Retencoes_salvas_em_grupo_ou_nenhuma()
+        {
+            var ids = new[] { "RETER_PIS", "RETER_COFINS" }.Select(n => Grava(new ParametroDeSistemaEntity { Nome = n, Descricao = n, Valor = "N" }).Id).ToList();
+            var grupo = new ParametrosDasRetencoesDeImpostosDTO { Parametros = ids.Select(id => new ParametroDeSistemaDTO { Id = id, Valor = "S" }).ToList() };
+            grupo.Parametros.Add(new ParametroDeSistemaDTO { Id = 99999, Valor = "S" });
+            Assert.Equal("Parâmetro de sistema não encontrado!", erro(() => servico.SalvaParametrosDasRetencoesDeImpostos(sessao, grupo)));
+            Assert.Equal("N", servico.ConsultaParametroDeSistema(sessao, ids[0]).Valor);
+            grupo.Parametros.RemoveAt(2);
+            servico.SalvaParametrosDasRetencoesDeImpostos(sessao, grupo);
+            Assert.All(ids, id => Assert.Equal("S", servico.ConsultaParametroDeSistema(sessao, id).Valor));
+        }
+
+        [Fact]
+        public void Acesso_a_locais_de_armazenagem_concedido_e_retirado_e_a_granjas_listado()
+        {
+            int usuario = Grava(new UsuarioEntity { Nome = "OPERADOR SOAP LOCAIS", Senha = "S", IdPerfil = 1, Ativo = true }).Id;
+            int local = Grava(new LocalDeArmazenagemEntity { Nome = "SILO SOAP", Ativo = true, IdEmpresa = 1 }).Id;
+            var permissoes = servico.ListaPermissoesDeAcessoALocaisDeArmazenagem(sessao, usuario);
+            permissoes.LocaisDeArmazenagem.Single(l => l.IdLocalDeArmazenagem == local).IsAcessoPermitido = true;
+            servico.SalvaPermissoesDeAcessoALocaisDeArmazenagem(sessao, permissoes);
+            servico.SalvaPermissoesDeAcessoALocaisDeArmazenagem(sessao, permissoes);
+            permissoes = servico.ListaPermissoesDeAcessoALocaisDeArmazenagem(sessao, usuario);
+            Assert.Equal(new[] { local }, permissoes.LocaisDeArmazenagem.Where(l => l.IsAcessoPermitido && l.IdPermissao.HasValue).Select(l => l.IdLocalDeArmazenagem));
+            permissoes.LocaisDeArmazenagem.ForEach(l => l.IsAcessoPermitido = false);
+            servico.SalvaPermissoesDeAcessoALocaisDeArmazenagem(sessao, permissoes);
+            Assert.DoesNotContain(servico.ListaPermissoesDeAcessoALocaisDeArmazenagem(sessao, usuario).LocaisDeArmazenagem, l => l.IsAcessoPermitido);
+            int granja = Grava(new GranjaEntity { Nome = "GRANJA SOAP" }).Id;
+            Grava(new PermissaoDeAcessoAGranjaEntity { IdUsuario = usuario, IdGranja = granja });
+            Assert.True(servico.ListaPermissoesDeAcessoAGranjas(sessao, usuario).Granjas.Single(g => g.IdGranja == granja).IsAcessoPermitido);
+        }
+
+        [Fact]
+        public void Permissoes_e_preferencias_do_usuario_da_sessao()
+        {
+            Grava(new PermissaoPorFuncionalidadeEntity { IdPerfil = 1, IdElementoDeInterface = 777 });
+            Grava(new PreferenciaDeColunaEntity { IdUsuario = 1, NomeDaView = "VIEW SOAP", NomeDaColuna = "VALOR", IsVisivel = false });
+            int outro = Grava(new UsuarioEntity { Nome = "OUTRO SOAP", Senha = "S", IdPerfil = 1, Ativo = true }).Id;
+            Grava(new PreferenciaDeColunaEntity { IdUsuario = outro, NomeDaView = "VIEW SOAP", NomeDaColuna = "OUTRO", IsVisivel = true });
+            var sincronizacao = servico.ConsultaPermissoesEPreferencias(sessao);
+            Assert.Contains(sincronizacao.Permissoes, p => p.IdElementoDeInterface == 777);
+            Assert.Equal(new[] { ("VALOR", false) }, sincronizacao.Preferencias.Where(p => p.NomeDaView == "VIEW SOAP").Select(p => (p.NomeDaColuna, p.IsVisivel)));
+        }
+
+        [Fact]
+        public void Pastas_com_permissoes_excluidas_so_vazias_e_propriedades_e_reanexos_de_arquivos()
+        {
+            var padrao = servico.ListaPermissoesPadraoDePasta(sessao);
+            Assert.True(padrao.Single(p => p.IdUsuario == 1).Autorizado);
+            var pasta = servico.SalvaPasta(sessao, new PastaDTO { Nome = "CONTRATOS", Permissoes = padrao });
+            Assert.Contains(servico.ListaPastas(sessao), p => p.Id == pasta.Id && p.Nome == "CONTRATOS");
+            pasta.Permissoes.Single(p => p.IdUsuario == 1).Autorizado = false;
+            servico.SalvaPasta(sessao, pasta);
+            Assert.DoesNotContain(servico.ListaPastas(sessao), p => p.Id == pasta.Id);
+
+            int arquivo = servico.SalvaArquivo(sessao, new ArquivoDTO { Nome = "contrato.pdf", IdPasta = pasta.Id, Conteudo = new byte[] { 7 } }).Id;
+            Assert.Equal("Não é possível excluir a pasta porque há arquivos nela!", erro(() => servico.ExcluiPasta(sessao, pasta.Id)));
+            int tipo = servico.SalvaTipoDeDocumento(sessao, new Domain.entity.TipoDeDocumento { Tipo = "CONTRATO" }).Id;
+            Assert.Equal(0, servico.ConsultaPropriedadesDeDocumentoCompartilhado(sessao, arquivo).Id);
+            servico.SalvaPropriedadesDeDocumentoCompartilhado(sessao, new PropriedadesDeDocumentoCompartilhadoDTO { IdArquivo = arquivo, IdTipoDeDocumento = tipo, Descricao = "Arrendamento" });
+            Assert.Equal((tipo, "Arrendamento"), (servico.ConsultaPropriedadesDeDocumentoCompartilhado(sessao, arquivo).IdTipoDeDocumento.Value, servico.ConsultaPropriedadesDeDocumentoCompartilhado(sessao, arquivo).Descricao));
+
+            servico.ReanexaArquivos(sessao, new[] { arquivo }, "CONTRATO DE COMPRA", new List<int> { 5, 6 }, 73);
+            var anexos = servico.ListaArquivos(sessao, 73);
+            Assert.Equal(new int?[] { 5, 6 }, anexos.Select(a => a.IdOrigem).OrderBy(i => i));
+            Assert.All(anexos, a => Assert.Equal("CONTRATO DE COMPRA", a.Origem));
+            Assert.Equal(new byte[] { 7 }, servico.ConsultaArquivo(sessao, anexos[0].Id).Conteudo);
+            servico.ExcluiArquivos(sessao, new[] { arquivo });
+            servico.ExcluiPasta(sessao, pasta.Id);
+            Assert.Null(servico.ConsultaPasta(sessao, pasta.Id));
+        }
+
+        [Fact]
+        public void Boletins_de_versoes_marcados_como_vistos_pelo_usuario()
+        {
+            var boletins = new[] { "5.1", "5.2" }.Select(v => Grava(new BoletimDeVersaoEntity { Versao = v, Titulo = "Versão " + v, DataDePublicacao = DateTime.Today }).Id).ToList();
+            servico.RegistraVisualizacaoDeBoletinsDeVersao(sessao, new List<int> { boletins[0] });
+            servico.RegistraVisualizacaoDeBoletinsDeVersao(sessao, new List<int> { boletins[0] });
+            var lidos = servico.ListaBoletinsDeVersoes(sessao).Where(b => boletins.Contains(b.Id)).ToList();
+            Assert.Equal(new[] { (boletins[1], false), (boletins[0], true) }, lidos.Select(b => (b.Id, b.IsVisualizado)));
+            Assert.Single(NoBanco(db => db.GetTable<VisualizacaoDeBoletimDeVersaoEntity>().Where(v => v.IdBoletimDeVersao == boletins[0]).ToList()));
+        }
+
+        [Fact]
+        public void Arvore_de_permissoes_salva_por_funcionalidade_e_revertida()
+        {
+            Assert.Contains(servico.ListaElementosDeInterface(sessao), e => e.Id == 17);
+            var arvore = servico.ConsultaArvoreDePermissoesPorFuncionalidade(sessao);
+            PermissoesPorFuncionalidadeDTO.Perfil doAdministrador(int elemento) => arvore.Funcionalidades.Single(f => f.IdElementoDeInterface == elemento).Perfis.Single(p => p.IdPerfil == 1);
+            doAdministrador(17).IsPermitido = false;
+            doAdministrador(1352).IsPermitido = true;
+            Assert.Equal("Não é permitido remover a função de gerenciamento de permissões por funcionalidade do próprio perfil!", erro(() => servico.SalvaPermissoesPorFuncionalidade(sessao, arvore)));
+            doAdministrador(17).IsPermitido = true;
+            servico.SalvaPermissoesPorFuncionalidade(sessao, arvore);
+            Assert.True(servico.ConsultaArvoreDePermissoesPorPerfil(sessao).Perfis.Single(p => p.Id == 1).Elementos.Single(e => e.IdElementoDeInterface == 17).IsPermitido);
+            doAdministrador(1352).IsPermitido = false;
+            servico.SalvaPermissoesPorFuncionalidade(sessao, arvore);
+            Assert.Null(servico.ConsultaPermissao(sessao, 1, 1352));
+            servico.RevertePermissoesPorFuncionalidade(sessao);
+            Assert.NotNull(servico.ConsultaPermissao(sessao, 1, 1352));
+            Assert.NotNull(servico.ConsultaPermissao(sessao, 1, 17));
+        }
     }
 }

@@ -147,3 +147,73 @@ CREATE TABLE [MedicaoDeServico] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- The document type and description of a shared file (one row per file).
+CREATE TABLE [PropriedadesDeDocumentoCompartilhado] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdArquivo] int NOT NULL,
+    [IdTipoDeDocumento] int NULL,
+    [Descricao] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Version bulletins and the users who have seen them.
+CREATE TABLE [BoletimDeVersao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Versao] nvarchar(20) NOT NULL,
+    [DataDePublicacao] datetime NOT NULL,
+    [Titulo] nvarchar(250) NOT NULL,
+    [Texto] nvarchar(max) NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [VisualizacaoDeBoletimDeVersao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdBoletimDeVersao] int NOT NULL,
+    [IdUsuario] int NOT NULL,
+    [DataEHora] datetime NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- The features of the client's interface permissions are given on.
+CREATE TABLE [ElementoDeInterface] (
+    [Id] int NOT NULL PRIMARY KEY,
+    [Descricao] nvarchar(250) NOT NULL,
+    [IdElementoPai] int NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (17, N'PERMISSÕES POR FUNCIONALIDADE')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1352, N'CERTIFICADOS DIGITAIS - CONSULTAR')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1353, N'CERTIFICADOS DIGITAIS - ENVIAR')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1354, N'CERTIFICADOS DIGITAIS - ALTERAR EMPRESAS VINCULADAS')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1355, N'CERTIFICADOS DIGITAIS - EXCLUIR')
+GO
+
+-- The permissions each version of the tree saved, so the last save can be reverted.
+CREATE TABLE [PermissaoPorFuncionalidadeDeVersao] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdVersao] int NOT NULL,
+    [IdPerfil] int NOT NULL,
+    [IdElementoDeInterface] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+-- Farms and the users who may access them.
+CREATE TABLE [Granja] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Nome] nvarchar(100) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO
+
+CREATE TABLE [PermissaoDeAcessoAGranja] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdUsuario] int NOT NULL,
+    [IdGranja] int NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

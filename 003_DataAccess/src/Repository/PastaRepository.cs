@@ -40,5 +40,17 @@ namespace DataAccess.Repository
                 permissoes.InsertOnSubmit(permissaoEntity);
             }
         }
+
+        public void Exclui(int idPasta)
+        {
+            var entity = Db.GetTable<PastaEntity>().Cast<PastaEntity>().Where(p => p.Id == idPasta).FirstOrDefault();
+            if (entity == null)
+                throw new Exception("Pasta não encontrada!");
+            if (Db.GetTable<ArquivoEntity>().Cast<ArquivoEntity>().Any(a => a.IdPasta == idPasta))
+                throw new Exception("Não é possível excluir a pasta porque há arquivos nela!");
+            var permissoes = Db.GetTable<PermissaoDePastaEntity>();
+            permissoes.DeleteAllOnSubmit(permissoes.Where(p => p.IdPasta == idPasta).ToList());
+            Db.GetTable<PastaEntity>().DeleteOnSubmit(entity);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
@@ -57,8 +58,26 @@ namespace DataAccess.Repository
                 var entity = new PermissaoPorFuncionalidadeEntity { IdPerfil = permissao.IdPerfil, IdElementoDeInterface = permissao.IdElementoDeInterface, IdVersao = permissao.IdVersao };
                 entity.PropertyChanged += permissao.EntityChanged;
                 tabela.InsertOnSubmit(entity);
+                if (permissao.IdVersao.HasValue)
+                    Db.GetTable<PermissaoPorFuncionalidadeDeVersaoEntity>().InsertOnSubmit(new PermissaoPorFuncionalidadeDeVersaoEntity { IdVersao = permissao.IdVersao.Value, IdPerfil = permissao.IdPerfil, IdElementoDeInterface = permissao.IdElementoDeInterface });
             }
             pool.Clear();
+        }
+
+        public List<PermissaoPorFuncionalidadeBO> RevertePermissoes()
+        {
+            var copias = Db.GetTable<PermissaoPorFuncionalidadeDeVersaoEntity>();
+            var versoes = copias.Select(c => c.IdVersao).Distinct().OrderByDescending(v => v).Take(2).ToList();
+            if (versoes.Count < 2)
+                throw new Exception("Não há versão anterior das permissões por funcionalidade!");
+            copias.DeleteAllOnSubmit(copias.Where(c => c.IdVersao == versoes[0]).ToList());
+            var anteriores = copias.Where(c => c.IdVersao == versoes[1]).ToList()
+                .Select(c => new PermissaoPorFuncionalidadeBO { IdPerfil = c.IdPerfil, IdElementoDeInterface = c.IdElementoDeInterface, IdVersao = c.IdVersao }).ToList();
+            var tabela = Db.GetTable<PermissaoPorFuncionalidadeEntity>();
+            tabela.DeleteAllOnSubmit(tabela.Cast<PermissaoPorFuncionalidadeEntity>().ToList());
+            tabela.InsertAllOnSubmit(anteriores.Select(p => new PermissaoPorFuncionalidadeEntity { IdPerfil = p.IdPerfil, IdElementoDeInterface = p.IdElementoDeInterface, IdVersao = p.IdVersao }));
+            pool.Clear();
+            return anteriores;
         }
     }
 }

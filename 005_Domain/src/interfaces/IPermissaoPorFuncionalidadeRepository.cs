@@ -25,5 +25,11 @@ namespace Domain.interfaces
         /// SubmitChanges).
         /// </summary>
         void IncluiPermissoes(List<PermissaoPorFuncionalidadeBO> permissoes);
+
+        /// <summary>
+        /// Puts back the permissions of the version before the last saved one, which is dropped
+        /// (a further reversal goes one more back); answers the permissions put back.
+        /// </summary>
+        List<PermissaoPorFuncionalidadeBO> RevertePermissoes();
     }
 }

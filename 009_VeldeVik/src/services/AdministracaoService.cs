@@ -18,7 +18,7 @@ namespace VeldeVik.services
     /// operation throws (the host turns it into a fault). Each operation works on a unit of the
     /// session; changes run in a transaction and are audited.
     /// </summary>
-    public class AdministracaoService
+    public class AdministracaoService : IAdministracaoService
     {
         private static T consulta<T>(string sessionId, Func<T> leitura)
         {
@@ -56,7 +56,78 @@ namespace VeldeVik.services
             }
         }
 
+        #region Elementos de interface e árvores de permissões
+
+        public IEnumerable<ElementoDeInterfaceDTO> ListaElementosDeInterface(string sessionId)
+        {
+            return consulta(sessionId, () => new PermissaoPorFuncionalidadeReader().ListaElementosDeInterface());
+        }
+
+        public PermissoesPorPerfilDTO ConsultaArvoreDePermissoesPorPerfil(string sessionId)
+        {
+            return consulta(sessionId, () => new PermissaoPorFuncionalidadeReader().ConsultaArvorePorPerfil());
+        }
+
+        public PermissoesPorFuncionalidadeDTO ConsultaArvoreDePermissoesPorFuncionalidade(string sessionId)
+        {
+            return consulta(sessionId, () => new PermissaoPorFuncionalidadeReader().ConsultaArvorePorFuncionalidade());
+        }
+
+        #endregion
+
         #region Permissões por funcionalidade
+
+        /// <summary>
+        /// The tree becomes a new version of every profile's permissions; the session's profile
+        /// must keep the management of permissions (element 17).
+        /// </summary>
+        public void SalvaPermissoesPorFuncionalidade(string sessionId, PermissoesPorFuncionalidadeDTO permissoes)
+        {
+            altera(sessionId, repo =>
+            {
+                UsuarioDTO usuario = SessionController.GetSession(sessionId).Usuario;
+                var porPerfil = new PermissoesPorPerfilDTO
+                {
+                    Perfis = permissoes.Funcionalidades.SelectMany(f => f.Perfis.Select(p => (f.IdElementoDeInterface, p)))
+                        .GroupBy(e => e.p.IdPerfil)
+                        .Select(g => new PermissoesPorPerfilDTO.Perfil
+                        {
+                            Id = g.Key,
+                            Elementos = g.Select(e => new PermissoesPorPerfilDTO.Elemento { IdElementoDeInterface = e.IdElementoDeInterface, IsPermitido = e.p.IsPermitido }).ToList()
+                        }).ToList()
+                };
+                var versao = new VersaoDePermissaoPorFuncionalidadeBO { DataEHora = DateTime.Now, IdUsuario = usuario.Id, Repositorio = repo };
+                repo.VersoesDePermissoesPorFuncionalidade.IncluiVersao(versao);
+                repo.SubmitChanges();
+                var novas = new PermissaoPorFuncionalidadeBuilder().Cria(versao, porPerfil);
+                verificaGerenciamentoDePermissoes(novas, usuario);
+                repo.PermissoesPorFuncionalidade.IncluiPermissoes(novas);
+                repo.SubmitChanges();
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.PermissoesPorFuncionalidade, "INCLUSÃO", versao.Id);
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// Undoes the last save of the tree: the version before it comes back.
+        /// </summary>
+        public void RevertePermissoesPorFuncionalidade(string sessionId)
+        {
+            altera(sessionId, repo =>
+            {
+                var restauradas = repo.PermissoesPorFuncionalidade.RevertePermissoes();
+                verificaGerenciamentoDePermissoes(restauradas, SessionController.GetSession(sessionId).Usuario);
+                repo.SubmitChanges();
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.PermissoesPorFuncionalidade, "REVERSÃO", restauradas.Select(p => p.IdVersao ?? 0).FirstOrDefault());
+                return 0;
+            });
+        }
+
+        private static void verificaGerenciamentoDePermissoes(List<PermissaoPorFuncionalidadeBO> permissoes, UsuarioDTO usuario)
+        {
+            if (!permissoes.Any(p => p.IdElementoDeInterface == 17 && p.IdPerfil == usuario.IdPerfil))
+                throw new Exception("Não é permitido remover a função de gerenciamento de permissões por funcionalidade do próprio perfil!");
+        }
 
         public List<PermissaoPorFuncionalidadeDTO> ListaPermissoesDoPerfil(string sessionId, int idPerfil)
         {
@@ -220,6 +291,20 @@ namespace VeldeVik.services
         }
 
         /// <summary>
+        /// Every parameter of the group is saved in one transaction: one not found refuses all.
+        /// </summary>
+        public void SalvaParametrosDasRetencoesDeImpostos(string sessionId, ParametrosDasRetencoesDeImpostosDTO parametros)
+        {
+            altera(sessionId, repo =>
+            {
+                var atuais = repo.ParametrosDeSistema.ListaParametros(parametros.Parametros.Select(p => p.Id).ToList());
+                foreach (var dto in parametros.Parametros)
+                    salvaParametro(sessionId, repo, atuais.FirstOrDefault(p => p.Id == dto.Id), dto);
+                return 0;
+            });
+        }
+
+        /// <summary>
         /// Sets the named parameter's value and answers its new row version.
         /// </summary>
         public byte[] AtualizaParametroDeSistema(string sessionId, string nome, string valor)
@@ -241,6 +326,62 @@ namespace VeldeVik.services
             new TransacaoRealizadaService().Salva(sessionId, "PARÂMETROS DE SISTEMA", "ALTERAÇÃO", parametro.Id, $"Alterado para {parametro.Valor}");
             CacheProvider.RecuperaCache(WorkingUnit.DatabaseName).ParametrosDeSistema = null;
             return parametro;
+        }
+
+        #endregion
+
+        #region Pastas
+
+        /// <summary>
+        /// The folders the session's user is authorised in.
+        /// </summary>
+        public List<PastaProxy> ListaPastas(string sessionId)
+        {
+            return consulta(sessionId, () => new PastaReader().ListaPastas(SessionController.GetSession(sessionId).Usuario.Id));
+        }
+
+        public PastaDTO ConsultaPasta(string sessionId, int idPasta)
+        {
+            return consulta(sessionId, () => new PastaReader().ConsultaPasta(idPasta));
+        }
+
+        /// <summary>
+        /// Saves the folder with exactly the permissions it carries.
+        /// </summary>
+        public PastaDTO SalvaPasta(string sessionId, PastaDTO pasta)
+        {
+            int id = altera(sessionId, repo =>
+            {
+                if (string.IsNullOrWhiteSpace(pasta.Nome))
+                    throw new Exception("Nome da pasta não informado!");
+                var bo = new PastaBO { Id = pasta.Id, TimeStamp = pasta.TimeStamp, Nome = pasta.Nome.Trim(), Repositorio = repo };
+                foreach (var permissao in pasta.Permissoes ?? new List<PastaDTO.Permissao>())
+                    bo.AdicionaPermissao(new PastaBO.PermissaoBO { IdUsuario = permissao.IdUsuario, Autorizado = permissao.Autorizado });
+                repo.Pastas.Salva(bo);
+                repo.SubmitChanges();
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.CompartilhamentoDeDocumentos, pasta.Id == 0 ? "INCLUSÃO" : "ALTERAÇÃO", bo.Id, $"Pasta {bo.Nome}");
+                return bo.Id;
+            });
+            return ConsultaPasta(sessionId, id);
+        }
+
+        public void ExcluiPasta(string sessionId, int idPasta)
+        {
+            altera(sessionId, repo =>
+            {
+                repo.Pastas.Exclui(idPasta);
+                repo.SubmitChanges();
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.CompartilhamentoDeDocumentos, "EXCLUSÃO", idPasta, $"Pasta {idPasta}");
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// Every active user, authorised only for the session's user (who creates the folder).
+        /// </summary>
+        public List<PastaDTO.Permissao> ListaPermissoesPadraoDePasta(string sessionId)
+        {
+            return consulta(sessionId, () => new PastaReader().ListaPermissoesPadrao(SessionController.GetSession(sessionId).Usuario.Id));
         }
 
         #endregion
@@ -305,6 +446,69 @@ namespace VeldeVik.services
             });
         }
 
+        /// <summary>
+        /// Each listed file is attached again, as a copy, to every origin given, in idPasta.
+        /// </summary>
+        public void ReanexaArquivos(string sessionId, IEnumerable<int> idsArquivos, string origem, List<int> idsOrigens, int idPasta)
+        {
+            altera(sessionId, repo =>
+            {
+                var leitor = new ArquivosReader();
+                var arquivos = idsArquivos.Select(id => leitor.ConsultaArquivo(id) ?? throw new Exception("Arquivo não encontrado!")).ToList();
+                var anexos = new List<ArquivoBO>();
+                foreach (int idOrigem in idsOrigens)
+                    foreach (var arquivo in arquivos)
+                    {
+                        var anexo = new ArquivoBO { Repositorio = repo };
+                        anexo.Atualiza(new ArquivoDTO { Nome = arquivo.Nome, Extensao = arquivo.Extensao, Conteudo = arquivo.Conteudo, Origem = origem, IdOrigem = idOrigem, IdPasta = idPasta });
+                        repo.Arquivos.Salva(anexo);
+                        anexos.Add(anexo);
+                    }
+                repo.SubmitChanges();
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.CompartilhamentoDeDocumentos, "INCLUSÃO", anexos.Select(a => a.Id), $"{origem} {string.Join(",", idsOrigens)}");
+                return 0;
+            });
+        }
+
+        public PropriedadesDeDocumentoCompartilhadoDTO ConsultaPropriedadesDeDocumentoCompartilhado(string sessionId, int idArquivo)
+        {
+            return consulta(sessionId, () => new PropriedadesDeDocumentoCompartilhadoDAO().Consulta(idArquivo));
+        }
+
+        public IdentificadorDTO SalvaPropriedadesDeDocumentoCompartilhado(string sessionId, PropriedadesDeDocumentoCompartilhadoDTO propriedades)
+        {
+            return altera(sessionId, repo =>
+            {
+                var salvas = new PropriedadesDeDocumentoCompartilhadoDAO().Salva(propriedades);
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.CompartilhamentoDeDocumentos, "ALTERAÇÃO", propriedades.IdArquivo, "Propriedades");
+                return new IdentificadorDTO { Id = salvas.Id, TimeStamp = salvas.TimeStamp };
+            });
+        }
+
+        #endregion
+
+        #region Boletins de versões
+
+        /// <summary>
+        /// Every bulletin, marked when the session's user has seen it.
+        /// </summary>
+        public List<BoletimDeVersaoDTO> ListaBoletinsDeVersoes(string sessionId)
+        {
+            return consulta(sessionId, () => new BoletimDeVersaoReader().ListaBoletins(SessionController.GetSession(sessionId).Usuario.Id));
+        }
+
+        /// <summary>
+        /// A bulletin already seen keeps its first visualisation.
+        /// </summary>
+        public void RegistraVisualizacaoDeBoletinsDeVersao(string sessionId, List<int> idsBoletins)
+        {
+            altera(sessionId, repo =>
+            {
+                new BoletimDeVersaoDAO().RegistraVisualizacoes(SessionController.GetSession(sessionId).Usuario.Id, idsBoletins);
+                return 0;
+            });
+        }
+
         #endregion
 
         #region Permissões de acesso
@@ -325,6 +529,42 @@ namespace VeldeVik.services
                 repo.SubmitChanges();
                 new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.PermissoesDeUsuarioDeAcessoAContaCorrente, "ALTERAÇÃO", permissoesDTO.IdUsuario);
                 return 0;
+            });
+        }
+
+        public PermissoesDeAcessoALocaisDeArmazenagemDTO ListaPermissoesDeAcessoALocaisDeArmazenagem(string sessionId, int idUsuario)
+        {
+            return consulta(sessionId, () => new PermissoesDeAcessoALocaisDeArmazenagemReader().ListaPermissoes(idUsuario));
+        }
+
+        public PermissoesDeAcessoAGranjasDTO ListaPermissoesDeAcessoAGranjas(string sessionId, int idUsuario)
+        {
+            return consulta(sessionId, () => new PermissoesDeAcessoAGranjasReader().ListaPermissoes(idUsuario));
+        }
+
+        /// <summary>
+        /// The locations marked as permitted become the user's; kept permissions keep their row.
+        /// </summary>
+        public void SalvaPermissoesDeAcessoALocaisDeArmazenagem(string sessionId, PermissoesDeAcessoALocaisDeArmazenagemDTO permissoesDTO)
+        {
+            altera(sessionId, repo =>
+            {
+                new PermissaoDeLocalDeArmazenagemDAO().SalvaPermissoesDoUsuario(permissoesDTO.IdUsuario,
+                    permissoesDTO.LocaisDeArmazenagem.Where(l => l.IsAcessoPermitido).Select(l => l.IdLocalDeArmazenagem).ToList());
+                new TransacaoRealizadaService().Salva(sessionId, Constants.Constants.Tela.PermissoesDeAcessoALocaisDeArmazenagem, "ALTERAÇÃO", permissoesDTO.IdUsuario);
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// The permissions of the session user's profile and the column preferences kept for it.
+        /// </summary>
+        public PermissoesEPreferenciasDTO ConsultaPermissoesEPreferencias(string sessionId)
+        {
+            return consulta(sessionId, () =>
+            {
+                var usuario = SessionController.GetSession(sessionId).Usuario;
+                return new PermissoesEPreferenciasReader().Consulta(usuario.Id, usuario.IdPerfil);
             });
         }
 
