@@ -18,8 +18,7 @@ namespace Tests.ComprasAPI
 {
     /// <summary>
     /// ComprasAPIService called as the host calls it: the fleet service orders (C1, C4), commitment
-    /// control (C5), a payable's integration removed (C7), purchase freight (C8, C11) and a
-    /// measurement above the contracted one (C10).
+    /// control (C5), a payable's integration removed (C7) and purchase freight (C8, C11).
     /// </summary>
     public class ComprasAPIServiceTests : IClassFixture<BancoDeComprasFixture>
     {
@@ -142,7 +141,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C5_C7_C10_empenho_exigido_conta_a_pagar_excluida_com_a_integracao_e_medicao_acima_do_contrato_pede_aprovacao()
+        public void C5_C7_empenho_exigido_e_conta_a_pagar_excluida_com_a_integracao()
         {
             // A company that controls purchases by commitment refuses an order item no approved requisition commits.
             NoBanco(db => db.GetTable<EmpresaEntity>().Cast<EmpresaEntity>().Single(e => e.Id == banco.OutraEmpresa).ControlarComprasPorEmpenho = true);
@@ -158,11 +157,6 @@ namespace Tests.ComprasAPI
             Assert.False(NoBanco(db => db.GetTable<ContaAPagar>().Cast<ContaAPagar>().Any(c => c.Id == conta.Id)));
             Assert.Contains("Fornecedor: AGROPECUÁRIA BOA SAFRA", NoBanco(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "CONTAS A PAGAR").ToList().Last().Parametros));
 
-            // The fixture's order contracts 101: a measurement of 150 waits for approval.
-            var medicao = dados<IdentificadorDTO>(servico.SalvaMedicaoDeServico(banco.Sessao, corpo(new MedicaoDeServicoDTO { IdOrdemDeCompra = banco.Ordem, Data = new DateTime(2025, 8, 1), Quantidade = 150, Valor = 22500 })));
-            var aprovacao = NoBanco(db => db.GetTable<AprovacaoEntity>().Single(a => a.IdOrigem == medicao.Id));
-            Assert.Equal((7, 1), (aprovacao.CodigoDaOperacao, aprovacao.IdUsuarioSolicitante));
-            Assert.Equal(150m, dados<MedicaoDeServicoDTO>(servico.ConsultaMedicaoDeServico(banco.Sessao, medicao.Id.ToString())).Quantidade);
         }
     }
 }

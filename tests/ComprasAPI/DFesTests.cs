@@ -49,49 +49,30 @@ namespace Tests.ComprasAPI
         [Fact]
         public void C6_resumo_por_chave_atualizado_pelo_documento_mais_novo_e_manifestado()
         {
-            var id = NaSessao(repositorio =>
-            {
-                var resumo = new ResumoNFeBO();
-                resumo.Atualiza(Resumo("000000000000101", "resNFe", 1500m));
-                repositorio.ResumosNFes.SalvaResumos(new[] { resumo });
-                repositorio.SubmitChanges();
-                new TransacaoRealizadaService().Salva(banco.Sessao, "RESUMOS DE NFes", "INCLUSÃO", resumo.Id);
-                return resumo.Id;
-            });
+            var servico = new VeldeVik.services.ComprasAPIService();
+            Func<object, System.IO.Stream> corpo = conteudo => new System.IO.MemoryStream(Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(conteudo)));
+            Func<ApiResponseDTO, string> dados = resposta => { Assert.True(resposta.IsSucesso, resposta.Mensagem); return resposta.Dados; };
+            Assert.Equal("[1,0]", dados(servico.SalvaResumosDeDFes(banco.Sessao, corpo(new ResumosNFeDTO { Resumos = { Resumo("000000000000101", "resNFe", 1500m) }, MaxNSU = 101 }))));
+            var id = NaSessao(repositorio => repositorio.ResumosNFes.ListaResumosUsandoChaveDeAcesso(new[] { Resumo("", "").ChaveDeAcesso }).Single().Id);
             // A later event for the key moves the NSU only; the whole NF-e brings its XML.
-            NaSessao(repositorio =>
-            {
-                var resumo = repositorio.ResumosNFes.ListaResumosUsandoChaveDeAcesso(new[] { Resumo("", "").ChaveDeAcesso }).Single();
-                resumo.Atualiza(new ResumoNFeDTO { Nsu = "000000000000102", TipoDeSchema = "resEvento", ChaveDeAcesso = resumo.ChaveDeAcesso });
-                Assert.Equal((1500m, (string)null), (resumo.Valor, resumo.ArquivoXml));
-                resumo.Atualiza(Resumo("000000000000103", "procNFe", 1500m));
-                repositorio.ResumosNFes.SalvaResumo(resumo);
-                repositorio.SubmitChanges();
-                return 0;
-            });
-            var lido = NaSessao(repositorio => new ResumoNFeReader().ConsultaResumo(id));
-            Assert.Equal(("000000000000103", "<nfeProc/>", true, "11222333000144"), (lido.Nsu, lido.ArquivoXml, lido.IsXmlArmazenado, lido.CnpjCpfEmitente));
+            var evento = new ResumoNFeDTO { Nsu = "000000000000102", TipoDeSchema = "resEvento", ChaveDeAcesso = Resumo("", "").ChaveDeAcesso, CnpjCpfDestinatario = "99888777000166" };
+            Assert.Equal("[2,1]", dados(servico.SalvaResumosDeDFes(banco.Sessao, corpo(new ResumosNFeDTO { Resumos = { evento, Resumo("000000000000103", "procNFe", 1500m) }, MaxNSU = 103 }))));
+            Assert.Equal("\"000000000000103\"", dados(servico.ConsultaUltimoNsu(banco.Sessao, "99888777000166")));
+            var lido = Newtonsoft.Json.JsonConvert.DeserializeObject<ResumoNFeConsultaDTO>(dados(servico.ConsultaResumoDeDFe(banco.Sessao, id.ToString())));
+            Assert.Equal(("000000000000103", "<nfeProc/>", true, "11222333000144", 1500m), (lido.Nsu, lido.ArquivoXml, lido.IsXmlArmazenado, lido.CnpjCpfEmitente, lido.Valor));
 
             // Manifestation: an unknown code is refused, a known one is kept and named.
-            NaSessao(repositorio =>
-            {
-                var resumo = repositorio.ResumosNFes.ConsultaResumo(id);
-                Assert.Equal("Tipo de manifestação do destinatário inválido!", Assert.Throws<Exception>(() => resumo.RegistraManifestacao(999)).Message);
-                resumo.RegistraManifestacao(Constants.VO.TipoDeManifestacaoDoDestinatarioVO.CienciaDaEmissao.Codigo);
-                repositorio.ResumosNFes.SalvaResumo(resumo);
-                repositorio.SubmitChanges();
-                return 0;
-            });
+            Assert.Equal("Tipo de manifestação do destinatário inválido!", Assert.Throws<Exception>(() => NaSessao(repositorio => { repositorio.ResumosNFes.ConsultaResumo(id).RegistraManifestacao(999); return 0; })).Message);
+            dados(servico.RegistraManifestacaoDoDestinatarioDeDFe(banco.Sessao, corpo(new RegistroDeManifestacaoDoDestinatarioDTO { IdResumo = id, CodigoManifestacao = Constants.VO.TipoDeManifestacaoDoDestinatarioVO.CienciaDaEmissao.Codigo })));
             var filtro = new FiltroResumosNFesDTO { DataInicial = new DateTime(2025, 5, 1), DataFinal = new DateTime(2025, 5, 31), CnpjCpfDestinatario = "99888777000166" };
-            var lista = NaSessao(repositorio => new ResumoNFeReader().ListaResumos(filtro));
+            var lista = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<ResumoNFeConsultaDTO>>(dados(servico.ListaResumosDeDFes(banco.Sessao, corpo(filtro))));
             Assert.Equal(("Ciência da Emissão", (string)null), (lista.Single().Manifestacao, lista.Single().ArquivoXml));
             filtro.SomenteSemManifestacao = true;
-            Assert.Empty(NaSessao(repositorio => new ResumoNFeReader().ListaResumos(filtro)));
+            Assert.Equal("[]", dados(servico.ListaResumosDeDFes(banco.Sessao, corpo(filtro))));
 
             // The pause between downloads reads the last inclusion of summaries; NSUs compare as numbers, a missing one as 0.
-            var ultima = NaSessao(repositorio => repositorio.TransacoesRealizadas.ConsultaUltimaTransacao("RESUMOS DE NFes", "INCLUSÃO"));
-            Assert.True(DateTime.Now - ultima.DataEHora < TimeSpan.FromMinutes(5));
-            Assert.Null(NaSessao(repositorio => repositorio.TransacoesRealizadas.ConsultaUltimaTransacao("RESUMOS DE NFes", "MANIFESTAÇÃO DO DESTINATÁRIO")));
+            Assert.Equal("false", dados(servico.AutorizaDownloadDeDFes(banco.Sessao)));
+            Assert.Null(NaSessao(repositorio => repositorio.TransacoesRealizadas.ConsultaUltimaTransacao("RESUMOS DE NFes", "EXCLUSÃO")));
             Assert.Equal((987L, 0L), ("000000000000987".ToLong(), ((string)null).ToLong()));
         }
 

@@ -207,20 +207,19 @@ namespace Tests.ComprasAPI
         [Fact]
         public void C10_medicao_alem_do_contratado_aguarda_aprovacao_e_medicao_integrada_a_nota_e_listada()
         {
-            // As SalvaMedicaoDeServico does; the fixture's order contracts 101.
-            Func<MedicaoDeServicoDTO, MedicaoDeServicoBO> salva = dto => NaSessao(r =>
+            // SalvaMedicaoDeServico, its refusal thrown; the fixture's order contracts 101.
+            Func<MedicaoDeServicoDTO, MedicaoDeServicoBO> salva = dto =>
             {
-                var bo = dto.Id == 0 ? new MedicaoDeServicoBO() : r.MedicoesDeServicos.ConsultaMedicao(dto.Id);
-                bo.Repositorio = r;
-                bo.Atualiza(dto);
-                r.MedicoesDeServicos.SalvaMedicao(bo);
-                r.SubmitChanges();
-                return bo;
-            });
+                var resposta = servico.SalvaMedicaoDeServico(banco.Sessao, corpo(dto));
+                if (!resposta.IsSucesso)
+                    throw new Exception(resposta.Mensagem);
+                return NaSessao(r => r.MedicoesDeServicos.ConsultaMedicao(Newtonsoft.Json.JsonConvert.DeserializeObject<IdentificadorDTO>(resposta.Dados).Id));
+            };
             var primeira = salva(new MedicaoDeServicoDTO { IdOrdemDeCompra = banco.Ordem, Data = new DateTime(2025, 7, 1), Quantidade = 60, Valor = 9000 });
             Assert.False(primeira.IsPendente);
             var segunda = salva(new MedicaoDeServicoDTO { IdOrdemDeCompra = banco.Ordem, Data = new DateTime(2025, 7, 15), Quantidade = 50, Valor = 7500 });
             Assert.True(segunda.IsPendente);
+            Assert.Equal(7, NaSessao(r => WorkingUnit.GetDb().GetTable<AprovacaoEntity>().Single(a => a.IdOrigem == segunda.Id).CodigoDaOperacao));
             // Measured down to what is left, it no longer needs approval.
             Assert.False(salva(new MedicaoDeServicoDTO { Id = segunda.Id, IdOrdemDeCompra = banco.Ordem, Quantidade = 41, Valor = 6150, TimeStamp = segunda.TimeStamp }).IsPendente);
             Assert.Equal("Ordem de compra não encontrada!", Assert.Throws<Exception>(() => salva(new MedicaoDeServicoDTO { IdOrdemDeCompra = 9999, Quantidade = 1 })).Message);
@@ -233,10 +232,11 @@ namespace Tests.ComprasAPI
             });
             var medicoes = NaSessao(r => new MedicaoDeServicoReader().ListaMedicoes(new List<int> { primeira.Id, segunda.Id }));
             Assert.Equal(new[] { (60m, 1), (41m, 0) }, medicoes.Select(m => (m.Quantidade, m.ItensDeNotasFiscais.Count)));
-            Assert.Null(NaSessao(r => new MedicaoDeServicoReader().ConsultaMedicao(9999)));
+            Assert.Null(dados<MedicaoDeServicoDTO>(servico.ConsultaMedicaoDeServico(banco.Sessao, "9999")));
 
-            Assert.Equal("Medição não encontrada!", Assert.Throws<Exception>(() => NaSessao(r => { r.MedicoesDeServicos.ExcluiMedicoes(new List<int> { segunda.Id, 9999 }); return 0; })).Message);
-            NaSessao(r => { r.MedicoesDeServicos.ExcluiMedicoes(new List<int> { segunda.Id }); r.SubmitChanges(); return 0; });
+            Assert.Equal("Medição não encontrada!", servico.ExcluiMedicoes(banco.Sessao, corpo(new List<int> { segunda.Id, 9999 })).Mensagem);
+            Assert.Equal("Operação não permitida para medições já associadas a notas fiscais de entrada!", servico.ExcluiMedicoes(banco.Sessao, corpo(new List<int> { primeira.Id })).Mensagem);
+            Assert.True(servico.ExcluiMedicoes(banco.Sessao, corpo(new List<int> { segunda.Id })).IsSucesso);
             Assert.Single(NaSessao(r => r.MedicoesDeServicos.ListaMedicoesDaOrdem(banco.Ordem)));
         }
     }

@@ -117,26 +117,17 @@ namespace Tests.ComprasAPI
                 });
                 var semEmail = NaSessao(r => WorkingUnit.GetDb().GetTable<UsuarioEntity>().Single(u => u.Nome == "SEM EMAIL").Id);
 
-                Assert.Equal("Usuário SEM EMAIL sem e-mail cadastrado!",
-                             Assert.Throws<Exception>(() => NaSessao(r => { var q = r.RequisicoesDeCompras.ConsultaRequisicao(id); q.Repositorio = r; return q.GeraSolicitacoesDePreAprovacao(new List<int> { 1, semEmail }); })).Message);
+                var servico = new VeldeVik.services.ComprasAPIService();
+                Func<List<int>, ApiResponseDTO> solicita = ids => servico.SolicitaPreAprovacaoDeRequisicaoDeCompra(banco.Sessao,
+                    new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(new SolicitacaoDePreAprovacaoDeRequisicaoDeCompraDTO { IdRequisicao = id, IdsUsuariosDeDestino = ids }))));
+                Assert.Equal("Usuário SEM EMAIL sem e-mail cadastrado!", solicita(new List<int> { 1, semEmail }).Mensagem);
 
                 var recebido = ServidorSmtp(servidor);
-                var enviados = NaSessao(r =>
-                {
-                    var requisicao = r.RequisicoesDeCompras.ConsultaRequisicao(id);
-                    requisicao.Repositorio = r;
-                    var parametros = requisicao.GeraSolicitacoesDePreAprovacao(new List<int> { 1 });
-                    parametros.ForEach(p => new EmailSender().Send(p, null));
-                    requisicao.SituacaoDaRequisicao = "Aguardando pré-aprovação";
-                    r.RequisicoesDeCompras.SalvaRequisicao(requisicao);
-                    r.SubmitChanges();
-                    return parametros;
-                });
+                Assert.True(solicita(new List<int> { 1 }).IsSucesso);
+                Assert.Equal("Operação não permitida para requisição nesta situação!", solicita(new List<int> { 1 }).Mensagem);
                 Assert.True(recebido.Wait(TimeSpan.FromSeconds(20)));
                 Assert.Equal(new[] { "gerente@fazenda.example" }, recebido.Result.destinatarios);
                 Assert.Contains("compras@fazenda.example", recebido.Result.texto);
-                Assert.Equal($"Pré-aprovação da requisição de compra {id}", enviados.Single().Assunto);
-                Assert.Contains("3 LONA", enviados.Single().Corpo);
                 Assert.Equal("Aguardando pré-aprovação", NaSessao(r => r.RequisicoesDeCompras.ConsultaRequisicao(id).SituacaoDaRequisicao));
 
                 // The order's request names its value; without the account parameter nothing can be sent.

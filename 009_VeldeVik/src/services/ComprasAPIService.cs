@@ -2251,6 +2251,7 @@ namespace VeldeVik.services
 
                 var streamReader = new StreamReader(inputStream);
                 var dto = JsonConvert.DeserializeObject<MedicaoDeServicoDTO>(streamReader.ReadToEnd());
+                var transacao = dto.Id == 0 ? "INCLUSÃO" : "ALTERAÇÃO";
 
                 // An Id of 0 creates a new measurement. Any other Id must already exist.
                 var bo = dto.Id == 0 ? new MedicaoDeServicoBO() : repositorio.MedicoesDeServicos.ConsultaMedicao(dto.Id);
@@ -2286,7 +2287,7 @@ namespace VeldeVik.services
                     repositorio.SubmitChanges();
                 }
 
-                new TransacaoRealizadaService().Salva(sessionId, "MEDIÇÕES DE SERVIÇOS", dto.Id == 0 ? "INCLUSÃO" : "ALTERAÇÃO", bo.Id);
+                new TransacaoRealizadaService().Salva(sessionId, "MEDIÇÕES DE SERVIÇOS", transacao, bo.Id);
                 
                 WorkingUnit.CommitTransaction();
 
