@@ -127,6 +127,7 @@ namespace Tests.AdministracaoAPI
             Assert.Equal("Informe o tipo de documento.", erro(() => servico.SalvaTipoDeDocumento(sessao, new Domain.entity.TipoDeDocumento())));
             Assert.True(servico.ExcluiTipoDeDocumento(sessao, tipo.Id));
             Assert.False(servico.ExcluiTipoDeDocumento(sessao, tipo.Id));
+            Assert.Equal("Sessão inválida!", erro(() => servico.ExcluiTipoDeDocumento("sem sessao", tipo.Id)));
             Assert.Null(servico.ConsultaTipoDeDocumento(sessao, tipo.Id));
         }
 

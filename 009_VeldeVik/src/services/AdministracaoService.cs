@@ -607,6 +607,7 @@ namespace VeldeVik.services
         /// </summary>
         public bool ExcluiTipoDeDocumento(string sessionId, int id)
         {
+            SessionController.ValidateSession(sessionId);
             try
             {
                 altera(sessionId, repo =>
