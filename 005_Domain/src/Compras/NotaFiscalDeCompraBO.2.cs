@@ -47,7 +47,7 @@ namespace Domain.Compras
 
             if (notaDTO.CreditoDaBonificacao != null)
             {
-                ClassificacaoContabilDoDesconto = new ClassificacaoContabilDTO()
+                ClassificacaoContabilDoCredito = new ClassificacaoContabilDTO()
                 {
                     IdEmpresa = notaDTO.IdEmpresa,
                     Itens = new List<ClassificacaoContabilDTO.Item>()
@@ -66,7 +66,7 @@ namespace Domain.Compras
             }
             else
             {
-                ClassificacaoContabilDoDesconto = null;
+                ClassificacaoContabilDoCredito = null;
             }
 
             CodigoDocumentoFiscalIcms = notaDTO.CodigoDocumentoFiscalIcms;
