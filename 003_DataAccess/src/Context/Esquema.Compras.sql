@@ -316,3 +316,29 @@ CREATE TABLE [PermissaoDePasta] (
     [TimeStamp] rowversion NOT NULL
 )
 GO
+
+-- What an integrator sends with an order (IntegracaoAPIService.SalvaOrdemDeCompra): title, crop year, state
+-- registration, quotation map, crop, investment centre, payment terms and form, delivery term, order number, the
+-- exchange it was priced at and its delivery, billing and invoicing addresses (as JSON).
+ALTER TABLE [OrdemDeCompra] ADD [Titulo] nvarchar(80) NULL, [IdAnoAgricola] int NULL, [IdInscricaoEstadual] int NULL, [IdMapa] int NULL,
+    [IdCultura] int NULL, [IdCentroDeInvestimento] int NULL, [CondicaoDePagamento] nvarchar(max) NULL, [FormaDePagamento] nvarchar(60) NULL,
+    [PrazoDeEntrega] nvarchar(150) NULL, [NumeroDoPedido] nvarchar(50) NULL, [DataDoCambio] datetime NULL, [TaxaDeCambio] decimal(18,6) NULL,
+    [EnderecoDeEntrega] nvarchar(max) NULL, [EnderecoDeCobranca] nvarchar(max) NULL, [EnderecoDeFaturamento] nvarchar(max) NULL
+GO
+
+-- An order item's destination, crop, farm operation and fixed-asset item, its discount and its share of the order's discount.
+ALTER TABLE [ItemDeOrdemDeCompra] ADD [Destino] nvarchar(60) NULL, [IdCultura] int NULL, [IdOperacaoAgricola] int NULL, [IdItemDeImobilizado] int NULL,
+    [ValorDoDesconto] decimal(18,4) NOT NULL DEFAULT 0, [ValorRateioDesconto] decimal(18,4) NOT NULL DEFAULT 0
+GO
+
+-- The instalments of a purchase order (values in the order's currency); its payable forecasts are made from them.
+CREATE TABLE [ParcelaDeOrdemDeCompra] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IdOrdem] int NOT NULL,
+    [NumeroParcela] int NOT NULL,
+    [DataVencimento] datetime NOT NULL,
+    [MesDeReferencia] nvarchar(6) NULL,
+    [Valor] decimal(18,2) NOT NULL,
+    [TimeStamp] rowversion NOT NULL
+)
+GO

@@ -102,6 +102,10 @@ GO
 ALTER TABLE [ContaAPagar] ADD [IdFornecedor] int NULL, [NumeroDocumento] nvarchar(30) NULL, [NumeroParcela] nvarchar(10) NULL, [ValorDosJurosProvisionados] decimal(18,2) NOT NULL DEFAULT 0
 GO
 
+-- The record of the origin that generated a payable (a purchase order's forecasts: Origem 'OrdemDeCompra').
+ALTER TABLE [ContaAPagar] ADD [IdOrigem] int NULL
+GO
+
 -- Purchase orders committed by approved requisitions (OrdemDeCompraBO.ValidaEmpenho).
 ALTER TABLE [Empresa] ADD [ControlarComprasPorEmpenho] bit NOT NULL DEFAULT 0
 GO
@@ -190,6 +194,10 @@ INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1352, N'CERTIFICAD
 INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1353, N'CERTIFICADOS DIGITAIS - ENVIAR')
 INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1354, N'CERTIFICADOS DIGITAIS - ALTERAR EMPRESAS VINCULADAS')
 INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1355, N'CERTIFICADOS DIGITAIS - EXCLUIR')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1206, N'PREVISÕES DE CONTAS A PAGAR - INCLUIR')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1305, N'CONTAS A PAGAR - PERMITIR VENCIMENTO INFERIOR AO LIMITE')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1357, N'PREVISÕES DE CONTAS A PAGAR - ALTERAR')
+INSERT INTO [ElementoDeInterface] ([Id], [Descricao]) VALUES (1358, N'PREVISÕES DE CONTAS A PAGAR - EXCLUIR')
 GO
 
 -- The permissions each version of the tree saved, so the last save can be reverted.

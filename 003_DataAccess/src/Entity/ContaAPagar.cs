@@ -113,6 +113,12 @@ namespace Domain.entity
 		[Column]
 		public decimal ValorDosJurosProvisionados { get; set; }
 
+		/// <summary>
+		/// The record of the origin that generated the payable (Origem "OrdemDeCompra": the order).
+		/// </summary>
+		[Column]
+		public int? IdOrigem { get; set; }
+
 		private int mId;
 		private byte[] mTimeStamp;
 		private int? mIdAnoAgricola;

@@ -42,5 +42,12 @@ namespace DataAccess.Entity
 
         [Column]
         public decimal ValorUnitario { get => _valorUnitario; set { if (_valorUnitario == value) return; _valorUnitario = value; NotifyPropertyChanged(nameof(ValorUnitario)); } }
+
+        [Column] public string Destino { get; set; }
+        [Column] public int? IdCultura { get; set; }
+        [Column] public int? IdOperacaoAgricola { get; set; }
+        [Column] public int? IdItemDeImobilizado { get; set; }
+        [Column] public decimal ValorDoDesconto { get; set; }
+        [Column] public decimal ValorRateioDesconto { get; set; }
     }
 }

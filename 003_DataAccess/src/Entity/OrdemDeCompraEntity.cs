@@ -58,5 +58,25 @@ namespace DataAccess.Entity
 
         [Column]
         public DateTime? DataDaAprovacao { get => _dataDaAprovacao; set { if (Equals(_dataDaAprovacao, value)) return; _dataDaAprovacao = value; NotifyPropertyChanged(nameof(DataDaAprovacao)); } }
+
+        [Column] public string Titulo { get; set; }
+        [Column] public int? IdAnoAgricola { get; set; }
+        [Column] public int? IdInscricaoEstadual { get; set; }
+        [Column] public int? IdMapa { get; set; }
+        [Column] public int? IdCultura { get; set; }
+        [Column] public int? IdCentroDeInvestimento { get; set; }
+        [Column] public string CondicaoDePagamento { get; set; }
+        [Column] public string FormaDePagamento { get; set; }
+        [Column] public string PrazoDeEntrega { get; set; }
+        [Column] public string NumeroDoPedido { get; set; }
+        [Column] public DateTime? DataDoCambio { get; set; }
+        [Column] public decimal? TaxaDeCambio { get; set; }
+
+        /// <summary>
+        /// The addresses, as JSON of OrdemDeCompraBO.EnderecoBO.
+        /// </summary>
+        [Column] public string EnderecoDeEntrega { get; set; }
+        [Column] public string EnderecoDeCobranca { get; set; }
+        [Column] public string EnderecoDeFaturamento { get; set; }
     }
 }

@@ -54,7 +54,7 @@ namespace DataAccess.Reader
                          }).ToList();
             List<int> ids = lidas.Select(o => o.Id).ToList();
             var valores = Db.GetTable<ItemDeOrdemDeCompraEntity>().Where(i => ids.Contains(i.IdOrdem)).ToList()
-                            .GroupBy(i => i.IdOrdem).ToDictionary(g => g.Key, g => g.Sum(i => Math.Round(i.Quantidade * i.ValorUnitario, 2)));
+                            .GroupBy(i => i.IdOrdem).ToDictionary(g => g.Key, g => g.Sum(i => Math.Round(i.Quantidade * i.ValorUnitario, 2) - i.ValorDoDesconto - i.ValorRateioDesconto));
             lidas.ForEach(o => o.ValorLiquido = valores.TryGetValue(o.Id, out decimal valor) ? valor : 0m);
             return lidas;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using Domain.Financeiro;
@@ -15,6 +16,7 @@ namespace DataAccess.Repository
                 Id = c.Id,
                 IdAnoAgricola = c.IdAnoAgricola,
                 Origem = c.Origem,
+                IdOrigem = c.IdOrigem,
                 DataEmissao = c.DataEmissao,
                 DataVencimento = c.DataVencimento,
                 ValorPrincipal = c.ValorPrincipal,
@@ -66,6 +68,7 @@ namespace DataAccess.Repository
             }
             entity.IdAnoAgricola = conta.IdAnoAgricola;
             entity.Origem = conta.Origem;
+            entity.IdOrigem = conta.IdOrigem;
             entity.DataEmissao = conta.DataEmissao;
             entity.DataVencimento = conta.DataVencimento;
             entity.ValorPrincipal = conta.ValorPrincipal;
@@ -94,6 +97,22 @@ namespace DataAccess.Repository
             }
         }
     
+        public void Salva(IEnumerable<ContaAPagarBO> contas)
+        {
+            foreach (var conta in contas)
+                Salva(conta);
+        }
+
+        public void ExcluiContasAPagar(string origem, int idOrigem)
+        {
+            var tabela = Db.GetTable<Domain.entity.ContaAPagar>();
+            var contas = tabela.Where(c => c.Origem == origem && c.IdOrigem == idOrigem).ToList();
+            var ids = contas.Select(c => c.Id).ToList();
+            var documentos = Db.GetTable<DocumentoEmMoedaEstrangeiraEntity>();
+            documentos.DeleteAllOnSubmit(documentos.Where(d => d.TipoDeDocumento == ContaAPagarBO.TipoDeDocumento && ids.Contains(d.IdDocumento)).ToList());
+            tabela.DeleteAllOnSubmit(contas);
+        }
+
         public void ExcluiContaAPagar(int idConta)
         {
             var tabela = Db.GetTable<Domain.entity.ContaAPagar>();

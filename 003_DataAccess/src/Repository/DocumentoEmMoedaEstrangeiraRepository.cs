@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataAccess.Entity;
 using Domain.Financeiro;
@@ -44,6 +45,12 @@ namespace DataAccess.Repository
             entity.ValorEmMoedaCorrente = documento.ValorEmMoedaCorrente;
             entity.CambioFechado = documento.CambioFechado;
             entity.PropertyChanged += documento.EntityChanged;
+        }
+
+        public void Salva(IEnumerable<DocumentoEmMoedaEstrangeiraBO> documentos)
+        {
+            foreach (var documento in documentos)
+                Salva(documento);
         }
 
         public void Exclui(string tipoDeDocumento, int idDocumento)

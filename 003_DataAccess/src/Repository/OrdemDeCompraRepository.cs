@@ -4,6 +4,7 @@ using System.Linq;
 using DataAccess.Entity;
 using Domain.Compras;
 using Domain.interfaces;
+using Newtonsoft.Json;
 
 namespace DataAccess.Repository
 {
@@ -21,6 +22,7 @@ namespace DataAccess.Repository
             List<int> idsItens = itens.Select(i => i.Id).ToList();
             ILookup<int, ItemDeOrdemDeCompraOrigemEntity> origens = Db.GetTable<ItemDeOrdemDeCompraOrigemEntity>().Where(o => idsItens.Contains(o.IdItemDeOrdem)).OrderBy(o => o.Id).ToLookup(o => o.IdItemDeOrdem);
             ILookup<int, ItemDeOrdemDeCompraEntity> itensDaOrdem = itens.ToLookup(i => i.IdOrdem);
+            ILookup<int, ParcelaDeOrdemDeCompraEntity> parcelas = Db.GetTable<ParcelaDeOrdemDeCompraEntity>().Where(p => idsOrdens.Contains(p.IdOrdem)).OrderBy(p => p.Id).ToLookup(p => p.IdOrdem);
             return ordens.Select(o =>
             {
                 var ordem = new OrdemDeCompraBO
@@ -37,14 +39,34 @@ namespace DataAccess.Repository
                     Observacoes = o.Observacoes,
                     IdUsuarioAprovador = o.IdUsuarioAprovador,
                     DataDaAprovacao = o.DataDaAprovacao,
+                    Titulo = o.Titulo,
+                    IdAnoAgricola = o.IdAnoAgricola,
+                    IdInscricaoEstadual = o.IdInscricaoEstadual,
+                    IdMapa = o.IdMapa,
+                    IdCultura = o.IdCultura,
+                    IdCentroDeInvestimento = o.IdCentroDeInvestimento,
+                    CondicaoDePagamento = o.CondicaoDePagamento,
+                    FormaDePagamento = o.FormaDePagamento,
+                    PrazoDeEntrega = o.PrazoDeEntrega,
+                    NumeroDoPedido = o.NumeroDoPedido,
+                    DataDoCambio = o.DataDoCambio,
+                    TaxaDeCambio = o.TaxaDeCambio,
+                    EnderecoDeEntrega = endereco(o.EnderecoDeEntrega),
+                    EnderecoDeCobranca = endereco(o.EnderecoDeCobranca),
+                    EnderecoDeFaturamento = endereco(o.EnderecoDeFaturamento),
                     TimeStamp = o.TimeStamp
                 };
+                ordem.Parcelas.AddRange(parcelas[o.Id].Select(p => new OrdemDeCompraBO.ParcelaBO
+                {
+                    Id = p.Id, IdOrdem = p.IdOrdem, NumeroParcela = p.NumeroParcela, DataVencimento = p.DataVencimento, MesDeReferencia = p.MesDeReferencia, Valor = p.Valor, TimeStamp = p.TimeStamp
+                }));
                 foreach (ItemDeOrdemDeCompraEntity i in itensDaOrdem[o.Id])
                 {
                     var item = new OrdemDeCompraBO.ItemBO
                     {
                         Id = i.Id, IdOrdem = i.IdOrdem, IdItem = i.IdItem, Descricao = i.Descricao, IdUnidadeDeMedida = i.IdUnidadeDeMedida,
-                        Quantidade = i.Quantidade, ValorUnitario = i.ValorUnitario, TimeStamp = i.TimeStamp
+                        Quantidade = i.Quantidade, ValorUnitario = i.ValorUnitario, ValorDoDesconto = i.ValorDoDesconto, ValorRateioDesconto = i.ValorRateioDesconto,
+                        Destino = i.Destino, IdCultura = i.IdCultura, IdOperacaoAgricola = i.IdOperacaoAgricola, IdItemDeImobilizado = i.IdItemDeImobilizado, TimeStamp = i.TimeStamp
                     };
                     item.Origens.AddRange(origens[i.Id].Select(r => new OrdemDeCompraBO.OrigemBO { Id = r.Id, IdItemDeRequisicao = r.IdItemDeRequisicao, Quantidade = r.Quantidade, TimeStamp = r.TimeStamp }));
                     ordem.Itens.Add(item);
@@ -58,8 +80,19 @@ namespace DataAccess.Repository
             return Db.GetTable<ItemDeOrdemDeCompraEntity>().Cast<ItemDeOrdemDeCompraEntity>().Where(i => i.Id == idItem).Select(i => new OrdemDeCompraBO.ItemBO
             {
                 Id = i.Id, IdOrdem = i.IdOrdem, IdItem = i.IdItem, Descricao = i.Descricao, IdUnidadeDeMedida = i.IdUnidadeDeMedida,
-                Quantidade = i.Quantidade, ValorUnitario = i.ValorUnitario, TimeStamp = i.TimeStamp
+                Quantidade = i.Quantidade, ValorUnitario = i.ValorUnitario, ValorDoDesconto = i.ValorDoDesconto, ValorRateioDesconto = i.ValorRateioDesconto,
+                Destino = i.Destino, IdCultura = i.IdCultura, IdOperacaoAgricola = i.IdOperacaoAgricola, IdItemDeImobilizado = i.IdItemDeImobilizado, TimeStamp = i.TimeStamp
             }).FirstOrDefault();
+        }
+
+        private static OrdemDeCompraBO.EnderecoBO endereco(string json)
+        {
+            return json == null ? null : JsonConvert.DeserializeObject<OrdemDeCompraBO.EnderecoBO>(json);
+        }
+
+        private static string endereco(OrdemDeCompraBO.EnderecoBO endereco)
+        {
+            return endereco == null ? null : JsonConvert.SerializeObject(endereco);
         }
 
         public void Salva(IEnumerable<OrdemDeCompraBO> ordens)
@@ -72,8 +105,8 @@ namespace DataAccess.Repository
 
         /// <summary>
         /// Queues the order and its items: stored items matched by Id are updated, the others
-        /// inserted and those left over deleted; the origins of each item are written anew. New
-        /// children follow the keys the database gives.
+        /// inserted and those left over deleted; the origins of each item and the instalments are
+        /// written anew. New children follow the keys the database gives.
         /// </summary>
         public void Salva(OrdemDeCompraBO ordem)
         {
@@ -101,6 +134,21 @@ namespace DataAccess.Repository
             entity.Observacoes = ordem.Observacoes;
             entity.IdUsuarioAprovador = ordem.IdUsuarioAprovador;
             entity.DataDaAprovacao = ordem.DataDaAprovacao;
+            entity.Titulo = ordem.Titulo;
+            entity.IdAnoAgricola = ordem.IdAnoAgricola;
+            entity.IdInscricaoEstadual = ordem.IdInscricaoEstadual;
+            entity.IdMapa = ordem.IdMapa;
+            entity.IdCultura = ordem.IdCultura;
+            entity.IdCentroDeInvestimento = ordem.IdCentroDeInvestimento;
+            entity.CondicaoDePagamento = ordem.CondicaoDePagamento;
+            entity.FormaDePagamento = ordem.FormaDePagamento;
+            entity.PrazoDeEntrega = ordem.PrazoDeEntrega;
+            entity.NumeroDoPedido = ordem.NumeroDoPedido;
+            entity.DataDoCambio = ordem.DataDoCambio;
+            entity.TaxaDeCambio = ordem.TaxaDeCambio;
+            entity.EnderecoDeEntrega = endereco(ordem.EnderecoDeEntrega);
+            entity.EnderecoDeCobranca = endereco(ordem.EnderecoDeCobranca);
+            entity.EnderecoDeFaturamento = endereco(ordem.EnderecoDeFaturamento);
             Copia(ordem.TimeStamp, entity.TimeStamp);
             entity.PropertyChanged += ordem.EntityChanged;
 
@@ -123,6 +171,12 @@ namespace DataAccess.Repository
                 itemEntity.IdUnidadeDeMedida = item.IdUnidadeDeMedida;
                 itemEntity.Quantidade = item.Quantidade;
                 itemEntity.ValorUnitario = item.ValorUnitario;
+                itemEntity.ValorDoDesconto = item.ValorDoDesconto;
+                itemEntity.ValorRateioDesconto = item.ValorRateioDesconto;
+                itemEntity.Destino = item.Destino;
+                itemEntity.IdCultura = item.IdCultura;
+                itemEntity.IdOperacaoAgricola = item.IdOperacaoAgricola;
+                itemEntity.IdItemDeImobilizado = item.IdItemDeImobilizado;
                 ItemDeOrdemDeCompraEntity itemDaOrdem = itemEntity;
                 itemEntity.IdOrdem = entity.Id;
                 entity.PropertyChanged += (sender, e) =>
@@ -144,6 +198,20 @@ namespace DataAccess.Repository
                 }
             }
             itens.DeleteAllOnSubmit(itensAExcluir.Values);
+
+            var parcelas = Db.GetTable<ParcelaDeOrdemDeCompraEntity>();
+            parcelas.DeleteAllOnSubmit(parcelas.Where(p => p.IdOrdem == ordem.Id && ordem.Id != 0).ToList());
+            foreach (OrdemDeCompraBO.ParcelaBO parcela in ordem.Parcelas)
+            {
+                var parcelaEntity = new ParcelaDeOrdemDeCompraEntity { IdOrdem = entity.Id, NumeroParcela = parcela.NumeroParcela, DataVencimento = parcela.DataVencimento, MesDeReferencia = parcela.MesDeReferencia, Valor = parcela.Valor };
+                entity.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(OrdemDeCompraEntity.Id))
+                        parcelaEntity.IdOrdem = entity.Id;
+                };
+                parcelaEntity.PropertyChanged += parcela.EntityChanged;
+                parcelas.InsertOnSubmit(parcelaEntity);
+            }
         }
 
         public void ExcluiOrdem(int idOrdem)
@@ -163,6 +231,7 @@ namespace DataAccess.Repository
             List<int> idsItens = itens.Select(i => i.Id).ToList();
             Db.GetTable<ItemDeOrdemDeCompraOrigemEntity>().DeleteAllOnSubmit(Db.GetTable<ItemDeOrdemDeCompraOrigemEntity>().Where(o => idsItens.Contains(o.IdItemDeOrdem)).ToList());
             Db.GetTable<ItemDeOrdemDeCompraEntity>().DeleteAllOnSubmit(itens);
+            Db.GetTable<ParcelaDeOrdemDeCompraEntity>().DeleteAllOnSubmit(Db.GetTable<ParcelaDeOrdemDeCompraEntity>().Where(p => p.IdOrdem == idOrdem).ToList());
             Db.GetTable<OrdemDeCompraEntity>().DeleteOnSubmit(entity);
         }
     }

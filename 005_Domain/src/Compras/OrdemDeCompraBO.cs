@@ -6,6 +6,7 @@ using Domain.Administracao;
 using Domain.ContabilidadeGerencial;
 using Domain.Financeiro;
 using Infra.Email;
+using Infra.TypeExtension;
 
 namespace Domain.Compras
 {
@@ -27,14 +28,34 @@ namespace Domain.Compras
         public string Observacoes { get; set; }
         public int? IdUsuarioAprovador { get; set; }
         public DateTime? DataDaAprovacao { get; set; }
+        public string Titulo { get; set; }
+        public int? IdAnoAgricola { get; set; }
+        public int? IdInscricaoEstadual { get; set; }
+        public int? IdMapa { get; set; }
+        public int? IdCultura { get; set; }
+        public int? IdCentroDeInvestimento { get; set; }
+        public string CondicaoDePagamento { get; set; }
+        public string FormaDePagamento { get; set; }
+        public string PrazoDeEntrega { get; set; }
+        public string NumeroDoPedido { get; set; }
+        /// <summary>
+        /// The exchange an integrator priced the order at (its reference date and rate); without
+        /// it the rate is the one of the order's date.
+        /// </summary>
+        public DateTime? DataDoCambio { get; set; }
+        public decimal? TaxaDeCambio { get; set; }
+        public EnderecoBO EnderecoDeEntrega { get; set; }
+        public EnderecoBO EnderecoDeCobranca { get; set; }
+        public EnderecoBO EnderecoDeFaturamento { get; set; }
         public List<ItemBO> Itens { get; } = new List<ItemBO>();
+        public List<ParcelaBO> Parcelas { get; } = new List<ParcelaBO>();
 
         public bool IsAprovada => Situacao == (int)Enumeradores.OrdemDeCompraSituacao.Aprovada;
         public bool IsCancelada => Situacao == (int)Enumeradores.OrdemDeCompraSituacao.Cancelada;
 
         public bool IsAprovacaoPorAlcada => repositorio.ParametrosDeSistema.ValorDeParametroAsBool("APROVAR_ORDENS_DE_COMPRA_POR_ALCADA");
 
-        public decimal ValorLiquido => Itens.Sum(i => Math.Round(i.Quantidade * i.ValorUnitario, 2));
+        public decimal ValorLiquido => Itens.Sum(i => Math.Round(i.Quantidade * i.ValorUnitario, 2) - i.ValorDoDesconto - i.ValorRateioDesconto);
 
         /// <summary>
         /// The currency the order had when read (its changes are followed by the foreign-currency record).
@@ -43,12 +64,17 @@ namespace Domain.Compras
 
         public const string TipoDeDocumento = "Ordem de Compra";
 
+        /// <summary>
+        /// The origin of the payable forecasts made from the order's instalments.
+        /// </summary>
+        public const string OrigemDasPrevisoes = "OrdemDeCompra";
+
         private DocumentoEmMoedaEstrangeiraBO documentoEmMoedaEstrangeira;
 
         /// <summary>
         /// The order's value in its foreign currency and in local currency, at the selling rate of
         /// the order's date (or of the last of the ten days before it) unless its exchange is
-        /// closed; null for an order in local currency.
+        /// closed or the order names its rate (TaxaDeCambio); null for an order in local currency.
         /// </summary>
         public DocumentoEmMoedaEstrangeiraBO DocumentoEmMoedaEstrangeira
         {
@@ -60,7 +86,9 @@ namespace Domain.Compras
                     documentoEmMoedaEstrangeira = (Id == 0 ? null : repositorio.DocumentosEmMoedaEstrangeira.Consulta(TipoDeDocumento, Id))
                                                   ?? new DocumentoEmMoedaEstrangeiraBO { TipoDeDocumento = TipoDeDocumento, IdDocumento = Id };
                 var documento = documentoEmMoedaEstrangeira;
-                if (!documento.CambioFechado || documento.IdMoeda != IdMoeda.Value)
+                if (TaxaDeCambio != null)
+                    documento.TaxaDeCambio = TaxaDeCambio.Value;
+                else if (!documento.CambioFechado || documento.IdMoeda != IdMoeda.Value)
                 {
                     repositorio.ValoresDeMoedas.CriaPool(IdMoeda.Value, Data.Date.AddDays(-10), Data.Date);
                     var valor = repositorio.ValoresDeMoedas.ConsultaValorUsandoPool(Data.Date, 10);
@@ -139,6 +167,122 @@ namespace Domain.Compras
         }
 
         /// <summary>
+        /// Copies an integrator's order, as OrdemDeCompraIntegracaoValidator accepted it: dates
+        /// come as text, an exchange block makes it an order in that currency at the rate it
+        /// gives. The integrator sends no item ids, so its items take the places of the stored
+        /// ones in their order (keeping their ids), the others are added and those left over
+        /// dropped; the instalments are replaced. IsPreAprovada marks it approved (Aprova then
+        /// checks who approves); a new order otherwise waits for approval.
+        /// </summary>
+        public void Atualiza(OrdemDeCompraIntegracaoRequestDTO ordemDTO)
+        {
+            if (IsCancelada)
+                throw new Exception($"Ordem de compra {Id} cancelada!");
+            IdEmpresa = ordemDTO.IdEmpresa;
+            IdFornecedor = ordemDTO.IdFornecedor;
+            Data = ordemDTO.Data.ToDateTime().Value;
+            TipoDeOrdem = ordemDTO.TipoDeOrdem;
+            Titulo = ordemDTO.Titulo;
+            IdAnoAgricola = ordemDTO.IdAnoAgricola;
+            IdInscricaoEstadual = ordemDTO.IdInscricaoEstadual;
+            IdMapa = ordemDTO.IdMapa;
+            IdCultura = ordemDTO.IdCultura;
+            IdCentroDeInvestimento = ordemDTO.IdCentroDeInvestimento;
+            CondicaoDePagamento = ordemDTO.CondicaoDePagamento;
+            FormaDePagamento = ordemDTO.FormaDePagamento;
+            PrazoDeEntrega = ordemDTO.PrazoDeEntrega;
+            NumeroDoPedido = ordemDTO.NumeroDoPedido;
+            IdMoeda = ordemDTO.Cambio?.IdMoeda;
+            DataDoCambio = ordemDTO.Cambio?.DataDeReferencia.ToDateTime();
+            TaxaDeCambio = ordemDTO.Cambio?.TaxaDeCambio;
+            EnderecoDeEntrega = EnderecoBO.De(ordemDTO.EnderecoDeEntrega);
+            EnderecoDeCobranca = EnderecoBO.De(ordemDTO.EnderecoDeCobranca);
+            EnderecoDeFaturamento = EnderecoBO.De(ordemDTO.EnderecoDeFaturamento);
+            if (ordemDTO.IsPreAprovada)
+                Situacao = (int)Enumeradores.OrdemDeCompraSituacao.Aprovada;
+            else if (Id == 0)
+                Situacao = (int)Enumeradores.OrdemDeCompraSituacao.PendenteAprovacao;
+
+            var itensGravados = Itens.ToList();
+            Itens.Clear();
+            foreach (var itemDTO in ordemDTO.Itens)
+            {
+                var item = Itens.Count < itensGravados.Count ? itensGravados[Itens.Count] : new ItemBO();
+                item.IdOrdem = Id;
+                item.IdItem = itemDTO.IdItemDeEstoque;
+                item.Descricao = itemDTO.NomeDoProduto;
+                item.IdUnidadeDeMedida = itemDTO.IdUnidadeDeMedida;
+                item.Quantidade = itemDTO.Quantidade ?? 0m;
+                item.ValorUnitario = itemDTO.PrecoUnitario ?? 0m;
+                item.ValorDoDesconto = itemDTO.ValorDoDesconto ?? 0m;
+                item.ValorRateioDesconto = itemDTO.ValorRateioDesconto ?? 0m;
+                item.Destino = itemDTO.Destino;
+                item.IdCultura = itemDTO.IdCultura;
+                item.IdOperacaoAgricola = itemDTO.IdOperacaoAgricola;
+                item.IdItemDeImobilizado = itemDTO.IdItemDeImobilizado;
+                item.Origens.Clear();
+                item.Origens.AddRange((itemDTO.Origens ?? new List<OrdemDeCompraIntegracaoRequestDTO.OrigemDTO>())
+                    .Select(o => new OrigemBO { IdItemDeRequisicao = o.IdItemDeRequisicao, Quantidade = o.Quantidade }));
+                Itens.Add(item);
+            }
+            requisicoes = null;
+            substituiParcelas(ordemDTO.Parcelas.Select(p => new ParcelaBO { NumeroParcela = p.NumeroParcela, DataVencimento = p.DataVencimento.ToDateTime().Value, MesDeReferencia = p.MesDeReferencia, Valor = p.Valor }));
+        }
+
+        /// <summary>
+        /// Replaces the instalments with an integrator's (ParcelasDeOrdemDeCompraIntegracaoValidator
+        /// has checked them against the order).
+        /// </summary>
+        public void AtualizaParcelas(ParcelasDeOrdemDeCompraIntegracaoRequestDTO parcelasDTO)
+        {
+            substituiParcelas(parcelasDTO.Parcelas.Select(p => new ParcelaBO { NumeroParcela = p.NumeroParcela, DataVencimento = p.DataVencimentoConvertida, MesDeReferencia = p.MesDeReferencia, Valor = p.Valor }));
+        }
+
+        private void substituiParcelas(IEnumerable<ParcelaBO> parcelas)
+        {
+            Parcelas.Clear();
+            foreach (var parcela in parcelas)
+            {
+                parcela.IdOrdem = Id;
+                Parcelas.Add(parcela);
+            }
+        }
+
+        /// <summary>
+        /// One payable forecast per instalment (origin OrigemDasPrevisoes and the order's id), from
+        /// the order's supplier, crop year and date, due when the instalment is. In a foreign
+        /// currency the instalment is valued in local currency at the rate the order's
+        /// foreign-currency record applies, and the forecast carries its own record.
+        /// </summary>
+        public List<ContaAPagarBO> GeraPrevisoesDeContasAPagar()
+        {
+            var documento = DocumentoEmMoedaEstrangeira;
+            return Parcelas.Select(p => new ContaAPagarBO
+            {
+                Origem = OrigemDasPrevisoes,
+                IdOrigem = Id,
+                IdAnoAgricola = IdAnoAgricola,
+                IdFornecedor = IdFornecedor,
+                DataEmissao = Data,
+                DataVencimento = p.DataVencimento,
+                ValorPrincipal = documento == null ? p.Valor : Math.Round(p.Valor * documento.TaxaDeCambio, 2),
+                NumeroDocumento = Id.ToString(),
+                NumeroParcela = p.NumeroParcela.ToString(),
+                Observacoes = $"Ordem de compra {Id}" + (string.IsNullOrWhiteSpace(Titulo) ? "" : " - " + Titulo),
+                Repositorio = repositorio,
+                DocumentoEmMoedaEstrangeira = documento == null ? null : new DocumentoEmMoedaEstrangeiraBO
+                {
+                    TipoDeDocumento = ContaAPagarBO.TipoDeDocumento,
+                    IdMoeda = documento.IdMoeda,
+                    ValorEmMoedaEstrangeira = p.Valor,
+                    TaxaDeCambio = documento.TaxaDeCambio,
+                    ValorEmMoedaCorrente = Math.Round(p.Valor * documento.TaxaDeCambio, 2),
+                    CambioFechado = documento.CambioFechado
+                }
+            }).ToList();
+        }
+
+        /// <summary>
         /// Approves the order by the user; with approval by authority limit the user's purchase
         /// limit must cover its net value in local currency.
         /// </summary>
@@ -199,6 +343,12 @@ namespace Domain.Compras
             public int? IdUnidadeDeMedida { get; set; }
             public decimal Quantidade { get; set; }
             public decimal ValorUnitario { get; set; }
+            public decimal ValorDoDesconto { get; set; }
+            public decimal ValorRateioDesconto { get; set; }
+            public string Destino { get; set; }
+            public int? IdCultura { get; set; }
+            public int? IdOperacaoAgricola { get; set; }
+            public int? IdItemDeImobilizado { get; set; }
             public List<OrigemBO> Origens { get; } = new List<OrigemBO>();
 
             /// <summary>
@@ -216,6 +366,41 @@ namespace Domain.Compras
         {
             public int IdItemDeRequisicao { get; set; }
             public decimal Quantidade { get; set; }
+        }
+
+        /// <summary>
+        /// An instalment: due date, reference month (yyyyMM) and value in the order's currency.
+        /// </summary>
+        public class ParcelaBO : BasicBO
+        {
+            public int IdOrdem { get; set; }
+            public int NumeroParcela { get; set; }
+            public DateTime DataVencimento { get; set; }
+            public string MesDeReferencia { get; set; }
+            public decimal Valor { get; set; }
+        }
+
+        /// <summary>
+        /// A delivery, billing or invoicing address of the order, as the integrator gives it.
+        /// </summary>
+        public class EnderecoBO
+        {
+            public string Logradouro { get; set; }
+            public string Numero { get; set; }
+            public string Complemento { get; set; }
+            public string Bairro { get; set; }
+            public string Cidade { get; set; }
+            public string Estado { get; set; }
+            public string Cep { get; set; }
+
+            public static EnderecoBO De(OrdemDeCompraIntegracaoRequestDTO.EnderecoDTO endereco)
+            {
+                return endereco == null ? null : new EnderecoBO
+                {
+                    Logradouro = endereco.Logradouro, Numero = endereco.Numero, Complemento = endereco.Complemento, Bairro = endereco.Bairro,
+                    Cidade = endereco.Cidade, Estado = endereco.Estado, Cep = endereco.Cep
+                };
+            }
         }
     }
 }

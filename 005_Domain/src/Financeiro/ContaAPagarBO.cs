@@ -10,8 +10,14 @@ namespace Domain.Financeiro
     /// </summary>
     public class ContaAPagarBO : BasicBO
     {
+        public const string TipoDeDocumento = "Conta a Pagar";
+
         public int? IdAnoAgricola { get; set; }
         public string Origem { get; set; }
+        /// <summary>
+        /// The record of the origin that generated the payable (the purchase order of its forecasts).
+        /// </summary>
+        public int? IdOrigem { get; set; }
         public DateTime? DataEmissao { get; set; }
         public DateTime? DataVencimento { get; set; }
         public decimal ValorPrincipal { get; set; }
@@ -23,6 +29,23 @@ namespace Domain.Financeiro
         public decimal ValorDosJurosProvisionados { get; set; }
 
         public List<Pagamento> Pagamentos { get; } = new List<Pagamento>();
+
+        private DocumentoEmMoedaEstrangeiraBO documentoEmMoedaEstrangeira;
+
+        /// <summary>
+        /// The payable's value in a foreign currency, null for one in local currency; it names the
+        /// payable by its id, so it is saved once the payable has one.
+        /// </summary>
+        public DocumentoEmMoedaEstrangeiraBO DocumentoEmMoedaEstrangeira
+        {
+            get
+            {
+                if (documentoEmMoedaEstrangeira != null)
+                    documentoEmMoedaEstrangeira.IdDocumento = Id;
+                return documentoEmMoedaEstrangeira;
+            }
+            set { documentoEmMoedaEstrangeira = value; }
+        }
 
         /// <summary>
         /// Principal paid so far (what the payments settled of the principal).

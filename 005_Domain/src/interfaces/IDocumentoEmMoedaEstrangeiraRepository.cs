@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Domain.Financeiro;
 
 namespace Domain.interfaces
@@ -10,6 +11,8 @@ namespace Domain.interfaces
         DocumentoEmMoedaEstrangeiraBO Consulta(string tipoDeDocumento, int idDocumento);
 
         void Salva(DocumentoEmMoedaEstrangeiraBO documento);
+
+        void Salva(IEnumerable<DocumentoEmMoedaEstrangeiraBO> documentos);
 
         /// <summary>
         /// Queues the deletion of the document's foreign-currency record, if it has one.

@@ -217,7 +217,7 @@ namespace VeldeVik.localServices
             }
 
             // Decimal totals must match exactly, with no rounding tolerance.
-            if (parcelasDTO.Parcelas.Sum(c => c.Valor) != ordem.Total)
+            if (parcelasDTO.Parcelas.Sum(c => c.Valor) != ordem.ValorLiquido)
             {
                 erros.Add("O valor total das parcelas difere do valor da ordem!");
             }
