@@ -76,7 +76,10 @@ namespace DataTransfer.DTO
             public int? IdCultura { get; set; }
             public int? IdOperacaoAgricola { get; set; }
             public int? IdItemDeImobilizado { get; set; }
-            public List<OrigemDTO> Origens { get; set; }
+            /// <summary>
+            /// Empty when the request leaves it out (SalvaOrdemDeCompra goes through the origins of every item).
+            /// </summary>
+            public List<OrigemDTO> Origens { get; set; } = new List<OrigemDTO>();
         }
 
         /// <summary>
