@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.ServiceModel;
 using System.ServiceModel.Web;
 using BusinessObjects.service;
 using Constants.VO;
@@ -215,7 +216,7 @@ namespace VeldeVik.services
             catch (Exception ex)
             {
                 // Any failure becomes an HTTP 500 whose body is the exception message.
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -243,7 +244,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -268,7 +269,7 @@ namespace VeldeVik.services
 
                 if (!dateIni.HasValue || !dateFim.HasValue)
                 {
-                    throw new WebFaultException<string>("Datas inválidas.", HttpStatusCode.BadRequest);
+                    throw falha("Datas inválidas.", HttpStatusCode.BadRequest);
                 }
 
                 var reader = new AbastecimentoDeCombustivelIntegracaoReader();
@@ -277,13 +278,13 @@ namespace VeldeVik.services
 
                 return abastecimentos;
             }
-            catch (WebFaultException<string>)
+            catch (FaultException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -311,7 +312,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -343,7 +344,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -367,21 +368,21 @@ namespace VeldeVik.services
 
                 if (!dateIni.HasValue || !dateFim.HasValue)
                 {
-                    throw new WebFaultException<string>("Datas inválidas.", HttpStatusCode.BadRequest);
+                    throw falha("Datas inválidas.", HttpStatusCode.BadRequest);
                 }
 
                 // Here the start date must not be later than the end date. Equal dates are allowed
                 // and query a single day.
                 if (dateIni > dateFim)
                 {
-                    throw new WebFaultException<string>("Data inicial não pode ser maior que a data final.", HttpStatusCode.BadRequest);
+                    throw falha("Data inicial não pode ser maior que a data final.", HttpStatusCode.BadRequest);
                 }
 
                 // The period is limited to 90 days as measured by DiferencaEmDias, which bounds
                 // the size of each movement list.
                 if (dateIni.Value.DiferencaEmDias(dateFim.Value) > 90)
                 {
-                    throw new WebFaultException<string>("O período de consulta não pode ser maior que 90 dias.", HttpStatusCode.BadRequest);
+                    throw falha("O período de consulta não pode ser maior que 90 dias.", HttpStatusCode.BadRequest);
                 }
 
                 var reader = new MovimentoDeEstoqueIntegracaoReader();
@@ -390,13 +391,13 @@ namespace VeldeVik.services
 
                 return movimentos;
             }
-            catch (WebFaultException<string>)
+            catch (FaultException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -419,7 +420,7 @@ namespace VeldeVik.services
 
                 if (!dateIni.HasValue || !dateFim.HasValue)
                 {
-                    throw new WebFaultException<string>("Datas inválidas.", HttpStatusCode.BadRequest);
+                    throw falha("Datas inválidas.", HttpStatusCode.BadRequest);
                 }
 
                 var reader = new ManutencaoDeImobilizadoIntegracaoReader();
@@ -428,13 +429,13 @@ namespace VeldeVik.services
 
                 return manutencoes;
             }
-            catch (WebFaultException<string>)
+            catch (FaultException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -462,7 +463,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -490,7 +491,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -518,7 +519,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -546,7 +547,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -574,7 +575,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -602,7 +603,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -630,7 +631,7 @@ namespace VeldeVik.services
             }
             catch (Exception ex)
             {
-                throw new WebFaultException<string>(ex.Message, HttpStatusCode.InternalServerError);
+                throw falha(ex.Message, HttpStatusCode.InternalServerError);
             }
             finally
             {
@@ -803,6 +804,9 @@ namespace VeldeVik.services
 
                     service2.Salva(credenciaisDeUsuario, "LOGIN", "LOGIN", "Acesso negado. Nome e/ou senha incorretos!");
 
+                    // Committed at once, so the catch handler's rollback does not drop it.
+                    WorkingUnit.CommitTransaction();
+
                     // Both failure cases throw the same "Acesso negado!" message, so the response
                     // does not tell which check failed. The logged entry does record the reason.
                     throw new Exception("Acesso negado!");
@@ -813,6 +817,7 @@ namespace VeldeVik.services
                     var service2 = new TransacaoRealizadaService();
 
                     service2.Salva(credenciaisDeUsuario, "LOGIN", "LOGIN,", "Acesso negado. Usuário inativo!");
+                    WorkingUnit.CommitTransaction();
 
                     throw new Exception("Acesso negado!");
                 }
@@ -1027,6 +1032,7 @@ namespace VeldeVik.services
                     var service2 = new TransacaoRealizadaService();
 
                     service2.Salva(credenciaisDeUsuario, "LOGIN", "LOGIN", "Acesso negado. Nome e/ou senha incorretos!");
+                    WorkingUnit.CommitTransaction();
 
                     throw new Exception("Acesso negado!");
                 }
@@ -1036,6 +1042,7 @@ namespace VeldeVik.services
                     var service2 = new TransacaoRealizadaService();
 
                     service2.Salva(credenciaisDeUsuario, "LOGIN", "LOGIN,", "Acesso negado. Usuário inativo!");
+                    WorkingUnit.CommitTransaction();
 
                     throw new Exception("Acesso negado!");
                 }
@@ -2445,6 +2452,15 @@ namespace VeldeVik.services
             {
                 WorkingUnit.FinalizeWork();
             }
+        }
+
+        /// <summary>
+        /// Mono's System.ServiceModel.Web has no WebFaultException&lt;T&gt;, and a method that builds
+        /// one fails to compile there; built here, only this helper fails under Mono (a 500).
+        /// </summary>
+        private static Exception falha(string mensagem, HttpStatusCode codigo)
+        {
+            return new WebFaultException<string>(mensagem, codigo);
         }
     }
 }

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using DataAccess.Entity;
+using DataTransfer.DTO;
+using Domain.entity;
+using Newtonsoft.Json;
+using Xunit;
+using static Tests.IntegracaoAPI.BancoDeIntegracaoFixture;
+using Nota = DataTransfer.DTO.NotaFiscalDeEntradaIntegracaoRequestDTO;
+using Ordem = DataTransfer.DTO.OrdemDeCompraIntegracaoRequestDTO;
+
+namespace Tests.IntegracaoAPI
+{
+    /// <summary>
+    /// The write jobs of IntegracaoAPIService (I15-I17) over HTTP, the request as JSON as a client
+    /// sends it, the rows read back; and the refusals shared by every job.
+    /// </summary>
+    [Collection("IntegracaoAPI")]
+    public class GravacoesTests
+    {
+        /// <summary>
+        /// A supplier's invoice sent as JSON: saved and audited under the integration user, its id in
+        /// the envelope; one without items is refused with the reason and nothing saved.
+        /// </summary>
+        [Fact]
+        public void I15_nota_de_entrada_salva_e_nota_sem_itens_recusada()
+        {
+            var empresa = new EmpresaEntity { Nome = "AGRO NOTAS", RazaoSocial = "AGRO NOTAS LTDA", Ativa = true };
+            var fornecedor = new ClienteFornecedorEntity { Nome = "SEMENTES DO VALE", IsFornecedor = true, Ativo = true };
+            var ano = new AnoAgricolaEntity { AnoFormatado = "2043/2044", DataInicial = new DateTime(2043, 7, 1), DataFinal = new DateTime(2044, 6, 30) };
+            var unidade = new UnidadeDeMedidaEntity { Abreviatura = "SC40", Nome = "SACO 40 KG", IsAtiva = true, Multiplo = 1 };
+            var conta = new ContaContabilEntity { Nome = "SEMENTES", CodigoReduzido = 3302, Grau = 5 };
+            Grava(empresa, fornecedor, ano, unidade, conta);
+            var semente = new ItemDeEstoqueEntity { Nome = "SEMENTE DE SOJA", Ativo = true, IdTipo = 1, IdUnidade = unidade.Id };
+            var deposito = new LocalDeArmazenagemEntity { Nome = "DEPÓSITO DE SEMENTES", Ativo = true, IdEmpresa = empresa.Id };
+            Grava(semente, deposito);
+            DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeIntegracaoFixture.Banco).Empresas = null;
+            var nota = new Nota
+            {
+                IdEmpresa = empresa.Id, IdFornecedor = fornecedor.Id, IdAnoAgricola = ano.Id, IdTipoDeEntrada = 1, NumeroNotaFiscal = 7788, SerieNotaFiscal = "2",
+                DataDeEmissao = new DateTime(2043, 9, 1), DataDeEntrada = new DateTime(2043, 9, 2), ValorTotalDosProdutos = 800m, ValorLiquido = 800m,
+                Itens = new List<Nota.ItemDTO>
+                {
+                    new Nota.ItemDTO
+                    {
+                        Destino = "Estoque", IdLocalDeArmazenagem = deposito.Id,
+                        ProdutoOuServico = new Nota.ProdutoOuServicoDTO { IdItemDeEstoque = semente.Id, IdUnidade = unidade.Id, Quantidade = 4, ValorUnitario = 200, ValorLiquido = 800 },
+                        Debitos = new List<Nota.PartidaDTO> { new Nota.PartidaDTO { Valor = 800m, IdContaContabil = conta.Id } }
+                    }
+                }
+            };
+            Func<ApiResponseDTO> envia = () => JsonConvert.DeserializeObject<ApiResponseDTO>(Chama("/NotasFiscaisDeEntrada/SalvaNota/" + Token, JsonConvert.SerializeObject(nota), "text/plain").Item2);
+
+            var salva = envia();
+            Assert.True(salva.IsSucesso, salva.Mensagem);
+            int id = JsonConvert.DeserializeObject<IdentificadorDTO>(salva.Dados).Id;
+            var lida = Le(db => db.GetTable<NotaFiscalDeFornecedorEntity>().Where(n => n.NumeroNotaFiscal == 7788).ToList().Single());
+            Assert.Equal((id, empresa.Id, fornecedor.Id, 800m), (lida.Id, lida.IdEmpresa, lida.IdFornecedor, lida.ValorLiquido));
+            var auditoria = Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "NOTAS FISCAIS DE FORNECEDORES" && t.IdOrigem == id).ToList().Single());
+            Assert.Equal(("INCLUSÃO", "INTEGRAÇÃO"), (auditoria.Acao, auditoria.NomeDoUsuario));
+
+            nota.NumeroNotaFiscal = 7789;
+            nota.Itens = null;
+            var recusada = envia();
+            Assert.Equal((false, "Nenhum produto/serviço informado!"), (recusada.IsSucesso, recusada.Mensagem));
+            Assert.Equal(0, Le(db => db.GetTable<NotaFiscalDeFornecedorEntity>().Count(n => n.NumeroNotaFiscal == 7789)));
+        }
+
+        /// <summary>
+        /// A withdrawal of 4 gloves at the average cost of 5: the stock issue, its entry on the cost
+        /// centre against the group's stock account, the audit under the integration user. Every
+        /// fault of an incomplete request is listed; a group without an expense account undoes all.
+        /// </summary>
+        [Fact]
+        public void I17_retirada_baixa_a_ficha_ao_custo_medio_e_contabiliza_no_centro_de_custo()
+        {
+            var ano = new AnoAgricolaEntity { AnoFormatado = "2024/2025", DataInicial = new DateTime(2024, 7, 1), DataFinal = new DateTime(2025, 6, 30) };
+            var despesa = new ContaContabilEntity { Nome = "MATERIAIS DE CONSUMO", CodigoReduzido = 3201, Grau = 5, ExigeCentroDeCustos = true };
+            var estoque = new ContaContabilEntity { Nome = "ESTOQUE DE MATERIAIS", CodigoReduzido = 1105, Grau = 5 };
+            var local = new LocalDeArmazenagemEntity { Nome = "DEPÓSITO", Ativo = true, IdEmpresa = 1 };
+            var centro = new CentroDeCustoEntity { Nome = "OFICINA", Ativo = true, IdUnidade = 4 };
+            var unidade = new UnidadeDeMedidaEntity { Abreviatura = "UN", Nome = "UNIDADE", IsAtiva = true, Multiplo = 1 };
+            Grava(ano, despesa, estoque, local, centro, unidade);
+            var grupo = new GrupoDeEstoqueEntity { Nome = "MATERIAIS", IdContaContabil = estoque.Id, IdCustoDespesa = despesa.Id };
+            var semDespesa = new GrupoDeEstoqueEntity { Nome = "SEM DESPESA", IdContaContabil = estoque.Id };
+            Grava(grupo, semDespesa);
+            var luva = new ItemDeEstoqueEntity { Nome = "LUVA", Ativo = true, IdTipo = 1, IdUnidade = unidade.Id, IdGrupoDeEstoque = grupo.Id };
+            var bota = new ItemDeEstoqueEntity { Nome = "BOTA", Ativo = true, IdTipo = 1, IdUnidade = unidade.Id, IdGrupoDeEstoque = semDespesa.Id };
+            Grava(luva, bota);
+            Func<ItemDeEstoqueEntity, MovimentoDeEstoque> entrada = item =>
+            {
+                var movimento = Movimento(item.Id, local.Id, "ENTRADA", 10m, 50m, new DateTime(2025, 1, 2));
+                movimento.CustoMedio = 5m;
+                return movimento;
+            };
+            Grava(entrada(luva), entrada(bota));
+            Func<string, int, int, int?, decimal, RetiradaDeMaterialIntegracaoResponseDTO> retira = (data, idLocal, idItem, idLote, quantidade) =>
+                Json<RetiradaDeMaterialIntegracaoResponseDTO>("/RetiradasDeMateriais/SalvaRetirada/" + Token, new
+                {
+                    Data = data, IdLocalDeArmazenagem = idLocal, IdCentroDeCusto = idLocal == local.Id ? centro.Id : 0, NumeroDoDocumento = "RM-1",
+                    Itens = new[] { new { IdItemDeEstoque = idItem, IdLote = idLote, Quantidade = quantidade } }
+                });
+
+            var incompleta = retira("31/02/2025", 999, luva.Id, 0, 0);
+            Assert.False(incompleta.IsSucesso);
+            Assert.Equal(new[] { "Data inválida!", "Local de armazenagem não encontrado!", "Centro de custo não informado!", "Item 1: Lote inválido!", "Item 1: Quantidade inválida!" }, incompleta.Erros);
+
+            var feita = retira("10/01/2025", local.Id, luva.Id, null, 4);
+            Assert.True(feita.IsSucesso, string.Join(" ", feita.Erros ?? new List<string>()));
+            var saida = Le(db => db.GetTable<MovimentoDeEstoque>().Where(m => m.IdItem == luva.Id && m.Natureza == "SAIDA").ToList().Single());
+            Assert.Equal((saida.Id, 4m, 20m, "RM-1", "Integração"), (feita.IdsMovimentos.Single(), saida.Quantidade, saida.Valor, saida.NumeroDocumento, saida.Origem));
+            var lancamento = Le(db => db.GetTable<LancamentoContabilEntity>().Where(l => l.Origem == "MovimentoDeEstoque" && l.IdOrigem == saida.Id).ToList().Single());
+            Assert.Equal(("RETIRADA DE 4 UN DE LUVA VIA INTEGRAÇÃO", ano.Id), (lancamento.Historico, lancamento.IdAnoAgricola));
+            var partidas = Le(db => db.GetTable<PartidaContabil>().Where(p => p.IdLancamento == lancamento.Id).ToList());
+            Assert.Equal(new[] { (despesa.Id, (int?)centro.Id, (int?)4, (decimal?)20m, (decimal?)null), (estoque.Id, null, null, null, 20m) },
+                         partidas.OrderBy(p => p.ValorCredito.HasValue).Select(p => (p.IdContaContabil, p.IdCentroDeCusto, p.IdUnidadeDeNegocio, p.ValorDebito, p.ValorCredito)).ToArray());
+            var auditoria = Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "LANÇAMENTOS CONTÁBEIS" && t.IdOrigem == lancamento.Id).ToList().Single());
+            Assert.Equal(("INCLUSÃO", "INTEGRAÇÃO"), (auditoria.Acao, auditoria.NomeDoUsuario));
+
+            var recusada = retira("10/01/2025", local.Id, bota.Id, null, 1);
+            Assert.Equal(new[] { $"Grupo de estoque do item {bota.Id} não possui ID de custo/despesa!" }, recusada.Erros);
+            Assert.Equal(1, Le(db => db.GetTable<MovimentoDeEstoque>().Count(m => m.IdItem == bota.Id)));
+        }
+
+        /// <summary>
+        /// A purchase order is refused, with every fault listed, for a user who is not one (the
+        /// attempt audited) and for data, items and instalments that do not agree.
+        /// </summary>
+        [Fact]
+        public void I16_ordem_recusada_lista_cada_falta()
+        {
+            var empresa = new EmpresaEntity { Nome = "AGRO", RazaoSocial = "AGRO LTDA", Ativa = true };
+            var inativa = new EmpresaEntity { Nome = "VELHA", RazaoSocial = "VELHA LTDA", Ativa = false };
+            var fornecedor = new ClienteFornecedorEntity { Nome = "PEÇAS SUL", IsFornecedor = true, Ativo = true };
+            var cliente = new ClienteFornecedorEntity { Nome = "SÓ CLIENTE", Ativo = true };
+            var unidade = new UnidadeDeMedidaEntity { Abreviatura = "PC", Nome = "PEÇA", IsAtiva = true, Multiplo = 1 };
+            Grava(empresa, inativa, fornecedor, cliente, unidade, new ParametroDeSistemaEntity { Nome = "NUMERO_MAXIMO_DE_PARCELAS", Valor = "2" });
+            Grava(new PermissaoDeAcessoAEmpresaEntity { IdUsuario = 1, IdEmpresa = empresa.Id });
+            var cache = DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeIntegracaoFixture.Banco);
+            cache.ParametrosDeSistema = null;
+            cache.Empresas = null;
+            Func<string, int, Ordem.ItemDTO> item = (nome, quantidade) => new Ordem.ItemDTO
+            {
+                NomeDoProduto = nome, IdUnidadeDeMedida = unidade.Id, Quantidade = quantidade, PrecoUnitario = 10m, ValorBruto = 10m * quantidade, ValorDoDesconto = 0m, ValorRateioDesconto = 0m,
+                ValorLiquido = 10m * quantidade, Destino = "Estoque"
+            };
+            Func<Ordem> ordem = () => new Ordem
+            {
+                Usuario = new Ordem.UsuarioDTO { Nome = "ADMINISTRADOR", Senha = "ADMIN" }, Data = DateTime.Today.ToString("dd/MM/yyyy"), TipoDeOrdem = "Compra",
+                IdEmpresa = empresa.Id, IdFornecedor = fornecedor.Id, CondicaoDePagamento = "30 DIAS", FormaDePagamento = "Boleto", ValorBruto = 30m, ValorDoDesconto = 0m, ValorLiquido = 30m,
+                Itens = new List<Ordem.ItemDTO> { item("X", 2), item(null, 1) },
+                Parcelas = new List<Ordem.ParcelaDTO> { new Ordem.ParcelaDTO { NumeroParcela = 1, DataVencimento = DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), Valor = 30m } }
+            };
+            Func<Ordem, List<string>> erros = pedido =>
+            {
+                var resposta = Json<OrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaOrdem/" + Token, pedido);
+                Assert.False(resposta.IsSucesso);
+                return resposta.Erros;
+            };
+
+            var intruso = ordem();
+            intruso.Usuario.Senha = "admin";
+            Assert.Equal(new[] { "Acesso negado!" }, erros(intruso));
+            Assert.Equal("Acesso negado. Nome e/ou senha incorretos!", Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "LOGIN").ToList().Last().Parametros));
+
+            // Items without a stock code are refused while the parameter does not allow them.
+            Assert.Equal(new[] { "Código do item de estoque não informado para o item 1!", "Código do item de estoque não informado para o item 2!" }, erros(ordem()));
+            Grava(new ParametroDeSistemaEntity { Nome = "PERMITIR_ORDENS_DE_COMPRA_SEM_CODIGO_ITEM", Valor = "S" });
+            cache.ParametrosDeSistema = null;
+            Assert.Equal(new[] { "Nome do produto não informado para o item 2!" }, erros(ordem()));
+
+            var errada = ordem();
+            errada.Itens[1].NomeDoProduto = "Y";
+            errada.Data = DateTime.Today.AddDays(1).ToString("dd/MM/yyyy");
+            errada.TipoDeOrdem = "Doação";
+            errada.IdEmpresa = inativa.Id;
+            errada.IdFornecedor = cliente.Id;
+            errada.ValorBruto = 31m;
+            errada.Itens[0].Destino = "Consumo";
+            errada.Itens[1].ValorLiquido = 4m;
+            errada.EnderecoDeEntrega = new Ordem.EnderecoDTO { Estado = "RGS", Cep = "123" };
+            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 2, DataVencimento = DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy"), Valor = 0m });
+            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 3, DataVencimento = "x", Valor = 1m });
+            Assert.Equal(new[]
+            {
+                "Data não pode ser posterior a hoje!", "Tipo de ordem inválido!", "Empresa inativa!", "Cadastro não identificado como fornecedor!",
+                "Valor bruto da ordem de compra não confere com a soma dos itens!", "Estado do endereço de entrega deve ter 2 caracteres!", "CEP do endereço de entrega não é válido!",
+                "Destino inválido para o item 1!", "Destino incompatível com o tipo de ordem para o item 2!", "Valor líquido do item 2 não confere com o valor bruto e os descontos!",
+                "O número máximo de parcelas é 2!", "Valor não informado para a parcela 2!", "Parcela 2 já está vencida!", "Vencimento da parcela 3 não informado!",
+                "Os vencimentos das parcelas estão fora da ordem cronológica!", "O valor total das parcelas difere do valor da ordem!"
+            }, erros(errada));
+            errada = ordem();
+            errada.Parcelas = null;
+            Assert.Equal(new[] { "Parcelas não informadas!" }, erros(errada));
+        }
+
+        /// <summary>
+        /// A token no database holds is refused by every kind of job, each in its own way; so are an
+        /// unknown session (I1) and an invoice body that is no JSON (I15, in the envelope).
+        /// </summary>
+        [Fact]
+        public void Token_desconhecido_recusado_em_cada_tipo_de_resposta()
+        {
+            var envelope = Json<ApiResponseDTO>("/PerfisDeUsuarios/OUTRO");
+            Assert.Equal((false, "Token inválido!"), (envelope.IsSucesso, envelope.Mensagem));
+            Assert.NotEqual(HttpStatusCode.OK, Chama("/Culturas/OUTRO").Item1);
+            Assert.Equal((HttpStatusCode.OK, "Token inválido!"), Chama("/SumarioFolhasDeServicos/OUTRO"));
+            Assert.Equal(new[] { "Token inválido!" }, Json<RetiradaDeMaterialIntegracaoResponseDTO>("/RetiradasDeMateriais/SalvaRetirada/OUTRO", new { Data = "10/01/2025" }).Erros);
+            Assert.Equal(new[] { "Token inválido!" }, Json<OrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaOrdem/OUTRO", new { IdOrdem = 0 }).Erros);
+            Assert.Equal(new[] { "Token inválido!" }, Json<ParcelasDeOrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaParcelas/OUTRO", new { IdOrdem = 1 }).Erros);
+            var nota = JsonConvert.DeserializeObject<ApiResponseDTO>(Chama("/NotasFiscaisDeEntrada/SalvaNota/OUTRO", "{}", "text/plain").Item2);
+            Assert.Equal((false, "Token inválido!"), (nota.IsSucesso, nota.Mensagem));
+
+            Assert.NotEqual(HttpStatusCode.OK, Chama("/OrigensDeIntegracao/sessao-que-nao-existe").Item1);
+            var malFormada = JsonConvert.DeserializeObject<ApiResponseDTO>(Chama("/NotasFiscaisDeEntrada/SalvaNota/" + Token, "{\"IdNota\": 0, \"Itens\": [", "text/plain").Item2);
+            Assert.False(malFormada.IsSucesso);
+            Assert.StartsWith("Unexpected end", malFormada.Mensagem);
+        }
+    }
+}
