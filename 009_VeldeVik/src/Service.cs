@@ -18,7 +18,7 @@ namespace VeldeVik {
 	internal class Service : ServiceBase {
 		[STAThread]
 		public static void Main(string[] args) {
-            LoggerWriter.Init(AppDomain.CurrentDomain.BaseDirectory + "selleZa.log");
+            LoggerWriter.Init(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "selleZa.log"));
 
 		    // With "/configurar-cofre" (any case) the process runs the configuration wizard and
 		    // exits instead of running as a service.
