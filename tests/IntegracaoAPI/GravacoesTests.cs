@@ -18,8 +18,18 @@ namespace Tests.IntegracaoAPI
     /// sends it, the rows read back; and the refusals shared by every job.
     /// </summary>
     [Collection("IntegracaoAPI")]
-    public class GravacoesTests
+    public class GravacoesTests : IDisposable
     {
+        /// <summary>
+        /// Drops the system parameters the purchase-order tests set: other tests of this database
+        /// add them in transactions of their own.
+        /// </summary>
+        public void Dispose()
+        {
+            Le(db => db.ExecuteCommand("DELETE FROM [ParametroDeSistema] WHERE [Nome] IN ('NUMERO_MAXIMO_DE_PARCELAS', 'PERMITIR_ORDENS_DE_COMPRA_SEM_CODIGO_ITEM')"));
+            DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeIntegracaoFixture.Banco).ParametrosDeSistema = null;
+        }
+
         /// <summary>
         /// A supplier's invoice sent as JSON: saved and audited under the integration user, its id in
         /// the envelope; one without items is refused with the reason and nothing saved.
@@ -125,6 +135,57 @@ namespace Tests.IntegracaoAPI
         }
 
         /// <summary>
+        /// A buyer's pre-approved order of 500 in two instalments, sent as JSON: saved, approved by the
+        /// buyer and audited, one payable forecast per instalment; its instalments sent again as three
+        /// replace the forecasts, and instalments that do not add up are refused with the reason.
+        /// </summary>
+        [Fact]
+        public void I16_ordem_salva_com_previsoes_e_parcelas_substituidas()
+        {
+            var empresa = new EmpresaEntity { Nome = "AGRO COMPRAS", RazaoSocial = "AGRO COMPRAS LTDA", Ativa = true };
+            var fornecedor = new ClienteFornecedorEntity { Nome = "ADUBOS DO CERRADO", IsFornecedor = true, Ativo = true };
+            var unidade = new UnidadeDeMedidaEntity { Abreviatura = "T", Nome = "TONELADA", IsAtiva = true, Multiplo = 1 };
+            var perfil = new PerfilEntity { Nome = "COMPRAS INTEGRADAS" };
+            Grava(empresa, fornecedor, unidade, perfil, new ParametroDeSistemaEntity { Nome = "NUMERO_MAXIMO_DE_PARCELAS", Valor = "3" });
+            var comprador = new UsuarioEntity { Nome = "COMPRADOR", Senha = "S3nha", IdPerfil = perfil.Id, Ativo = true };
+            var adubo = new ItemDeEstoqueEntity { Nome = "ADUBO 20-00-20", Ativo = true, IdTipo = 1, IdUnidade = unidade.Id, IdGrupoDeEstoque = 1 };
+            Grava(comprador, adubo, new PermissaoPorFuncionalidadeEntity { IdPerfil = perfil.Id, IdElementoDeInterface = 1206 },
+                  new PermissaoPorFuncionalidadeEntity { IdPerfil = perfil.Id, IdElementoDeInterface = 1357 }, new PermissaoPorFuncionalidadeEntity { IdPerfil = perfil.Id, IdElementoDeInterface = 1358 });
+            Grava(new PermissaoDeAcessoAEmpresaEntity { IdUsuario = comprador.Id, IdEmpresa = empresa.Id });
+            var cache = DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeIntegracaoFixture.Banco);
+            cache.Empresas = null;
+            cache.ParametrosDeSistema = null;
+            Func<int, string> dia = dias => DateTime.Today.AddDays(dias).ToString("dd/MM/yyyy");
+            var usuario = new Ordem.UsuarioDTO { Nome = "COMPRADOR", Senha = "S3nha" };
+            var resposta = Json<OrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaOrdem/" + Token, new Ordem
+            {
+                Usuario = usuario, Data = dia(0), TipoDeOrdem = "Compra", Titulo = "ADUBO DA SAFRA", IdEmpresa = empresa.Id, IdFornecedor = fornecedor.Id, CondicaoDePagamento = "30/60",
+                FormaDePagamento = "Boleto", ValorBruto = 500m, ValorDoDesconto = 0m, ValorLiquido = 500m, IsPreAprovada = true, IsGerarPrevisoesDeContasAPagar = true,
+                Itens = new List<Ordem.ItemDTO> { new Ordem.ItemDTO { IdItemDeEstoque = adubo.Id, IdUnidadeDeMedida = unidade.Id, Quantidade = 2, PrecoUnitario = 250m, ValorBruto = 500m,
+                                                                      ValorDoDesconto = 0m, ValorRateioDesconto = 0m, ValorLiquido = 500m, Destino = "Estoque" } },
+                Parcelas = new List<Ordem.ParcelaDTO> { new Ordem.ParcelaDTO { NumeroParcela = 1, DataVencimento = dia(30), Valor = 200m }, new Ordem.ParcelaDTO { NumeroParcela = 2, DataVencimento = dia(60), Valor = 300m } }
+            });
+            Assert.True(resposta.IsSucesso, string.Join(" ", resposta.Erros ?? new List<string>()));
+            var ordem = Le(db => db.GetTable<OrdemDeCompraEntity>().Cast<OrdemDeCompraEntity>().Single(o => o.Id == resposta.IdOrdem));
+            Assert.Equal((fornecedor.Id, (int?)comprador.Id), (ordem.IdFornecedor, ordem.IdUsuarioAprovador));
+            Func<decimal[]> previsoes = () => Le(db => db.GetTable<ContaAPagar>().Where(c => c.Origem == "OrdemDeCompra" && c.IdOrigem == ordem.Id).OrderBy(c => c.DataVencimento).Select(c => c.ValorPrincipal).ToArray());
+            Assert.Equal(new[] { 200m, 300m }, previsoes());
+            Assert.Equal(new[] { "APROVAÇÃO", "INCLUSÃO" }, Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "ORDENS DE COMPRAS" && t.IdOrigem == ordem.Id).Select(t => t.Acao).OrderBy(a => a).ToArray()));
+
+            Func<decimal[], ParcelasDeOrdemDeCompraIntegracaoResponseDTO> parcelas = valores => Json<ParcelasDeOrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaParcelas/" + Token,
+                new ParcelasDeOrdemDeCompraIntegracaoRequestDTO
+                {
+                    IdOrdem = ordem.Id, Usuario = new ParcelasDeOrdemDeCompraIntegracaoRequestDTO.UsuarioDTO { Nome = "COMPRADOR", Senha = "S3nha" },
+                    Parcelas = valores.Select((v, n) => new ParcelasDeOrdemDeCompraIntegracaoRequestDTO.ParcelaDTO { NumeroParcela = n + 1, DataVencimento = dia(30 * (n + 1)), Valor = v }).ToList()
+                });
+            var trocadas = parcelas(new[] { 100m, 150m, 250m });
+            Assert.True(trocadas.IsSucesso, string.Join(" ", trocadas.Erros ?? new List<string>()));
+            Assert.Equal(new[] { 100m, 150m, 250m }, previsoes());
+            Assert.Equal(new[] { "O valor total das parcelas difere do valor da ordem!" }, parcelas(new[] { 100m, 150m }).Erros);
+            Assert.Equal(3, previsoes().Length);
+        }
+
+        /// <summary>
         /// A purchase order is refused, with every fault listed, for a user who is not one (the
         /// attempt audited) and for data, items and instalments that do not agree.
         /// </summary>
@@ -136,7 +197,7 @@ namespace Tests.IntegracaoAPI
             var fornecedor = new ClienteFornecedorEntity { Nome = "PEÇAS SUL", IsFornecedor = true, Ativo = true };
             var cliente = new ClienteFornecedorEntity { Nome = "SÓ CLIENTE", Ativo = true };
             var unidade = new UnidadeDeMedidaEntity { Abreviatura = "PC", Nome = "PEÇA", IsAtiva = true, Multiplo = 1 };
-            Grava(empresa, inativa, fornecedor, cliente, unidade, new ParametroDeSistemaEntity { Nome = "NUMERO_MAXIMO_DE_PARCELAS", Valor = "2" });
+            Grava(empresa, inativa, fornecedor, cliente, unidade, new ParametroDeSistemaEntity { Nome = "NUMERO_MAXIMO_DE_PARCELAS", Valor = "3" });
             Grava(new PermissaoDeAcessoAEmpresaEntity { IdUsuario = 1, IdEmpresa = empresa.Id });
             var cache = DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeIntegracaoFixture.Banco);
             cache.ParametrosDeSistema = null;
@@ -183,12 +244,13 @@ namespace Tests.IntegracaoAPI
             errada.EnderecoDeEntrega = new Ordem.EnderecoDTO { Estado = "RGS", Cep = "123" };
             errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 2, DataVencimento = DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy"), Valor = 0m });
             errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 3, DataVencimento = "x", Valor = 1m });
+            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 4, DataVencimento = DateTime.Today.AddDays(90).ToString("dd/MM/yyyy"), Valor = 1m });
             Assert.Equal(new[]
             {
                 "Data não pode ser posterior a hoje!", "Tipo de ordem inválido!", "Empresa inativa!", "Cadastro não identificado como fornecedor!",
                 "Valor bruto da ordem de compra não confere com a soma dos itens!", "Estado do endereço de entrega deve ter 2 caracteres!", "CEP do endereço de entrega não é válido!",
                 "Destino inválido para o item 1!", "Destino incompatível com o tipo de ordem para o item 2!", "Valor líquido do item 2 não confere com o valor bruto e os descontos!",
-                "O número máximo de parcelas é 2!", "Valor não informado para a parcela 2!", "Parcela 2 já está vencida!", "Vencimento da parcela 3 não informado!",
+                "O número máximo de parcelas é 3!", "Valor não informado para a parcela 2!", "Parcela 2 já está vencida!", "Vencimento da parcela 3 não informado!",
                 "Os vencimentos das parcelas estão fora da ordem cronológica!", "O valor total das parcelas difere do valor da ordem!"
             }, erros(errada));
             errada = ordem();
