@@ -137,16 +137,19 @@ namespace Tests.IntegracaoAPI
         /// <summary>
         /// A buyer's pre-approved order of 500 in two instalments, sent as JSON: saved, approved by the
         /// buyer and audited, one payable forecast per instalment; its instalments sent again as three
-        /// replace the forecasts, and instalments that do not add up are refused with the reason.
+        /// replace the forecasts. Refused, with every fault listed: a wrong password (the attempt
+        /// audited), orders and instalments that do not agree.
         /// </summary>
         [Fact]
-        public void I16_ordem_salva_com_previsoes_e_parcelas_substituidas()
+        public void I16_ordem_salva_com_previsoes_e_parcelas_substituidas_e_cada_falta_relatada()
         {
             var empresa = new EmpresaEntity { Nome = "AGRO COMPRAS", RazaoSocial = "AGRO COMPRAS LTDA", Ativa = true };
+            var inativa = new EmpresaEntity { Nome = "VELHA", RazaoSocial = "VELHA LTDA", Ativa = false };
             var fornecedor = new ClienteFornecedorEntity { Nome = "ADUBOS DO CERRADO", IsFornecedor = true, Ativo = true };
+            var cliente = new ClienteFornecedorEntity { Nome = "SÓ CLIENTE", Ativo = true };
             var unidade = new UnidadeDeMedidaEntity { Abreviatura = "T", Nome = "TONELADA", IsAtiva = true, Multiplo = 1 };
             var perfil = new PerfilEntity { Nome = "COMPRAS INTEGRADAS" };
-            Grava(empresa, fornecedor, unidade, perfil, new ParametroDeSistemaEntity { Nome = "NUMERO_MAXIMO_DE_PARCELAS", Valor = "3" });
+            Grava(empresa, inativa, fornecedor, cliente, unidade, perfil, new ParametroDeSistemaEntity { Nome = "NUMERO_MAXIMO_DE_PARCELAS", Valor = "3" });
             var comprador = new UsuarioEntity { Nome = "COMPRADOR", Senha = "S3nha", IdPerfil = perfil.Id, Ativo = true };
             var adubo = new ItemDeEstoqueEntity { Nome = "ADUBO 20-00-20", Ativo = true, IdTipo = 1, IdUnidade = unidade.Id, IdGrupoDeEstoque = 1 };
             Grava(comprador, adubo, new PermissaoPorFuncionalidadeEntity { IdPerfil = perfil.Id, IdElementoDeInterface = 1206 },
@@ -156,26 +159,67 @@ namespace Tests.IntegracaoAPI
             cache.Empresas = null;
             cache.ParametrosDeSistema = null;
             Func<int, string> dia = dias => DateTime.Today.AddDays(dias).ToString("dd/MM/yyyy");
-            var usuario = new Ordem.UsuarioDTO { Nome = "COMPRADOR", Senha = "S3nha" };
-            var resposta = Json<OrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaOrdem/" + Token, new Ordem
+            Func<decimal, decimal, Ordem.ItemDTO> item = (quantidade, liquido) => new Ordem.ItemDTO
             {
-                Usuario = usuario, Data = dia(0), TipoDeOrdem = "Compra", Titulo = "ADUBO DA SAFRA", IdEmpresa = empresa.Id, IdFornecedor = fornecedor.Id, CondicaoDePagamento = "30/60",
-                FormaDePagamento = "Boleto", ValorBruto = 500m, ValorDoDesconto = 0m, ValorLiquido = 500m, IsPreAprovada = true, IsGerarPrevisoesDeContasAPagar = true,
-                Itens = new List<Ordem.ItemDTO> { new Ordem.ItemDTO { IdItemDeEstoque = adubo.Id, IdUnidadeDeMedida = unidade.Id, Quantidade = 2, PrecoUnitario = 250m, ValorBruto = 500m,
-                                                                      ValorDoDesconto = 0m, ValorRateioDesconto = 0m, ValorLiquido = 500m, Destino = "Estoque" } },
+                IdItemDeEstoque = adubo.Id, IdUnidadeDeMedida = unidade.Id, Quantidade = quantidade, PrecoUnitario = 250m, ValorBruto = 250m * quantidade, ValorDoDesconto = 0m,
+                ValorRateioDesconto = 0m, ValorLiquido = liquido, Destino = "Estoque"
+            };
+            Func<Ordem> ordem = () => new Ordem
+            {
+                Usuario = new Ordem.UsuarioDTO { Nome = "COMPRADOR", Senha = "S3nha" }, Data = dia(0), TipoDeOrdem = "Compra", Titulo = "ADUBO DA SAFRA", IdEmpresa = empresa.Id,
+                IdFornecedor = fornecedor.Id, CondicaoDePagamento = "30/60", FormaDePagamento = "Boleto", ValorBruto = 500m, ValorDoDesconto = 0m, ValorLiquido = 500m,
+                IsPreAprovada = true, IsGerarPrevisoesDeContasAPagar = true, Itens = new List<Ordem.ItemDTO> { item(2, 500m) },
                 Parcelas = new List<Ordem.ParcelaDTO> { new Ordem.ParcelaDTO { NumeroParcela = 1, DataVencimento = dia(30), Valor = 200m }, new Ordem.ParcelaDTO { NumeroParcela = 2, DataVencimento = dia(60), Valor = 300m } }
-            });
+            };
+            Func<Ordem, OrdemDeCompraIntegracaoResponseDTO> envia = pedido => Json<OrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaOrdem/" + Token, pedido);
+
+            var intruso = ordem();
+            intruso.Usuario.Senha = "s3nha";
+            Assert.Equal(new[] { "Acesso negado!" }, envia(intruso).Erros);
+            Assert.Equal("Acesso negado. Nome e/ou senha incorretos!", Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "LOGIN").ToList().Last().Parametros));
+            // Items without a stock code are refused while the parameter does not allow them.
+            var semCodigo = ordem();
+            semCodigo.Itens[0].IdItemDeEstoque = null;
+            Assert.Equal(new[] { "Código do item de estoque não informado para o item 1!" }, envia(semCodigo).Erros);
+            Grava(new ParametroDeSistemaEntity { Nome = "PERMITIR_ORDENS_DE_COMPRA_SEM_CODIGO_ITEM", Valor = "S" });
+            cache.ParametrosDeSistema = null;
+            Assert.Equal(new[] { "Nome do produto não informado para o item 1!" }, envia(semCodigo).Erros);
+            var errada = ordem();
+            errada.Data = dia(1);
+            errada.TipoDeOrdem = "Doação";
+            errada.IdEmpresa = inativa.Id;
+            errada.IdFornecedor = cliente.Id;
+            errada.Itens[0].Destino = "Consumo";
+            errada.Itens.Add(item(1, 4m));
+            errada.ValorLiquido = 750m;
+            errada.EnderecoDeEntrega = new Ordem.EnderecoDTO { Estado = "RGS", Cep = "123" };
+            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 3, DataVencimento = dia(-1), Valor = 0m });
+            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 4, DataVencimento = "x", Valor = 1m });
+            Assert.Equal(new[]
+            {
+                "Data não pode ser posterior a hoje!", "Tipo de ordem inválido!", "Empresa inativa!", "Cadastro não identificado como fornecedor!",
+                "Valor bruto da ordem de compra não confere com a soma dos itens!", "Estado do endereço de entrega deve ter 2 caracteres!", "CEP do endereço de entrega não é válido!",
+                "Destino inválido para o item 1!", "Destino incompatível com o tipo de ordem para o item 2!", "Valor líquido do item 2 não confere com o valor bruto e os descontos!",
+                "O número máximo de parcelas é 3!", "Valor não informado para a parcela 3!", "Parcela 3 já está vencida!", "Vencimento da parcela 4 não informado!",
+                "Os vencimentos das parcelas estão fora da ordem cronológica!", "O valor total das parcelas difere do valor da ordem!"
+            }, envia(errada).Erros);
+            errada = ordem();
+            errada.Parcelas = null;
+            Assert.Equal(new[] { "Parcelas não informadas!" }, envia(errada).Erros);
+            Assert.Empty(Le(db => db.GetTable<OrdemDeCompraEntity>().Where(o => o.IdFornecedor == fornecedor.Id || o.IdFornecedor == cliente.Id).ToList()));
+
+            var resposta = envia(ordem());
             Assert.True(resposta.IsSucesso, string.Join(" ", resposta.Erros ?? new List<string>()));
-            var ordem = Le(db => db.GetTable<OrdemDeCompraEntity>().Cast<OrdemDeCompraEntity>().Single(o => o.Id == resposta.IdOrdem));
-            Assert.Equal((fornecedor.Id, (int?)comprador.Id), (ordem.IdFornecedor, ordem.IdUsuarioAprovador));
-            Func<decimal[]> previsoes = () => Le(db => db.GetTable<ContaAPagar>().Where(c => c.Origem == "OrdemDeCompra" && c.IdOrigem == ordem.Id).OrderBy(c => c.DataVencimento).Select(c => c.ValorPrincipal).ToArray());
+            var salva = Le(db => db.GetTable<OrdemDeCompraEntity>().Cast<OrdemDeCompraEntity>().Single(o => o.Id == resposta.IdOrdem));
+            Assert.Equal((fornecedor.Id, (int?)comprador.Id), (salva.IdFornecedor, salva.IdUsuarioAprovador));
+            Func<decimal[]> previsoes = () => Le(db => db.GetTable<ContaAPagar>().Where(c => c.Origem == "OrdemDeCompra" && c.IdOrigem == salva.Id).OrderBy(c => c.DataVencimento).Select(c => c.ValorPrincipal).ToArray());
             Assert.Equal(new[] { 200m, 300m }, previsoes());
-            Assert.Equal(new[] { "APROVAÇÃO", "INCLUSÃO" }, Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "ORDENS DE COMPRAS" && t.IdOrigem == ordem.Id).Select(t => t.Acao).OrderBy(a => a).ToArray()));
+            Assert.Equal(new[] { "APROVAÇÃO", "INCLUSÃO" }, Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "ORDENS DE COMPRAS" && t.IdOrigem == salva.Id).Select(t => t.Acao).OrderBy(a => a).ToArray()));
 
             Func<decimal[], ParcelasDeOrdemDeCompraIntegracaoResponseDTO> parcelas = valores => Json<ParcelasDeOrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaParcelas/" + Token,
                 new ParcelasDeOrdemDeCompraIntegracaoRequestDTO
                 {
-                    IdOrdem = ordem.Id, Usuario = new ParcelasDeOrdemDeCompraIntegracaoRequestDTO.UsuarioDTO { Nome = "COMPRADOR", Senha = "S3nha" },
+                    IdOrdem = salva.Id, Usuario = new ParcelasDeOrdemDeCompraIntegracaoRequestDTO.UsuarioDTO { Nome = "COMPRADOR", Senha = "S3nha" },
                     Parcelas = valores.Select((v, n) => new ParcelasDeOrdemDeCompraIntegracaoRequestDTO.ParcelaDTO { NumeroParcela = n + 1, DataVencimento = dia(30 * (n + 1)), Valor = v }).ToList()
                 });
             var trocadas = parcelas(new[] { 100m, 150m, 250m });
@@ -183,79 +227,6 @@ namespace Tests.IntegracaoAPI
             Assert.Equal(new[] { 100m, 150m, 250m }, previsoes());
             Assert.Equal(new[] { "O valor total das parcelas difere do valor da ordem!" }, parcelas(new[] { 100m, 150m }).Erros);
             Assert.Equal(3, previsoes().Length);
-        }
-
-        /// <summary>
-        /// A purchase order is refused, with every fault listed, for a user who is not one (the
-        /// attempt audited) and for data, items and instalments that do not agree.
-        /// </summary>
-        [Fact]
-        public void I16_ordem_recusada_lista_cada_falta()
-        {
-            var empresa = new EmpresaEntity { Nome = "AGRO", RazaoSocial = "AGRO LTDA", Ativa = true };
-            var inativa = new EmpresaEntity { Nome = "VELHA", RazaoSocial = "VELHA LTDA", Ativa = false };
-            var fornecedor = new ClienteFornecedorEntity { Nome = "PEÇAS SUL", IsFornecedor = true, Ativo = true };
-            var cliente = new ClienteFornecedorEntity { Nome = "SÓ CLIENTE", Ativo = true };
-            var unidade = new UnidadeDeMedidaEntity { Abreviatura = "PC", Nome = "PEÇA", IsAtiva = true, Multiplo = 1 };
-            Grava(empresa, inativa, fornecedor, cliente, unidade, new ParametroDeSistemaEntity { Nome = "NUMERO_MAXIMO_DE_PARCELAS", Valor = "3" });
-            Grava(new PermissaoDeAcessoAEmpresaEntity { IdUsuario = 1, IdEmpresa = empresa.Id });
-            var cache = DataAccess.Cache.CacheProvider.RecuperaCache(BancoDeIntegracaoFixture.Banco);
-            cache.ParametrosDeSistema = null;
-            cache.Empresas = null;
-            Func<string, int, Ordem.ItemDTO> item = (nome, quantidade) => new Ordem.ItemDTO
-            {
-                NomeDoProduto = nome, IdUnidadeDeMedida = unidade.Id, Quantidade = quantidade, PrecoUnitario = 10m, ValorBruto = 10m * quantidade, ValorDoDesconto = 0m, ValorRateioDesconto = 0m,
-                ValorLiquido = 10m * quantidade, Destino = "Estoque"
-            };
-            Func<Ordem> ordem = () => new Ordem
-            {
-                Usuario = new Ordem.UsuarioDTO { Nome = "ADMINISTRADOR", Senha = "ADMIN" }, Data = DateTime.Today.ToString("dd/MM/yyyy"), TipoDeOrdem = "Compra",
-                IdEmpresa = empresa.Id, IdFornecedor = fornecedor.Id, CondicaoDePagamento = "30 DIAS", FormaDePagamento = "Boleto", ValorBruto = 30m, ValorDoDesconto = 0m, ValorLiquido = 30m,
-                Itens = new List<Ordem.ItemDTO> { item("X", 2), item(null, 1) },
-                Parcelas = new List<Ordem.ParcelaDTO> { new Ordem.ParcelaDTO { NumeroParcela = 1, DataVencimento = DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), Valor = 30m } }
-            };
-            Func<Ordem, List<string>> erros = pedido =>
-            {
-                var resposta = Json<OrdemDeCompraIntegracaoResponseDTO>("/OrdensDeCompras/SalvaOrdem/" + Token, pedido);
-                Assert.False(resposta.IsSucesso);
-                return resposta.Erros;
-            };
-
-            var intruso = ordem();
-            intruso.Usuario.Senha = "admin";
-            Assert.Equal(new[] { "Acesso negado!" }, erros(intruso));
-            Assert.Equal("Acesso negado. Nome e/ou senha incorretos!", Le(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == "LOGIN").ToList().Last().Parametros));
-
-            // Items without a stock code are refused while the parameter does not allow them.
-            Assert.Equal(new[] { "Código do item de estoque não informado para o item 1!", "Código do item de estoque não informado para o item 2!" }, erros(ordem()));
-            Grava(new ParametroDeSistemaEntity { Nome = "PERMITIR_ORDENS_DE_COMPRA_SEM_CODIGO_ITEM", Valor = "S" });
-            cache.ParametrosDeSistema = null;
-            Assert.Equal(new[] { "Nome do produto não informado para o item 2!" }, erros(ordem()));
-
-            var errada = ordem();
-            errada.Itens[1].NomeDoProduto = "Y";
-            errada.Data = DateTime.Today.AddDays(1).ToString("dd/MM/yyyy");
-            errada.TipoDeOrdem = "Doação";
-            errada.IdEmpresa = inativa.Id;
-            errada.IdFornecedor = cliente.Id;
-            errada.ValorBruto = 31m;
-            errada.Itens[0].Destino = "Consumo";
-            errada.Itens[1].ValorLiquido = 4m;
-            errada.EnderecoDeEntrega = new Ordem.EnderecoDTO { Estado = "RGS", Cep = "123" };
-            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 2, DataVencimento = DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy"), Valor = 0m });
-            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 3, DataVencimento = "x", Valor = 1m });
-            errada.Parcelas.Add(new Ordem.ParcelaDTO { NumeroParcela = 4, DataVencimento = DateTime.Today.AddDays(90).ToString("dd/MM/yyyy"), Valor = 1m });
-            Assert.Equal(new[]
-            {
-                "Data não pode ser posterior a hoje!", "Tipo de ordem inválido!", "Empresa inativa!", "Cadastro não identificado como fornecedor!",
-                "Valor bruto da ordem de compra não confere com a soma dos itens!", "Estado do endereço de entrega deve ter 2 caracteres!", "CEP do endereço de entrega não é válido!",
-                "Destino inválido para o item 1!", "Destino incompatível com o tipo de ordem para o item 2!", "Valor líquido do item 2 não confere com o valor bruto e os descontos!",
-                "O número máximo de parcelas é 3!", "Valor não informado para a parcela 2!", "Parcela 2 já está vencida!", "Vencimento da parcela 3 não informado!",
-                "Os vencimentos das parcelas estão fora da ordem cronológica!", "O valor total das parcelas difere do valor da ordem!"
-            }, erros(errada));
-            errada = ordem();
-            errada.Parcelas = null;
-            Assert.Equal(new[] { "Parcelas não informadas!" }, erros(errada));
         }
 
         /// <summary>
