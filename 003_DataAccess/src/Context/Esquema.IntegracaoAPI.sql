@@ -48,31 +48,9 @@ GO
 -- view_custoAgricolaPorEtapa. No table of the tree ties an entry to a crop phase or an
 -- agricultural operation, so Fase and Operacao stay empty.
 CREATE VIEW [view_custoAgricolaPorFase] AS
-SELECT [ano].[AnoFormatado] AS [AnoAgricola],
-       [lavoura].[Safra],
-       [cultura].[Nome] AS [Cultura],
-       [variedade].[Nome] AS [Variedade],
-       [fazenda].[Nome] AS [Fazenda],
-       [talhao].[Nome] AS [Talhao],
-       [lavoura].[Area],
-       NULL AS [Fase],
-       NULL AS [Operacao],
-       [conta].[Classificacao],
-       [conta].[Nome] AS [Conta],
-       [insumo].[Nome] AS [Insumo],
-       ISNULL([partida].[ValorDebito], 0) - ISNULL([partida].[ValorCredito], 0) AS [Valor]
-FROM [PartidaContabil] [partida]
-INNER JOIN [LancamentoContabil] [lancamento] ON [lancamento].[Id] = [partida].[IdLancamento]
-INNER JOIN [Lavoura] [lavoura] ON [lavoura].[IdCentroDeCusto] = [partida].[IdCentroDeCusto] AND [lavoura].[IdAnoAgricola] = [lancamento].[IdAnoAgricola]
-INNER JOIN [AnoAgricola] [ano] ON [ano].[Id] = [lavoura].[IdAnoAgricola]
-INNER JOIN [Cultura] [cultura] ON [cultura].[Id] = [lavoura].[IdCultura]
-LEFT JOIN [Variedade] [variedade] ON [variedade].[Id] = [lavoura].[IdVariedade]
-INNER JOIN [Fazenda] [fazenda] ON [fazenda].[Id] = [lavoura].[IdFazenda]
-INNER JOIN [Talhao] [talhao] ON [talhao].[Id] = [lavoura].[IdTalhao]
-INNER JOIN [ContaContabil] [conta] ON [conta].[Id] = [partida].[IdContaContabil]
-LEFT JOIN [MovimentoDeEstoque] [movimento] ON [lancamento].[Origem] = 'MovimentoDeEstoque' AND [movimento].[Id] = [lancamento].[IdOrigem]
-LEFT JOIN [ItemDeEstoque] [insumo] ON [insumo].[Id] = [movimento].[IdItem]
-WHERE [lancamento].[IsPrevisao] = 0
+SELECT [AnoAgricola], [Safra], [Cultura], [Variedade], [Fazenda], [Talhao], [Area], [Etapa] AS [Fase],
+       [Operacao], [Classificacao], [Conta], [Insumo], [Valor]
+FROM [view_custoAgricolaPorEtapa]
 GO
 
 -- Data origins offered to the integrators (OrigemDeIntegracaoReader, /OrigensDeIntegracao).
