@@ -42,7 +42,7 @@ namespace BRANELORSmartClient
             };
 
             request.AddHeader("Content-Type", "application/json");
-            request.AddJsonBody(payload);
+            request.AddStringBody(JsonConvert.SerializeObject(payload), DataFormat.Json);
 
             var response = client.ExecutePost(request);
 
@@ -79,7 +79,7 @@ namespace BRANELORSmartClient
             };
 
             request.AddHeader("Content-Type", "application/json");
-            request.AddJsonBody(envelope);
+            request.AddStringBody(JsonConvert.SerializeObject(envelope), DataFormat.Json);
 
             var response = client.ExecutePost(request);
 

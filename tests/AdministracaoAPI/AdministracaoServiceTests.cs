@@ -226,6 +226,8 @@ namespace Tests.AdministracaoAPI
             Assert.Equal(0, servico.ConsultaPropriedadesDeDocumentoCompartilhado(sessao, arquivo).Id);
             servico.SalvaPropriedadesDeDocumentoCompartilhado(sessao, new PropriedadesDeDocumentoCompartilhadoDTO { IdArquivo = arquivo, IdTipoDeDocumento = tipo, Descricao = "Arrendamento" });
             Assert.Equal((tipo, "Arrendamento"), (servico.ConsultaPropriedadesDeDocumentoCompartilhado(sessao, arquivo).IdTipoDeDocumento.Value, servico.ConsultaPropriedadesDeDocumentoCompartilhado(sessao, arquivo).Descricao));
+            // A type a file names is not deleted.
+            Assert.False(servico.ExcluiTipoDeDocumento(sessao, tipo));
 
             servico.ReanexaArquivos(sessao, new[] { arquivo }, "CONTRATO DE COMPRA", new List<int> { 5, 6 }, 73);
             var anexos = servico.ListaArquivos(sessao, 73);

@@ -140,6 +140,10 @@ namespace Tests.Frota
             Assert.Equal("token-frota", dados<ParametrosDeIntegracaoBRANELORSmartDTO>(servico.ConsultaParametrosDeIntegracaoBRANELORSmart(banco.Sessao)).Token);
 
             Assert.True(servico.SincronizaBRANELORSmart(banco.Sessao, corpo(null)).IsSucesso);
+            // The server recorded each status with its reason (the stand-in writes a line for each).
+            var registrados = new[] { servidor.StandardOutput.ReadLine(), servidor.StandardOutput.ReadLine() };
+            Assert.Contains("abastecimento 21: SUCESSO ", registrados);
+            Assert.Contains(registrados, l => l.StartsWith("abastecimento 22: ERRO Ve") && l.Contains("Z00"));
             var saida = banco.Movimentos(tanque).Single(m => m.Natureza == "SAIDA");
             Assert.Equal((30.5m, 152.5m), (saida.Quantidade, saida.Valor));
             // Consumption account of the parameter, on the tractor's cost centre.
@@ -158,6 +162,7 @@ namespace Tests.Frota
             // Put back in the queue by hand, 22 is served again (and refused again).
             Assert.Equal("Informe um ID de abastecimento numérico.", erro(servico.RemoveAbastecimentoDaFilaBRANELORSmart(banco.Sessao, corpo(new { IdAbastecimento = "22a" }))));
             Assert.True(servico.RemoveAbastecimentoDaFilaBRANELORSmart(banco.Sessao, corpo(new { IdAbastecimento = "22", Motivo = "veículo cadastrado" })).IsSucesso);
+            Assert.Matches("^abastecimento 22: PENDENTE ve.culo cadastrado$", servidor.StandardOutput.ReadLine());
             Assert.True(servico.SincronizaBRANELORSmart(banco.Sessao, corpo(null)).IsSucesso);
             var eventos = dados<EventoBRANELORSmartDTO[]>(servico.ListaEventosBRANELORSmart(banco.Sessao, hoje));
             Assert.Equal(("remocaoManualDaFila", 1), (eventos[2].Origem, eventos[3].NumeroDeItens));

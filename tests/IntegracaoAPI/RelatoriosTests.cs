@@ -45,8 +45,9 @@ namespace Tests.IntegracaoAPI
         }
 
         /// <summary>
-        /// Budget 5 version 2, July 2050 to June 2051 (columns for the months of 2050): July budgets
-        /// 1000 and posts 800 (a forecast line and one after the period stay out), August 500 and none.
+        /// Budget 5 version 2, July 2050 to June 2051 (a column group for each of its twelve months): July
+        /// budgets 1000 and posts 800 (a forecast line and one after the period stay out), August 500 and
+        /// none, January 2051 700 and 650.
         /// </summary>
         [Fact]
         public void I10_orcado_e_realizado_por_conta_e_mes_no_periodo_do_orcamento()
@@ -56,14 +57,19 @@ namespace Tests.IntegracaoAPI
             var julho = Lancamento(new DateTime(2050, 7, 20));
             var previsto = Lancamento(new DateTime(2050, 7, 21), previsao: true);
             var depois = Lancamento(new DateTime(2051, 7, 5));
-            Grava(conta, orcamento, julho, previsto, depois);
+            var janeiro = Lancamento(new DateTime(2051, 1, 10));
+            Grava(conta, orcamento, julho, previsto, depois, janeiro);
             Grava(new VerbaDeOrcamentoEntity { IdOrcamento = orcamento.Id, IdContaContabil = conta.Id, Competencia = new DateTime(2050, 7, 1), Valor = 1000m },
                   new VerbaDeOrcamentoEntity { IdOrcamento = orcamento.Id, IdContaContabil = conta.Id, Competencia = new DateTime(2050, 8, 1), Valor = 500m },
-                  Partida(julho, conta.Id, 900m), Partida(julho, conta.Id, -100m), Partida(previsto, conta.Id, 999m), Partida(depois, conta.Id, 888m));
+                  new VerbaDeOrcamentoEntity { IdOrcamento = orcamento.Id, IdContaContabil = conta.Id, Competencia = new DateTime(2051, 1, 1), Valor = 700m },
+                  Partida(julho, conta.Id, 900m), Partida(julho, conta.Id, -100m), Partida(previsto, conta.Id, 999m), Partida(depois, conta.Id, 888m), Partida(janeiro, conta.Id, 650m));
 
             var csv = Csv($"/OrcadoRealizado/{Token}/5/2");
             Assert.Equal(new[] { "Conta", "07/2050 Orcado", "07/2050 Realizado", "07/2050 Diferença", "07/2050 %" }, csv[0].Take(5));
-            Assert.Equal(25, csv[0].Length);
+            Assert.Equal(49, csv[0].Length);
+            Assert.Equal("06/2051 %", csv[0].Last());
+            var linha = Linha(csv, "3.5 - COMBUSTÍVEIS");
+            Assert.Equal((700m, 650m), (decimal.Parse(linha["01/2051 Orcado"]), decimal.Parse(linha["01/2051 Realizado"])));
             Assert.Equal(new[] { "3.5 - COMBUSTÍVEIS" }.Concat(new[] { 1000m, 800m, -200m, 80m, 500m, 0m, -500m, 0m }.Select((x, i) => x.ToString("0.00") + (i % 4 == 3 ? "%" : ""))),
                          csv.Single(l => l[0].Contains("COMBUSTÍVEIS")).Take(9));
             Assert.Equal("Orçamento não encontrado.", texto($"/OrcadoRealizado/{Token}/5/3"));

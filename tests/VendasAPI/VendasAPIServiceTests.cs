@@ -296,6 +296,8 @@ namespace Tests.VendasAPI
             Assert.Equal("Operação não permitida para nota não transmitida!", erro(servico.GeraDanfe(sessao, corpo(idNota))));
             // No vault here: the server cannot sign, so the client signs (as the test does with NFeService and its certificate).
             Assert.False(dados<bool>(servico.IsAssinaturaDeNFeNoServidor(sessao, "1")));
+            const string semCertificado = "Não há certificado digital válido armazenado no servidor para esta empresa.";
+            Assert.Equal(semCertificado, erro(servico.AssinaETransmiteNFe(sessao, corpo(idNota))));
             var assinado = grava(r =>
             {
                 var nfe = new VeldeVik.localServices.NFeService(r);
@@ -308,8 +310,9 @@ namespace Tests.VendasAPI
             Assert.Equal("100", retorno.CStat);
             Assert.Equal("Operação não permitida para nota autorizada!", erro(servico.TransmiteNFe(sessao, corpo(new EnvelopeArquivoXmlDTO { Id = idNota, ArquivoXml = assinado }))));
             Assert.Contains(retorno.ChaveDeAcesso, Encoding.GetEncoding("ISO-8859-1").GetString(servico.GeraDanfe(sessao, corpo(idNota)).DadosAsByteArray));
-            // Signing a cancellation on the server needs the issuer's certificate from the vault, which has none here.
-            Assert.False(servico.AssinaETransmiteCancelamentoDeNFe(sessao, corpo(new SolicitacaoDeEventoDeNFeDTO { IdNota = idNota, Texto = "Venda desfeita pelo cliente." })).IsSucesso);
+            // Signing an event on the server needs the issuer's certificate from the vault, which has none here.
+            Assert.Equal(semCertificado, erro(servico.AssinaETransmiteCancelamentoDeNFe(sessao, corpo(new SolicitacaoDeEventoDeNFeDTO { IdNota = idNota, Texto = "Venda desfeita pelo cliente." }))));
+            Assert.Equal(semCertificado, erro(servico.AssinaETransmiteCartaDeCorrecaoDeNFe(sessao, corpo(new SolicitacaoDeEventoDeNFeDTO { IdNota = idNota, Texto = "Peso corrigido para 1000 kg." }))));
             // A cancellation the client obtained from SEFAZ is recorded.
             Assert.True(servico.RegistraCancelamentoDeNFe(sessao, corpo(new NotaFiscalDeSaidaDTO.EventoDTO { IdNota = idNota, CodigoSituacao = "135", NomeEvento = "Cancelamento", DataEHora = DateTime.Now })).IsSucesso);
             Assert.Equal("Cancelada", grava(r => r.NotasFiscaisDeSaida.Consulta(idNota).SituacaoNFe));
@@ -337,6 +340,12 @@ namespace Tests.VendasAPI
             Assert.Equal("Operação não permitida para MDFe encerrado!", erro(servico.ExcluiMDFe(sessao, corpo(salvo.Id))));
             mdfe.Id = salvo.Id;
             Assert.Equal("Operação não permitida para MDFe encerrado!", erro(servico.SalvaMDFe(sessao, corpo(mdfe))));
+            // With the MDF-e's own automatic numbering only the last manifest is deleted.
+            mdfe.Id = 0;
+            var (segundo, terceiro) = (dados<IdentificadorDTO>(servico.SalvaMDFe(sessao, corpo(mdfe))), dados<IdentificadorDTO>(servico.SalvaMDFe(sessao, corpo(mdfe))));
+            Assert.Equal(("2", "3"), (segundo.Dados, terceiro.Dados));
+            Assert.Equal("Exclusão não permitida para impedir quebra de sequência da numeração!", erro(servico.ExcluiMDFe(sessao, corpo(segundo.Id))));
+            Assert.True(servico.ExcluiMDFe(sessao, corpo(terceiro.Id)).IsSucesso);
         }
 
         [Fact]
@@ -384,6 +393,11 @@ namespace Tests.VendasAPI
             // An authorised bill in production is not deleted.
             Assert.True(servico.RegistraAutorizacaoDeUsoDeCTe(sessao, corpo(new AvisoDeAutorizacaoDeUsoDeCTeDTO { IdCTe = outro.Id, ChaveDeAcesso = "51" + new string('3', 42), NumeroProtocoloAutorizacao = "151000000000009", ArquivoXml = "<cteProc/>" })).IsSucesso);
             Assert.Equal("Operação não permitida para CTe autorizado!", erro(servico.ExcluiCTe(sessao, corpo(outro.Id))));
+            // With the CT-e's own automatic numbering only the last one is deleted.
+            grava(r => { r.Db.GetTable<InscricaoEstadualEntity>().Cast<InscricaoEstadualEntity>().Where(i => i.Id == c.IdInscricao).Single().IsNumeracaoAutomaticaCTe = true; r.SubmitChanges(); return 0; });
+            var (penultimo, ultimo) = (dados<IdentificadorDTO>(servico.SalvaCTe(sessao, corpo(cte()))).Id, dados<IdentificadorDTO>(servico.SalvaCTe(sessao, corpo(cte()))).Id);
+            Assert.Equal("Exclusão não permitida para impedir quebra de sequência da numeração!", erro(servico.ExcluiCTe(sessao, corpo(penultimo))));
+            Assert.True(servico.ExcluiCTe(sessao, corpo(ultimo)).IsSucesso);
         }
 
         [Fact]

@@ -156,7 +156,7 @@ GO
 CREATE TABLE [PropriedadesDeDocumentoCompartilhado] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [IdArquivo] int NOT NULL,
-    [IdTipoDeDocumento] int NULL,
+    [IdTipoDeDocumento] int NULL REFERENCES [TipoDeDocumento] ([Id]),
     [Descricao] nvarchar(max) NULL,
     [TimeStamp] rowversion NOT NULL
 )

@@ -303,6 +303,7 @@ namespace VeldeVik.services
         /// The two flags arrive as path strings, not booleans. The implementation decides how to
         /// interpret their text.
         /// </summary>
+        [OperationContract]
         [WebInvoke(Method = "GET",
             UriTemplate = "/FretesDeVendas/{sessionId}/{incluirFretesALiquidar}/{incluirFretesLiquidados}",
             ResponseFormat = WebMessageFormat.Json)]

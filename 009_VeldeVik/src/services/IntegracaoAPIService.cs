@@ -1614,16 +1614,16 @@ namespace VeldeVik.services
 
                 var titulos = new List<string>() { "Conta" };
 
-                // Columns are built only for the months of DataInicial's year that fall between
-                // the budget's start and end. Example: a budget from 01/07/2023 to 30/06/2024 gets
-                // columns for 07/2023 through 12/2023.
-                for (int m = 1; m <= 12; m++)
+                // Columns are built for the budget's months from its start up to its end, at most
+                // twelve. Example: a budget from 01/07/2023 to 30/06/2024 gets columns for 07/2023
+                // through 06/2024.
+                for (int i = 0; i < 12; i++)
                 {
-                    var competencia = new DateTime(orcamento.DataInicial.Year, m, 1);
+                    var competencia = new DateTime(orcamento.DataInicial.Year, orcamento.DataInicial.Month, 1).AddMonths(i);
 
                     // The header loop and the value loop apply the same month filter, so each row
                     // has four values for every header month.
-                    if (competencia < orcamento.DataInicial || competencia > orcamento.DataFinal) continue;
+                    if (competencia > orcamento.DataFinal) break;
 
                     var mesAno = competencia.ToString("MM/yyyy");
 
@@ -1648,11 +1648,13 @@ namespace VeldeVik.services
 
                     valores.Add(v.DescricaoDaConta);
 
-                    for (int m = 1; m <= 12; m++)
+                    for (int i = 0; i < 12; i++)
                     {
-                        var competencia = new DateTime(orcamento.DataInicial.Year, m, 1);
+                        var competencia = new DateTime(orcamento.DataInicial.Year, orcamento.DataInicial.Month, 1).AddMonths(i);
 
-                        if (competencia < orcamento.DataInicial || competencia > orcamento.DataFinal) continue;
+                        if (competencia > orcamento.DataFinal) break;
+
+                        var m = competencia.Month;
 
                         // The monthly values are read by reflection from properties named with
                         // two-digit months, e.g. ValorOrcado03 for March. Renaming those

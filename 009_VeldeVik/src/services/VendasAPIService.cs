@@ -729,6 +729,7 @@ namespace VeldeVik.services
             try
             {
                 WorkingUnit.Init(sessionId);
+                WorkingUnit.StartTransaction();
                 var repositorio = new Repositorio();
                 var solicitacao = extraiSolicitacaoDeEvento(inputStream);
                 var nota = consultaNotaParaEvento(repositorio, solicitacao.IdNota);
@@ -813,6 +814,7 @@ namespace VeldeVik.services
             try
             {
                 WorkingUnit.Init(sessionId);
+                WorkingUnit.StartTransaction();
                 var repositorio = new Repositorio();
                 var solicitacao = extraiSolicitacaoDeEvento(inputStream);
                 var nota = consultaNotaParaEvento(repositorio, solicitacao.IdNota);
@@ -928,6 +930,7 @@ namespace VeldeVik.services
             try
             {
                 WorkingUnit.Init(sessionId);
+                WorkingUnit.StartTransaction();
                 var repositorio = new Repositorio();
                 var retornoSefaz = new RetornoSefazDTO();
 
@@ -1992,7 +1995,7 @@ namespace VeldeVik.services
                 // With automatic numbering, only the highest number can be deleted, so the
                 // sequence keeps no gaps. Example: with last 120, deleting 118 is refused and
                 // deleting 120 is allowed.
-                if (mdfe.IsAmbienteProducao && mdfe.InscricaoEstadual.IsNumeracaoAutomatica)
+                if (mdfe.IsAmbienteProducao && mdfe.InscricaoEstadual.IsNumeracaoAutomaticaMDFe)
                 {
                     var numeroDoUltimoManifesto = repositorio.MDFes.ConsultaNumeroDoUltimoManifesto(mdfe.IdInscricaoEstadual);
                     var numeroDoManifestoConsultado = mdfe.NumeroDoManifesto.ToInt();
@@ -2502,7 +2505,7 @@ namespace VeldeVik.services
 
                 // Only the highest CTe number can be deleted when numbering is automatic. Example:
                 // with last 300, deleting 299 is refused.
-                if (cte.IsAmbienteProducao && cte.InscricaoEstadual.IsNumeracaoAutomatica)
+                if (cte.IsAmbienteProducao && cte.InscricaoEstadual.IsNumeracaoAutomaticaCTe)
                 {
                     var numeroDoUltimoCTe = repositorio.CTes.ConsultaNumeroDoUltimoCTe(cte.IdInscricaoEstadual);
                     var numeroDoCTeConsultado = cte.Identificacao.NumeroDoCTe.ToInt();
