@@ -5,9 +5,7 @@ using DataAccess.Context;
 using DataAccess.Reader;
 using DataTransfer.DTO;
 using Domain.Compras;
-using Infra.NFe;
 using Infra.TypeExtension;
-using nfe400;
 using Xunit;
 
 namespace Tests.ComprasAPI
@@ -77,21 +75,28 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C6_xml_da_nfe_lido_para_o_arquivo_e_outros_documentos_deixados_de_lado()
+        public void C6_xmls_armazenados_criam_o_resumo_da_nfe_e_outros_documentos_ficam_de_lado()
         {
-            const string xml = "<nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\"><NFe><infNFe Id=\"NFe43250511222333000144550010000012341000012345\" versao=\"4.00\">" +
-                               "<ide><cUF>43</cUF><natOp>VENDA DE MERCADORIA</natOp><mod>55</mod><serie>1</serie><nNF>1234</nNF><dhEmi>2025-05-10T09:15:00-03:00</dhEmi><tpNF>1</tpNF></ide>" +
+            const string chave = "43250511222333000144550010000056781000056789";
+            const string xml = "<nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\"><NFe><infNFe Id=\"NFe" + chave + "\" versao=\"4.00\">" +
+                               "<ide><cUF>43</cUF><natOp>VENDA DE MERCADORIA</natOp><mod>55</mod><serie>1</serie><nNF>5678</nNF><dhEmi>2025-05-10T09:15:00-03:00</dhEmi><tpNF>1</tpNF></ide>" +
                                "<emit><CNPJ>11222333000144</CNPJ><xNome>AGROPECUÁRIA BOA SAFRA</xNome><IE>0961234567</IE></emit>" +
                                "<dest><CPF>12345678909</CPF><xNome>JOÃO</xNome><IE>ISENTO</IE></dest>" +
                                "<total><ICMSTot><vBC>0.00</vBC><vNF>1500.50</vNF></ICMSTot></total></infNFe></NFe></nfeProc>";
-            var nota = Assert.IsType<TNFeInfNFe>(new NFeDeserializer().Deserialize(xml.ToMemoryStream()));
-            Assert.Equal(("NFe43250511222333000144550010000012341000012345", "1234", "1", "VENDA DE MERCADORIA", 1, "1500.50"),
-                         (nota.Id, nota.ide.nNF, nota.ide.serie, nota.ide.natOp, (int)nota.ide.tpNF, nota.total.ICMSTot.vNF));
-            Assert.Equal((ItemChoiceType2.CNPJ, "11222333000144", "AGROPECUÁRIA BOA SAFRA", "12345678909", "ISENTO"),
-                         (nota.emit.ItemElementName, nota.emit.Item, nota.emit.xNome, nota.dest.Item, nota.dest.IE));
+            var zip = new System.IO.MemoryStream();
+            using (var arquivo = new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true))
+                foreach (var (nome, conteudo) in new[] { ("nfe.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + xml), ("evento.xml", "<procEventoNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\"><evento/></procEventoNFe>") })
+                    using (var escrita = new System.IO.StreamWriter(arquivo.CreateEntry(nome).Open()))
+                        escrita.Write(conteudo);
+            var envelope = new EnvelopeDTO { Dados = Convert.ToBase64String(zip.ToArray()) };
+            var resposta = new VeldeVik.services.ComprasAPIService().ArmazenaXmls(banco.Sessao, new System.IO.MemoryStream(Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(envelope))));
+            Assert.True(resposta.IsSucesso, resposta.Mensagem);
 
-            var evento = new NFeDeserializer().Deserialize("<procEventoNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\"><evento/></procEventoNFe>".ToMemoryStream());
-            Assert.IsNotType<TNFeInfNFe>(evento);
+            var resumo = NaSessao(repositorio => repositorio.ResumosNFes.ListaResumosUsandoChaveDeAcesso(new[] { chave }).Single());
+            Assert.Equal((1500.50m, "5678", "1", "VENDA DE MERCADORIA", new DateTime(2025, 5, 10), 1, xml),
+                         (resumo.Valor, resumo.NumeroNotaFiscal, resumo.SerieNotaFiscal, resumo.NaturezaDaOperacao, resumo.DataDeEmissao, resumo.TipoDeOperacao, resumo.ArquivoXml));
+            Assert.Equal(("11222333000144", (string)null, "AGROPECUÁRIA BOA SAFRA", "12345678909", "ISENTO"),
+                         (resumo.Cnpj, resumo.Cpf, resumo.RazaoSocial, resumo.CnpjCpfDestinatario, resumo.InscricaoEstadualDestinatario));
         }
     }
 }

@@ -120,7 +120,7 @@ namespace Tests.GraosAPI
             Assert.True(servico.SalvaTabelaDeCustosDeRecepcao(banco.Sessao, corpo(lida)).IsSucesso);
             Assert.Equal((14m, 12m), dados<TabelaDeCustosDeRecepcaoDTO>(servico.ConsultaTabelaDeCustosDeRecepcao(banco.Sessao, id.ToString())).Faixas
                                        .Select(f => (f.Umidade, f.CustoPorTonelada)).Single());
-            Assert.Equal(new[] { "Faixa de umidade 14.0 informada mais de uma vez!" },
+            Assert.Equal(new[] { "Faixa de umidade 14,0 informada mais de uma vez!" },
                          erro(servico.SalvaTabelaDeCustosDeRecepcao(banco.Sessao, corpo(new TabelaDeCustosDeRecepcaoDTO { Nome = "X", IdItemDeEstoque = banco.Soja,
                              Faixas = { new TabelaDeCustosDeRecepcaoDTO.Faixa { Umidade = 14m }, new TabelaDeCustosDeRecepcaoDTO.Faixa { Umidade = 14m } } })))
                              .Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));

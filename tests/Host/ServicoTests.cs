@@ -24,13 +24,18 @@ namespace Tests.Host
         private static Process inicia(string pasta)
         {
             File.Delete(Path.Combine(pasta, "selleZa.log"));
+            // A stop that Mono's ServiceHost.Abort race ends after OnStop leaves mono-service's lock
+            // file behind (README), and mono-service then refuses to start.
+            File.Delete(Path.Combine(pasta, "VeldeVik.lock"));
             var inicio = new ProcessStartInfo("mono-service", "--no-daemon -d:" + pasta + " -l:" + Path.Combine(pasta, "VeldeVik.lock") + " VeldeVik.exe")
             {
                 UseShellExecute = false
             };
             // As the README's start command: each of the 44 hosts keeps a pool thread waiting, and
-            // Mono's pool grows so slowly past them that the first request waits over a minute.
+            // Mono's pool grows so slowly past them that the first request waits over a minute; the
+            // culture the code is written for, pt-BR, comes from LANG.
             inicio.EnvironmentVariables["MONO_THREADS_PER_CPU"] = "50";
+            inicio.EnvironmentVariables["LANG"] = "pt_BR.UTF-8";
             var servico = Process.Start(inicio);
             var relogio = Stopwatch.StartNew();
             string log = Path.Combine(pasta, "selleZa.log");
@@ -104,6 +109,7 @@ namespace Tests.Host
                 var packings = get(endereco + "PackingAPIService.svc/PackingHouses/" + sessionId);
                 Assert.True(packings.IsSucesso, packings.Mensagem);
                 Assert.Equal("[]", packings.Dados);
+                Assert.True(get(endereco + "VendasAPIService.svc/FretesDeVendas/" + sessionId + "/true/false").IsSucesso);
 
                 para(servico);
                 Assert.Contains(sessionId, File.ReadAllText(Path.Combine(pasta, "Sessoes.xml")));

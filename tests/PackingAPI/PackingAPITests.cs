@@ -282,7 +282,7 @@ namespace Tests.PackingAPI
             Assert.Equal(new object[] { 3, 30m, 3 }, new object[] { lido.Caixas, lido.Volume, lido.CaixasDetalhadas.Count });
             var movimentos = le(db => db.GetTable<MovimentoDeEstoque>().Where(m => m.Origem == "Pallet de produção packing" && m.IdOrigem == pallet).ToList());
             Assert.Equal(new[] { "ENTRADA:" + f.UvaEmbalada + ":30:64.50", "SAIDA:" + f.Caixa + ":3:4.50", "SAIDA:" + f.Uva + ":30:60.00" }.OrderBy(s => s, StringComparer.Ordinal),
-                movimentos.Select(m => $"{m.Natureza}:{m.IdItem}:{m.Quantidade:0}:{m.Valor:0.00}").OrderBy(s => s, StringComparer.Ordinal));
+                movimentos.Select(m => FormattableString.Invariant($"{m.Natureza}:{m.IdItem}:{m.Quantidade:0}:{m.Valor:0.00}")).OrderBy(s => s, StringComparer.Ordinal));
             Assert.Equal(2, le(db => db.GetTable<LancamentoContabilEntity>().Count(l => l.Origem == "Pallet de produção packing" && l.IdOrigem == pallet)));
             // Reserved ids are not handed out again, though no box was saved with them.
             var reservados = dados<List<int>>(servico.GeraIdsDeNovasCaixas(f.Sessao, "2"));
@@ -383,7 +383,7 @@ namespace Tests.PackingAPI
             });
             var filtro = new { DataInicial = dia, DataFinal = dia, IdPackingHouse = f.Packing };
             var premio = dados<ProducaoEPremioDasEmbaladeirasDTO>(servico.ListaProducaoEPremioDasEmbaladeiras(f.Sessao, corpo(filtro)));
-            Assert.Equal(new[] { "ANA:1:10:0:5.00", "MARIA:2:20:15:10.00" }, premio.Itens.Select(i => $"{i.NomeDaEmbaladeira}:{i.ProducaoCaixas}:{i.ProducaoKg:0}:{i.MetaKg:0}:{i.Premio:0.00}"));
+            Assert.Equal(new[] { "ANA:1:10:0:5.00", "MARIA:2:20:15:10.00" }, premio.Itens.Select(i => FormattableString.Invariant($"{i.NomeDaEmbaladeira}:{i.ProducaoCaixas}:{i.ProducaoKg:0}:{i.MetaKg:0}:{i.Premio:0.00}")));
             var porTamanho = dados<ProducaoDasEmbaladeirasPorTamanhoDeCaixaDTO>(servico.ListaProducaoDasEmbaladeirasPorTamanhoDeCaixa(f.Sessao, corpo(filtro)));
             Assert.Equal(10m, porTamanho.TamanhosDeCaixas.Single().PesoLiquido);
             Assert.Equal(new[] { 2 }, porTamanho.Itens.Single(i => i.NomeDaEmbaladeira == "MARIA").ProducaoCaixas);
