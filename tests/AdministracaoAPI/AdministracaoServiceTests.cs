@@ -235,6 +235,7 @@ namespace Tests.AdministracaoAPI
             Assert.All(anexos, a => Assert.Equal("CONTRATO DE COMPRA", a.Origem));
             Assert.Equal(new byte[] { 7 }, servico.ConsultaArquivo(sessao, anexos[0].Id).Conteudo);
             servico.ExcluiArquivos(sessao, new[] { arquivo });
+            Assert.True(servico.ExcluiTipoDeDocumento(sessao, tipo));
             servico.ExcluiPasta(sessao, pasta.Id);
             Assert.Null(servico.ConsultaPasta(sessao, pasta.Id));
         }

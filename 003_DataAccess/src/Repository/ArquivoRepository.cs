@@ -41,6 +41,8 @@ namespace DataAccess.Repository
             var ids = idsArquivos.ToList();
             var tabela = Db.GetTable<ArquivoEntity>();
             tabela.DeleteAllOnSubmit(tabela.Cast<ArquivoEntity>().Where(a => ids.Contains(a.Id)).ToList());
+            var propriedades = Db.GetTable<PropriedadesDeDocumentoCompartilhadoEntity>();
+            propriedades.DeleteAllOnSubmit(propriedades.Where(p => ids.Contains(p.IdArquivo)).ToList());
         }
 
         public void AlteraPasta(IEnumerable<int> idsArquivos, int idPasta)
