@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Threading;
 using DataTransfer.DTO;
 using Newtonsoft.Json;
@@ -58,10 +59,18 @@ namespace Tests.Host
             Assert.True(servico.WaitForExit(30000), "O serviço não parou.");
         }
 
+        /// <summary>
+        /// Each request on a connection of its own (Connection: close): while Mono's pool is still giving the
+        /// hosts' listener loops their threads, a request on a kept-alive connection can wait past the
+        /// listener's 15-second keep-alive timeout, whose callback then closes the connection unanswered (README).
+        /// </summary>
         private static ApiResponseDTO get(string endereco)
         {
-            using (var web = new WebClient())
-                return JsonConvert.DeserializeObject<ApiResponseDTO>(web.DownloadString(endereco));
+            var pedido = (HttpWebRequest)WebRequest.Create(endereco);
+            pedido.KeepAlive = false;
+            using (var resposta = pedido.GetResponse())
+            using (var leitor = new StreamReader(resposta.GetResponseStream()))
+                return JsonConvert.DeserializeObject<ApiResponseDTO>(leitor.ReadToEnd());
         }
 
         [Fact]
@@ -94,7 +103,10 @@ namespace Tests.Host
                 // The schema check created the configured database with its administrator.
                 Assert.True(File.Exists(Path.Combine(pasta, "Bancos", "TESTE_HOST.sqlite")));
 
-                var fabrica = new ChannelFactory<IAutenticacaoService>(new BasicHttpBinding(), new EndpointAddress(endereco + "AutenticacaoService.svc"));
+                // basicHttpBinding without keep-alive, as get() above.
+                var soap = new CustomBinding(new BasicHttpBinding());
+                soap.Elements.Find<HttpTransportBindingElement>().KeepAliveEnabled = false;
+                var fabrica = new ChannelFactory<IAutenticacaoService>(soap, new EndpointAddress(endereco + "AutenticacaoService.svc"));
                 try
                 {
                     var cliente = fabrica.CreateChannel();
