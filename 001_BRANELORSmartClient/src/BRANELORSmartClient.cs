@@ -24,6 +24,15 @@ namespace BRANELORSmartClient
             request.AddQueryParameter("hora_inicio", "00:01");
 
             var response = client.Execute(request);
+            // A reply with a body is read even on an HTTP error, so the caller reports the
+            // server's own code and message; only a reply without one fails here.
+            if (string.IsNullOrWhiteSpace(response.Content))
+            {
+                throw new Exception(string.Format(
+                    "BRANELORSmart: falha ao importar abastecimentos - {0} {1}",
+                    response.StatusCode,
+                    response.ErrorMessage).Trim());
+            }
             AbastecimentosResponseDTO abastecimentos = JsonConvert.DeserializeObject<AbastecimentosResponseDTO>(response.Content);
 
             return abastecimentos;
