@@ -134,17 +134,17 @@ namespace BusinessObjects.manager
 				formula.DataDaInativacao = DateTime.Today;
 			}
 
-			// This must be submitted before the current-formula lookup below, so the query sees
-			// the previous formulas as closed.
+			// The previous formulas are closed in a submit of their own, before any new version
+			// is inserted.
 			db.SubmitChanges();
 
 			//Se a fórmula já tem data de ativação ou data de inativação ela precisa
 			//ser versionada para poder voltar a ser ativa
+			var idFormulaAtiva = formulaDeRacao.Id;
 			if (formulaDeRacao.DataDaInativacao != null || formulaDeRacao.DataDaAtivacao != null)
 			{
-				// This throws when no formula is current, so the null check on the next version
-				// number is never reached with null.
-				var formulaVigente = ConsultaFormulaVigente(formulaDeRacao.IdProduto);
+				// The new version follows the highest version already stored for the product.
+				var ultimaVersao = NumeroDaUltimaVersao(formulaDeRacao.IdProduto);
 
 				var novaFormula = new FormulaDeRacao();
 
@@ -153,13 +153,14 @@ namespace BusinessObjects.manager
 				novaFormula.DataDaInativacao = null;
 				novaFormula.IdProduto = formulaDeRacao.IdProduto;
 				novaFormula.IdUsuario = formulaDeRacao.IdUsuario;
-				novaFormula.Versao = (formulaVigente == null) ? 1 : formulaVigente.Versao + 1;
+				novaFormula.Versao = ultimaVersao + 1;
 
 				db.GetTable<FormulaDeRacao>().InsertOnSubmit(novaFormula);
 
 				// Submitted here so the new formula receives its generated Id before its items
 				// reference it.
 				db.SubmitChanges();
+				idFormulaAtiva = novaFormula.Id;
 
 				var itensDeFormula = db.GetTable<ItemDeFormulaDeRacao>();
 				var itemProduto = db.GetTable<DataAccess.Entity.ItemDeEstoqueEntity>();
@@ -214,7 +215,7 @@ namespace BusinessObjects.manager
 				}
 			}
 
-			return Consulta(formulaDeRacao.Id);
+			return Consulta(idFormulaAtiva);
 		}
 
 		public FormulaDeRacao Desativa(FormulaDeRacao formulaDeRacao)
