@@ -84,13 +84,13 @@ namespace DataAccess.DAO {
 
 		/// <summary>
 		/// Applies each ingredient's state, then submits everything in one call. Deleted rows with
-		/// Id 0 were never stored, so they are skipped. Id 0 or below otherwise means a new row to
+		/// Id 0 or below were never stored, so they are skipped. Id 0 or below otherwise means a new row to
 		/// insert.
 		/// </summary>
 		public void Salva(IEnumerable<IngredienteDeBatelada> ingredientes) {
 			foreach (var i in ingredientes) {
 				if (i.State == Infra.Type.State.DELETED) {
-					if (i.Id != 0) {
+					if (i.Id > 0) {
 						// Attach only untracked entities, because attaching one the context
 						// already tracks throws.
 						if (db.GetTable<IngredienteDeBatelada>( ).GetOriginalEntityState( i ) == null)
@@ -99,8 +99,10 @@ namespace DataAccess.DAO {
 					}
 				} else {
 					if (i.Id > 0) {
+						// Attached as modified, so SubmitChanges updates the row; its TimeStamp
+						// still refuses an edit made over a newer one.
 						if (db.GetTable<IngredienteDeBatelada>( ).GetOriginalEntityState( i ) == null)
-							db.GetTable<IngredienteDeBatelada>( ).Attach( i );
+							db.GetTable<IngredienteDeBatelada>( ).Attach( i, true );
 					} else {
 						db.GetTable<IngredienteDeBatelada>( ).InsertOnSubmit( i );
 					}
