@@ -30,13 +30,13 @@ namespace DataAccess.Reader
 		private void montaSumariosDosGrupos()
 		{
 			var detalhes = relatorio.Details;
-			var grupo = new ContasAPagarPorVencimentoDTO.Item();
+			ContasAPagarPorVencimentoDTO.Item grupo = null;
 			relatorio.Details = new List<ContasAPagarPorVencimentoDTO.Item>();
 			foreach (var detalhe in detalhes)
 			{
-				// The first header starts with a null date, so rows with no due date still open a
+				// The first row always opens a group, so rows with no due date still open a
 				// group, captioned with an empty string.
-				if (!detalhe.DataVencimento.Equals(grupo.DataVencimento))
+				if (grupo == null || !detalhe.DataVencimento.Equals(grupo.DataVencimento))
 				{
 					grupo = new ContasAPagarPorVencimentoDTO.Item()
 					{
