@@ -62,8 +62,8 @@ namespace DataAccess.Reader
         #endregion Propriedades
 
         /// <summary>
-        /// Reused across calls: a second ListaMovimentos on the same instance appends to the rows
-        /// already loaded, so the opening balance and movements would appear twice.
+        /// Reused across calls: each ListaMovimentos starts it over with a fresh list of rows,
+        /// so the opening balance and movements of an earlier call are not carried over.
         /// </summary>
         private readonly MovimentosDeRebanhoDTO movimentos = new MovimentosDeRebanhoDTO { Movimentos = new List<MovimentosDeRebanhoDTO.Movimento>() };
 
@@ -82,6 +82,7 @@ namespace DataAccess.Reader
 
             // The opening balance must be added before the period's movements: it is the first
             // row, and CalculaSaldos works through the list in this order.
+            movimentos.Movimentos = new List<MovimentosDeRebanhoDTO.Movimento>();
             carregaSaldoInicial(querySaldoInicial, dataInicial);
 
             carregaMovimentosDoPeriodo(queryMovimentosDoPeriodo);
