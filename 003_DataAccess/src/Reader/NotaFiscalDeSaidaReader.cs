@@ -436,7 +436,7 @@ namespace DataAccess.Reader
                 // Max over an empty set of numbers throws, and a stored number that fails ToInt
                 // may throw too; both cases fall back to 0, so the first invoice of a new
                 // registration is numbered from 0.
-                return numeroNotas.Max().ToInt();
+                return numeroNotas.AsEnumerable().Select(n => n.ToInt()).Max();
             }
             catch (Exception)
             {
