@@ -181,10 +181,10 @@ namespace DataAccess.Reader {
             List<NotaFiscalDeServicosDTO> notas = notaQuery.ToList();
             List<int> idsNotas = notaQuery.Select(n => n.Id).ToList();
 
-            var itensQ = QueryItens.Where(item => idsNotas.Contains(item.IdNota));
-            var receitasQ = QueryReceitas.Where(receita => idsNotas.Contains(receita.IdNota));
-            var impostosQ = QueryImpostos.Where(imposto => idsNotas.Contains(imposto.IdNota));
-            var reembolsosQ = QueryReembolsos.Where(reembolso => idsNotas.Contains(reembolso.IdNota));
+            var itensQ = ids(idsNotas).SelectMany(lote => QueryItens.Where(item => lote.Contains(item.IdNota)).ToList());
+            var receitasQ = ids(idsNotas).SelectMany(lote => QueryReceitas.Where(receita => lote.Contains(receita.IdNota)).ToList());
+            var impostosQ = ids(idsNotas).SelectMany(lote => QueryImpostos.Where(imposto => lote.Contains(imposto.IdNota)).ToList());
+            var reembolsosQ = ids(idsNotas).SelectMany(lote => QueryReembolsos.Where(reembolso => lote.Contains(reembolso.IdNota)).ToList());
 
             var itens = itensQ.ToLookup(i => i.IdNota);
             var receitas = receitasQ.ToLookup(i => i.IdNota);
