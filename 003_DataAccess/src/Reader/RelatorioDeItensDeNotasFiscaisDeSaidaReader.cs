@@ -59,8 +59,8 @@ namespace DataAccess.Reader
         }
 
         /// <summary>
-        /// Created once per reader instance. Every call to GeraRelatorio appends to this same Notas
-        /// list and returns this same object.
+        /// Created once per reader instance. GeraRelatorio does not use it; each call builds and
+        /// returns its own report.
         /// </summary>
         private readonly RelatorioDeItensDeNotasFiscaisDeSaidaDTO relatorio = new RelatorioDeItensDeNotasFiscaisDeSaidaDTO
         {
@@ -99,6 +99,10 @@ namespace DataAccess.Reader
         /// </summary>
         public RelatorioDeItensDeNotasFiscaisDeSaidaDTO GeraRelatorio(DateTime dataInicial, DateTime dataFinal)
         {  
+            var relatorio = new RelatorioDeItensDeNotasFiscaisDeSaidaDTO
+            {
+                Notas = new System.Collections.Generic.List<RelatorioDeItensDeNotasFiscaisDeSaidaDTO.NotaDTO>()
+            };
             var itensPorNota = QueryItens.Where(i => i.DataDeEmissao >= dataInicial && i.DataDeEmissao <= dataFinal).ToLookup(i => i.IdNota);
             // Volumes are looked up per invoice. A lookup returns an empty sequence for an invoice
             // with no volumes, not null.
