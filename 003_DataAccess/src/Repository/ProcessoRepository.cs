@@ -88,13 +88,17 @@ namespace DataAccess.Repository
         /// <param name="idProcesso"></param>
         public void ExcluiProcesso(int idProcesso)
         {
-            // Only the process row is queued for deletion. Its events are not removed here.
+            // The process row and its events are queued for deletion.
             var processo = Db.GetTable<ProcessoEntity>().Cast<ProcessoEntity>().Where(p => p.Id == idProcesso).FirstOrDefault();
             if (processo == null)
             {
                 // A missing id throws instead of being ignored, so a second delete of the same
                 // process fails.
                 throw new Exception(String.Format("Processo {0} não encontrado!", idProcesso));
+            }
+            foreach (var evento in Db.GetTable<EventoDeProcessoEntity>().Where(e => e.IdProcesso == idProcesso).ToList())
+            {
+                Db.GetTable<EventoDeProcessoEntity>().DeleteOnSubmit(evento);
             }
             Db.GetTable<ProcessoEntity>().DeleteOnSubmit(processo);
         }
