@@ -468,7 +468,14 @@ namespace Domain.ContabilidadeGerencial
                 List<int> idsDocumentos = grupo.Distinct().ToList();
 
                 ReclassificacaoRepository.AlteraAnoAgricola(grupo.Key, idsDocumentos, comando.IdAnoAgricolaDestino);
-                DocumentosReclassificados.Add(grupo.Key, idsDocumentos);
+                if (DocumentosReclassificados.TryGetValue(grupo.Key, out List<int> jaReclassificados))
+                {
+                    jaReclassificados.AddRange(idsDocumentos);
+                }
+                else
+                {
+                    DocumentosReclassificados.Add(grupo.Key, idsDocumentos);
+                }
             }
 
             List<int> ids = lancamentos.Select(l => l.Id).ToList();
