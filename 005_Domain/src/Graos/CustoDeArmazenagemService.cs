@@ -375,17 +375,19 @@ namespace Domain.Graos
             var idLocalDeArmazenagem = hcCustos.Values.First().IdLocalDeArmazenagem;
             var idItemEstoque = hcCustos.Values.First().IdItemDeEstoque;
             var custos = repositorio.CustosDeArmazenagem.ListaCustos(idLocalDeArmazenagem, idItemEstoque);
-            var anoInicial = custos.Min(c => c.Ano);
-            var mesInicial = custos.Where(c => c.Ano == anoInicial).Min(c => c.Mes);
-            var numeroDaQuinzenaInicial = custos.Where(c => c.Ano == anoInicial && c.Mes == mesInicial).Min(c => c.NumeroDaQuinzena);
-            // This is the earliest fortnight stored for the local and item, and only that
-            // fortnight counts as before the start.
+            var custosEscolhidos = hcCustos.Values.Where(c => c.IdLocalDeArmazenagem == idLocalDeArmazenagem && c.IdItemDeEstoque == idItemEstoque).ToList();
+            var anoInicial = custosEscolhidos.Min(c => c.Ano);
+            var mesInicial = custosEscolhidos.Where(c => c.Ano == anoInicial).Min(c => c.Mes);
+            var numeroDaQuinzenaInicial = custosEscolhidos.Where(c => c.Ano == anoInicial && c.Mes == mesInicial).Min(c => c.NumeroDaQuinzena);
+            // This is the earliest chosen fortnight for the local and item. Stored fortnights
+            // before it keep their values and carry their stock into the recalculation.
             var quinzenaInicial = new Quinzena(anoInicial, mesInicial, numeroDaQuinzenaInicial);
 
             // atualização das quinzenas seguintes
             var custosEditados = new List<CustoDeArmazenagemBO>();
-            // An empty cost gives the first fortnight a previous stock and shrinkage of zero.
-            var custoQuinzenaAnterior = new CustoDeArmazenagemBO();
+            // Without a stored fortnight before the start, the first fortnight keeps its stored
+            // stock, which may carry a balance from before the first stored fortnight.
+            CustoDeArmazenagemBO custoQuinzenaAnterior = null;
             // This expects ListaCustos to return the costs in chronological order, since each
             // stock value builds on the one before.
             foreach (var custo in custos)
@@ -396,7 +398,8 @@ namespace Domain.Graos
                 {                    
                     // The stock is recalculated for every fortnight after a change, because
                     // zeroing shrinkage raises the stock of the following fortnight.
-                    custo.Estoque = custoQuinzenaAnterior.Estoque + custo.Entradas - custo.Saidas - custoQuinzenaAnterior.QuebraTecnica;
+                    if (custoQuinzenaAnterior != null)
+                        custo.Estoque = custoQuinzenaAnterior.Estoque + custo.Entradas - custo.Saidas - custoQuinzenaAnterior.QuebraTecnica;
                     if (hcCustos.ContainsKey(custo.Id)) custo.ZeraQuebraTecnica();
                     custosEditados.Add(custo);
                     custoQuinzenaAnterior = custo;
