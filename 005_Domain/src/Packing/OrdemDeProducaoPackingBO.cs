@@ -46,13 +46,14 @@ namespace Domain.Packing
                 }
 
                 idPackingHouse = value;
+
+                // Invalida a packing house
+                packingHouse = null;
+
                 // The navigation property is notified as well, since its value is reloaded from
                 // the new id.
                 OnPropertyChanged(mo.PackingHouse);
                 OnPropertyChanged(mo.IdPackingHouse);
-
-                // Invalida a packing house
-                packingHouse = null;
             }
         }
 
@@ -66,11 +67,12 @@ namespace Domain.Packing
                 }
 
                 idLavouraDeOrigem1 = value;
-                OnPropertyChanged(mo.LavouraDeOrigem1);
-                OnPropertyChanged(mo.IdLavouraDeOrigem1);
 
                 // Invalida a lavoura
                 lavouraDeOrigem1 = null;
+
+                OnPropertyChanged(mo.LavouraDeOrigem1);
+                OnPropertyChanged(mo.IdLavouraDeOrigem1);
             }
         }
 
@@ -84,11 +86,12 @@ namespace Domain.Packing
                 }
 
                 idLavouraDeOrigem2 = value;
-                OnPropertyChanged(mo.LavouraDeOrigem2);
-                OnPropertyChanged(mo.IdLavouraDeOrigem2);
 
                 // Invalida a lavoura
                 lavouraDeOrigem2 = null;
+
+                OnPropertyChanged(mo.LavouraDeOrigem2);
+                OnPropertyChanged(mo.IdLavouraDeOrigem2);
             }
         }
 
@@ -102,13 +105,14 @@ namespace Domain.Packing
                 }
 
                 idCliente = value;
-                // This notifies EmbalamentoProprio because the cached value depends on the client
-                // and is cleared below.
-                OnPropertyChanged(mo.EmbalamentoProprio);
-                OnPropertyChanged(mo.IdCliente);
 
                 // Invalida
                 embalamentoProprio = null;
+
+                // This notifies EmbalamentoProprio because the cached value depends on the client
+                // and was cleared above.
+                OnPropertyChanged(mo.EmbalamentoProprio);
+                OnPropertyChanged(mo.IdCliente);
             }
         }
 
@@ -433,6 +437,8 @@ namespace Domain.Packing
             // Balances are loaded once for all distinct items on the sheet, keyed by item id,
             // instead of once per item.
             Dictionary<int, SaldoDeEstoqueDTO> saldos = repositorio.SaldosDeEstoque.ListaSaldosAtuaisDoLocal(IdLocalDeArmazenagemEmbalagens, idsDeItens).ToDictionary(s => s.IdItem);
+            var quantidadesBaixadas = new Dictionary<int, decimal>();
+            var valoresBaixados = new Dictionary<int, decimal>();
 
             foreach (FichaTecnicaPackingBO.ItemBO itemDaFicha in pallet.FichaTecnica.Itens) {
                 // Missing and insufficient items are collected rather than thrown one by one, so a
@@ -444,12 +450,15 @@ namespace Domain.Packing
                 }
 
                 SaldoDeEstoqueDTO saldo = saldos[itemDaFicha.IdItemDeEstoque];
+                quantidadesBaixadas.TryGetValue(itemDaFicha.IdItemDeEstoque, out decimal quantidadeJaBaixada);
+                valoresBaixados.TryGetValue(itemDaFicha.IdItemDeEstoque, out decimal valorJaBaixado);
+                var saldoQuantidade = saldo.Quantidade - quantidadeJaBaixada;
                 // Quantity per box times boxes, rounded to 2 places before comparing with the
                 // balance. For example, 48 boxes × 0.025 gives 1.20.
                 var quantidade = decimal.Round((pallet.Caixas * itemDaFicha.Quantidade), 2);
 
-                if (quantidade > saldo.Quantidade) {
-                    sbMensagens.AppendLine(string.Format("Saldo insuficiente de {0} {1}! Saldo atual: {2}, quantidade a baixar: {3}", itemDaFicha.ItemDeEstoque.Nome, itemDaFicha.IdItemDeEstoque, saldo.Quantidade, quantidade));
+                if (quantidade > saldoQuantidade) {
+                    sbMensagens.AppendLine(string.Format("Saldo insuficiente de {0} {1}! Saldo atual: {2}, quantidade a baixar: {3}", itemDaFicha.ItemDeEstoque.Nome, itemDaFicha.IdItemDeEstoque, saldoQuantidade, quantidade));
                     continue;
                 }
 
@@ -473,14 +482,15 @@ namespace Domain.Packing
                     Repositorio = repositorio
                 };
 
-                // When the whole balance is consumed, the stored balance value is copied so the
-                // location's value reaches exactly zero. Otherwise quantity times average cost can
+                // When the rest of the balance is consumed (what earlier lines of the same item
+                // left), the stored value less what those lines took is copied, so the location's
+                // value reaches exactly zero. Otherwise quantity times average cost can
                 // leave a residue: 300 units worth 100.00 at average cost 0.3333 gives 99.99,
                 // leaving 0.01 behind. The zero test keeps an empty balance from being divided by
                 // zero.
-                if (baixaDeEmbalagem.Quantidade == saldo.Quantidade && baixaDeEmbalagem.Quantidade != 0) {
+                if (baixaDeEmbalagem.Quantidade == saldoQuantidade && baixaDeEmbalagem.Quantidade != 0) {
                     // Se estamos baixando o saldo todo, pegar o valor exato que está no saldo pra evitar diferenças de arredondamento
-                    baixaDeEmbalagem.Valor = saldo.Valor;
+                    baixaDeEmbalagem.Valor = saldo.Valor - valorJaBaixado;
                     // Average cost is derived back from the copied value and rounded to 4 places,
                     // while the value itself stays exact.
                     baixaDeEmbalagem.CustoMedio = decimal.Round(baixaDeEmbalagem.Valor / baixaDeEmbalagem.Quantidade, 4);
@@ -492,6 +502,8 @@ namespace Domain.Packing
                 }
 
                 baixas.Add(baixaDeEmbalagem);
+                quantidadesBaixadas[itemDaFicha.IdItemDeEstoque] = quantidadeJaBaixada + quantidade;
+                valoresBaixados[itemDaFicha.IdItemDeEstoque] = valorJaBaixado + baixaDeEmbalagem.Valor;
             }
 
             // Nothing is returned if any message was recorded, so callers never receive a partial
