@@ -113,7 +113,8 @@ namespace Tests.Packing
             });
             var reduzidas = politica.FaixasParaAMeta(750);
             Assert.Equal(new[] { (750m, 1000m, 0.02m), (1000m, 1500m, 0.03m) }, reduzidas.Select(f => (f.ProducaoInicialKg, f.ProducaoFinalKg, f.ValorPremioPorKg)));
-            Assert.Equal(new[] { 1000m, 1500m, 2000m }, politica.FaixasParaAMeta(1200).Select(f => f.ProducaoInicialKg));
+            Assert.Equal(new[] { 1200m, 1600m }, politica.FaixasParaAMeta(1200).Select(f => f.ProducaoInicialKg));
+            Assert.Equal(new[] { 1000m, 1500m, 2000m }, politica.FaixasParaAMeta(1500).Select(f => f.ProducaoInicialKg));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace Domain.Packing
 
         /// <summary>
         /// Bands are ordered by starting kg first, so index 0 is the lowest band. Only a policy
-        /// with exactly three bands and a positive target below the first band's start is scaled;
+        /// with exactly three bands and a positive target below the second band's start is scaled;
         /// any other case returns the sorted bands unchanged.
         /// </summary>
         public List<FaixaDePremiacaoBO> FaixasParaAMeta(decimal metaKg)
@@ -38,7 +38,7 @@ namespace Domain.Packing
             // The lowest band is dropped and the rest are scaled by target over the second band's
             // start. Example: target 800, second band starting at 1000, gives 0.8, so a 1000–1500
             // band becomes 800–1200.
-            return (faixas.Count == 3 && metaKg > 0 && metaKg < faixas[0].ProducaoInicialKg) ?
+            return (faixas.Count == 3 && metaKg > 0 && metaKg < faixas[1].ProducaoInicialKg) ?
                 ReduzProporcionalmente(faixas.Skip(1), metaKg / faixas[1].ProducaoInicialKg) :
                 faixas;
         }
