@@ -610,7 +610,7 @@ namespace Domain.PlanejamentoAgricola
                 {
                     // The plot code and dashes are removed from the name so they do not show
                     // twice; code "T1" with name "T1 - Norte" gives "T1 NORTE".
-                    nomeUpper = nomeUpper.Replace(codigoUpper, string.Empty);
+                    nomeUpper = string.IsNullOrEmpty(codigoUpper) ? nomeUpper : nomeUpper.Replace(codigoUpper, string.Empty);
                     nomeUpper = nomeUpper.Replace("-", string.Empty);
                     nomeUpper = nomeUpper.Trim();
                 }
@@ -852,9 +852,9 @@ namespace Domain.PlanejamentoAgricola
             this.DataDePlantioInicial = lavouraDTO.DataDePlantioInicial;
             this.DataMedia = lavouraDTO.DataMedia;
             this.Germinacao = lavouraDTO.Germinacao;
-            // Writes the field directly, so no change is logged and any cached AnoAgricola is kept
-            // even when the id changes.
-            this.idAnoAgricola = lavouraDTO.IdAnoAgricola;
+            // Goes through the setter, so a changed id is logged and any cached AnoAgricola is
+            // dropped.
+            this.IdAnoAgricola = lavouraDTO.IdAnoAgricola;
             this.IdCultura = lavouraDTO.IdCultura;
             this.IdEmpresa = lavouraDTO.IdEmpresa;
             this.IdFazenda = lavouraDTO.IdFazenda;
