@@ -93,6 +93,7 @@ namespace Domain.PlanejamentoAgricola
                 if (idFazenda != value)
                 {
                     idFazenda = value;
+                    this.fazenda = null;
 
                     LogPropertyChanged(TalhaoBO.Mapping.Fazenda);
                     LogPropertyChanged(TalhaoBO.Mapping.IdFazenda);
