@@ -109,6 +109,7 @@ namespace Domain.Vendas
                 var itemAlterado = fatura.Itens.Last(i => i.Quantidade > 0);
 
                 itemAlterado.ValorLiquido += diferenca;
+                itemAlterado.ValorBruto += diferenca;
                 itemAlterado.PrecoUnitario = decimal.Round(itemAlterado.ValorBruto / itemAlterado.Quantidade, 8);
             }
 
@@ -252,7 +253,7 @@ namespace Domain.Vendas
                     UnidadeDeMedida = unidadeDeMedida.Abreviatura,
                     ValorBruto = valor,
                     ValorLiquido = valor,
-                    ValorDaBaseDeCalculoDasRetencoes = primeiraNota.Itens.First().IsIsentoDeRetencoes ? 0 : valor,
+                    ValorDaBaseDeCalculoDasRetencoes = nota.Itens.First().IsIsentoDeRetencoes ? 0 : valor,
                     IdContrato = contrato.Id
                 };
 
