@@ -196,7 +196,7 @@ namespace Domain.Vendas
 			if (notaDTO.AlteracaoDeDuplicatas == null)
 			{
 				// Installments are matched by IdContaAReceber rather than by their own Id.
-				var duplicatasDicionario = Duplicatas.ToDictionary(d => d.IdContaAReceber, d => d);
+				var duplicatasDicionario = Duplicatas.Where(d => d.IdContaAReceber > 0).ToDictionary(d => d.IdContaAReceber, d => d);
 				RemoveDuplicatas(Duplicatas.ToList());
 				// Adicionando Duplicatas do DTO (alterando ou adicionando)
 				foreach (var duplicataDTO in notaDTO.Duplicatas)
