@@ -20,7 +20,7 @@ namespace Domain.Vendas
             // Keyed before the removal below so that proposals carrying an existing receivable id
             // reuse the same installment object. ToDictionary throws if two installments share an
             // IdContaAReceber.
-            var duplicatasPrincipaisPorId = Duplicatas.ToDictionary(d => d.IdContaAReceber);
+            var duplicatasPrincipaisPorId = Duplicatas.Where(d => d.IdContaAReceber > 0).ToDictionary(d => d.IdContaAReceber);
 
             RemoveDuplicatas(Duplicatas.ToList());
 
@@ -226,10 +226,10 @@ namespace Domain.Vendas
             var builder = new StringBuilder();
             var vertical = repositorio.ParametrosDeSistema.ValorDeParametro("VERTICAL");
 
-            // Convert.ToInt64 turns a null number into 0, so a missing number is flagged. A
-            // non-numeric number throws FormatException here instead of being collected with the
+            // The number is required unless the state registration numbers notes automatically.
+            // A non-numeric number throws FormatException here instead of being collected with the
             // other messages.
-            if ((InscricaoEstadual != null && !InscricaoEstadual.IsNumeracaoAutomatica && string.IsNullOrEmpty(NumeroNotaFiscal)) || Convert.ToInt64(NumeroNotaFiscal) == 0) builder.AppendLine("Número de nota inválido!");
+            if ((InscricaoEstadual == null || !InscricaoEstadual.IsNumeracaoAutomatica) && (string.IsNullOrEmpty(NumeroNotaFiscal) || Convert.ToInt64(NumeroNotaFiscal) == 0)) builder.AppendLine("Número de nota inválido!");
             if (SerieNotaFiscal == null || SerieNotaFiscal.Trim().Length == 0) builder.AppendLine("Série inválida!");
             if (IdNaturezaDeOperacao == 0) builder.AppendLine("Natureza da operação não informada");
             // Any time today is accepted. Tomorrow or later is rejected.
@@ -384,7 +384,7 @@ namespace Domain.Vendas
                     IdOrigem = Id,
                     IdUnidadeDeMedida = item.ItemDeEstoque.IdUnidade,
                     IdUnidadeDeVolume = item.IdUnidadeDeMedida.Value,
-                    IdUsuario = repositorio.Usuarios.ConsultaUsuarioDaSessao().Id,
+                    IdUsuario = repositorio.Usuarios.ConsultaUsuarioDaSessao()?.Id ?? 0,
                     Multiplo = multiplo,
                     Natureza = "ENTRADA",
                     NumeroDeVolumes = item.Quantidade,
