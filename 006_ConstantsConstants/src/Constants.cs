@@ -219,9 +219,9 @@ namespace Constants.Constants
 
         public static List<string> Situacoes
         {
-            // The list is built from the constants above and has six entries. The order here is
+            // The list is built from the constants above and has seven entries. The order here is
             // the order callers receive.
-            get { return new List<string>() { AguardandoEncaminhamento, AguardandoAutorizacao, FaturamentoAutorizado, Faturado, RecebidoPorAdiantamento, Cancelado }; }
+            get { return new List<string>() { AguardandoEncaminhamento, AguardandoAutorizacao, FaturamentoAutorizado, Faturado, RecebidoPorAdiantamento, Compensado, Cancelado }; }
         }
     }
     public class SituacoesDeOrdensDeCompras
