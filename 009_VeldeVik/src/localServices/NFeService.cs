@@ -108,7 +108,7 @@ public class NFeService
         NFe.ImprimirDuplicata = false;
         NFe.InfCplMaxCol = 68;
         NFe.InfCplMaxRow = 7;
-        NFeDataSet.DicionarioXML = $"{NFe.DiretorioTemplates}Conversor\\NFeDataSets.xml";
+        NFeDataSet.DicionarioXML = $"{NFe.DiretorioTemplates}\\Conversor\\NFeDataSets.xml";
 
         if (inscricaoEstadual.IsAmbienteNFeHomologacao && inscricaoEstadual.Endereco.Municipio.Estado.CsrtNFeHomologacao != null)
         {
