@@ -206,6 +206,12 @@ namespace Tests.IntegracaoAPI
             errada = ordem();
             errada.Parcelas = null;
             Assert.Equal(new[] { "Parcelas não informadas!" }, envia(errada).Erros);
+            // A unit that is not the stock item's own, nor shares its base unit, is refused.
+            var saco = new UnidadeDeMedidaEntity { Abreviatura = "SC", Nome = "SACO", IsAtiva = true, Multiplo = 1 };
+            Grava(saco);
+            errada = ordem();
+            errada.Itens[0].IdUnidadeDeMedida = saco.Id;
+            Assert.Equal(new[] { "Unidade de medida incompatível para o item 1!" }, envia(errada).Erros);
             Assert.Empty(Le(db => db.GetTable<OrdemDeCompraEntity>().Where(o => o.IdFornecedor == fornecedor.Id || o.IdFornecedor == cliente.Id).ToList()));
 
             var resposta = envia(ordem());

@@ -309,6 +309,7 @@ namespace VeldeVik.localServices {
 			int numeroDoItem = 0;
 			foreach (OrdemDeCompraIntegracaoRequestDTO.ItemDTO item in ordemDTO.Itens) {
 				numeroDoItem++;
+				ItemDeEstoqueBO itemDeEstoque = null;
 				if (item.IdItemDeEstoque == null) {
 					// Without a stock code, the item needs a free-text product name of up to 100
 					// characters, and only when the parameter allows it.
@@ -320,7 +321,7 @@ namespace VeldeVik.localServices {
 						erros.Add(string.Format("Nome do produto do item {0} excede o limite de 100 caracteres!", numeroDoItem));
 					}
 				} else {
-					ItemDeEstoqueBO itemDeEstoque = repositorio.ItensDeEstoque.Consulta((int)item.IdItemDeEstoque);
+					itemDeEstoque = repositorio.ItensDeEstoque.Consulta((int)item.IdItemDeEstoque);
 					if (itemDeEstoque == null) {
 						erros.Add(string.Format("Item de estoque não encontrado para o item {0}!", numeroDoItem));
 					} else if (!itemDeEstoque.Ativo) {
@@ -347,7 +348,7 @@ namespace VeldeVik.localServices {
 						unidadeDeMedida.Repositorio = unidadeDeMedida.Repositorio ?? repositorio;
 						if (!unidadeDeMedida.IsAtiva) {
 							erros.Add(string.Format("Unidade de medida inativa para o item {0}!", numeroDoItem));
-						} else if (!unidadeDeMedida.IsCompativel(item.IdUnidadeDeMedida)) {
+						} else if (itemDeEstoque != null && !unidadeDeMedida.IsCompativel(itemDeEstoque.IdUnidade)) {
 							erros.Add(string.Format("Unidade de medida incompatível para o item {0}!", numeroDoItem));
 						}
 					}
