@@ -72,6 +72,12 @@ namespace Tests.ComprasAPI
             Assert.Equal("false", dados(servico.AutorizaDownloadDeDFes(banco.Sessao)));
             Assert.Null(NaSessao(repositorio => repositorio.TransacoesRealizadas.ConsultaUltimaTransacao("RESUMOS DE NFes", "EXCLUSÃO")));
             Assert.Equal((987L, 0L), ("000000000000987".ToLong(), ((string)null).ToLong()));
+
+            // An export registration sent again is recorded once.
+            var averbacao = new ResumoNFeDTO { Nsu = "000000000000201", TipoDeSchema = "resEvento", TipoDeEvento = Constants.VO.TipoDeEventoNFeVO.AverbacaoDeExportacao.Codigo, ChaveDeAcesso = Resumo("", "").ChaveDeAcesso, CnpjCpfDestinatario = "55444333000122" };
+            for (var vez = 0; vez < 2; vez++)
+                Assert.Equal("[1,0]", dados(servico.SalvaResumosDeDFes(banco.Sessao, corpo(new ResumosNFeDTO { Resumos = { averbacao }, MaxNSU = 201 }))));
+            Assert.Single(NaSessao(repositorio => repositorio.EventosDFe.ListaEventos("55444333000122", new[] { "000000000000201" })));
         }
 
         [Fact]

@@ -1544,6 +1544,8 @@ namespace VeldeVik.services
                         if (nfesComChave.ContainsKey(evento.ChaveDeAcesso))
                         {
                             var nfe = nfesComChave[evento.ChaveDeAcesso];
+                            // The same registration sent again (same protocol) is not recorded twice.
+                            if (nfe.Eventos.Any(e => e.TipoDeEvento == evento.TipoDeEvento && e.NumeroProtocolo == evento.NumeroDoProtocolo)) continue;
                             var eventoBo = nfe.RegistraAverbacaoDeExportacao(evento);
                             repositorio.NotasFiscaisDeSaida.SalvaEvento(eventoBo);
                         }
@@ -1558,9 +1560,9 @@ namespace VeldeVik.services
                 {
                     var eventos = new List<EventoDFeBO>();
 
-                    // The list of NSUs to look up is built from the filtered summary records, but
-                    // the loop below walks every record in dados.Resumos.
-                    var listaDeNsus = resumosDTO.Select(r => r.Nsu).Distinct().ToList();
+                    // The list of NSUs to look up is built from every record in dados.Resumos,
+                    // the same records the loop below walks.
+                    var listaDeNsus = dados.Resumos.Select(r => r.Nsu).Distinct().ToList();
 
                     var identificadorDoDestinatario = dados.Resumos.First().CnpjCpfDestinatario;
 
