@@ -223,6 +223,13 @@ namespace Tests.Frota
             Assert.Empty(banco.Lancamentos("Adiantamento", adiantamento.Id));
             Assert.Equal(300m, banco.Lancamentos("MovimentoDeEstoque", banco.Movimentos(tanque).Last().Id).Single().Lancamento.Valor);
             Assert.Single(BancoDeFrotaAPIFixture.NoBanco(db => db.GetTable<ContaDeAdiantamentoEntity>().ToList()));
+
+            // Deleted, a fill-up on the advances account takes its advance and that entry with it.
+            var outro = dados<AbastecimentoDeCombustivelDTO>(servico.SalvaAbastecimentoDeCombustivel(banco.Sessao, corpo(abastecimento(tanque, banco.Caminhao, 10m, banco.Adiantamentos))));
+            adiantamento = BancoDeFrotaAPIFixture.NoBanco(db => db.GetTable<Adiantamento>().Where(a => a.IdOrigem == outro.Id).Single());
+            Assert.True(servico.ExcluiAbastecimentoDeCombustivel(banco.Sessao, corpo(outro.Id)).IsSucesso);
+            Assert.Empty(BancoDeFrotaAPIFixture.NoBanco(db => db.GetTable<Adiantamento>().Where(a => a.IdOrigem == outro.Id).ToList()));
+            Assert.Empty(banco.Lancamentos("Adiantamento", adiantamento.Id));
         }
 
         [Fact]

@@ -583,7 +583,7 @@ namespace VeldeVik.services
                             IdContaContabil = contaContabilAdiantamentos.Id,
                             IdEmpresa = bo.LocalDeArmazenagem.IdEmpresa,
                             IdTitular = bo.ItemDeImobilizado.IdProprietario,
-                            Nome = bo.ItemDeImobilizado.Proprietario.Nome
+                            Nome = bo.ItemDeImobilizado.Proprietario?.Nome
                         };
                         contaDeAdiantamento.Repositorio = repositorio;
 
@@ -662,7 +662,16 @@ namespace VeldeVik.services
                     repositorio.SubmitChanges();
                 }
 
-                // The fill-up itself is removed last, after its stock movement and ledger entry.
+                var adiantamentoSalvo = repositorio.AdiantamentosAFornecedores.ConsultaAdiantamentoVinculadoAAbastecimentoDeCombustivel(id);
+                if (adiantamentoSalvo != null)
+                {
+                    repositorio.AdiantamentosAFornecedores.Exclui(adiantamentoSalvo.Id);
+                    repositorio.LancamentosContabeis.Exclui("Adiantamento", adiantamentoSalvo.Id);
+                    repositorio.SubmitChanges();
+                }
+
+                // The fill-up itself is removed last, after its stock movement, its advance and
+                // their ledger entries.
                 repositorio.AbastecimentosDeCombustiveis.ExcluiAbastecimento(id);
                 repositorio.SubmitChanges();
 
