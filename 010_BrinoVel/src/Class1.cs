@@ -105,13 +105,19 @@ namespace BrinoVel
 
         public object SendMessage(Mensagem message)
         {
-            server.WaitForConnection();
-            var formatter = new BinaryFormatter();
-            formatter.Serialize(server, message);
-            object retorno = formatter.Deserialize(server);
-            client.Close();
-            server.Close();
-            return retorno;
+            try
+            {
+                server.WaitForConnection();
+                var formatter = new BinaryFormatter();
+                formatter.Serialize(server, message);
+                object retorno = formatter.Deserialize(server);
+                return retorno;
+            }
+            finally
+            {
+                client.Close();
+                server.Close();
+            }
         }
     }
 
