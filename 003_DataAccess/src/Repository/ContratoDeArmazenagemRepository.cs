@@ -176,7 +176,8 @@ namespace DataAccess.Repository
                 // with a tolerance of 5 gives 1,000 * 1.05 = 1,050.000.
                 var limiteComTolerancia = decimal.Round(limite.QuantidadeContratada * (1 + (tolerancia / 100)), 3);
 
-                // saldoNoLocal comes from the database before any of these movements are applied.
+                // saldoNoLocal is the stored balance, which already holds these movements: the
+                // callers submit them (and delete the originals) before this check.
                 // The check is strict: a balance equal to the tolerant limit passes.
                 var saldoNoLocal = saldos.TryGetValue((limite.IdLocal, limite.IdItem), out var saldo) ? saldo : 0;
 
