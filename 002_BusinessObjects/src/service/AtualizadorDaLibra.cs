@@ -23,6 +23,7 @@ namespace BusinessObjects.service
 
         public void Executa(Object stateInfo)
         {
+            bool adquirido = false;
             try
             {
                 // Once a rate dated today has been stored, later calls that day return at once.
@@ -34,6 +35,7 @@ namespace BusinessObjects.service
                     return;
 
                 emExecucao = true;
+                adquirido = true;
 
                 var client = new ValorDeMoedaClient();
                 BCBClient.ValorDeMoedaDTO valor = client.UltimaCotacaoLibraEsterlina();
@@ -137,7 +139,8 @@ namespace BusinessObjects.service
             {
                 // Released in finally so an exception cannot leave the guard set; the early return
                 // on a null rate also passes here.
-                emExecucao = false;
+                if (adquirido)
+                    emExecucao = false;
             }
         }
     }
