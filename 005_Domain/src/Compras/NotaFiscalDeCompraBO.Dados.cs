@@ -10,7 +10,7 @@ namespace Domain.Compras
 {
     /// <summary>
     /// A supplier's invoice (NF-e de entrada): header, items, withheld taxes and the notes it
-    /// refers to. The two Atualiza methods (NotaFiscalDeCompraBO.cs and .2.cs) fill it from the
+    /// refers to. The two Atualiza methods (NotaFiscalDeCompraBO.cs and .AtualizacaoPelaIntegracao.cs) fill it from the
     /// purchase screen and from integrated systems.
     /// </summary>
     public partial class NotaFiscalDeCompraBO
