@@ -63,9 +63,9 @@ namespace Domain
         }
 
         /// <summary>
-        /// Property names reported through <see cref="pq"/> and OnPropertyChanged.
+        /// Property names reported through OnPropertyChanged.
         /// </summary>
-        protected static class mo
+        protected static class NomesDePropriedades
         {
             public const string AliquotaCofins = "AliquotaCofins";
             public const string AliquotaCofinsSt = "AliquotaCofinsSt";
@@ -90,9 +90,14 @@ namespace Domain
             public const string CstIcms = "CstIcms";
             public const string CstIpi = "CstIpi";
             public const string CstPis = "CstPis";
+            public const string CustoMedio = "CustoMedio";
             public const string DataDeLancamento = "DataDeLancamento";
+            public const string DataDeReferencia = "DataDeReferencia";
+            public const string DataEHora = "DataEHora";
+            public const string DataReferencia = "DataReferencia";
             public const string Descricao = "Descricao";
             public const string EmbalamentoProprio = "EmbalamentoProprio";
+            public const string Historico = "Historico";
             public const string IbsCbs = "IbsCbs";
             public const string IdClasseTributaria = "IdClasseTributaria";
             public const string IdClassTribIS = "IdClassTribIS";
@@ -104,35 +109,55 @@ namespace Domain
             public const string IdFichaTecnica3 = "IdFichaTecnica3";
             public const string IdImovelRural = "IdImovelRural";
             public const string IdImportador = "IdImportador";
+            public const string IdItem = "IdItem";
             public const string IdLavouraDeOrigem1 = "IdLavouraDeOrigem1";
             public const string IdLavouraDeOrigem2 = "IdLavouraDeOrigem2";
             public const string IdLocal = "IdLocal";
             public const string IdLocalDeArmazenagemEmbalagens = "IdLocalDeArmazenagemEmbalagens";
+            public const string IdLote = "IdLote";
+            public const string IdOrigem = "IdOrigem";
             public const string IdPackingHouse = "IdPackingHouse";
+            public const string IdPesagem = "IdPesagem";
             public const string IdProduto = "IdProduto";
             public const string IdServicoISS = "IdServicoISS";
             public const string IdSituacaoTributaria = "IdSituacaoTributaria";
             public const string IdsNotasFiscaisDeSaida = "IdsNotasFiscaisDeSaida";
+            public const string IdTaxa = "IdTaxa";
+            public const string IdUnidadeDeMedida = "IdUnidadeDeMedida";
+            public const string IdUnidadeDeVolume = "IdUnidadeDeVolume";
+            public const string IdUsuario = "IdUsuario";
             public const string IndOp = "IndOp";
+            public const string IsEntrada = "IsEntrada";
             public const string IsIsentoDeRetencoes = "IsIsentoDeRetencoes";
+            public const string IsSaida = "IsSaida";
             public const string ItemDeConfirmacaoDeEntrega = "ItemDeConfirmacaoDeEntrega";
+            public const string ItemDeEstoque = "ItemDeEstoque";
             public const string LavouraDeOrigem1 = "LavouraDeOrigem1";
             public const string LavouraDeOrigem2 = "LavouraDeOrigem2";
+            public const string LocalDeArmazenagem = "LocalDeArmazenagem";
             public const string LocalDePecuaria = "LocalDePecuaria";
+            public const string Lote = "Lote";
             public const string ModalidadeBcIcms = "ModalidadeBcIcms";
             public const string ModalidadeBcIcmsSt = "ModalidadeBcIcmsSt";
             public const string MotivoDesoneracaoIcms = "MotivoDesoneracaoIcms";
             public const string MovimentoDeEstoque = "MovimentoDeEstoque";
+            public const string Multiplo = "Multiplo";
+            public const string Natureza = "Natureza";
             public const string Nome = "Nome";
             public const string NomeImportador = "NomeImportador";
             public const string Nota = "Nota";
             public const string Numero = "Numero";
+            public const string NumeroDeVolumes = "NumeroDeVolumes";
+            public const string NumeroDocumento = "NumeroDocumento";
+            public const string Origem = "Origem";
             public const string PackingHouse = "PackingHouse";
             public const string PercDiferimentoIcms = "PercDiferimentoIcms";
             public const string PercReducaoBcIcms = "PercReducaoBcIcms";
+            public const string Quantidade = "Quantidade";
             public const string QuantidadeTributavelIs = "QuantidadeTributavelIs";
             public const string SituacaoTributaria = "SituacaoTributaria";
             public const string UTribIs = "UTribIs";
+            public const string Valor = "Valor";
             public const string ValorAcrescimosEDescontos = "ValorAcrescimosEDescontos";
             public const string ValorBcCofins = "ValorBcCofins";
             public const string ValorBcCofinsSt = "ValorBcCofinsSt";
@@ -157,48 +182,6 @@ namespace Domain
             public const string ValorPis = "ValorPis";
             public const string ValorPisSt = "ValorPisSt";
             public const string ValorSeguro = "ValorSeguro";
-        }
-
-        /// <summary>
-        /// Property names of the stock business objects.
-        /// </summary>
-        protected static class NomesDePropriedades
-        {
-            public const string CustoMedio = "CustoMedio";
-            public const string DataEHora = "DataEHora";
-            public const string DataReferencia = "DataReferencia";
-            public const string Historico = "Historico";
-            public const string IdItem = "IdItem";
-            public const string IdLocal = "IdLocal";
-            public const string IdLote = "IdLote";
-            public const string IdOrigem = "IdOrigem";
-            public const string IdPesagem = "IdPesagem";
-            public const string IdUnidadeDeMedida = "IdUnidadeDeMedida";
-            public const string IdUnidadeDeVolume = "IdUnidadeDeVolume";
-            public const string IdUsuario = "IdUsuario";
-            public const string IsEntrada = "IsEntrada";
-            public const string IsSaida = "IsSaida";
-            public const string ItemDeEstoque = "ItemDeEstoque";
-            public const string LocalDeArmazenagem = "LocalDeArmazenagem";
-            public const string LocalDePecuaria = "LocalDePecuaria";
-            public const string Lote = "Lote";
-            public const string Multiplo = "Multiplo";
-            public const string Natureza = "Natureza";
-            public const string NumeroDeVolumes = "NumeroDeVolumes";
-            public const string NumeroDocumento = "NumeroDocumento";
-            public const string Origem = "Origem";
-            public const string Quantidade = "Quantidade";
-            public const string Valor = "Valor";
-        }
-
-        /// <summary>
-        /// Property names of the reference rate business objects.
-        /// </summary>
-        protected static class _m
-        {
-            public const string DataDeReferencia = "DataDeReferencia";
-            public const string IdTaxa = "IdTaxa";
-            public const string Valor = "Valor";
         }
 
         private int id;
@@ -292,14 +275,6 @@ namespace Domain
         }
 
         protected void LogPropertyChanged(string propertyName)
-        {
-            OnPropertyChanged(propertyName);
-        }
-
-        /// <summary>
-        /// Reports a change of the named property; the setters call it only on a real change.
-        /// </summary>
-        protected void pq(string propertyName)
         {
             OnPropertyChanged(propertyName);
         }

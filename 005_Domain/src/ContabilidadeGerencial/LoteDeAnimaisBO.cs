@@ -21,9 +21,9 @@ namespace Domain.ContabilidadeGerencial
                     return;
                 }
                 idLocal = value;
-                pq(mo.LocalDePecuaria);
-                pq(mo.Descricao);
-                pq(mo.IdLocal);
+                OnPropertyChanged(NomesDePropriedades.LocalDePecuaria);
+                OnPropertyChanged(NomesDePropriedades.Descricao);
+                OnPropertyChanged(NomesDePropriedades.IdLocal);
                 // Clearing the cache makes LocalDePecuaria reload for the new ID on next access.
                 this.localDePecuaria = null;
             }
@@ -39,8 +39,8 @@ namespace Domain.ContabilidadeGerencial
                     return;
                 }
                 numero = value;
-                pq(mo.Descricao);
-                pq(mo.Numero);
+                OnPropertyChanged(NomesDePropriedades.Descricao);
+                OnPropertyChanged(NomesDePropriedades.Numero);
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 using Domain.Exceptions;
 using Helper;
 using Newtonsoft.Json;
-using DataTransferRemoter = DataTransfer.DTO;
+using DataTransfer.DTO;
 using DataTransfer;
 using config = Constants.Constants.Configurations;
 using _Helpers.Logging;
@@ -25,7 +25,7 @@ public class ValorDeTaxaReferencialBO : BasicBO {
 			if (_idTaxa != value) {
 				
 				_idTaxa = value;
-				OnPropertyChanged(_m.IdTaxa);
+				OnPropertyChanged(NomesDePropriedades.IdTaxa);
 			
 			}
 		}
@@ -44,7 +44,7 @@ public class ValorDeTaxaReferencialBO : BasicBO {
 			if (!DateTime.Equals(_dataDeReferencia, value)) {
 				
 				_dataDeReferencia = value;
-				OnPropertyChanged(_m.DataDeReferencia);
+				OnPropertyChanged(NomesDePropriedades.DataDeReferencia);
 			
 			}
 		}
@@ -61,7 +61,7 @@ public class ValorDeTaxaReferencialBO : BasicBO {
 			if (!decimal.Equals(_valor, value)) {
 				
 				_valor = value;
-				OnPropertyChanged(_m.Valor);
+				OnPropertyChanged(NomesDePropriedades.Valor);
 			
 			}
 		}
@@ -71,7 +71,7 @@ public class ValorDeTaxaReferencialBO : BasicBO {
 	/// <summary>
 	/// Assigns through the setters, so only fields that differ notify, in this order.
 	/// </summary>
-	public void Atualiza(DataTransferRemoter.ValoresDeTaxaReferencialDTO.ValorDTO valorDTO)
+	public void Atualiza(ValoresDeTaxaReferencialDTO.ValorDTO valorDTO)
 	{
 		DataDeReferencia = valorDTO.DataDeReferencia;
 		IdTaxa = valorDTO.IdTaxa;

@@ -52,8 +52,8 @@ namespace Domain.Packing
 
                 // The navigation property is notified as well, since its value is reloaded from
                 // the new id.
-                OnPropertyChanged(mo.PackingHouse);
-                OnPropertyChanged(mo.IdPackingHouse);
+                OnPropertyChanged(NomesDePropriedades.PackingHouse);
+                OnPropertyChanged(NomesDePropriedades.IdPackingHouse);
             }
         }
 
@@ -71,8 +71,8 @@ namespace Domain.Packing
                 // Invalida a lavoura
                 lavouraDeOrigem1 = null;
 
-                OnPropertyChanged(mo.LavouraDeOrigem1);
-                OnPropertyChanged(mo.IdLavouraDeOrigem1);
+                OnPropertyChanged(NomesDePropriedades.LavouraDeOrigem1);
+                OnPropertyChanged(NomesDePropriedades.IdLavouraDeOrigem1);
             }
         }
 
@@ -90,8 +90,8 @@ namespace Domain.Packing
                 // Invalida a lavoura
                 lavouraDeOrigem2 = null;
 
-                OnPropertyChanged(mo.LavouraDeOrigem2);
-                OnPropertyChanged(mo.IdLavouraDeOrigem2);
+                OnPropertyChanged(NomesDePropriedades.LavouraDeOrigem2);
+                OnPropertyChanged(NomesDePropriedades.IdLavouraDeOrigem2);
             }
         }
 
@@ -111,8 +111,8 @@ namespace Domain.Packing
 
                 // This notifies EmbalamentoProprio because the cached value depends on the client
                 // and was cleared above.
-                OnPropertyChanged(mo.EmbalamentoProprio);
-                OnPropertyChanged(mo.IdCliente);
+                OnPropertyChanged(NomesDePropriedades.EmbalamentoProprio);
+                OnPropertyChanged(NomesDePropriedades.IdCliente);
             }
         }
 
@@ -128,7 +128,7 @@ namespace Domain.Packing
                 idMateriaPrima = value;
                 // Clearing the cache forces MateriaPrima to reload for the new id.
                 materiaPrima = null;
-                OnPropertyChanged(mo.IdProduto);
+                OnPropertyChanged(NomesDePropriedades.IdProduto);
             }
         }
 
@@ -142,7 +142,7 @@ namespace Domain.Packing
                 }
 
                 idFichaTecnica1 = value;
-                OnPropertyChanged(mo.IdFichaTecnica1);
+                OnPropertyChanged(NomesDePropriedades.IdFichaTecnica1);
             }
         }
 
@@ -156,7 +156,7 @@ namespace Domain.Packing
                 }
 
                 idFichaTecnica2 = value;
-                OnPropertyChanged(mo.IdFichaTecnica2);
+                OnPropertyChanged(NomesDePropriedades.IdFichaTecnica2);
             }
         }
 
@@ -170,7 +170,7 @@ namespace Domain.Packing
                 }
 
                 idFichaTecnica3 = value;
-                OnPropertyChanged(mo.IdFichaTecnica3);
+                OnPropertyChanged(NomesDePropriedades.IdFichaTecnica3);
             }
         }
 
@@ -184,7 +184,7 @@ namespace Domain.Packing
                 }
 
                 idImportador = value;
-                OnPropertyChanged(mo.IdImportador);
+                OnPropertyChanged(NomesDePropriedades.IdImportador);
             }
         }
 
@@ -199,7 +199,7 @@ namespace Domain.Packing
                 }
 
                 nomeImportador = value;
-                OnPropertyChanged(mo.NomeImportador);
+                OnPropertyChanged(NomesDePropriedades.NomeImportador);
             }
         }
 
@@ -213,7 +213,7 @@ namespace Domain.Packing
                 }
 
                 dataDeLancamento = value;
-                OnPropertyChanged(mo.DataDeLancamento);
+                OnPropertyChanged(NomesDePropriedades.DataDeLancamento);
             }
         }
 
@@ -227,7 +227,7 @@ namespace Domain.Packing
                 }
 
                 idLocalDeArmazenagemEmbalagens = value;
-                OnPropertyChanged(mo.IdLocalDeArmazenagemEmbalagens);
+                OnPropertyChanged(NomesDePropriedades.IdLocalDeArmazenagemEmbalagens);
             }
         }
 
@@ -243,7 +243,7 @@ namespace Domain.Packing
                 }
 
                 idsNotasFiscaisDeSaida = value;
-                OnPropertyChanged(mo.IdsNotasFiscaisDeSaida);
+                OnPropertyChanged(NomesDePropriedades.IdsNotasFiscaisDeSaida);
             }
         }
 

@@ -18,18 +18,18 @@ namespace Domain.Servicos
 		private int? _idServicoISS;
 
 		/// <summary>
-		/// Each setter returns early on an equal value, so pq runs only on a real change.
+		/// Each setter returns early on an equal value, so OnPropertyChanged runs only on a real change.
 		/// </summary>
-		public string Codigo { get => _codigo; set { if (_codigo == value) { return; } _codigo = value; pq(mo.Codigo); } }
-		public string Nome { get => _nome; set { if (_nome == value) { return; } _nome = value; pq(mo.Nome); } }
-		public string IndOp { get => _indOp; set { if (_indOp == value) { return; } _indOp = value; pq(mo.IndOp); } }
+		public string Codigo { get => _codigo; set { if (_codigo == value) { return; } _codigo = value; OnPropertyChanged(NomesDePropriedades.Codigo); } }
+		public string Nome { get => _nome; set { if (_nome == value) { return; } _nome = value; OnPropertyChanged(NomesDePropriedades.Nome); } }
+		public string IndOp { get => _indOp; set { if (_indOp == value) { return; } _indOp = value; OnPropertyChanged(NomesDePropriedades.IndOp); } }
 		/// <summary>
 		/// Clearing the cached object forces the next SituacaoTributaria read to load the new id;
-		/// both member names are passed to pq.
+		/// both member names are passed to OnPropertyChanged.
 		/// </summary>
-		public int? IdSituacaoTributaria { get => idSituacaoTributaria; set { if (idSituacaoTributaria == value) { return; } idSituacaoTributaria = value; pq(mo.SituacaoTributaria); pq(mo.IdSituacaoTributaria); situacaoTributaria = null; } }
-		public int? IdClasseTributaria { get => idClasseTributaria; set { if (idClasseTributaria == value) { return; } idClasseTributaria = value; pq(mo.ClasseTributaria); pq(mo.IdClasseTributaria); classeTributaria = null; } }
-		public int? IdServicoISS { get => _idServicoISS; set { if (_idServicoISS == value) { return; } _idServicoISS = value; pq(mo.IdServicoISS); } }
+		public int? IdSituacaoTributaria { get => idSituacaoTributaria; set { if (idSituacaoTributaria == value) { return; } idSituacaoTributaria = value; OnPropertyChanged(NomesDePropriedades.SituacaoTributaria); OnPropertyChanged(NomesDePropriedades.IdSituacaoTributaria); situacaoTributaria = null; } }
+		public int? IdClasseTributaria { get => idClasseTributaria; set { if (idClasseTributaria == value) { return; } idClasseTributaria = value; OnPropertyChanged(NomesDePropriedades.ClasseTributaria); OnPropertyChanged(NomesDePropriedades.IdClasseTributaria); classeTributaria = null; } }
+		public int? IdServicoISS { get => _idServicoISS; set { if (_idServicoISS == value) { return; } _idServicoISS = value; OnPropertyChanged(NomesDePropriedades.IdServicoISS); } }
 		public SituacaoTributariaBO SituacaoTributaria
 		{
 			get

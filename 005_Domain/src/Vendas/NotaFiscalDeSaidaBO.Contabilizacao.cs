@@ -183,7 +183,7 @@ namespace Domain.Vendas
 
             var partida = new ContabilidadeGerencial.LancamentoContabilBO.Partida
             {
-                IdContaContabil = eoj(),
+                IdContaContabil = consultaIdDaContaDeClientes(),
                 IdClienteFornecedor = IdCliente,
                 ValorDebito = this.ValorLiquido + ValorIcms10 - ValorTotalDasRetencoes
             };
@@ -456,7 +456,7 @@ namespace Domain.Vendas
 
             lancamento.AdicionaPartida(new ContabilidadeGerencial.LancamentoContabilBO.Partida
             {
-                IdContaContabil = eoj(),
+                IdContaContabil = consultaIdDaContaDeClientes(),
                 IdClienteFornecedor = IdCliente,
                 ValorCredito = lancamento.TotalDebitos
             });

@@ -13,134 +13,134 @@ namespace Domain.Vendas
             #region Public Properties
 
             //Create Read Update
-            public decimal ValorIcmsDesonerado { set { if (decimal.Equals(eoz, value)) return; eoz = value; pq(mo.ValorIcmsDesonerado); } get => eoz; }
+            public decimal ValorIcmsDesonerado { set { if (decimal.Equals(valorIcmsDesonerado, value)) return; valorIcmsDesonerado = value; OnPropertyChanged(NomesDePropriedades.ValorIcmsDesonerado); } get => valorIcmsDesonerado; }
 
             /// <summary>
             /// IPI is part of ValorDosTributos, so that total is signalled along with the amount
             /// itself.
             /// </summary>
-            public decimal ValorIpi { set { if (decimal.Equals(epa, value)) return; epa = value; pq(mo.ValorDosTributos); pq(mo.ValorIpi); } get => epa; }
+            public decimal ValorIpi { set { if (decimal.Equals(valorIpi, value)) return; valorIpi = value; OnPropertyChanged(NomesDePropriedades.ValorDosTributos); OnPropertyChanged(NomesDePropriedades.ValorIpi); } get => valorIpi; }
 
             /// <summary>
             /// PIS is part of ValorDosTributos; PIS ST is not, so ValorPisSt signals only itself.
             /// </summary>
-            public decimal ValorPis { set { if (decimal.Equals(epb, value)) return; epb = value; pq(mo.ValorDosTributos); pq(mo.ValorPis); } get => epb; }
+            public decimal ValorPis { set { if (decimal.Equals(valorPis, value)) return; valorPis = value; OnPropertyChanged(NomesDePropriedades.ValorDosTributos); OnPropertyChanged(NomesDePropriedades.ValorPis); } get => valorPis; }
 
-            public decimal ValorPisSt { set { if (decimal.Equals(epc, value)) return; epc = value; pq(mo.ValorPisSt); } get => epc; }
+            public decimal ValorPisSt { set { if (decimal.Equals(valorPisSt, value)) return; valorPisSt = value; OnPropertyChanged(NomesDePropriedades.ValorPisSt); } get => valorPisSt; }
 
             /// <summary>
             /// COFINS is part of ValorDosTributos; COFINS ST is not.
             /// </summary>
-            public decimal ValorCofins { set { if (decimal.Equals(epd, value)) return; epd = value; pq(mo.ValorDosTributos); pq(mo.ValorCofins); } get => epd; }
+            public decimal ValorCofins { set { if (decimal.Equals(valorCofins, value)) return; valorCofins = value; OnPropertyChanged(NomesDePropriedades.ValorDosTributos); OnPropertyChanged(NomesDePropriedades.ValorCofins); } get => valorCofins; }
 
-            public decimal ValorCofinsSt { set { if (decimal.Equals(epe, value)) return; epe = value; pq(mo.ValorCofinsSt); } get => epe; }
+            public decimal ValorCofinsSt { set { if (decimal.Equals(valorCofinsSt, value)) return; valorCofinsSt = value; OnPropertyChanged(NomesDePropriedades.ValorCofinsSt); } get => valorCofinsSt; }
 
-            public decimal ValorFrete { set { if (decimal.Equals(epf, value)) return; epf = value; pq(mo.ValorFrete); } get => epf; }
+            public decimal ValorFrete { set { if (decimal.Equals(valorFrete, value)) return; valorFrete = value; OnPropertyChanged(NomesDePropriedades.ValorFrete); } get => valorFrete; }
 
-            public decimal ValorSeguro { set { if (decimal.Equals(epg, value)) return; epg = value; pq(mo.ValorSeguro); } get => epg; }
+            public decimal ValorSeguro { set { if (decimal.Equals(valorSeguro, value)) return; valorSeguro = value; OnPropertyChanged(NomesDePropriedades.ValorSeguro); } get => valorSeguro; }
 
-            public decimal ValorOutrasDespesas { set { if (decimal.Equals(eph, value)) return; eph = value; pq(mo.ValorOutrasDespesas); } get => eph; }
+            public decimal ValorOutrasDespesas { set { if (decimal.Equals(valorOutrasDespesas, value)) return; valorOutrasDespesas = value; OnPropertyChanged(NomesDePropriedades.ValorOutrasDespesas); } get => valorOutrasDespesas; }
 
-            public decimal ValorAcrescimosEDescontos { set { if (decimal.Equals(epi, value)) return; epi = value; pq(mo.ValorAcrescimosEDescontos); } get => epi; }
+            public decimal ValorAcrescimosEDescontos { set { if (decimal.Equals(valorAcrescimosEDescontos, value)) return; valorAcrescimosEDescontos = value; OnPropertyChanged(NomesDePropriedades.ValorAcrescimosEDescontos); } get => valorAcrescimosEDescontos; }
 
-            public decimal ValorLiquido { set { if (decimal.Equals(epj, value)) return; epj = value; pq(mo.ValorLiquido); } get => epj; }
+            public decimal ValorLiquido { set { if (decimal.Equals(valorLiquido, value)) return; valorLiquido = value; OnPropertyChanged(NomesDePropriedades.ValorLiquido); } get => valorLiquido; }
 
-            public int? IdContratoDeServicos { set { if (Nullable.Equals(epk, value)) return; epk = value; pq(mo.IdContratoDeServicos); } get => epk; }
+            public int? IdContratoDeServicos { set { if (Nullable.Equals(idContratoDeServicos, value)) return; idContratoDeServicos = value; OnPropertyChanged(NomesDePropriedades.IdContratoDeServicos); } get => idContratoDeServicos; }
 
             /// <summary>
             /// Ordinal comparison means any difference in case or characters counts as a change.
             /// </summary>
-            public string CstIcms { set { if (string.Equals(epl, value, StringComparison.Ordinal)) return; epl = value; pq(mo.CstIcms); } get => epl; }
+            public string CstIcms { set { if (string.Equals(cstIcms, value, StringComparison.Ordinal)) return; cstIcms = value; OnPropertyChanged(NomesDePropriedades.CstIcms); } get => cstIcms; }
 
-            public string CstPis { set { if (string.Equals(epm, value, StringComparison.Ordinal)) return; epm = value; pq(mo.CstPis); } get => epm; }
+            public string CstPis { set { if (string.Equals(cstPis, value, StringComparison.Ordinal)) return; cstPis = value; OnPropertyChanged(NomesDePropriedades.CstPis); } get => cstPis; }
 
-            public string CstCofins { set { if (string.Equals(epn, value, StringComparison.Ordinal)) return; epn = value; pq(mo.CstCofins); } get => epn; }
+            public string CstCofins { set { if (string.Equals(cstCofins, value, StringComparison.Ordinal)) return; cstCofins = value; OnPropertyChanged(NomesDePropriedades.CstCofins); } get => cstCofins; }
 
-            public string Csosn { set { if (string.Equals(epo, value, StringComparison.Ordinal)) return; epo = value; pq(mo.Csosn); } get => epo; }
+            public string Csosn { set { if (string.Equals(csosn, value, StringComparison.Ordinal)) return; csosn = value; OnPropertyChanged(NomesDePropriedades.Csosn); } get => csosn; }
 
-            public string ModalidadeBcIcms { set { if (string.Equals(epp, value, StringComparison.Ordinal)) return; epp = value; pq(mo.ModalidadeBcIcms); } get => epp; }
+            public string ModalidadeBcIcms { set { if (string.Equals(modalidadeBcIcms, value, StringComparison.Ordinal)) return; modalidadeBcIcms = value; OnPropertyChanged(NomesDePropriedades.ModalidadeBcIcms); } get => modalidadeBcIcms; }
 
-            public string ModalidadeBcIcmsSt { set { if (string.Equals(epq, value, StringComparison.Ordinal)) return; epq = value; pq(mo.ModalidadeBcIcmsSt); } get => epq; }
+            public string ModalidadeBcIcmsSt { set { if (string.Equals(modalidadeBcIcmsSt, value, StringComparison.Ordinal)) return; modalidadeBcIcmsSt = value; OnPropertyChanged(NomesDePropriedades.ModalidadeBcIcmsSt); } get => modalidadeBcIcmsSt; }
 
-            public decimal ValorBcIcms { set { if (decimal.Equals(epr, value)) return; epr = value; pq(mo.ValorBcIcms); } get => epr; }
+            public decimal ValorBcIcms { set { if (decimal.Equals(valorBcIcms, value)) return; valorBcIcms = value; OnPropertyChanged(NomesDePropriedades.ValorBcIcms); } get => valorBcIcms; }
 
-            public decimal ValorBcIcmsSt { set { if (decimal.Equals(eps, value)) return; eps = value; pq(mo.ValorBcIcmsSt); } get => eps; }
+            public decimal ValorBcIcmsSt { set { if (decimal.Equals(valorBcIcmsSt, value)) return; valorBcIcmsSt = value; OnPropertyChanged(NomesDePropriedades.ValorBcIcmsSt); } get => valorBcIcmsSt; }
 
-            public decimal ValorBcIcmsUfDestino { set { if (decimal.Equals(ept, value)) return; ept = value; pq(mo.ValorBcIcmsUfDestino); } get => ept; }
+            public decimal ValorBcIcmsUfDestino { set { if (decimal.Equals(valorBcIcmsUfDestino, value)) return; valorBcIcmsUfDestino = value; OnPropertyChanged(NomesDePropriedades.ValorBcIcmsUfDestino); } get => valorBcIcmsUfDestino; }
 
-            public decimal ValorBcIcmsDesonerado { set { if (decimal.Equals(epu, value)) return; epu = value; pq(mo.ValorBcIcmsDesonerado); } get => epu; }
+            public decimal ValorBcIcmsDesonerado { set { if (decimal.Equals(valorBcIcmsDesonerado, value)) return; valorBcIcmsDesonerado = value; OnPropertyChanged(NomesDePropriedades.ValorBcIcmsDesonerado); } get => valorBcIcmsDesonerado; }
 
-            public decimal ValorBcPis { set { if (decimal.Equals(epv, value)) return; epv = value; pq(mo.ValorBcPis); } get => epv; }
+            public decimal ValorBcPis { set { if (decimal.Equals(valorBcPis, value)) return; valorBcPis = value; OnPropertyChanged(NomesDePropriedades.ValorBcPis); } get => valorBcPis; }
 
-            public decimal ValorBcPisSt { set { if (decimal.Equals(epw, value)) return; epw = value; pq(mo.ValorBcPisSt); } get => epw; }
+            public decimal ValorBcPisSt { set { if (decimal.Equals(valorBcPisSt, value)) return; valorBcPisSt = value; OnPropertyChanged(NomesDePropriedades.ValorBcPisSt); } get => valorBcPisSt; }
 
-            public decimal ValorBcCofins { set { if (decimal.Equals(epx, value)) return; epx = value; pq(mo.ValorBcCofins); } get => epx; }
+            public decimal ValorBcCofins { set { if (decimal.Equals(valorBcCofins, value)) return; valorBcCofins = value; OnPropertyChanged(NomesDePropriedades.ValorBcCofins); } get => valorBcCofins; }
 
-            public decimal ValorBcCofinsSt { set { if (decimal.Equals(epy, value)) return; epy = value; pq(mo.ValorBcCofinsSt); } get => epy; }
+            public decimal ValorBcCofinsSt { set { if (decimal.Equals(valorBcCofinsSt, value)) return; valorBcCofinsSt = value; OnPropertyChanged(NomesDePropriedades.ValorBcCofinsSt); } get => valorBcCofinsSt; }
 
-            public decimal AliquotaIcms { set { if (decimal.Equals(epz, value)) return; epz = value; pq(mo.AliquotaIcms); } get => epz; }
+            public decimal AliquotaIcms { set { if (decimal.Equals(aliquotaIcms, value)) return; aliquotaIcms = value; OnPropertyChanged(NomesDePropriedades.AliquotaIcms); } get => aliquotaIcms; }
 
-            public decimal AliquotaIcmsSt { set { if (decimal.Equals(eqa, value)) return; eqa = value; pq(mo.AliquotaIcmsSt); } get => eqa; }
+            public decimal AliquotaIcmsSt { set { if (decimal.Equals(aliquotaIcmsSt, value)) return; aliquotaIcmsSt = value; OnPropertyChanged(NomesDePropriedades.AliquotaIcmsSt); } get => aliquotaIcmsSt; }
 
-            public decimal AliquotaIcmsUfDestino { set { if (decimal.Equals(eqb, value)) return; eqb = value; pq(mo.AliquotaIcmsUfDestino); } get => eqb; }
+            public decimal AliquotaIcmsUfDestino { set { if (decimal.Equals(aliquotaIcmsUfDestino, value)) return; aliquotaIcmsUfDestino = value; OnPropertyChanged(NomesDePropriedades.AliquotaIcmsUfDestino); } get => aliquotaIcmsUfDestino; }
 
-            public decimal AliquotaIcmsInterestadual { set { if (decimal.Equals(eqc, value)) return; eqc = value; pq(mo.AliquotaIcmsInterestadual); } get => eqc; }
+            public decimal AliquotaIcmsInterestadual { set { if (decimal.Equals(aliquotaIcmsInterestadual, value)) return; aliquotaIcmsInterestadual = value; OnPropertyChanged(NomesDePropriedades.AliquotaIcmsInterestadual); } get => aliquotaIcmsInterestadual; }
 
-            public decimal AliquotaIcmsDesonerado { set { if (decimal.Equals(eqd, value)) return; eqd = value; pq(mo.AliquotaIcmsDesonerado); } get => eqd; }
+            public decimal AliquotaIcmsDesonerado { set { if (decimal.Equals(aliquotaIcmsDesonerado, value)) return; aliquotaIcmsDesonerado = value; OnPropertyChanged(NomesDePropriedades.AliquotaIcmsDesonerado); } get => aliquotaIcmsDesonerado; }
 
-            public decimal AliquotaPis { set { if (decimal.Equals(eqe, value)) return; eqe = value; pq(mo.AliquotaPis); } get => eqe; }
+            public decimal AliquotaPis { set { if (decimal.Equals(aliquotaPis, value)) return; aliquotaPis = value; OnPropertyChanged(NomesDePropriedades.AliquotaPis); } get => aliquotaPis; }
 
-            public decimal AliquotaPisSt { set { if (decimal.Equals(eqf, value)) return; eqf = value; pq(mo.AliquotaPisSt); } get => eqf; }
+            public decimal AliquotaPisSt { set { if (decimal.Equals(aliquotaPisSt, value)) return; aliquotaPisSt = value; OnPropertyChanged(NomesDePropriedades.AliquotaPisSt); } get => aliquotaPisSt; }
 
-            public decimal AliquotaCofins { set { if (decimal.Equals(eqg, value)) return; eqg = value; pq(mo.AliquotaCofins); } get => eqg; }
+            public decimal AliquotaCofins { set { if (decimal.Equals(aliquotaCofins, value)) return; aliquotaCofins = value; OnPropertyChanged(NomesDePropriedades.AliquotaCofins); } get => aliquotaCofins; }
 
-            public decimal AliquotaCofinsSt { set { if (decimal.Equals(eqh, value)) return; eqh = value; pq(mo.AliquotaCofinsSt); } get => eqh; }
+            public decimal AliquotaCofinsSt { set { if (decimal.Equals(aliquotaCofinsSt, value)) return; aliquotaCofinsSt = value; OnPropertyChanged(NomesDePropriedades.AliquotaCofinsSt); } get => aliquotaCofinsSt; }
 
-            public string MotivoDesoneracaoIcms { set { if (string.Equals(eqi, value, StringComparison.Ordinal)) return; eqi = value; pq(mo.MotivoDesoneracaoIcms); } get => eqi; }
+            public string MotivoDesoneracaoIcms { set { if (string.Equals(motivoDesoneracaoIcms, value, StringComparison.Ordinal)) return; motivoDesoneracaoIcms = value; OnPropertyChanged(NomesDePropriedades.MotivoDesoneracaoIcms); } get => motivoDesoneracaoIcms; }
 
             /// <summary>
             /// Deferred, due and total tax are all computed from this percentage, so their change
             /// signals go out with it.
             /// </summary>
-            public decimal PercDiferimentoIcms { set { if (decimal.Equals(eqj, value)) return; eqj = value; pq(mo.ValorIcmsDiferido); pq(mo.ValorIcmsDevido); pq(mo.ValorDosTributos); pq(mo.PercDiferimentoIcms); } get => eqj; }
+            public decimal PercDiferimentoIcms { set { if (decimal.Equals(percDiferimentoIcms, value)) return; percDiferimentoIcms = value; OnPropertyChanged(NomesDePropriedades.ValorIcmsDiferido); OnPropertyChanged(NomesDePropriedades.ValorIcmsDevido); OnPropertyChanged(NomesDePropriedades.ValorDosTributos); OnPropertyChanged(NomesDePropriedades.PercDiferimentoIcms); } get => percDiferimentoIcms; }
 
-            public string CodigoBeneficioFiscalUF { set { if (string.Equals(eqk, value, StringComparison.Ordinal)) return; eqk = value; pq(mo.CodigoBeneficioFiscalUF); } get => eqk; }
+            public string CodigoBeneficioFiscalUF { set { if (string.Equals(codigoBeneficioFiscalUF, value, StringComparison.Ordinal)) return; codigoBeneficioFiscalUF = value; OnPropertyChanged(NomesDePropriedades.CodigoBeneficioFiscalUF); } get => codigoBeneficioFiscalUF; }
 
-            public int? IdImovelRural { set { if (Nullable.Equals(eql, value)) return; eql = value; pq(mo.IdImovelRural); } get => eql; }
+            public int? IdImovelRural { set { if (Nullable.Equals(idImovelRural, value)) return; idImovelRural = value; OnPropertyChanged(NomesDePropriedades.IdImovelRural); } get => idImovelRural; }
 
-            public bool IsIsentoDeRetencoes { set { if (eqm == value) return; eqm = value; pq(mo.IsIsentoDeRetencoes); } get => eqm; }
+            public bool IsIsentoDeRetencoes { set { if (isIsentoDeRetencoes == value) return; isIsentoDeRetencoes = value; OnPropertyChanged(NomesDePropriedades.IsIsentoDeRetencoes); } get => isIsentoDeRetencoes; }
 
-            public decimal PercReducaoBcIcms { set { if (decimal.Equals(eqn, value)) return; eqn = value; pq(mo.PercReducaoBcIcms); } get => eqn; }
+            public decimal PercReducaoBcIcms { set { if (decimal.Equals(percReducaoBcIcms, value)) return; percReducaoBcIcms = value; OnPropertyChanged(NomesDePropriedades.PercReducaoBcIcms); } get => percReducaoBcIcms; }
 
-            public string CEnqIpi { set { if (string.Equals(eqo, value, StringComparison.Ordinal)) return; eqo = value; pq(mo.CEnqIpi); } get => eqo; }
+            public string CEnqIpi { set { if (string.Equals(cEnqIpi, value, StringComparison.Ordinal)) return; cEnqIpi = value; OnPropertyChanged(NomesDePropriedades.CEnqIpi); } get => cEnqIpi; }
 
-            public string CstIpi { set { if (string.Equals(eqp, value, StringComparison.Ordinal)) return; eqp = value; pq(mo.CstIpi); } get => eqp; }
+            public string CstIpi { set { if (string.Equals(cstIpi, value, StringComparison.Ordinal)) return; cstIpi = value; OnPropertyChanged(NomesDePropriedades.CstIpi); } get => cstIpi; }
 
-            public decimal AliquotaIpi { set { if (decimal.Equals(eqq, value)) return; eqq = value; pq(mo.AliquotaIpi); } get => eqq; }
+            public decimal AliquotaIpi { set { if (decimal.Equals(aliquotaIpi, value)) return; aliquotaIpi = value; OnPropertyChanged(NomesDePropriedades.AliquotaIpi); } get => aliquotaIpi; }
 
             /// <summary>
             /// Equals on objects skips the change signal when the same value is assigned again.
             /// </summary>
-            public IbsCbsBO IbsCbs { set { if (Equals(eqr, value)) return; eqr = value; pq(mo.IbsCbs); } get => eqr; }
+            public IbsCbsBO IbsCbs { set { if (Equals(ibsCbs, value)) return; ibsCbs = value; OnPropertyChanged(NomesDePropriedades.IbsCbs); } get => ibsCbs; }
 
-            public CodificacaoContabilBO CodificacaoDoDebito { set { if (Equals(eqs, value)) return; eqs = value; pq(mo.CodificacaoDoDebito); } get => eqs; }
-            public CodificacaoContabilBO CodificacaoDoCredito { set { if (Equals(eqt, value)) return; eqt = value; pq(mo.CodificacaoDoCredito); } get => eqt; }
+            public CodificacaoContabilBO CodificacaoDoDebito { set { if (Equals(codificacaoDoDebito, value)) return; codificacaoDoDebito = value; OnPropertyChanged(NomesDePropriedades.CodificacaoDoDebito); } get => codificacaoDoDebito; }
+            public CodificacaoContabilBO CodificacaoDoCredito { set { if (Equals(codificacaoDoCredito, value)) return; codificacaoDoCredito = value; OnPropertyChanged(NomesDePropriedades.CodificacaoDoCredito); } get => codificacaoDoCredito; }
 
-            public int? IdCstIS { set { if (Nullable.Equals(equ, value)) return; equ = value; pq(mo.IdCstIS); } get => equ; }
+            public int? IdCstIS { set { if (Nullable.Equals(idCstIS, value)) return; idCstIS = value; OnPropertyChanged(NomesDePropriedades.IdCstIS); } get => idCstIS; }
 
-            public int? IdClassTribIS { set { if (Nullable.Equals(eqv, value)) return; eqv = value; pq(mo.IdClassTribIS); } get => eqv; }
+            public int? IdClassTribIS { set { if (Nullable.Equals(idClassTribIS, value)) return; idClassTribIS = value; OnPropertyChanged(NomesDePropriedades.IdClassTribIS); } get => idClassTribIS; }
 
-            public decimal? ValorBcIs { set { if (Nullable.Equals(eqw, value)) return; eqw = value; pq(mo.ValorBcIs); } get => eqw; }
+            public decimal? ValorBcIs { set { if (Nullable.Equals(valorBcIs, value)) return; valorBcIs = value; OnPropertyChanged(NomesDePropriedades.ValorBcIs); } get => valorBcIs; }
 
-            public decimal? AliquotaIs { set { if (Nullable.Equals(eqx, value)) return; eqx = value; pq(mo.AliquotaIs); } get => eqx; }
+            public decimal? AliquotaIs { set { if (Nullable.Equals(aliquotaIs, value)) return; aliquotaIs = value; OnPropertyChanged(NomesDePropriedades.AliquotaIs); } get => aliquotaIs; }
 
-            public decimal? AliquotaIsEspecifica { set { if (Nullable.Equals(eqy, value)) return; eqy = value; pq(mo.AliquotaIsEspecifica); } get => eqy; }
+            public decimal? AliquotaIsEspecifica { set { if (Nullable.Equals(aliquotaIsEspecifica, value)) return; aliquotaIsEspecifica = value; OnPropertyChanged(NomesDePropriedades.AliquotaIsEspecifica); } get => aliquotaIsEspecifica; }
 
-            public string UTribIs { set { if (string.Equals(eqz, value, StringComparison.Ordinal)) return; eqz = value; pq(mo.UTribIs); } get => eqz; }
+            public string UTribIs { set { if (string.Equals(uTribIs, value, StringComparison.Ordinal)) return; uTribIs = value; OnPropertyChanged(NomesDePropriedades.UTribIs); } get => uTribIs; }
 
-            public decimal? QuantidadeTributavelIs { set { if (Nullable.Equals(era, value)) return; era = value; pq(mo.QuantidadeTributavelIs); } get => era; }
+            public decimal? QuantidadeTributavelIs { set { if (Nullable.Equals(quantidadeTributavelIs, value)) return; quantidadeTributavelIs = value; OnPropertyChanged(NomesDePropriedades.QuantidadeTributavelIs); } get => quantidadeTributavelIs; }
 
-            public decimal? ValorIs { set { if (Nullable.Equals(erb, value)) return; erb = value; pq(mo.ValorIs); } get => erb; }
+            public decimal? ValorIs { set { if (Nullable.Equals(valorIs, value)) return; valorIs = value; OnPropertyChanged(NomesDePropriedades.ValorIs); } get => valorIs; }
 
             // Read-Only
 
@@ -205,16 +205,16 @@ namespace Domain.Vendas
 
             public NotaFiscalDeSaidaBO Nota
             {
-                get => erc;
+                get => nota;
                 internal set
                 {
                     // The stock movement and delivery confirmation item are looked up through the
                     // parent note, so both are signalled when the note changes.
-                    if (Equals(erc, value)) return;
-                    erc = value;
-                    pq(mo.MovimentoDeEstoque);
-                    pq(mo.ItemDeConfirmacaoDeEntrega);
-                    pq(mo.Nota);
+                    if (Equals(nota, value)) return;
+                    nota = value;
+                    OnPropertyChanged(NomesDePropriedades.MovimentoDeEstoque);
+                    OnPropertyChanged(NomesDePropriedades.ItemDeConfirmacaoDeEntrega);
+                    OnPropertyChanged(NomesDePropriedades.Nota);
                 }
             }
 

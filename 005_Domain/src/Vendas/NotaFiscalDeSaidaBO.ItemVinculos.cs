@@ -274,7 +274,7 @@ namespace Domain.Vendas
                         // of being collected in the error list.
                         if (this.UnidadeDeMedida.FatorDeConversaoParaKg == null || this.UnidadeDeMedida.FatorDeConversaoParaKg == decimal.Zero) { throw new Exception($"A unidade {this.UnidadeDeMedida.Abreviatura} não possui fator de conversão para Kg!"); }
 
-                        if (!this.precosedecondemComContrato(apropriacao, contrato))
+                        if (!this.precoConfereComContrato(apropriacao, contrato))
                         {
                             // --- esta regra serve para garantia de preço de venda; os usuários do BackOffice poderão modificar os itens de venda sem se preocupar se o valor está adequado ao contrato
                             // --- estamos agora excedendo estas regras para permitir vendas em lote (vendas agrupadas)
@@ -320,7 +320,7 @@ namespace Domain.Vendas
                 this.LavourasDeOrigem.Last().Percentagem += arredondamento;
             }
 
-            private bool precosedecondemComContrato(ApropriacaoAContrato apropriacao, ContratoDeVendaDeGraosBO contrato)
+            private bool precoConfereComContrato(ApropriacaoAContrato apropriacao, ContratoDeVendaDeGraosBO contrato)
             {
                 // Value is read without a check because the caller has already thrown for a
                 // missing or zero factor.

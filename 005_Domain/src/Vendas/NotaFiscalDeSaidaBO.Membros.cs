@@ -325,62 +325,62 @@ namespace Domain.Vendas
 
         public partial class Item : BasicBO
         {
-            private decimal eoz;
-            private decimal epa;
-            private decimal epb;
-            private decimal epc;
-            private decimal epd;
-            private decimal epe;
-            private decimal epf;
-            private decimal epg;
-            private decimal eph;
-            private decimal epi;
-            private decimal epj;
-            private int? epk;
-            private string epl;
-            private string epm;
-            private string epn;
-            private string epo;
-            private string epp;
-            private string epq;
-            private decimal epr;
-            private decimal eps;
-            private decimal ept;
-            private decimal epu;
-            private decimal epv;
-            private decimal epw;
-            private decimal epx;
-            private decimal epy;
-            private decimal epz;
-            private decimal eqa;
-            private decimal eqb;
-            private decimal eqc;
-            private decimal eqd;
-            private decimal eqe;
-            private decimal eqf;
-            private decimal eqg;
-            private decimal eqh;
-            private string eqi;
-            private decimal eqj;
-            private string eqk;
-            private int? eql;
-            private bool eqm;
-            private decimal eqn;
-            private string eqo;
-            private string eqp;
-            private decimal eqq;
-            private IbsCbsBO eqr;
-            private CodificacaoContabilBO eqs;
-            private CodificacaoContabilBO eqt;
-            private int? equ;
-            private int? eqv;
-            private decimal? eqw;
-            private decimal? eqx;
-            private decimal? eqy;
-            private string eqz;
-            private decimal? era;
-            private decimal? erb;
-            private NotaFiscalDeSaidaBO erc;
+            private decimal valorIcmsDesonerado;
+            private decimal valorIpi;
+            private decimal valorPis;
+            private decimal valorPisSt;
+            private decimal valorCofins;
+            private decimal valorCofinsSt;
+            private decimal valorFrete;
+            private decimal valorSeguro;
+            private decimal valorOutrasDespesas;
+            private decimal valorAcrescimosEDescontos;
+            private decimal valorLiquido;
+            private int? idContratoDeServicos;
+            private string cstIcms;
+            private string cstPis;
+            private string cstCofins;
+            private string csosn;
+            private string modalidadeBcIcms;
+            private string modalidadeBcIcmsSt;
+            private decimal valorBcIcms;
+            private decimal valorBcIcmsSt;
+            private decimal valorBcIcmsUfDestino;
+            private decimal valorBcIcmsDesonerado;
+            private decimal valorBcPis;
+            private decimal valorBcPisSt;
+            private decimal valorBcCofins;
+            private decimal valorBcCofinsSt;
+            private decimal aliquotaIcms;
+            private decimal aliquotaIcmsSt;
+            private decimal aliquotaIcmsUfDestino;
+            private decimal aliquotaIcmsInterestadual;
+            private decimal aliquotaIcmsDesonerado;
+            private decimal aliquotaPis;
+            private decimal aliquotaPisSt;
+            private decimal aliquotaCofins;
+            private decimal aliquotaCofinsSt;
+            private string motivoDesoneracaoIcms;
+            private decimal percDiferimentoIcms;
+            private string codigoBeneficioFiscalUF;
+            private int? idImovelRural;
+            private bool isIsentoDeRetencoes;
+            private decimal percReducaoBcIcms;
+            private string cEnqIpi;
+            private string cstIpi;
+            private decimal aliquotaIpi;
+            private IbsCbsBO ibsCbs;
+            private CodificacaoContabilBO codificacaoDoDebito;
+            private CodificacaoContabilBO codificacaoDoCredito;
+            private int? idCstIS;
+            private int? idClassTribIS;
+            private decimal? valorBcIs;
+            private decimal? aliquotaIs;
+            private decimal? aliquotaIsEspecifica;
+            private string uTribIs;
+            private decimal? quantidadeTributavelIs;
+            private decimal? valorIs;
+            private NotaFiscalDeSaidaBO nota;
             private int idNota;
             private int? idItem;
             private int? idUnidadeDeMedida;
@@ -397,22 +397,22 @@ namespace Domain.Vendas
             private decimal valorIcms;
             private decimal valorIcmsSt;
             private decimal valorIcmsUfDestino;
-            public int IdNota { set { if (idNota == value) return; idNota = value; pq(nameof(IdNota)); } get => idNota; }
-            public int? IdItem { set { if (Nullable.Equals(idItem, value)) return; idItem = value; itemDeEstoque = null; pq(nameof(IdItem)); } get => idItem; }
-            public int? IdUnidadeDeMedida { set { if (Nullable.Equals(idUnidadeDeMedida, value)) return; idUnidadeDeMedida = value; unidadeDeMedida = null; pq(nameof(IdUnidadeDeMedida)); } get => idUnidadeDeMedida; }
-            public int? IdLocalDeArmazenagem { set { if (Nullable.Equals(idLocalDeArmazenagem, value)) return; idLocalDeArmazenagem = value; localDeArmazenagem = null; pq(nameof(IdLocalDeArmazenagem)); } get => idLocalDeArmazenagem; }
-            public int? IdLote { set { if (Nullable.Equals(idLote, value)) return; idLote = value; lote = null; pq(nameof(IdLote)); } get => idLote; }
-            public int? IdRomaneio { set { if (Nullable.Equals(idRomaneio, value)) return; idRomaneio = value; pq(nameof(IdRomaneio)); } get => idRomaneio; }
-            public int? CfopSaida { set { if (Nullable.Equals(cfopSaida, value)) return; cfopSaida = value; pq(nameof(CfopSaida)); } get => cfopSaida; }
-            public string Especificacoes { set { if (string.Equals(especificacoes, value, StringComparison.Ordinal)) return; especificacoes = value; pq(nameof(Especificacoes)); } get => especificacoes; }
-            public string InformacoesAdicionais { set { if (string.Equals(informacoesAdicionais, value, StringComparison.Ordinal)) return; informacoesAdicionais = value; pq(nameof(InformacoesAdicionais)); } get => informacoesAdicionais; }
-            public decimal Quantidade { set { if (decimal.Equals(quantidade, value)) return; quantidade = value; pq(nameof(Quantidade)); } get => quantidade; }
-            public decimal ValorUnitario { set { if (decimal.Equals(valorUnitario, value)) return; valorUnitario = value; pq(nameof(ValorUnitario)); } get => valorUnitario; }
-            public decimal ValorTotal { set { if (decimal.Equals(valorTotal, value)) return; valorTotal = value; pq(nameof(ValorTotal)); } get => valorTotal; }
-            public decimal ValorDesconto { set { if (decimal.Equals(valorDesconto, value)) return; valorDesconto = value; pq(nameof(ValorDesconto)); } get => valorDesconto; }
-            public decimal ValorIcms { set { if (decimal.Equals(valorIcms, value)) return; valorIcms = value; pq(mo.ValorDosTributos); pq(nameof(ValorIcms)); } get => valorIcms; }
-            public decimal ValorIcmsSt { set { if (decimal.Equals(valorIcmsSt, value)) return; valorIcmsSt = value; pq(mo.ValorDosTributos); pq(nameof(ValorIcmsSt)); } get => valorIcmsSt; }
-            public decimal ValorIcmsUfDestino { set { if (decimal.Equals(valorIcmsUfDestino, value)) return; valorIcmsUfDestino = value; pq(nameof(ValorIcmsUfDestino)); } get => valorIcmsUfDestino; }
+            public int IdNota { set { if (idNota == value) return; idNota = value; OnPropertyChanged(nameof(IdNota)); } get => idNota; }
+            public int? IdItem { set { if (Nullable.Equals(idItem, value)) return; idItem = value; itemDeEstoque = null; OnPropertyChanged(nameof(IdItem)); } get => idItem; }
+            public int? IdUnidadeDeMedida { set { if (Nullable.Equals(idUnidadeDeMedida, value)) return; idUnidadeDeMedida = value; unidadeDeMedida = null; OnPropertyChanged(nameof(IdUnidadeDeMedida)); } get => idUnidadeDeMedida; }
+            public int? IdLocalDeArmazenagem { set { if (Nullable.Equals(idLocalDeArmazenagem, value)) return; idLocalDeArmazenagem = value; localDeArmazenagem = null; OnPropertyChanged(nameof(IdLocalDeArmazenagem)); } get => idLocalDeArmazenagem; }
+            public int? IdLote { set { if (Nullable.Equals(idLote, value)) return; idLote = value; lote = null; OnPropertyChanged(nameof(IdLote)); } get => idLote; }
+            public int? IdRomaneio { set { if (Nullable.Equals(idRomaneio, value)) return; idRomaneio = value; OnPropertyChanged(nameof(IdRomaneio)); } get => idRomaneio; }
+            public int? CfopSaida { set { if (Nullable.Equals(cfopSaida, value)) return; cfopSaida = value; OnPropertyChanged(nameof(CfopSaida)); } get => cfopSaida; }
+            public string Especificacoes { set { if (string.Equals(especificacoes, value, StringComparison.Ordinal)) return; especificacoes = value; OnPropertyChanged(nameof(Especificacoes)); } get => especificacoes; }
+            public string InformacoesAdicionais { set { if (string.Equals(informacoesAdicionais, value, StringComparison.Ordinal)) return; informacoesAdicionais = value; OnPropertyChanged(nameof(InformacoesAdicionais)); } get => informacoesAdicionais; }
+            public decimal Quantidade { set { if (decimal.Equals(quantidade, value)) return; quantidade = value; OnPropertyChanged(nameof(Quantidade)); } get => quantidade; }
+            public decimal ValorUnitario { set { if (decimal.Equals(valorUnitario, value)) return; valorUnitario = value; OnPropertyChanged(nameof(ValorUnitario)); } get => valorUnitario; }
+            public decimal ValorTotal { set { if (decimal.Equals(valorTotal, value)) return; valorTotal = value; OnPropertyChanged(nameof(ValorTotal)); } get => valorTotal; }
+            public decimal ValorDesconto { set { if (decimal.Equals(valorDesconto, value)) return; valorDesconto = value; OnPropertyChanged(nameof(ValorDesconto)); } get => valorDesconto; }
+            public decimal ValorIcms { set { if (decimal.Equals(valorIcms, value)) return; valorIcms = value; OnPropertyChanged(NomesDePropriedades.ValorDosTributos); OnPropertyChanged(nameof(ValorIcms)); } get => valorIcms; }
+            public decimal ValorIcmsSt { set { if (decimal.Equals(valorIcmsSt, value)) return; valorIcmsSt = value; OnPropertyChanged(NomesDePropriedades.ValorDosTributos); OnPropertyChanged(nameof(ValorIcmsSt)); } get => valorIcmsSt; }
+            public decimal ValorIcmsUfDestino { set { if (decimal.Equals(valorIcmsUfDestino, value)) return; valorIcmsUfDestino = value; OnPropertyChanged(nameof(ValorIcmsUfDestino)); } get => valorIcmsUfDestino; }
 
             private ItemDeEstoqueBO itemDeEstoque;
             private UnidadeDeMedidaBO unidadeDeMedida;
@@ -457,7 +457,7 @@ namespace Domain.Vendas
         /// The account debited with the receivable of a sale: the clients' account of the system
         /// parameter CONTA_CONTABIL_CLIENTES.
         /// </summary>
-        private int eoj()
+        private int consultaIdDaContaDeClientes()
         {
             var contaClientes = repositorio.ContasContabeis.ConsultaContaParametrizada("CONTA_CONTABIL_CLIENTES");
             if (contaClientes == null)
