@@ -64,7 +64,7 @@ namespace DataAccess.Entity
                     return;
 
                 id = value;
-                OnPropertyChanged(__metadata.Id.Name);
+                OnPropertyChanged(PropertyNames.Id);
             }
         }
 
@@ -85,7 +85,7 @@ namespace DataAccess.Entity
                     return;
 
                 timeStamp = value;
-                OnPropertyChanged(__metadata.TimeStamp.Name);
+                OnPropertyChanged(PropertyNames.TimeStamp);
             }
         }
 
@@ -99,7 +99,7 @@ namespace DataAccess.Entity
                     return;
 
                 idCST = value;
-                OnPropertyChanged(__metadata.IdCST.Name);
+                OnPropertyChanged(PropertyNames.IdCST);
             }
         }
 
@@ -115,7 +115,7 @@ namespace DataAccess.Entity
                     return;
 
                 codigo = value;
-                OnPropertyChanged(__metadata.Codigo.Name);
+                OnPropertyChanged(PropertyNames.Codigo);
             }
         }
 
@@ -129,7 +129,7 @@ namespace DataAccess.Entity
                     return;
 
                 nome = value;
-                OnPropertyChanged(__metadata.Nome.Name);
+                OnPropertyChanged(PropertyNames.Nome);
             }
         }
 
@@ -143,7 +143,7 @@ namespace DataAccess.Entity
                     return;
 
                 descricao = value;
-                OnPropertyChanged(__metadata.Descricao.Name);
+                OnPropertyChanged(PropertyNames.Descricao);
             }
         }
 
@@ -157,7 +157,7 @@ namespace DataAccess.Entity
                     return;
 
                 tipo = value;
-                OnPropertyChanged(__metadata.Tipo.Name);
+                OnPropertyChanged(PropertyNames.Tipo);
             }
         }
 
@@ -174,7 +174,7 @@ namespace DataAccess.Entity
                     return;
 
                 pRedIBS = value;
-                OnPropertyChanged(__metadata.PRedIBS.Name);
+                OnPropertyChanged(PropertyNames.PRedIBS);
             }
         }
 
@@ -188,7 +188,7 @@ namespace DataAccess.Entity
                     return;
 
                 pRedCBS = value;
-                OnPropertyChanged(__metadata.PRedCBS.Name);
+                OnPropertyChanged(PropertyNames.PRedCBS);
             }
         }
 
@@ -202,7 +202,7 @@ namespace DataAccess.Entity
                     return;
 
                 indRedutorBC = value;
-                OnPropertyChanged(__metadata.IndRedutorBC.Name);
+                OnPropertyChanged(PropertyNames.IndRedutorBC);
             }
         }
 
@@ -220,7 +220,7 @@ namespace DataAccess.Entity
                     return;
 
                 isgTribRegular = value;
-                OnPropertyChanged(__metadata.IsgTribRegular.Name);
+                OnPropertyChanged(PropertyNames.IsgTribRegular);
             }
         }
 
@@ -234,7 +234,7 @@ namespace DataAccess.Entity
                     return;
 
                 isgCredPresOper = value;
-                OnPropertyChanged(__metadata.IsgCredPresOper.Name);
+                OnPropertyChanged(PropertyNames.IsgCredPresOper);
             }
         }
 
@@ -248,7 +248,7 @@ namespace DataAccess.Entity
                     return;
 
                 isgMonoPadrao = value;
-                OnPropertyChanged(__metadata.IsgMonoPadrao.Name);
+                OnPropertyChanged(PropertyNames.IsgMonoPadrao);
             }
         }
 
@@ -262,7 +262,7 @@ namespace DataAccess.Entity
                     return;
 
                 isgMonoReten = value;
-                OnPropertyChanged(__metadata.IsgMonoReten.Name);
+                OnPropertyChanged(PropertyNames.IsgMonoReten);
             }
         }
 
@@ -276,7 +276,7 @@ namespace DataAccess.Entity
                     return;
 
                 isgMonoRet = value;
-                OnPropertyChanged(__metadata.IsgMonoRet.Name);
+                OnPropertyChanged(PropertyNames.IsgMonoRet);
             }
         }
 
@@ -290,7 +290,7 @@ namespace DataAccess.Entity
                     return;
 
                 isgMonoDif = value;
-                OnPropertyChanged(__metadata.IsgMonoDif.Name);
+                OnPropertyChanged(PropertyNames.IsgMonoDif);
             }
         }
 
@@ -304,7 +304,7 @@ namespace DataAccess.Entity
                     return;
 
                 isgEstornoCred = value;
-                OnPropertyChanged(__metadata.IsgEstornoCred.Name);
+                OnPropertyChanged(PropertyNames.IsgEstornoCred);
             }
         }
 
@@ -318,7 +318,7 @@ namespace DataAccess.Entity
                     return;
 
                 creditoPara = value;
-                OnPropertyChanged(__metadata.CreditoPara.Name);
+                OnPropertyChanged(PropertyNames.CreditoPara);
             }
         }
 
@@ -338,7 +338,7 @@ namespace DataAccess.Entity
                     return;
 
                 inicioVigencia = value;
-                OnPropertyChanged(__metadata.InicioVigencia.Name);
+                OnPropertyChanged(PropertyNames.InicioVigencia);
             }
         }
 
@@ -352,7 +352,7 @@ namespace DataAccess.Entity
                     return;
 
                 fimVigencia = value;
-                OnPropertyChanged(__metadata.FimVigencia.Name);
+                OnPropertyChanged(PropertyNames.FimVigencia);
             }
         }
 
@@ -366,7 +366,7 @@ namespace DataAccess.Entity
                     return;
 
                 dataAtualizacao = value;
-                OnPropertyChanged(__metadata.DataAtualizacao.Name);
+                OnPropertyChanged(PropertyNames.DataAtualizacao);
             }
         }
 
@@ -385,7 +385,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFeABI = value;
-                OnPropertyChanged(__metadata.IsNFeABI.Name);
+                OnPropertyChanged(PropertyNames.IsNFeABI);
             }
         }
 
@@ -399,7 +399,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFe = value;
-                OnPropertyChanged(__metadata.IsNFe.Name);
+                OnPropertyChanged(PropertyNames.IsNFe);
             }
         }
 
@@ -413,7 +413,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFCe = value;
-                OnPropertyChanged(__metadata.IsNFCe.Name);
+                OnPropertyChanged(PropertyNames.IsNFCe);
             }
         }
 
@@ -427,7 +427,7 @@ namespace DataAccess.Entity
                     return;
 
                 isCTe = value;
-                OnPropertyChanged(__metadata.IsCTe.Name);
+                OnPropertyChanged(PropertyNames.IsCTe);
             }
         }
 
@@ -441,7 +441,7 @@ namespace DataAccess.Entity
                     return;
 
                 isCTeOS = value;
-                OnPropertyChanged(__metadata.IsCTeOS.Name);
+                OnPropertyChanged(PropertyNames.IsCTeOS);
             }
         }
 
@@ -455,7 +455,7 @@ namespace DataAccess.Entity
                     return;
 
                 isBPe = value;
-                OnPropertyChanged(__metadata.IsBPe.Name);
+                OnPropertyChanged(PropertyNames.IsBPe);
             }
         }
 
@@ -469,7 +469,7 @@ namespace DataAccess.Entity
                     return;
 
                 isBPeTA = value;
-                OnPropertyChanged(__metadata.IsBPeTA.Name);
+                OnPropertyChanged(PropertyNames.IsBPeTA);
             }
         }
 
@@ -483,7 +483,7 @@ namespace DataAccess.Entity
                     return;
 
                 isBPeTM = value;
-                OnPropertyChanged(__metadata.IsBPeTM.Name);
+                OnPropertyChanged(PropertyNames.IsBPeTM);
             }
         }
 
@@ -497,7 +497,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNF3e = value;
-                OnPropertyChanged(__metadata.IsNF3e.Name);
+                OnPropertyChanged(PropertyNames.IsNF3e);
             }
         }
 
@@ -511,7 +511,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFSe = value;
-                OnPropertyChanged(__metadata.IsNFSe.Name);
+                OnPropertyChanged(PropertyNames.IsNFSe);
             }
         }
 
@@ -525,7 +525,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFSeVia = value;
-                OnPropertyChanged(__metadata.IsNFSeVia.Name);
+                OnPropertyChanged(PropertyNames.IsNFSeVia);
             }
         }
 
@@ -539,7 +539,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFCom = value;
-                OnPropertyChanged(__metadata.IsNFCom.Name);
+                OnPropertyChanged(PropertyNames.IsNFCom);
             }
         }
 
@@ -553,7 +553,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFAg = value;
-                OnPropertyChanged(__metadata.IsNFAg.Name);
+                OnPropertyChanged(PropertyNames.IsNFAg);
             }
         }
 
@@ -567,7 +567,7 @@ namespace DataAccess.Entity
                     return;
 
                 isNFGas = value;
-                OnPropertyChanged(__metadata.IsNFGas.Name);
+                OnPropertyChanged(PropertyNames.IsNFGas);
             }
         }
 
@@ -581,7 +581,7 @@ namespace DataAccess.Entity
                     return;
 
                 isDERE = value;
-                OnPropertyChanged(__metadata.IsDERE.Name);
+                OnPropertyChanged(PropertyNames.IsDERE);
             }
         }
 

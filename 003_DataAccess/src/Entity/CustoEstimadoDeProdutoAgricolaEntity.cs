@@ -32,7 +32,7 @@ namespace DataAccess.Entity
                     return;
 
                 id = value;
-                OnPropertyChanged(__metadata.Id.Name);
+                OnPropertyChanged(PropertyNames.Id);
             }
         }
 
@@ -47,7 +47,7 @@ namespace DataAccess.Entity
                     return;
 
                 timeStamp = value;
-                OnPropertyChanged(__metadata.TimeStamp.Name);
+                OnPropertyChanged(PropertyNames.TimeStamp);
             }
         }
 
@@ -61,7 +61,7 @@ namespace DataAccess.Entity
                     return;
 
                 idAnoAgricola = value;
-                OnPropertyChanged(__metadata.IdAnoAgricola.Name);
+                OnPropertyChanged(PropertyNames.IdAnoAgricola);
             }
         }
 
@@ -75,7 +75,7 @@ namespace DataAccess.Entity
                     return;
 
                 idProduto = value;
-                OnPropertyChanged(__metadata.IdProduto.Name);
+                OnPropertyChanged(PropertyNames.IdProduto);
             }
         }
 
@@ -89,7 +89,7 @@ namespace DataAccess.Entity
                     return;
 
                 safra = value;
-                OnPropertyChanged(__metadata.Safra.Name);
+                OnPropertyChanged(PropertyNames.Safra);
             }
         }
 
@@ -105,7 +105,7 @@ namespace DataAccess.Entity
                     return;
 
                 custoUnitario = value;
-                OnPropertyChanged(__metadata.CustoUnitario.Name);
+                OnPropertyChanged(PropertyNames.CustoUnitario);
             }
         }
 

@@ -1,6 +1,6 @@
 using System.Data.Linq.Mapping;
 using Domain.entity;
-using hbh = Domain.helper.BindingHelper;
+using Domain.helper;
 
 namespace DataAccess.Entity
 {
@@ -19,7 +19,7 @@ namespace DataAccess.Entity
 			{
 				if (mId == value) return;
 				mId = value;
-				NotifyPropertyChanged(hbh.Id);
+				NotifyPropertyChanged(BindingHelper.Id);
 			}
 		}
 	
@@ -31,7 +31,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mTimeStamp, value)) return;
 				mTimeStamp = value;
-				NotifyPropertyChanged(hbh.TimeStamp);
+				NotifyPropertyChanged(BindingHelper.TimeStamp);
 			}
 		}
 	
@@ -43,7 +43,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mNome, value)) return;
 				mNome = value;
-				NotifyPropertyChanged(hbh.Nome);
+				NotifyPropertyChanged(BindingHelper.Nome);
 			}
 		}
 	

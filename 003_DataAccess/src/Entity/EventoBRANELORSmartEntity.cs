@@ -1,7 +1,7 @@
 using System;
 using System.Data.Linq.Mapping;
 using Domain.entity;
-using hbh = Domain.helper.BindingHelper;
+using Domain.helper;
 
 namespace DataAccess.Entity
 {
@@ -21,7 +21,7 @@ namespace DataAccess.Entity
 			{
 				if (mId == value) return;
 				mId = value;
-				NotifyPropertyChanged(hbh.Id);
+				NotifyPropertyChanged(BindingHelper.Id);
 			}
 		}
 	
@@ -33,7 +33,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mTimeStamp, value)) return;
 				mTimeStamp = value;
-				NotifyPropertyChanged(hbh.TimeStamp);
+				NotifyPropertyChanged(BindingHelper.TimeStamp);
 			}
 		}
 	
@@ -49,7 +49,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mDataEHora, value)) return;
 				mDataEHora = value;
-				NotifyPropertyChanged(hbh.DataEHora);
+				NotifyPropertyChanged(BindingHelper.DataEHora);
 			}
 		}
 	
@@ -61,7 +61,7 @@ namespace DataAccess.Entity
 			{
 				if (mNumeroDeItens == value) return;
 				mNumeroDeItens = value;
-				NotifyPropertyChanged(hbh.NumeroDeItens);
+				NotifyPropertyChanged(BindingHelper.NumeroDeItens);
 			}
 		}
 	
@@ -73,7 +73,7 @@ namespace DataAccess.Entity
 			{
 				if (mNumeroDeSucessos == value) return;
 				mNumeroDeSucessos = value;
-				NotifyPropertyChanged(hbh.NumeroDeSucessos);
+				NotifyPropertyChanged(BindingHelper.NumeroDeSucessos);
 			}
 		}
 	
@@ -85,7 +85,7 @@ namespace DataAccess.Entity
 			{
 				if (mNumeroDeExcecoes == value) return;
 				mNumeroDeExcecoes = value;
-				NotifyPropertyChanged(hbh.NumeroDeExcecoes);
+				NotifyPropertyChanged(BindingHelper.NumeroDeExcecoes);
 			}
 		}
 	
@@ -97,7 +97,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mOrigem, value)) return;
 				mOrigem = value;
-				NotifyPropertyChanged(hbh.Origem);
+				NotifyPropertyChanged(BindingHelper.Origem);
 			}
 		}
 	
@@ -109,7 +109,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mDados, value)) return;
 				mDados = value;
-				NotifyPropertyChanged(hbh.Dados);
+				NotifyPropertyChanged(BindingHelper.Dados);
 			}
 		}
 	
@@ -125,7 +125,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mExcecoes, value)) return;
 				mExcecoes = value;
-				NotifyPropertyChanged(hbh.Excecoes);
+				NotifyPropertyChanged(BindingHelper.Excecoes);
 			}
 		}
 	

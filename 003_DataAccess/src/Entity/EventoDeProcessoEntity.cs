@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data.Linq.Mapping;
 using Domain.entity;
-using hbh = Domain.helper.BindingHelper;
+using Domain.helper;
 
 namespace DataAccess.Entity
 {
@@ -21,7 +21,7 @@ namespace DataAccess.Entity
 			{
 				if (mId == value) return;
 				mId = value;
-				NotifyPropertyChanged(hbh.Id);
+				NotifyPropertyChanged(BindingHelper.Id);
 			}
 		}
 	
@@ -33,7 +33,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mTimeStamp, value)) return;
 				mTimeStamp = value;
-				NotifyPropertyChanged(hbh.TimeStamp);
+				NotifyPropertyChanged(BindingHelper.TimeStamp);
 			}
 		}
 	
@@ -45,7 +45,7 @@ namespace DataAccess.Entity
 			{
 				if (mIdProcesso == value) return;
 				mIdProcesso = value;
-				NotifyPropertyChanged(hbh.IdProcesso);
+				NotifyPropertyChanged(BindingHelper.IdProcesso);
 			}
 		}
 	
@@ -57,7 +57,7 @@ namespace DataAccess.Entity
 			{
 				if (mIdUsuario == value) return;
 				mIdUsuario = value;
-				NotifyPropertyChanged(hbh.IdUsuario);
+				NotifyPropertyChanged(BindingHelper.IdUsuario);
 			}
 		}
 	
@@ -69,7 +69,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mDataEHora, value)) return;
 				mDataEHora = value;
-				NotifyPropertyChanged(hbh.DataEHora);
+				NotifyPropertyChanged(BindingHelper.DataEHora);
 			}
 		}
 	
@@ -81,7 +81,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mDados, value)) return;
 				mDados = value;
-				NotifyPropertyChanged(hbh.Dados);
+				NotifyPropertyChanged(BindingHelper.Dados);
 			}
 		}
 	
@@ -93,7 +93,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mComentarios, value)) return;
 				mComentarios = value;
-				NotifyPropertyChanged(hbh.Comentarios);
+				NotifyPropertyChanged(BindingHelper.Comentarios);
 			}
 		}
 	

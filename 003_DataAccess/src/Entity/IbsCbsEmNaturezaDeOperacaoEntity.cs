@@ -35,7 +35,7 @@ namespace DataAccess.Entity
                     return;
 
                 id = value;
-                OnPropertyChanged(__metadata.Id.Name);
+                OnPropertyChanged(PropertyNames.Id);
             }
         }
 
@@ -49,7 +49,7 @@ namespace DataAccess.Entity
                     return;
 
                 timeStamp = value;
-                OnPropertyChanged(__metadata.TimeStamp.Name);
+                OnPropertyChanged(PropertyNames.TimeStamp);
             }
         }
 
@@ -63,7 +63,7 @@ namespace DataAccess.Entity
                     return;
 
                 idNaturezaDeOperacao = value;
-                OnPropertyChanged(__metadata.IdNaturezaDeOperacao.Name);
+                OnPropertyChanged(PropertyNames.IdNaturezaDeOperacao);
             }
         }
 
@@ -81,7 +81,7 @@ namespace DataAccess.Entity
                     return;
 
                 idGrupoDeEstoque = value;
-                OnPropertyChanged(__metadata.IdGrupoDeEstoque.Name);
+                OnPropertyChanged(PropertyNames.IdGrupoDeEstoque);
             }
         }
 
@@ -95,7 +95,7 @@ namespace DataAccess.Entity
                     return;
 
                 idProduto = value;
-                OnPropertyChanged(__metadata.IdProduto.Name);
+                OnPropertyChanged(PropertyNames.IdProduto);
             }
         }
 
@@ -109,7 +109,7 @@ namespace DataAccess.Entity
                     return;
 
                 idSituacaoTributaria = value;
-                OnPropertyChanged(__metadata.IdSituacaoTributaria.Name);
+                OnPropertyChanged(PropertyNames.IdSituacaoTributaria);
             }
         }
 
@@ -127,7 +127,7 @@ namespace DataAccess.Entity
                     return;
 
                 idClasseTributaria = value;
-                OnPropertyChanged(__metadata.IdClasseTributaria.Name);
+                OnPropertyChanged(PropertyNames.IdClasseTributaria);
             }
         }
 
@@ -141,7 +141,7 @@ namespace DataAccess.Entity
                     return;
 
                 idSituacaoTributariaRegular = value;
-                OnPropertyChanged(__metadata.IdSituacaoTributariaRegular.Name);
+                OnPropertyChanged(PropertyNames.IdSituacaoTributariaRegular);
             }
         }
 
@@ -155,7 +155,7 @@ namespace DataAccess.Entity
                     return;
 
                 idClasseTributariaRegular = value;
-                OnPropertyChanged(__metadata.IdClasseTributariaRegular.Name);
+                OnPropertyChanged(PropertyNames.IdClasseTributariaRegular);
             }
         }
 

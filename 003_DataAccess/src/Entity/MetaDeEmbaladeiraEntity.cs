@@ -1,7 +1,7 @@
 using System;
 using System.Data.Linq.Mapping;
 using Domain.entity;
-using hbh = Domain.helper.BindingHelper;
+using Domain.helper;
 
 namespace DataAccess.Entity
 {
@@ -20,7 +20,7 @@ namespace DataAccess.Entity
 			{
 				if (mId == value) return;
 				mId = value;
-				NotifyPropertyChanged(hbh.Id);
+				NotifyPropertyChanged(BindingHelper.Id);
 			}
 		}
 	
@@ -36,7 +36,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mTimeStamp, value)) return;
 				mTimeStamp = value;
-				NotifyPropertyChanged(hbh.TimeStamp);
+				NotifyPropertyChanged(BindingHelper.TimeStamp);
 			}
 		}
 	
@@ -48,7 +48,7 @@ namespace DataAccess.Entity
 			{
 				if (mIdEmbaladeira == value) return;
 				mIdEmbaladeira = value;
-				NotifyPropertyChanged(hbh.IdEmbaladeira);
+				NotifyPropertyChanged(BindingHelper.IdEmbaladeira);
 			}
 		}
 	
@@ -60,7 +60,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mDataDeReferencia, value)) return;
 				mDataDeReferencia = value;
-				NotifyPropertyChanged(hbh.DataDeReferencia);
+				NotifyPropertyChanged(BindingHelper.DataDeReferencia);
 			}
 		}
 	
@@ -72,7 +72,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mProducaoKg, value)) return;
 				mProducaoKg = value;
-				NotifyPropertyChanged(hbh.ProducaoKg);
+				NotifyPropertyChanged(BindingHelper.ProducaoKg);
 			}
 		}
 	

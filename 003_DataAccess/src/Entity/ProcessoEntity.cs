@@ -1,6 +1,6 @@
 using System.Data.Linq.Mapping;
 using Domain.entity;
-using hbh = Domain.helper.BindingHelper;
+using Domain.helper;
 
 namespace DataAccess.Entity
 {
@@ -19,7 +19,7 @@ namespace DataAccess.Entity
 			{
 				if (mId == value) return;
 				mId = value;
-				NotifyPropertyChanged(hbh.Id);
+				NotifyPropertyChanged(BindingHelper.Id);
 			}
 		}
 	
@@ -31,7 +31,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mTimeStamp, value)) return;
 				mTimeStamp = value;
-				NotifyPropertyChanged(hbh.TimeStamp);
+				NotifyPropertyChanged(BindingHelper.TimeStamp);
 			}
 		}
 	
@@ -43,7 +43,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mOrigem, value)) return;
 				mOrigem = value;
-				NotifyPropertyChanged(hbh.Origem);
+				NotifyPropertyChanged(BindingHelper.Origem);
 			}
 		}
 	
@@ -59,7 +59,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mIdOrigem, value)) return;
 				mIdOrigem = value;
-				NotifyPropertyChanged(hbh.IdOrigem);
+				NotifyPropertyChanged(BindingHelper.IdOrigem);
 			}
 		}
 	
@@ -71,7 +71,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mOperacao, value)) return;
 				mOperacao = value;
-				NotifyPropertyChanged(hbh.Operacao);
+				NotifyPropertyChanged(BindingHelper.Operacao);
 			}
 		}
 	
@@ -83,7 +83,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mSituacao, value)) return;
 				mSituacao = value;
-				NotifyPropertyChanged(hbh.Situacao);
+				NotifyPropertyChanged(BindingHelper.Situacao);
 			}
 		}
 	
@@ -99,7 +99,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mDadosOriginais, value)) return;
 				mDadosOriginais = value;
-				NotifyPropertyChanged(hbh.DadosOriginais);
+				NotifyPropertyChanged(BindingHelper.DadosOriginais);
 			}
 		}
 	

@@ -1,6 +1,6 @@
 using System.Data.Linq.Mapping;
 using Domain.entity;
-using hbh = Domain.helper.BindingHelper;
+using Domain.helper;
 
 namespace DataAccess.Entity
 {
@@ -19,7 +19,7 @@ namespace DataAccess.Entity
 			{
 				if (mId == value) return;
 				mId = value;
-				NotifyPropertyChanged(hbh.Id);
+				NotifyPropertyChanged(BindingHelper.Id);
 			}
 		}
 	
@@ -31,7 +31,7 @@ namespace DataAccess.Entity
 			{
 				if (Equals(mTimeStamp, value)) return;
 				mTimeStamp = value;
-				NotifyPropertyChanged(hbh.TimeStamp);
+				NotifyPropertyChanged(BindingHelper.TimeStamp);
 			}
 		}
 	
@@ -47,7 +47,7 @@ namespace DataAccess.Entity
 			{
 				if (mIdServicoNbs == value) return;
 				mIdServicoNbs = value;
-				NotifyPropertyChanged(hbh.IdServicoNbs);
+				NotifyPropertyChanged(BindingHelper.IdServicoNbs);
 			}
 		}
 	
@@ -59,7 +59,7 @@ namespace DataAccess.Entity
 			{
 				if (mIdServicoIss == value) return;
 				mIdServicoIss = value;
-				NotifyPropertyChanged(hbh.IdServicoIss);
+				NotifyPropertyChanged(BindingHelper.IdServicoIss);
 			}
 		}
 	
