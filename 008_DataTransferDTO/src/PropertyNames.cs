@@ -10,5 +10,15 @@ namespace DataTransfer.DTO
         public const string ValorTotalBruto = "ValorTotalBruto";
         public const string ValorTotalDosDescontos = "ValorTotalDosDescontos";
         public const string ValorTotalLiquido = "ValorTotalLiquido";
+        public const string DataDeLancamento = "DataDeLancamento";
+        public const string DataDeReferencia = "DataDeReferencia";
+        public const string IdAnoAgricola = "IdAnoAgricola";
+        public const string NomeDoAnoAgricola = "NomeDoAnoAgricola";
+        public const string IdEmpresa = "IdEmpresa";
+        public const string MatriculaCEI = "MatriculaCEI";
+        public const string IdCentroDeCusto = "IdCentroDeCusto";
+        public const string NomeDoCentroDeCusto = "NomeDoCentroDeCusto";
+        public const string IdUnidadeDeNegocio = "IdUnidadeDeNegocio";
+        public const string DataDeVencimento = "DataDeVencimento";
     }
 }

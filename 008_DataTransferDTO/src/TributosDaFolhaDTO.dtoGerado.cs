@@ -1,5 +1,4 @@
 using System;
-using DataTransfer.Utils;
 
 namespace DataTransfer.DTO {
 
@@ -23,7 +22,7 @@ namespace DataTransfer.DTO {
             // The field is assigned before notifying so that handlers reading the property see the
             // new value.
             dataDeLancamento = value;
-             uow.NotificarAlteracaoDePropriedade (ku.DataDeLancamento); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.DataDeLancamento); } 
             }
                     
 
@@ -33,7 +32,7 @@ namespace DataTransfer.DTO {
             get => dataDeReferencia;
             set { var uow = this; if ( DateTime .Equals (dataDeReferencia, value))return; 
             dataDeReferencia = value;
-             uow.NotificarAlteracaoDePropriedade (ku.DataDeReferencia); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.DataDeReferencia); } 
             }
                     
 
@@ -45,7 +44,7 @@ namespace DataTransfer.DTO {
             // notification.
             set { var uow = this; if ( idAnoAgricola == value)return; 
             idAnoAgricola = value;
-             uow.NotificarAlteracaoDePropriedade (ku.IdAnoAgricola); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdAnoAgricola); } 
             }
                     
 
@@ -57,7 +56,7 @@ namespace DataTransfer.DTO {
             // change; null and null are equal, null and empty string are not.
             set { var uow = this; if ( string .Equals (nomeDoAnoAgricola, value, StringComparison.Ordinal))return; 
             nomeDoAnoAgricola = value;
-             uow.NotificarAlteracaoDePropriedade (ku.NomeDoAnoAgricola); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.NomeDoAnoAgricola); } 
             }
                     
 
@@ -67,7 +66,7 @@ namespace DataTransfer.DTO {
             get => idEmpresa;
             set { var uow = this; if ( idEmpresa == value)return; 
             idEmpresa = value;
-             uow.NotificarAlteracaoDePropriedade (ku.IdEmpresa); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdEmpresa); } 
             }
                     
 
@@ -77,7 +76,7 @@ namespace DataTransfer.DTO {
             get => matriculaCEI;
             set { var uow = this; if ( string .Equals (matriculaCEI, value, StringComparison.Ordinal))return; 
             matriculaCEI = value;
-             uow.NotificarAlteracaoDePropriedade (ku.MatriculaCEI); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.MatriculaCEI); } 
             }
                     
 
@@ -87,7 +86,7 @@ namespace DataTransfer.DTO {
             get => idCentroDeCusto;
             set { var uow = this; if ( idCentroDeCusto == value)return; 
             idCentroDeCusto = value;
-             uow.NotificarAlteracaoDePropriedade (ku.IdCentroDeCusto); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdCentroDeCusto); } 
             }
                     
 
@@ -97,7 +96,7 @@ namespace DataTransfer.DTO {
             get => nomeDoCentroDeCusto;
             set { var uow = this; if ( string .Equals (nomeDoCentroDeCusto, value, StringComparison.Ordinal))return; 
             nomeDoCentroDeCusto = value;
-             uow.NotificarAlteracaoDePropriedade (ku.NomeDoCentroDeCusto); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.NomeDoCentroDeCusto); } 
             }
                     
 
@@ -109,7 +108,7 @@ namespace DataTransfer.DTO {
             // clearing the business unit to null notifies even when the prior value was 0.
             set { var uow = this; if ( Nullable .Equals (idUnidadeDeNegocio, value))return; 
             idUnidadeDeNegocio = value;
-             uow.NotificarAlteracaoDePropriedade (ku.IdUnidadeDeNegocio); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdUnidadeDeNegocio); } 
             }
                     
 
@@ -119,7 +118,7 @@ namespace DataTransfer.DTO {
             get => dataDeVencimento;
             set { var uow = this; if ( DateTime .Equals (dataDeVencimento, value))return; 
             dataDeVencimento = value;
-             uow.NotificarAlteracaoDePropriedade (ku.DataDeVencimento); } 
+             uow.NotificarAlteracaoDePropriedade (PropertyNames.DataDeVencimento); } 
             }
             
     }
