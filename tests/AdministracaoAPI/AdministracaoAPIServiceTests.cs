@@ -10,7 +10,7 @@ using static Tests.AdministracaoAPI.BancoDeAdministracaoFixture;
 namespace Tests.AdministracaoAPI
 {
     /// <summary>
-    /// The jobs of AdministracaoAPIService (A1-A11, A13, A14) called as the REST host calls them,
+    /// The jobs of AdministracaoAPIService called as the REST host calls them,
     /// with the administrator's session, on TESTE_ADMINISTRACAO_API.
     /// </summary>
     [Collection("AdministracaoAPI")]
@@ -28,7 +28,7 @@ namespace Tests.AdministracaoAPI
             NoBanco(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == tela && t.IdOrigem == id).ToList());
 
         [Fact]
-        public void A1_perfil_incluido_alterado_e_listado_com_auditoria()
+        public void perfil_incluido_alterado_e_listado_com_auditoria()
         {
             var id = Dados<IdentificadorDTO>(servico.SalvaPerfil(sessao, Corpo(new PerfilDTO { Nome = "COMPRADORES" }))).Id;
             Assert.True(id > 1);
@@ -40,7 +40,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A2_conta_de_email_salva_consultada_e_excluida_salvo_a_das_ordens_de_compra()
+        public void conta_de_email_salva_consultada_e_excluida_salvo_a_das_ordens_de_compra()
         {
             var conta = new ContaDeEmailDTO { Descricao = "COMPRAS", ServidorSMTP = "smtp.exemplo", Porta = 587, Usuario = "compras", Senha = "x", IsSslHabilitado = true };
             var id = Dados<IdentificadorDTO>(servico.SalvaContaDeEmail(sessao, Corpo(conta))).Id;
@@ -62,7 +62,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A3_arquivos_vinculados_a_notas_listados_por_origem_extensao_e_id()
+        public void arquivos_vinculados_a_notas_listados_por_origem_extensao_e_id()
         {
             Func<string, int, int> salva = (nome, idNota) => Dados<IdentificadorDTO>(servico.SalvaArquivo(sessao, Corpo(new ArquivoDTO
             {
@@ -90,7 +90,7 @@ namespace Tests.AdministracaoAPI
         private int usuario(string nome) => Grava(new UsuarioEntity { Nome = nome, Senha = "S", IdPerfil = 1, Ativo = true }).Id;
 
         [Fact]
-        public void A4_acesso_a_empresas_concedido_e_retirado_e_a_lista_das_permitidas_relida()
+        public void acesso_a_empresas_concedido_e_retirado_e_a_lista_das_permitidas_relida()
         {
             int operador = usuario("OPERADOR EMPRESAS");
             int a = Grava(new EmpresaEntity { Nome = "AGRO A", Ativa = true }).Id, b = Grava(new EmpresaEntity { Nome = "AGRO B", Ativa = true }).Id;
@@ -120,7 +120,7 @@ namespace Tests.AdministracaoAPI
         private static void WorkingUnit_Usuario(int idUsuario) => DataAccess.Context.WorkingUnit.GetDb().IdUsuario = idUsuario;
 
         [Fact]
-        public void A5_acesso_a_centros_de_custos_concedido_e_retirado()
+        public void acesso_a_centros_de_custos_concedido_e_retirado()
         {
             int operador = usuario("OPERADOR CC");
             int cc = Grava(new CentroDeCustoEntity { Nome = "LAVOURA 1", Ativo = true, IdUnidade = 1 }).Id;
@@ -135,7 +135,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A6_acesso_a_unidades_de_negocios_concedido()
+        public void acesso_a_unidades_de_negocios_concedido()
         {
             int operador = usuario("OPERADOR UN");
             int un = Grava(new UnidadeDeNegocioEntity { Nome = "FAZENDA SUL", Ativa = true }).Id;
@@ -146,7 +146,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A7_uso_de_naturezas_de_operacao_concedido()
+        public void uso_de_naturezas_de_operacao_concedido()
         {
             int operador = usuario("OPERADOR NAT");
             int venda = Grava(new NaturezaDeOperacaoEntity { Nome = "VENDA", IdTipo = 1, IsAtiva = true }).Id;
@@ -157,7 +157,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A8_contas_correntes_listadas_com_o_acesso_do_usuario()
+        public void contas_correntes_listadas_com_o_acesso_do_usuario()
         {
             int operador = usuario("OPERADOR CONTAS");
             int c1 = Grava(new ContaCorrenteEntity { IdEmpresa = 1, Descricao = "BANCO 1 - 123" }).Id, c2 = Grava(new ContaCorrenteEntity { IdEmpresa = 1, Descricao = "BANCO 2 - 456" }).Id;
@@ -167,7 +167,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A9_transacoes_listadas_por_origem_e_por_varias_origens()
+        public void transacoes_listadas_por_origem_e_por_varias_origens()
         {
             var p1 = Dados<IdentificadorDTO>(servico.SalvaPerfil(sessao, Corpo(new PerfilDTO { Nome = "AUDITADO 1" }))).Id;
             var conta = Dados<IdentificadorDTO>(servico.SalvaContaDeEmail(sessao, Corpo(new ContaDeEmailDTO { Descricao = "AUD", ServidorSMTP = "s", Porta = 25 }))).Id;
@@ -182,7 +182,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A10_data_de_fechamento_e_parametros_salvos_e_o_cache_relido()
+        public void data_de_fechamento_e_parametros_salvos_e_o_cache_relido()
         {
             Assert.Equal("Operação não permitida para data futura!", Erro(servico.SalvaDataDeFechamentoContabil(sessao, Corpo(DateTime.Today.AddDays(1)))));
             Assert.Equal("Data inválida!", Erro(servico.SalvaDataDeFechamentoContabil(sessao, Corpo(new DateTime(1700, 1, 1)))));
@@ -204,7 +204,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A11_notificacoes_do_usuario_do_perfil_e_de_todos_sem_as_vencidas()
+        public void notificacoes_do_usuario_do_perfil_e_de_todos_sem_as_vencidas()
         {
             Func<string, int?, int?, DateTime?, int> notifica = (titulo, usuario, perfil, expira) => Grava(new NotificacaoDoSistemaEntity
             {
@@ -218,7 +218,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A13_permissoes_por_perfil_salvas_numa_nova_versao_sem_tirar_a_17_do_proprio_perfil()
+        public void permissoes_por_perfil_salvas_numa_nova_versao_sem_tirar_a_17_do_proprio_perfil()
         {
             Func<int, int[], PermissoesPorPerfilDTO.Perfil> perfil = (id, elementos) => new PermissoesPorPerfilDTO.Perfil
             {
@@ -241,7 +241,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A14_modelo_de_email_da_empresa_ou_o_geral()
+        public void modelo_de_email_da_empresa_ou_o_geral()
         {
             Grava(new ModeloDeEmailEntity { Tipo = "ORDEM DE COMPRA", Assunto = "Ordem de compra", Corpo = "Segue a ordem." });
             Grava(new ModeloDeEmailEntity { Tipo = "ORDEM DE COMPRA", IdEmpresa = 7, Assunto = "OC da filial", Corpo = "Filial." });

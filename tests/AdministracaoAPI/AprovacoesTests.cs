@@ -13,7 +13,7 @@ using static Tests.AdministracaoAPI.BancoDeAdministracaoFixture;
 namespace Tests.AdministracaoAPI
 {
     /// <summary>
-    /// Approvals (A12) through AdministracaoAPIService: requested, listed, read and decided, with
+    /// Approvals through AdministracaoAPIService: requested, listed, read and decided, with
     /// the side effect of each kind of operation when approved or rejected.
     /// </summary>
     [Collection("AdministracaoAPI")]
@@ -41,7 +41,7 @@ namespace Tests.AdministracaoAPI
             NoBanco(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == tela && t.IdOrigem == id).ToList());
 
         [Fact]
-        public void A12_alteracao_de_vencimento_de_conta_a_pagar_solicitada_listada_aprovada_uma_vez()
+        public void alteracao_de_vencimento_de_conta_a_pagar_solicitada_listada_aprovada_uma_vez()
         {
             int conta = Grava(new ContaAPagar { Origem = "Manual", ValorPrincipal = 100m, DataVencimento = new DateTime(2025, 3, 10) }).Id;
             int id = solicita(OperacaoAAprovarVO.AlteracaoDeVencimentoDeContaAPagar, conta,
@@ -74,7 +74,7 @@ namespace Tests.AdministracaoAPI
         }).Id;
 
         [Fact]
-        public void A12_vencimento_de_conta_a_receber_indeferido_sem_efeito_e_recusado_se_a_conta_mudou()
+        public void vencimento_de_conta_a_receber_indeferido_sem_efeito_e_recusado_se_a_conta_mudou()
         {
             int conta = contaAReceber(0, "Manual", 1, new DateTime(2025, 4, 1), 50m);
             var alteracao = new AlteracaoDeVencimentoDTO { DataVencimentOriginal = new DateTime(2025, 4, 1), DataVencimentoProposta = new DateTime(2025, 4, 15) };
@@ -89,7 +89,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A12_duplicatas_de_fatura_trocadas_na_aprovacao()
+        public void duplicatas_de_fatura_trocadas_na_aprovacao()
         {
             int fatura = Grava(new FaturaEntity { IdEmpresa = 1, IdCliente = 1, IdAnoAgricola = 1, DataDeEmissao = new DateTime(2025, 5, 1), ValorTotalBruto = 300m, ValorTotalLiquido = 300m }).Id;
             int primeira = contaAReceber(fatura, "Fatura", 1, new DateTime(2025, 6, 1), 150m), segunda = contaAReceber(fatura, "Fatura", 2, new DateTime(2025, 7, 1), 150m);
@@ -112,7 +112,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A12_ajuste_de_estoque_aprovado_dentro_da_alcada_com_movimento_e_lancamento()
+        public void ajuste_de_estoque_aprovado_dentro_da_alcada_com_movimento_e_lancamento()
         {
             int ano = Grava(new AnoAgricolaEntity { AnoFormatado = "2024/2025", DataInicial = new DateTime(2024, 7, 1), DataFinal = new DateTime(2025, 6, 30) }).Id;
             int grupo = Grava(new GrupoDeEstoqueEntity { Nome = "INSUMOS" }).Id;
@@ -147,7 +147,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A12_compra_sem_ordem_e_medicao_aprovadas_ou_indeferidas_guardam_a_situacao()
+        public void compra_sem_ordem_e_medicao_aprovadas_ou_indeferidas_guardam_a_situacao()
         {
             int fornecedor = Grava(new ClienteFornecedorEntity { Nome = "FORNECEDOR SEM ORDEM", Cnpj = "11222333000181", IsFornecedor = true, Ativo = true }).Id;
             int empresa = Grava(new EmpresaEntity { Nome = "AGRO COMPRAS", Ativa = true }).Id;
@@ -172,7 +172,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A12_pagamento_com_acrescimo_aprovado_paga_o_titulo_e_nao_paga_alem_do_saldo()
+        public void pagamento_com_acrescimo_aprovado_paga_o_titulo_e_nao_paga_alem_do_saldo()
         {
             int conta = Grava(new ContaAPagar { Origem = "Manual", ValorPrincipal = 100m, DataVencimento = new DateTime(2025, 3, 10) }).Id;
             Func<decimal, Domain.dto.PagamentoDeTitulosDTO> pagamento = principal => new Domain.dto.PagamentoDeTitulosDTO

@@ -72,7 +72,7 @@ namespace Tests.AdministracaoAPI
 
     /// <summary>
     /// The administration tests share one database and run one at a time: saving the permission
-    /// tree (A13) replaces every profile's permissions.
+    /// tree replaces every profile's permissions.
     /// </summary>
     [CollectionDefinition("AdministracaoAPI", DisableParallelization = true)]
     public class AdministracaoAPICollection : ICollectionFixture<BancoDeAdministracaoFixture>

@@ -10,7 +10,7 @@ using static Tests.AdministracaoAPI.BancoDeAdministracaoFixture;
 namespace Tests.AdministracaoAPI
 {
     /// <summary>
-    /// The digital-certificate jobs of AdministracaoAPIService (A15) as the host calls them. This
+    /// The digital-certificate jobs of AdministracaoAPIService as the host calls them. This
     /// test configuration names no vault (no transport or KEK certificate), so the transport key and
     /// the upload stop at that check; the upload's RSA OAEP-SHA256 unwrap is not ported to Mono.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Tests.AdministracaoAPI
         }
 
         [Fact]
-        public void A15_certificados_listados_revinculados_com_log_e_excluidos_e_o_envio_recusado_antes_da_cifra()
+        public void certificados_listados_revinculados_com_log_e_excluidos_e_o_envio_recusado_antes_da_cifra()
         {
             foreach (var elemento in new[] { 1352, 1353, 1354, 1355 })
                 Grava(new PermissaoPorFuncionalidadeEntity { IdPerfil = 1, IdElementoDeInterface = elemento });

@@ -17,8 +17,8 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// ComprasAPIService called as the host calls it: the fleet service orders (C1, C4), commitment
-    /// control (C5), a payable's integration removed (C7) and purchase freight (C8, C11).
+    /// ComprasAPIService called as the host calls it: the fleet service orders, commitment
+    /// control, a payable's integration removed and purchase freight.
     /// </summary>
     public class ComprasAPIServiceTests : IClassFixture<BancoDeComprasFixture>
     {
@@ -64,7 +64,7 @@ namespace Tests.ComprasAPI
         });
 
         [Fact]
-        public void C1_C4_ordens_de_servico_frotas_a_vincular_faturadas_com_rebate_e_notificadas_ao_cliente()
+        public void ordens_de_servico_frotas_a_vincular_faturadas_com_rebate_e_notificadas_ao_cliente()
         {
             var cliente = new ClienteFornecedorEntity { Nome = "TRANSPORTES RIO CLARO", Cnpj = "33444555000166", Ativo = true };
             var oficina = new ClienteFornecedorEntity { Nome = "OFICINA DIESEL", Cnpj = "66777888000199", IsFornecedor = true, Ativo = true };
@@ -111,7 +111,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C8_C11_frete_de_compra_contabilizado_entrega_o_item_da_ordem_e_e_listado()
+        public void frete_de_compra_contabilizado_entrega_o_item_da_ordem_e_e_listado()
         {
             var ano = new AnoAgricolaEntity { AnoFormatado = "2025/2026", DataInicial = new DateTime(2025, 7, 1), DataFinal = new DateTime(2026, 6, 30) };
             var fretes = new ContaContabilEntity { Nome = "FRETES A PAGAR", CodigoReduzido = 2150, Grau = 5 };
@@ -141,7 +141,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C5_C7_empenho_exigido_e_conta_a_pagar_excluida_com_a_integracao()
+        public void empenho_exigido_e_conta_a_pagar_excluida_com_a_integracao()
         {
             // A company that controls purchases by commitment refuses an order item no approved requisition commits.
             NoBanco(db => db.GetTable<EmpresaEntity>().Cast<EmpresaEntity>().Single(e => e.Id == banco.OutraEmpresa).ControlarComprasPorEmpenho = true);

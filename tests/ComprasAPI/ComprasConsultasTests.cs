@@ -15,8 +15,8 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// The supplier invoice lists (C7), the requisition versions (C2), the supplier equivalences (C9)
-    /// and the fleet purchases (C13) through ComprasAPIService.
+    /// The supplier invoice lists, the requisition versions, the supplier equivalences
+    /// and the fleet purchases through ComprasAPIService.
     /// </summary>
     public class ComprasConsultasTests : IClassFixture<BancoDeComprasFixture>
     {
@@ -69,7 +69,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C7_notas_de_entrada_listadas_por_periodo_lancamento_em_contas_a_pagar_busca_e_cupons_nao_acobertados()
+        public void notas_de_entrada_listadas_por_periodo_lancamento_em_contas_a_pagar_busca_e_cupons_nao_acobertados()
         {
             var lancada = Nota(7001, new DateTime(2024, 3, 5), 1000m, 1000m, idLocal: banco.Deposito);
             var parcial = Nota(7002, new DateTime(2024, 3, 20), 500m, 499.99m);
@@ -107,7 +107,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C2_versoes_da_requisicao_guardam_cada_gravacao()
+        public void versoes_da_requisicao_guardam_cada_gravacao()
         {
             var dto = new RequisicaoDeCompraDTO { IdEmpresa = banco.Empresa, Data = new DateTime(2025, 2, 3), Observacoes = "PLANTIO",
                                                   Itens = { new RequisicaoDeCompraDTO.ItemDTO { IdItemDeEstoque = banco.Adubo, Quantidade = 40 } } };
@@ -131,7 +131,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C7_integracoes_da_nota_com_contas_a_pagar_listadas_por_conta_e_excluidas()
+        public void integracoes_da_nota_com_contas_a_pagar_listadas_por_conta_e_excluidas()
         {
             var ids = NaSessao(() =>
             {
@@ -155,7 +155,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C9_equivalencias_do_fornecedor_pelos_codigos_da_classe()
+        public void equivalencias_do_fornecedor_pelos_codigos_da_classe()
         {
             NaSessao(() =>
             {
@@ -176,7 +176,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C13_compras_frotas_do_periodo_sao_os_itens_de_notas_para_bens_da_frota()
+        public void compras_frotas_do_periodo_sao_os_itens_de_notas_para_bens_da_frota()
         {
             var oficina = NaSessao(() =>
             {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// The electronic documents received (C6): summaries of the SEFAZ distribution kept one per
+    /// The electronic documents received: summaries of the SEFAZ distribution kept one per
     /// access key, the recipient's manifestation, the pause between downloads, and the NF-e XML
     /// the archive reads. SEFAZ itself is queried by the client; the server only stores.
     /// </summary>
@@ -45,7 +45,7 @@ namespace Tests.ComprasAPI
         };
 
         [Fact]
-        public void C6_resumo_por_chave_atualizado_pelo_documento_mais_novo_e_manifestado()
+        public void resumo_por_chave_atualizado_pelo_documento_mais_novo_e_manifestado()
         {
             var servico = new VeldeVik.services.ComprasAPIService();
             Func<object, System.IO.Stream> corpo = conteudo => new System.IO.MemoryStream(Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(conteudo)));
@@ -81,7 +81,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C6_xmls_armazenados_criam_o_resumo_da_nfe_e_outros_documentos_ficam_de_lado()
+        public void xmls_armazenados_criam_o_resumo_da_nfe_e_outros_documentos_ficam_de_lado()
         {
             const string chave = "43250511222333000144550010000056781000056789";
             const string xml = "<nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\"><NFe><infNFe Id=\"NFe" + chave + "\" versao=\"4.00\">" +

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// Quotation maps (C12) saved, read, listed, turned into an order and deleted, as
+    /// Quotation maps saved, read, listed, turned into an order and deleted, as
     /// ComprasAPIService's operations call them within the session's unit of work.
     /// </summary>
     public class MapasDeCotacoesTests : IClassFixture<BancoDeComprasFixture>
@@ -62,7 +62,7 @@ namespace Tests.ComprasAPI
             dados<OrdemDeCompraDTO>(servico.GeraOrdemDeCompra(banco.Sessao, corpo(new MapaDeCotacoesDTO.FornecedorDTO { IdMapa = idMapa, IdFornecedor = idFornecedor })));
 
         [Fact]
-        public void C12_mapa_salvo_lido_listado_alterado_gera_ordem_e_excluido()
+        public void mapa_salvo_lido_listado_alterado_gera_ordem_e_excluido()
         {
             var outro = NaSessao(repositorio =>
             {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// NotaFiscalDeCompraService.SalvaNota (C7, and the no-order purchase approval of the
+    /// NotaFiscalDeCompraService.SalvaNota (and the no-order purchase approval of the
     /// administration service) as SalvaNotaFiscalDeCompra calls it: session, transaction,
     /// save, audit, commit.
     /// </summary>
@@ -58,7 +58,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C7_nota_salva_com_itens_da_ordem_retencao_e_codigos_do_produto_depois_alterada()
+        public void nota_salva_com_itens_da_ordem_retencao_e_codigos_do_produto_depois_alterada()
         {
             var adubo = new NotaFiscalDeCompraDTO.ItemDTO { IdItem = banco.Adubo, IdOrdemDeCompra = banco.Ordem, IdItemDeOrdemDeCompra = banco.ItemDaOrdem, Quantidade = 60,
                                                             ValorUnitario = 150, ValorLiquido = 9000, CfopEntrada = "1101", CodigoNcmDoProduto = "31052000",
@@ -95,7 +95,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C7_nota_desconhecida_ou_com_item_fora_das_ordens_e_recusada_sem_gravar()
+        public void nota_desconhecida_ou_com_item_fora_das_ordens_e_recusada_sem_gravar()
         {
             Assert.Equal("Nota fiscal de entrada não encontrada!", Assert.Throws<Exception>(() => Salva(new NotaFiscalDeCompraDTO { Id = 9999 })).Message);
 
@@ -105,7 +105,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C7_pasta_dos_xmls_de_notas_criada_uma_vez_com_acesso_do_usuario()
+        public void pasta_dos_xmls_de_notas_criada_uma_vez_com_acesso_do_usuario()
         {
             // As ConsultaParametrosParaArquivamentoDeNotas does: the seeded parameter (0) gets a folder once.
             Func<string> pastaDosXmls = () =>

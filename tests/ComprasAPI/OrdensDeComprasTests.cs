@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// Purchase orders (C5): approval by the purchase limit (alçada) of the session's user,
+    /// Purchase orders: approval by the purchase limit (alçada) of the session's user,
     /// cancellation, and deletion refused while an invoice delivers the order.
     /// </summary>
     public class OrdensDeComprasTests : IClassFixture<BancoDeComprasFixture>
@@ -83,7 +83,7 @@ namespace Tests.ComprasAPI
         });
 
         [Fact]
-        public void C5_ordem_em_moeda_estrangeira_valorada_pela_cotacao_na_alcada_e_no_documento_em_moeda_estrangeira()
+        public void ordem_em_moeda_estrangeira_valorada_pela_cotacao_na_alcada_e_no_documento_em_moeda_estrangeira()
         {
             Alcada();
             var dolar = NaSessao(r =>
@@ -116,7 +116,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C5_ordem_aprovada_dentro_da_alcada_cancelada_e_excluida_so_sem_notas()
+        public void ordem_aprovada_dentro_da_alcada_cancelada_e_excluida_so_sem_notas()
         {
             Alcada();
 
@@ -160,7 +160,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C4_ordens_consultadas_e_listadas_com_o_que_as_notas_entregaram()
+        public void ordens_consultadas_e_listadas_com_o_que_as_notas_entregaram()
         {
             var dto = Ordem(banco.Fornecedor, 10, false);
             dto.Data = new DateTime(2024, 2, 10); dto.TipoDeOrdem = OrdensDeComprasReader.ServicosAgricolas;
@@ -205,7 +205,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C10_medicao_alem_do_contratado_aguarda_aprovacao_e_medicao_integrada_a_nota_e_listada()
+        public void medicao_alem_do_contratado_aguarda_aprovacao_e_medicao_integrada_a_nota_e_listada()
         {
             // SalvaMedicaoDeServico, its refusal thrown; the fixture's order contracts 101.
             Func<MedicaoDeServicoDTO, MedicaoDeServicoBO> salva = dto =>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// Purchase requisitions (C2, C3): the approval workflow the batch operations run, closing
+    /// Purchase requisitions: the approval workflow the batch operations run, closing
     /// the purchase, and the lists the screens read.
     /// </summary>
     public class RequisicoesDeComprasTests : IClassFixture<BancoDeComprasFixture>
@@ -85,7 +85,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C3_requisicao_segue_o_fluxo_de_aprovacao_e_passos_fora_de_ordem_sao_recusados()
+        public void requisicao_segue_o_fluxo_de_aprovacao_e_passos_fora_de_ordem_sao_recusados()
         {
             var id = Nova(new DateTime(2025, 10, 1), 30);
             var ids = new List<int> { id };
@@ -112,7 +112,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C2_requisicoes_listadas_por_filtro_em_aberto_e_sem_mapa()
+        public void requisicoes_listadas_por_filtro_em_aberto_e_sem_mapa()
         {
             var aprovada = Nova(new DateTime(2025, 11, 3), 10);
             var pendente = Nova(new DateTime(2025, 11, 5), 20);

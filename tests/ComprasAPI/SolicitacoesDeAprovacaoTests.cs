@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests.ComprasAPI
 {
     /// <summary>
-    /// Approval requests by e-mail (C3, C5), as SolicitaPreAprovacaoDeRequisicaoDeCompra and
+    /// Approval requests by e-mail, as SolicitaPreAprovacaoDeRequisicaoDeCompra and
     /// SolicitaAprovacaoDeOrdemDeCompra make and send them, through a small SMTP listener on
     /// 127.0.0.1 that the test runs.
     /// </summary>
@@ -91,7 +91,7 @@ namespace Tests.ComprasAPI
         }
 
         [Fact]
-        public void C3_pedido_de_pre_aprovacao_enviado_por_email_e_requisicao_aguarda_pre_aprovacao()
+        public void pedido_de_pre_aprovacao_enviado_por_email_e_requisicao_aguarda_pre_aprovacao()
         {
             var servidor = new TcpListener(IPAddress.Loopback, 0);
             servidor.Start();

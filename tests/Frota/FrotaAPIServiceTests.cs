@@ -118,8 +118,8 @@ namespace Tests.Frota
     }
 
     /// <summary>
-    /// FrotaAPIService called as the REST host calls it: fill-ups (F3) and the maintenance agenda
-    /// (F4) on TESTE_FROTA_API. The syncs (F1, F2) are in SincronizacoesDeCombustivelTests.
+    /// FrotaAPIService called as the REST host calls it: fill-ups and the maintenance agenda
+    /// on TESTE_FROTA_API. The syncs are in SincronizacoesDeCombustivelTests.
     /// </summary>
     public class FrotaAPIServiceTests : IClassFixture<BancoDeFrotaAPIFixture>
     {
@@ -155,7 +155,7 @@ namespace Tests.Frota
             BancoDeFrotaAPIFixture.NoBanco(db => db.GetTable<TransacaoRealizadaEntity>().Where(t => t.Tela == tela && t.IdOrigem == id).OrderBy(t => t.Id).ToList());
 
         [Fact]
-        public void F3_abastecimento_baixa_o_estoque_ao_custo_medio_contabiliza_e_e_listado_alterado_e_excluido()
+        public void abastecimento_baixa_o_estoque_ao_custo_medio_contabiliza_e_e_listado_alterado_e_excluido()
         {
             // 1000 litres worth 5000.00: the average cost is 5.
             var tanque = banco.Tanque("TANQUE SEDE", 1000m, 5000m);
@@ -197,7 +197,7 @@ namespace Tests.Frota
         }
 
         [Fact]
-        public void F3_abastecimento_de_bem_de_terceiro_na_conta_de_adiantamentos_gera_adiantamento_ao_proprietario()
+        public void abastecimento_de_bem_de_terceiro_na_conta_de_adiantamentos_gera_adiantamento_ao_proprietario()
         {
             var tanque = banco.Tanque("TANQUE DO POSTO", 500m, 3000m);
             var salvo = dados<AbastecimentoDeCombustivelDTO>(servico.SalvaAbastecimentoDeCombustivel(banco.Sessao, corpo(abastecimento(tanque, banco.Caminhao, 50m, banco.Adiantamentos))));
@@ -233,7 +233,7 @@ namespace Tests.Frota
         }
 
         [Fact]
-        public void F3_abastecimento_sem_saldo_ou_incompleto_e_recusado_sem_gravar()
+        public void abastecimento_sem_saldo_ou_incompleto_e_recusado_sem_gravar()
         {
             var tanque = banco.Tanque("TANQUE PEQUENO", 40m, 200m);
             Func<int> abastecimentos = () => BancoDeFrotaAPIFixture.NoBanco(db => db.GetTable<AbastecimentoDeCombustivelEntity>().Count());
@@ -256,7 +256,7 @@ namespace Tests.Frota
         }
 
         [Fact]
-        public void F4_agenda_de_manutencoes_pelo_periodo_pelo_bem_e_so_as_pendentes()
+        public void agenda_de_manutencoes_pelo_periodo_pelo_bem_e_so_as_pendentes()
         {
             var ids = BancoDeFrotaAPIFixture.NoBanco(db =>
             {

@@ -14,7 +14,7 @@ using static Tests.Frota.FrotaAPIServiceTests;
 namespace Tests.Frota
 {
     /// <summary>
-    /// The fuel syncs through FrotaAPIService, as the host calls them (F1 Nuntec, F2 BRANELORSmart),
+    /// The fuel syncs through FrotaAPIService, as the host calls them (Nuntec, BRANELORSmart),
     /// against their stand-ins (stubs/Nuntec, stubs/BRANELORSmart) started as processes on free
     /// ports of 127.0.0.1; the integration parameters point the code at them. They use RestSharp,
     /// so they run in the collection "RestSharp", last.
@@ -71,7 +71,7 @@ namespace Tests.Frota
         private int abastecimentos(int tanque) => BancoDeFrotaAPIFixture.NoBanco(db => db.GetTable<AbastecimentoDeCombustivelEntity>().Count(a => a.IdLocalDeArmazenagem == tanque));
 
         [Fact]
-        public void F1_sincronizacao_nuntec_traz_os_abastecimentos_desde_o_ultimo_e_registra_os_eventos()
+        public void sincronizacao_nuntec_traz_os_abastecimentos_desde_o_ultimo_e_registra_os_eventos()
         {
             var tanque = banco.Tanque("TANQUE NUNTEC", 1000m, 6000m);
             var endereco = inicia("NuntecStandIn.exe", "<fuelings>"
@@ -127,7 +127,7 @@ namespace Tests.Frota
         }
 
         [Fact]
-        public void F2_sincronizacao_branelorsmart_importa_os_pendentes_e_informa_a_situacao_de_cada_um()
+        public void sincronizacao_branelorsmart_importa_os_pendentes_e_informa_a_situacao_de_cada_um()
         {
             var tanque = banco.Tanque("POSTO BRANELOR", 600m, 3000m, 2026);
             var endereco = inicia("BRANELORSmartStandIn.exe", @"{""abastecimentos"":[

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.GraosAPI
 {
     /// <summary>
-    /// Product gradings (G4) saved in a transaction that is rolled back, through the pieces
+    /// Product gradings saved in a transaction that is rolled back, through the pieces
     /// SalvaClassificacaoDeProduto and ListaClassificacoesDeProdutos call.
     /// </summary>
     public class ClassificacoesDeProdutosTests : IClassFixture<BancoDeGraosFixture>
@@ -41,7 +41,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G4_classificacao_salva_alterada_listada_e_ticket_vinculado_uma_vez()
+        public void classificacao_salva_alterada_listada_e_ticket_vinculado_uma_vez()
         {
             try
             {
@@ -83,7 +83,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G4_classificacao_desconhecida_ou_invalida_e_recusada()
+        public void classificacao_desconhecida_ou_invalida_e_recusada()
         {
             try
             {

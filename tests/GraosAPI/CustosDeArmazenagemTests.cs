@@ -18,7 +18,7 @@ namespace Tests.GraosAPI
     /// <summary>
     /// A fresh database with two storage locations, one grain item, five fortnights of calculated
     /// storage costs and two stock movements. These tests
-    /// call the pieces GraosAPIService's storage cost jobs (G6) read through.
+    /// call the pieces GraosAPIService's storage cost jobs read through.
     /// </summary>
     public class BancoDeGraosFixture
     {
@@ -111,7 +111,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G6_lista_os_custos_das_quinzenas_do_filtro_com_os_nomes()
+        public void lista_os_custos_das_quinzenas_do_filtro_com_os_nomes()
         {
             var custos = NoBanco(() => new CustoDeArmazenagemReader().ListaCustos(new FiltroDeCustosDeArmazenagemDTO
             {
@@ -127,7 +127,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G6_filtro_sem_locais_nem_quinzenas_lista_todos_os_locais_por_nome()
+        public void filtro_sem_locais_nem_quinzenas_lista_todos_os_locais_por_nome()
         {
             var custos = NoBanco(() => new CustoDeArmazenagemReader().ListaCustos(new FiltroDeCustosDeArmazenagemDTO()));
             Assert.Equal(5, custos.Count);
@@ -136,7 +136,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G6_saldo_atual_para_a_quebra_tecnica_com_custo_medio()
+        public void saldo_atual_para_a_quebra_tecnica_com_custo_medio()
         {
             var saldo = NoBanco(() => new SaldoDeEstoqueRepository().ConsultaSaldoAtualDTO(banco.Silo, banco.Soja));
             Assert.Equal(20000m, saldo.Quantidade);
@@ -146,7 +146,7 @@ namespace Tests.GraosAPI
         }
     
         [Fact]
-        public void G6_quebra_tecnica_sai_do_local_no_fim_da_quinzena_pelo_custo_medio()
+        public void quebra_tecnica_sai_do_local_no_fim_da_quinzena_pelo_custo_medio()
         {
             try
             {
@@ -179,14 +179,14 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G6_quinzena_sem_quebra_tecnica_nao_gera_movimento()
+        public void quinzena_sem_quebra_tecnica_nao_gera_movimento()
         {
             var erro = Assert.Throws<Exception>(() => new CustoDeArmazenagemBO { Ano = 2025, Mes = 3, NumeroDaQuinzena = 2 }.GeraQuebraTecnica(null));
             Assert.Equal("Sem quebra técnica na 2ª quinzena de 03/2025!", erro.Message);
         }
     
         [Fact]
-        public void G6_transferencia_de_retencao_sai_da_origem_entra_no_local_do_custo_e_contabiliza_a_receita()
+        public void transferencia_de_retencao_sai_da_origem_entra_no_local_do_custo_e_contabiliza_a_receita()
         {
             try
             {

@@ -15,9 +15,9 @@ using Xunit;
 namespace Tests.GraosAPI
 {
     /// <summary>
-    /// GraosAPIService's saves for storage: reception cost tables (G5), the storage cost calculation,
-    /// technical losses and retention transfers (G6), the billing queue (G7) and storage contracts
-    /// (G8), called as the REST host calls them on a fresh TESTE_GRAOS_API database.
+    /// GraosAPIService's saves for storage: reception cost tables, the storage cost calculation,
+    /// technical losses and retention transfers, the billing queue and storage contracts,
+    /// called as the REST host calls them on a fresh TESTE_GRAOS_API database.
     /// </summary>
     public class GraosAPIArmazenagemTests : IClassFixture<BancoDeGraosFixture>
     {
@@ -109,7 +109,7 @@ namespace Tests.GraosAPI
         };
 
         [Fact]
-        public void G5_tabela_de_custos_de_recepcao_salva_alterada_e_excluida()
+        public void tabela_de_custos_de_recepcao_salva_alterada_e_excluida()
         {
             var dto = Tabela("TABELA G5");
             var id = dados<IdentificadorDTO>(servico.SalvaTabelaDeCustosDeRecepcao(banco.Sessao, corpo(dto))).Id;
@@ -131,7 +131,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G8_contrato_de_armazenagem_salvo_alterado_e_excluido()
+        public void contrato_de_armazenagem_salvo_alterado_e_excluido()
         {
             var (local, id, dto) = Contrato("G8");
             var lido = dados<ContratoDeArmazenagemDTO>(servico.ConsultaContratoDeArmazenagem(banco.Sessao, id.ToString()));
@@ -152,7 +152,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G6_custos_calculados_pelo_contrato_e_quebra_tecnica_lancada()
+        public void custos_calculados_pelo_contrato_e_quebra_tecnica_lancada()
         {
             var (local, contrato, _) = Contrato("G6");
             Grava(Entrada(local, 30000m, 45000m, new DateTime(2025, 5, 5)),
@@ -180,7 +180,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G6_transferencia_de_retencao_lancada_e_desfeita()
+        public void transferencia_de_retencao_lancada_e_desfeita()
         {
             var custo = dados<List<CustoDeArmazenagemDTO>>(servico.ListaCustosDeArmazenagem(banco.Sessao, corpo(new FiltroDeCustosDeArmazenagemDTO
                 { IdsLocaisDeArmazenagem = new List<int> { banco.Silo }, QuinzenaInicial = new Quinzena(2025, 3, 1), QuinzenaFinal = new Quinzena(2025, 3, 1) }))).Single();
@@ -206,7 +206,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G7_custos_enviados_para_a_fila_de_faturamento_e_removidos()
+        public void custos_enviados_para_a_fila_de_faturamento_e_removidos()
         {
             var (local, contrato, _) = Contrato("G7");
             var clientes = new ContaContabilEntity { Nome = "CLIENTES", CodigoReduzido = 1201, Grau = 5 };

@@ -15,8 +15,8 @@ using Xunit;
 namespace Tests.GraosAPI
 {
     /// <summary>
-    /// GraosAPIService's freight (G1), loads per field (G3), gradings (G4), reception cost tables
-    /// (G5), storage costs (G6, G7), storage contracts (G8) and estimated costs (G9), called as the REST host calls them, on a fresh TESTE_GRAOS_API database with slips
+    /// GraosAPIService's freight, loads per field, gradings, reception cost tables,
+    /// storage costs, storage contracts and estimated costs, called as the REST host calls them, on a fresh TESTE_GRAOS_API database with slips
     /// written past the repository.
     /// </summary>
     public class GraosAPIConsultasTests : IClassFixture<BancoDeGraosFixture>
@@ -68,7 +68,7 @@ namespace Tests.GraosAPI
         };
 
         [Fact]
-        public void G1_fretes_por_ano_e_safra_e_por_ids()
+        public void fretes_por_ano_e_safra_e_por_ids()
         {
             var a = Romaneio("G1", 30000, 900m);
             var b = Romaneio("G1", 20000, 0m);
@@ -81,7 +81,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G3_cargas_por_lavoura_da_cultura_no_ano()
+        public void cargas_por_lavoura_da_cultura_no_ano()
         {
             var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda G3", IdUnidadeDeNegocio = 1, Ativa = 1 };
             var cultura = new CulturaEntity { Nome = "SOJA G3", Ativo = true };
@@ -98,7 +98,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G4_classificacao_salva_listada_e_ticket_vinculado_uma_vez()
+        public void classificacao_salva_listada_e_ticket_vinculado_uma_vez()
         {
             var pesagem = new PesagemEntity { IdBalanca = 4, NumeroDoTicket = 77, DataEHoraDaEntrada = new DateTime(2025, 5, 2, 7, 0, 0), PesoNaEntrada = 40000m };
             Grava(pesagem);
@@ -111,7 +111,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G9_custos_estimados_sem_custo_cadastrado_sao_recusados()
+        public void custos_estimados_sem_custo_cadastrado_sao_recusados()
         {
             Assert.Empty(dados<List<CustoEstimadoDeProdutoAgricolaDTO>>(servico.ListaCustosEstimadosDeProdutosAgricolas(banco.Sessao, banco.Ano.ToString(), "G9")));
             Assert.Equal("Custo unitário de produto não encontrado!",
@@ -119,14 +119,14 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G5_tabelas_de_custos_de_recepcao_listadas_e_desconhecida_recusada()
+        public void tabelas_de_custos_de_recepcao_listadas_e_desconhecida_recusada()
         {
             Assert.NotNull(dados<List<DataTransfer.Proxy.TabelaDeCustosDeRecepcaoProxy>>(servico.ListaTabelasDeCustosDeRecepcao(banco.Sessao)));
             Assert.Equal("Tabela não encontrada!", erro(servico.SalvaTabelaDeCustosDeRecepcao(banco.Sessao, corpo(new TabelaDeCustosDeRecepcaoDTO { Id = 999 }))));
         }
 
         [Fact]
-        public void G6_G7_custos_listados_e_custo_desconhecido_nao_vai_para_o_faturamento()
+        public void custos_listados_e_custo_desconhecido_nao_vai_para_o_faturamento()
         {
             var custos = dados<List<CustoDeArmazenagemDTO>>(servico.ListaCustosDeArmazenagem(banco.Sessao, corpo(new FiltroDeCustosDeArmazenagemDTO { IdsLocaisDeArmazenagem = new List<int> { banco.Silo } })));
             Assert.Equal(new[] { 10000, 20000, 30000, 40000 }, custos.Select(c => (int)c.Estoque).ToArray());
@@ -135,7 +135,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G8_contratos_listados_e_contrato_desconhecido_recusado()
+        public void contratos_listados_e_contrato_desconhecido_recusado()
         {
             Assert.Equal("Contrato de armazenagem não encontrado!", erro(servico.ConsultaContratoDeArmazenagem(banco.Sessao, "999")));
             Assert.Equal("Contrato de armazenagem não encontrado!", erro(servico.ExcluiContratoDeArmazenagem(banco.Sessao, corpo(999))));

@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests.GraosAPI
 {
     /// <summary>
-    /// The slip jobs of GraosAPIService (G2), called as the REST host calls them, on a fresh
+    /// The slip jobs of GraosAPIService, called as the REST host calls them, on a fresh
     /// TESTE_GRAOS_API database.
     /// </summary>
     public class GraosAPIServiceTests : IClassFixture<BancoDeGraosFixture>
@@ -75,7 +75,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G2_romaneio_salvo_com_movimento_e_frete_verificado_alterado_e_excluido()
+        public void romaneio_salvo_com_movimento_e_frete_verificado_alterado_e_excluido()
         {
             var transportador = Transportador();
             var romaneio = new RomaneioDeEntradaDTO
@@ -111,7 +111,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G2_romaneio_desconhecido_ou_incompleto_e_recusado_sem_gravar()
+        public void romaneio_desconhecido_ou_incompleto_e_recusado_sem_gravar()
         {
             Assert.Equal("Romaneio não encontrado!", erro(servico.SalvaRomaneioDeEntrada(banco.Sessao, corpo(new RomaneioDeEntradaDTO { Id = 999 }))));
             var incompleto = new RomaneioDeEntradaDTO { Data = new DateTime(2025, 3, 20), IdAnoAgricola = banco.Ano, Safra = "VERÃO", IdItemDeEstoque = banco.Soja,

@@ -14,8 +14,8 @@ namespace Tests.GraosAPI
 {
     /// <summary>
     /// Delivery slips written in a transaction that is rolled back, read by the pieces
-    /// GraosAPIService's jobs read through (G1 freight, G2 duplicates and delete, G3 loads per
-    /// field, G6 moisture per slip).
+    /// GraosAPIService's jobs read through (freight, duplicates and delete, loads per
+    /// field, moisture per slip).
     /// </summary>
     public class RomaneiosTests : IClassFixture<BancoDeGraosFixture>
     {
@@ -58,7 +58,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G2_documentos_ja_lancados_sao_recusados_juntos_e_os_livres_passam()
+        public void documentos_ja_lancados_sao_recusados_juntos_e_os_livres_passam()
         {
             NumaTransacao((repositorio, grava) =>
             {
@@ -88,7 +88,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G2_exclui_o_romaneio_e_recusa_um_desconhecido()
+        public void exclui_o_romaneio_e_recusa_um_desconhecido()
         {
             NumaTransacao((repositorio, grava) =>
             {
@@ -103,7 +103,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G6_umidades_dos_romaneios_do_item_nos_locais_e_datas_por_quinzena()
+        public void umidades_dos_romaneios_do_item_nos_locais_e_datas_por_quinzena()
         {
             NumaTransacao((repositorio, grava) =>
             {
@@ -125,7 +125,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G1_fretes_do_ano_e_safra_ou_dos_romaneios_com_transportador_e_autorizacao()
+        public void fretes_do_ano_e_safra_ou_dos_romaneios_com_transportador_e_autorizacao()
         {
             NumaTransacao((repositorio, grava) =>
             {
@@ -153,7 +153,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G3_cargas_por_lavoura_da_cultura_no_ano_com_sacas_por_hectare()
+        public void cargas_por_lavoura_da_cultura_no_ano_com_sacas_por_hectare()
         {
             NumaTransacao((repositorio, grava) =>
             {
@@ -190,7 +190,7 @@ namespace Tests.GraosAPI
         }
 
         [Fact]
-        public void G2_irpf_do_frete_pelas_contas_vinculadas_substituido_na_alteracao_e_nao_no_periodo_encerrado()
+        public void irpf_do_frete_pelas_contas_vinculadas_substituido_na_alteracao_e_nao_no_periodo_encerrado()
         {
             try
             {

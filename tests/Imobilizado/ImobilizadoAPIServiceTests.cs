@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.Imobilizado
 {
     /// <summary>
-    /// The jobs of ImobilizadoAPIService (J1 to J6), called as the REST host calls them, on the
+    /// The jobs of ImobilizadoAPIService, called as the REST host calls them, on the
     /// TESTE_IMOBILIZADO database.
     /// </summary>
     public class ImobilizadoAPIServiceTests : IClassFixture<BancoDeImobilizadoFixture>
@@ -54,7 +54,7 @@ namespace Tests.Imobilizado
             }))).Id;
 
         [Fact]
-        public void J1_manutencao_salva_consultada_listada_e_excluida()
+        public void manutencao_salva_consultada_listada_e_excluida()
         {
             int trator = item("TRATOR MF 4292");
             int id = manutencao(trator, new DateTime(2025, 3, 12), 850m, 1520m);
@@ -73,7 +73,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J1_manutencao_desconhecida_ou_invalida_e_recusada_sem_gravar()
+        public void manutencao_desconhecida_ou_invalida_e_recusada_sem_gravar()
         {
             int antes = banco.Linhas<ManutencaoDeAtivoFixoEntity>().Count;
             Assert.Equal("Manutenção do ativo fixo não encontrada!", erro(servico.SalvaManutencaoDeAtivoFixo(banco.Sessao, corpo(new ManutencaoDeAtivoFixoDTO { Id = 9999 }))));
@@ -84,7 +84,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J2_depreciacoes_listadas_por_item_ano_e_datas()
+        public void depreciacoes_listadas_por_item_ano_e_datas()
         {
             int galpao = item("GALPÃO DE INSUMOS");
             banco.Grava(new DepreciacaoDeItemDeImobilizadoEntity { IdItemDeImobilizado = galpao, IdAnoAgricola = banco.Ano, DataDeReferencia = new DateTime(2025, 1, 31), Valor = 100m },
@@ -97,7 +97,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J3_inventario_por_situacao_e_componentes_e_exclusao_so_de_item_livre()
+        public void inventario_por_situacao_e_componentes_e_exclusao_so_de_item_livre()
         {
             int carreta = item("CARRETA GRANELEIRA"), eixo = item("EIXO DA CARRETA", carreta), livre = item("CARRINHO DE MÃO");
             soap.SalvaItemDeImobilizado(banco.Sessao, new ItemDeImobilizadoDTO { Descricao = "CARRETA ANTIGA", IdEmpresa = banco.Empresa, Ativo = false });
@@ -119,7 +119,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J4_taxa_residual_e_contas_de_depreciacao_aplicadas_a_todos_os_itens()
+        public void taxa_residual_e_contas_de_depreciacao_aplicadas_a_todos_os_itens()
         {
             int a = item("PÁ CARREGADEIRA"), b = item("RETROESCAVADEIRA");
             Assert.True(servico.SalvaTaxaDeValorResidual(banco.Sessao, corpo(new AlteracaoDeTaxaDeValorResidualDTO { IdsItens = new List<int> { a, b }, Taxa = 15m })).IsSucesso);
@@ -137,7 +137,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J5_historico_de_horimetro_com_leituras_e_zeramentos_por_data()
+        public void historico_de_horimetro_com_leituras_e_zeramentos_por_data()
         {
             int caminhao = item("CAMINHÃO TOCO");
             manutencao(caminhao, new DateTime(2025, 1, 10), 100m, 98000m);
@@ -150,7 +150,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J6_custos_de_manutencao_por_item_e_ano_e_seus_detalhes()
+        public void custos_de_manutencao_por_item_e_ano_e_seus_detalhes()
         {
             var ano2 = new AnoAgricolaEntity { AnoFormatado = "2025/2026", DataInicial = new DateTime(2025, 7, 1), DataFinal = new DateTime(2026, 6, 30) };
             banco.Grava(ano2);

@@ -77,7 +77,7 @@ namespace Tests.Imobilizado
     }
 
     /// <summary>
-    /// The jobs of ImobilizadoService (J1 to J8), called as the SOAP host calls them.
+    /// The jobs of ImobilizadoService, called as the SOAP host calls them.
     /// </summary>
     public class ImobilizadoServiceTests : IClassFixture<BancoDeImobilizadoFixture>
     {
@@ -99,7 +99,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J1_categoria_salva_listada_consultada_e_excluida_mas_nao_em_uso()
+        public void categoria_salva_listada_consultada_e_excluida_mas_nao_em_uso()
         {
             var categoria = servico.SalvaCategoriaDeImobilizado(banco.Sessao, new CategoriaDeImobilizado { Nome = "IMPLEMENTOS" });
             Assert.True(categoria.Id > 0);
@@ -120,7 +120,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J2_itens_salvos_listados_por_situacao_consumo_e_componentes()
+        public void itens_salvos_listados_por_situacao_consumo_e_componentes()
         {
             var trator = new CategoriaDeImobilizado { Nome = "TRATORES", ConsomeCombustivel = true };
             banco.Grava(trator);
@@ -145,7 +145,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J2_item_desconhecido_ou_invalido_e_recusado_sem_gravar()
+        public void item_desconhecido_ou_invalido_e_recusado_sem_gravar()
         {
             int antes = banco.Linhas<ItemDeImobilizadoEntity>().Count;
             Assert.Equal("Item do imobilizado não encontrado!", falha(() => servico.SalvaItemDeImobilizado(banco.Sessao, new ItemDeImobilizadoDTO { Id = 9999, Descricao = "X", IdEmpresa = banco.Empresa })));
@@ -158,7 +158,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J3_zeramento_de_horimetro_registrado_para_o_item()
+        public void zeramento_de_horimetro_registrado_para_o_item()
         {
             int colheitadeira = item("COLHEITADEIRA S680");
             servico.ZeraHorimetroOdometro(banco.Sessao, colheitadeira, new DateTime(2025, 2, 1, 7, 0, 0));
@@ -171,7 +171,7 @@ namespace Tests.Imobilizado
                                               ValorLiquido = valor, Quantidade = 1, LeituraHorimetro = leitura, IdFornecedor = banco.Fornecedor };
 
         [Fact]
-        public void J4_sintese_das_manutencoes_por_item_no_periodo()
+        public void sintese_das_manutencoes_por_item_no_periodo()
         {
             int plantadeira = item("PLANTADEIRA 12 LINHAS"), pulverizador = item("PULVERIZADOR 3000L");
             banco.Grava(manutencao(plantadeira, new DateTime(2025, 1, 10), 300m), manutencao(plantadeira, new DateTime(2025, 1, 31, 17, 0, 0), 200m),
@@ -186,7 +186,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J5_relatorio_por_unidade_de_negocio_com_depreciacao_acumulada()
+        public void relatorio_por_unidade_de_negocio_com_depreciacao_acumulada()
         {
             var outraEmpresa = new EmpresaEntity { Nome = "AGRO SUL", Ativa = true };
             banco.Grava(outraEmpresa);
@@ -212,7 +212,7 @@ namespace Tests.Imobilizado
         private List<DepreciacaoDeItemDeImobilizadoEntity> depreciacoes(int idItem) => banco.Linhas<DepreciacaoDeItemDeImobilizadoEntity>().Where(d => d.IdItemDeImobilizado == idItem).ToList();
 
         [Fact]
-        public void J6_depreciacao_contabilizada_uma_vez_por_periodo_e_excluida_com_o_lancamento()
+        public void depreciacao_contabilizada_uma_vez_por_periodo_e_excluida_com_o_lancamento()
         {
             int mensal = depreciavel("CAMINHÃO BASCULANTE", "MENSAL"), anual = depreciavel("GALPÃO DE MÁQUINAS", "ANUAL");
             var janeiro = new ContabilizacaoDeDepreciacoesDTO { DataDeReferencia = new DateTime(2025, 1, 31), IdsItensDeImobilizado = new List<int> { mensal, anual } };
@@ -243,7 +243,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J6_depreciacao_sem_parametros_recusada_e_limitada_ao_valor_depreciavel()
+        public void depreciacao_sem_parametros_recusada_e_limitada_ao_valor_depreciavel()
         {
             int incompleto = item("ROÇADEIRA");
             Assert.Equal(new[] { "Item ROÇADEIRA sem aquisição até a data de referência!", "Item ROÇADEIRA sem valor de aquisição!", "Item ROÇADEIRA sem vida útil!",
@@ -267,7 +267,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J7_parametros_de_depreciacao_aplicados_a_todos_os_itens_listados()
+        public void parametros_de_depreciacao_aplicados_a_todos_os_itens_listados()
         {
             int a = item("MOTO 1"), b = item("MOTO 2");
             servico.SalvaFrequenciaDeDepreciacao(banco.Sessao, new[] { a, b }, "ANUAL");
@@ -317,7 +317,7 @@ namespace Tests.Imobilizado
         }
 
         [Fact]
-        public void J8_imoveis_rurais_salvos_listados_e_excluidos_mas_nao_com_lancamentos()
+        public void imoveis_rurais_salvos_listados_e_excluidos_mas_nao_com_lancamentos()
         {
             int sede = servico.SalvaImovelRural(banco.Sessao, new ImovelRuralDTO { Nome = "FAZENDA SEDE", IdEmpresa = banco.Empresa, Ativo = true }).Id;
             int retiro = servico.SalvaImovelRural(banco.Sessao, new ImovelRuralDTO { Nome = "RETIRO", IdEmpresa = banco.Empresa, Ativo = false }).Id;

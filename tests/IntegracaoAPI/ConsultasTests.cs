@@ -15,14 +15,14 @@ using static Tests.IntegracaoAPI.BancoDeIntegracaoFixture;
 namespace Tests.IntegracaoAPI
 {
     /// <summary>
-    /// The JSON read jobs of IntegracaoAPIService (I1-I8) over HTTP, on rows committed to
+    /// The JSON read jobs of IntegracaoAPIService over HTTP, on rows committed to
     /// TESTE_INTEGRACAO_API; each test keeps to its own years, dates and names.
     /// </summary>
     [Collection("IntegracaoAPI")]
     public class ConsultasTests
     {
         [Fact]
-        public void I1_I2_origens_pelo_nome_com_a_sessao_e_perfis_com_o_token()
+        public void origens_pelo_nome_com_a_sessao_e_perfis_com_o_token()
         {
             Grava(new OrigemDeIntegracaoEntity { Nome = "POWER BI" }, new OrigemDeIntegracaoEntity { Nome = "ERP CONTÁBIL" }, new PerfilEntity { Nome = "COMPRADOR" });
             var sessao = SessionController.CreateSession(BancoDeIntegracaoFixture.Banco, new UsuarioBO { Id = 1, Nome = "ADMINISTRADOR", IdPerfil = 1 }, new CredenciaisDeUsuario()).SessionId;
@@ -35,7 +35,7 @@ namespace Tests.IntegracaoAPI
         /// and variable-cost type (a forecast line stays out), its harvest from the tickets.
         /// </summary>
         [Fact]
-        public void I3_I4_despesas_e_balanco_da_lavoura_pelas_partidas_do_centro_de_custo_e_romaneios()
+        public void despesas_e_balanco_da_lavoura_pelas_partidas_do_centro_de_custo_e_romaneios()
         {
             var ano = new AnoAgricolaEntity { AnoFormatado = "2040/2041", DataInicial = new DateTime(2040, 7, 1), DataFinal = new DateTime(2041, 6, 30) };
             var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda Aurora", IdUnidadeDeNegocio = 1, Ativa = 1 };
@@ -76,7 +76,7 @@ namespace Tests.IntegracaoAPI
         /// account and the advances over its CNPJ root.
         /// </summary>
         [Fact]
-        public void I6_contas_a_pagar_de_notas_em_aberto_com_conta_bancaria_e_adiantamentos_da_raiz_do_cnpj()
+        public void contas_a_pagar_de_notas_em_aberto_com_conta_bancaria_e_adiantamentos_da_raiz_do_cnpj()
         {
             var matriz = new ClienteFornecedorEntity { Nome = "INSUMOS SUL", Cnpj = "77888999000101", Ativo = true };
             var filial = new ClienteFornecedorEntity { Nome = "INSUMOS SUL FILIAL", Cnpj = "77888999000282", Ativo = true };
@@ -103,7 +103,7 @@ namespace Tests.IntegracaoAPI
         /// The catalogs list active rows only; assets with their category.
         /// </summary>
         [Fact]
-        public void I5_cadastros_ativos_para_integradores()
+        public void cadastros_ativos_para_integradores()
         {
             var categoria = new CategoriaDeImobilizado { Nome = "TRATORES", ConsomeCombustivel = true };
             var empresa = new EmpresaEntity { Nome = "AGRO CATÁLOGO", CnpjCpf = "12345678000195", Ativa = true };
@@ -134,7 +134,7 @@ namespace Tests.IntegracaoAPI
         /// field of that centre. Dates are yyyyMMdd, both days in, at most 90 days apart.
         /// </summary>
         [Fact]
-        public void I7_saldos_por_item_e_local_e_movimentos_do_periodo_com_conta_centro_de_custo_e_lavoura()
+        public void saldos_por_item_e_local_e_movimentos_do_periodo_com_conta_centro_de_custo_e_lavoura()
         {
             var ano = new AnoAgricolaEntity { AnoFormatado = "2030/2031", DataInicial = new DateTime(2030, 7, 1), DataFinal = new DateTime(2031, 6, 30) };
             var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda Recanto", IdUnidadeDeNegocio = 1, Ativa = 1 };
@@ -178,7 +178,7 @@ namespace Tests.IntegracaoAPI
         /// by their reader) with the unit value.
         /// </summary>
         [Fact]
-        public void I8_abastecimentos_do_periodo_com_valor_do_movimento_e_manutencoes_com_valor_unitario()
+        public void abastecimentos_do_periodo_com_valor_do_movimento_e_manutencoes_com_valor_unitario()
         {
             var posto = new LocalDeArmazenagemEntity { Nome = "POSTO", Ativo = true, IdEmpresa = 1 };
             var centro = new CentroDeCustoEntity { Nome = "FROTA", Ativo = true, IdUnidade = 1 };

@@ -14,7 +14,7 @@ using Ordem = DataTransfer.DTO.OrdemDeCompraIntegracaoRequestDTO;
 namespace Tests.IntegracaoAPI
 {
     /// <summary>
-    /// The write jobs of IntegracaoAPIService (I15-I17) over HTTP, the request as JSON as a client
+    /// The write jobs of IntegracaoAPIService over HTTP, the request as JSON as a client
     /// sends it, the rows read back; and the refusals shared by every job.
     /// </summary>
     [Collection("IntegracaoAPI")]
@@ -35,7 +35,7 @@ namespace Tests.IntegracaoAPI
         /// the envelope; one without items is refused with the reason and nothing saved.
         /// </summary>
         [Fact]
-        public void I15_nota_de_entrada_salva_e_nota_sem_itens_recusada()
+        public void nota_de_entrada_salva_e_nota_sem_itens_recusada()
         {
             var empresa = new EmpresaEntity { Nome = "AGRO NOTAS", RazaoSocial = "AGRO NOTAS LTDA", Ativa = true };
             var fornecedor = new ClienteFornecedorEntity { Nome = "SEMENTES DO VALE", IsFornecedor = true, Ativo = true };
@@ -84,7 +84,7 @@ namespace Tests.IntegracaoAPI
         /// fault of an incomplete request is listed; a group without an expense account undoes all.
         /// </summary>
         [Fact]
-        public void I17_retirada_baixa_a_ficha_ao_custo_medio_e_contabiliza_no_centro_de_custo()
+        public void retirada_baixa_a_ficha_ao_custo_medio_e_contabiliza_no_centro_de_custo()
         {
             var ano = new AnoAgricolaEntity { AnoFormatado = "2024/2025", DataInicial = new DateTime(2024, 7, 1), DataFinal = new DateTime(2025, 6, 30) };
             var despesa = new ContaContabilEntity { Nome = "MATERIAIS DE CONSUMO", CodigoReduzido = 3201, Grau = 5, ExigeCentroDeCustos = true };
@@ -141,7 +141,7 @@ namespace Tests.IntegracaoAPI
         /// audited), orders and instalments that do not agree.
         /// </summary>
         [Fact]
-        public void I16_ordem_salva_com_previsoes_e_parcelas_substituidas_e_cada_falta_relatada()
+        public void ordem_salva_com_previsoes_e_parcelas_substituidas_e_cada_falta_relatada()
         {
             var empresa = new EmpresaEntity { Nome = "AGRO COMPRAS", RazaoSocial = "AGRO COMPRAS LTDA", Ativa = true };
             var inativa = new EmpresaEntity { Nome = "VELHA", RazaoSocial = "VELHA LTDA", Ativa = false };
@@ -237,7 +237,7 @@ namespace Tests.IntegracaoAPI
 
         /// <summary>
         /// A token no database holds is refused by every kind of job, each in its own way; so are an
-        /// unknown session (I1) and an invoice body that is no JSON (I15, in the envelope).
+        /// unknown session and an invoice body that is no JSON (in the envelope).
         /// </summary>
         [Fact]
         public void Token_desconhecido_recusado_em_cada_tipo_de_resposta()

@@ -12,7 +12,7 @@ using NotaDTO = DataTransfer.DTO.NotaFiscalDeEntradaIntegracaoRequestDTO;
 namespace Tests.IntegracaoAPI
 {
     /// <summary>
-    /// NotaFiscalDeEntradaIntegracaoService (I15) as SalvaNotaFiscalDeEntrada runs it: a new
+    /// NotaFiscalDeEntradaIntegracaoService as SalvaNotaFiscalDeEntrada runs it: a new
     /// Repositorio per request, ValidaNota, then SalvaNota; inside a transaction of
     /// TESTE_INTEGRACAO_API that is never committed.
     /// </summary>
@@ -80,7 +80,7 @@ namespace Tests.IntegracaoAPI
         }
 
         [Fact]
-        public void I15_nota_nova_validada_salva_com_a_ordem_e_o_desconto_depois_alterada_e_id_desconhecido_recusado()
+        public void nota_nova_validada_salva_com_a_ordem_e_o_desconto_depois_alterada_e_id_desconhecido_recusado()
         {
             try
             {
@@ -132,7 +132,7 @@ namespace Tests.IntegracaoAPI
         }
 
         [Fact]
-        public void I15_validacao_relata_cada_campo_faltante_id_desconhecido_e_data_invalida()
+        public void validacao_relata_cada_campo_faltante_id_desconhecido_e_data_invalida()
         {
             try
             {

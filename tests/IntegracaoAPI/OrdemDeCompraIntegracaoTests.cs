@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.IntegracaoAPI
 {
     /// <summary>
-    /// I16: what SalvaOrdemDeCompra and SalvaParcelasDeOrdemDeCompra do with an order (Atualiza from the
+    /// What SalvaOrdemDeCompra and SalvaParcelasDeOrdemDeCompra do with an order (Atualiza from the
     /// integrator's request, its instalments and payable forecasts) and the rules of
     /// ParcelasDeOrdemDeCompraIntegracaoValidator, on rows of TESTE_INTEGRACAO_API written in a
     /// transaction that is never committed.
@@ -81,7 +81,7 @@ namespace Tests.IntegracaoAPI
             WorkingUnit.GetDb().GetTable<ContaAPagar>().Where(c => c.Origem == OrdemDeCompraBO.OrigemDasPrevisoes && c.IdOrigem == idOrdem).OrderBy(c => c.DataVencimento).ToList();
 
         [Fact]
-        public void I16_ordem_integrada_salva_e_lida_e_suas_previsoes_substituidas_com_as_parcelas()
+        public void ordem_integrada_salva_e_lida_e_suas_previsoes_substituidas_com_as_parcelas()
         {
             NumaTransacao((r, grava) =>
             {
@@ -131,7 +131,7 @@ namespace Tests.IntegracaoAPI
         }
 
         [Fact]
-        public void I16_previsoes_de_ordem_em_moeda_estrangeira_levam_seu_documento_a_taxa_da_ordem()
+        public void previsoes_de_ordem_em_moeda_estrangeira_levam_seu_documento_a_taxa_da_ordem()
         {
             NumaTransacao((r, grava) =>
             {
@@ -165,7 +165,7 @@ namespace Tests.IntegracaoAPI
         }
 
         [Fact]
-        public void I16_parcelas_validadas_contra_a_ordem_as_permissoes_e_o_limite_de_vencimento()
+        public void parcelas_validadas_contra_a_ordem_as_permissoes_e_o_limite_de_vencimento()
         {
             NumaTransacao((r, grava) =>
             {

@@ -9,7 +9,7 @@ using static Tests.IntegracaoAPI.BancoDeIntegracaoFixture;
 namespace Tests.IntegracaoAPI
 {
     /// <summary>
-    /// The CSV exports of IntegracaoAPIService (I9-I14) over HTTP, on rows committed to
+    /// The CSV exports of IntegracaoAPIService over HTTP, on rows committed to
     /// TESTE_INTEGRACAO_API; a failure is answered as the body's text.
     /// </summary>
     [Collection("IntegracaoAPI")]
@@ -23,7 +23,7 @@ namespace Tests.IntegracaoAPI
         /// Every instalment of every loan, with its contract and what its payable has paid.
         /// </summary>
         [Fact]
-        public void I9_parcelas_de_financiamentos_com_o_contrato_e_o_pagamento()
+        public void parcelas_de_financiamentos_com_o_contrato_e_o_pagamento()
         {
             var empresa = new EmpresaEntity { Nome = "AGRO A", Ativa = true };
             var banco = new ClienteFornecedorEntity { Nome = "BANCO RURAL", Cnpj = "00111222000133", Ativo = true };
@@ -50,7 +50,7 @@ namespace Tests.IntegracaoAPI
         /// none, January 2051 700 and 650.
         /// </summary>
         [Fact]
-        public void I10_orcado_e_realizado_por_conta_e_mes_no_periodo_do_orcamento()
+        public void orcado_e_realizado_por_conta_e_mes_no_periodo_do_orcamento()
         {
             var conta = new ContaContabilEntity { Nome = "COMBUSTÍVEIS", Classificacao = "3.5", CodigoReduzido = 35, Grau = 5 };
             var orcamento = new OrcamentoEntity { Numero = 5, Versao = 2, DataInicial = new DateTime(2050, 7, 1), DataFinal = new DateTime(2051, 6, 30) };
@@ -80,7 +80,7 @@ namespace Tests.IntegracaoAPI
         /// takes both days.
         /// </summary>
         [Fact]
-        public void I11_lancamentos_contabeis_por_partida_e_do_periodo()
+        public void lancamentos_contabeis_por_partida_e_do_periodo()
         {
             var conta = new ContaContabilEntity { Nome = "FRETES SOBRE VENDAS", Classificacao = "3.9", CodigoReduzido = 39, Grau = 5 };
             var transportadora = new ClienteFornecedorEntity { Nome = "TRANSPORTES ÁGUIA", Ativo = true };
@@ -104,7 +104,7 @@ namespace Tests.IntegracaoAPI
         /// post; a forecast line stays out.
         /// </summary>
         [Fact]
-        public void I12_custos_agricolas_das_partidas_no_centro_de_custo_da_lavoura_com_o_insumo_movimentado()
+        public void custos_agricolas_das_partidas_no_centro_de_custo_da_lavoura_com_o_insumo_movimentado()
         {
             var ano = new AnoAgricolaEntity { AnoFormatado = "2035/2036", DataInicial = new DateTime(2035, 7, 1), DataFinal = new DateTime(2036, 6, 30) };
             var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda Boa Vista", IdUnidadeDeNegocio = 1, Ativa = 1 };
@@ -132,7 +132,7 @@ namespace Tests.IntegracaoAPI
         /// production by field and the facts of the period; dates are yyyyMMdd.
         /// </summary>
         [Fact]
-        public void I13_producao_entradas_descartes_e_pallets_da_packing()
+        public void producao_entradas_descartes_e_pallets_da_packing()
         {
             var ano = new AnoAgricolaEntity { AnoFormatado = "2036/2037", DataInicial = new DateTime(2036, 7, 1), DataFinal = new DateTime(2037, 6, 30) };
             var fazenda = new Fazenda { IdEmpresa = 1, Nome = "Fazenda Vinhedo", IdUnidadeDeNegocio = 1, Ativa = 1 };
@@ -165,7 +165,7 @@ namespace Tests.IntegracaoAPI
         /// Closed timesheets summed by year, company, client and month, with the unit value.
         /// </summary>
         [Fact]
-        public void I14_sumario_das_folhas_de_servicos_fechadas_por_mes()
+        public void sumario_das_folhas_de_servicos_fechadas_por_mes()
         {
             var cliente = new ClienteFornecedorEntity { Nome = "COLHEITAS PARCEIRAS", Ativo = true };
             Grava(cliente);

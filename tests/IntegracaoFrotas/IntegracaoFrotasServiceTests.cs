@@ -147,7 +147,7 @@ namespace Tests.IntegracaoFrotas
         }
 
         [Fact]
-        public void J1_ordens_de_servico_da_empresa_no_periodo_com_itens_e_apontamentos()
+        public void ordens_de_servico_da_empresa_no_periodo_com_itens_e_apontamentos()
         {
             var ordens = json<List<OrdemDeServicoDTO>>($"/OrdensDeServicos/{IntegracaoFrotasFixture.Token}/{IntegracaoFrotasFixture.Cnpj}/20250601/20250630");
             var ordem = Assert.Single(ordens);
@@ -163,7 +163,7 @@ namespace Tests.IntegracaoFrotas
         }
 
         [Fact]
-        public void J2_notas_fiscais_de_entrada_da_empresa_no_periodo()
+        public void notas_fiscais_de_entrada_da_empresa_no_periodo()
         {
             // WCF writes the dictionary of locations as a list of key/value pairs; the notes are read.
             Func<string, List<NotasFiscaisDeEntradaDTO.Nota>> notas = cnpj => json<Newtonsoft.Json.Linq.JObject>(
@@ -174,7 +174,7 @@ namespace Tests.IntegracaoFrotas
         }
 
         [Fact]
-        public void J3_arquivos_da_os_da_empresa_listados_e_baixados()
+        public void arquivos_da_os_da_empresa_listados_e_baixados()
         {
             var arquivo = Assert.Single(json<List<ArquivoDeOrdemDeServicoFrotasDTO>>($"/ArquivosDeOS/{IntegracaoFrotasFixture.Token}/{IntegracaoFrotasFixture.Cnpj}/OS-15"));
             Assert.Equal((frotas.Arquivo, "laudo", ".pdf"), (arquivo.Id, arquivo.Nome, arquivo.Extensao));

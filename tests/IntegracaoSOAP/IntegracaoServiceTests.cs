@@ -97,7 +97,7 @@ namespace Tests.IntegracaoSOAP
     }
 
     /// <summary>
-    /// The jobs of IntegracaoService (J1 to J4), called as the SOAP host calls them.
+    /// The jobs of IntegracaoService, called as the SOAP host calls them.
     /// </summary>
     public class IntegracaoServiceTests : IClassFixture<BancoDeIntegracaoFixture>
     {
@@ -120,7 +120,7 @@ namespace Tests.IntegracaoSOAP
         });
 
         [Fact]
-        public void J1_parametros_salvos_consultados_e_conexao_testada()
+        public void parametros_salvos_consultados_e_conexao_testada()
         {
             salvaParametros("COMBUSTIVEL");
             var lidos = servico.ConsultaParametrosDeIntegracaoFrotas(banco.Sessao);
@@ -176,7 +176,7 @@ namespace Tests.IntegracaoSOAP
         }
 
         [Fact]
-        public void J2_leitura_contabiliza_compras_e_excecao_reprocessada_apos_a_regra()
+        public void leitura_contabiliza_compras_e_excecao_reprocessada_apos_a_regra()
         {
             salvaParametros("COMBUSTIVEL");
             const string compra = "INSERT INTO Compras (DataDeInclusao, Data, Documento, Fornecedor, Categoria, Valor) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)";
@@ -204,7 +204,7 @@ namespace Tests.IntegracaoSOAP
         }
 
         [Fact]
-        public void J3_importacao_lida_pelo_motor_e_registrada_ou_recusada_com_o_erro_do_motor()
+        public void importacao_lida_pelo_motor_e_registrada_ou_recusada_com_o_erro_do_motor()
         {
             var arquivo = Encoding.UTF8.GetBytes("Ingredient consumption\nIngredient;Planned, kg;Loaded, kg\nMILHO;100;99.5\n");
             int id = servico.SalvaImportacaoDeDados(banco.Sessao, new ImportacaoDeDadosDTO { Tipo = "DG8000IC", Ano = 2025, Mes = 3, NomeDoArquivo = "consumo.csv", Conteudo = arquivo });
@@ -224,7 +224,7 @@ namespace Tests.IntegracaoSOAP
         }
 
         [Fact]
-        public void J4_pagamentos_e_recebimentos_do_periodo_exportados_e_registrados()
+        public void pagamentos_e_recebimentos_do_periodo_exportados_e_registrados()
         {
             var pagar = new ContaAPagar { ValorPrincipal = 800m, DataEmissao = new DateTime(2025, 2, 1) };
             var receber = new ContaAReceber { IdEmpresa = banco.Empresa, IdCliente = 1, IdAnoAgricola = banco.Ano, IdUnidadeDeNegocio = banco.Unidade, IdMoeda = 1, NumeroParcela = 1,

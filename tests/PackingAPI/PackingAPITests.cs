@@ -101,7 +101,7 @@ namespace Tests.PackingAPI
     }
 
     /// <summary>
-    /// The jobs of PackingAPIService (P1-P13), called as the REST host calls them, and the rules
+    /// The jobs of PackingAPIService, called as the REST host calls them, and the rules
     /// they rest on.
     /// </summary>
     public class PackingAPITests : IClassFixture<BancoDePackingAPIFixture>
@@ -174,14 +174,14 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P1_ListaEConsultaPackingHouses()
+        public void ListaEConsultaPackingHouses()
         {
             Assert.Contains(dados<List<PackingHouseDTO>>(servico.ListaPackingHouses(f.Sessao)), p => p.Id == f.Packing && p.Nome == "PACKING NORTE");
             Assert.Equal(f.LocalPacking, dados<PackingHouseDTO>(servico.ConsultaPackingHouse(f.Sessao, f.Packing.ToString())).IdLocalDeArmazenagem);
         }
 
         [Fact]
-        public void P2_EmbaladeiraSalvaConsultadaEExcluidaSoSemCaixas()
+        public void EmbaladeiraSalvaConsultadaEExcluidaSoSemCaixas()
         {
             Assert.True(servico.SalvaEmbaladeira(f.Sessao, corpo(new EmbaladeiraDTO { Nome = "JULIA", IdPackingHouse = f.Packing, IdFuncionario = 30 })).IsSucesso);
             var julia = dados<List<EmbaladeiraDTO>>(servico.ListaEmbaladeiras(f.Sessao)).Single(e => e.Nome == "JULIA");
@@ -197,7 +197,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P3_MetaDeProducaoSalvaListadaEExcluida()
+        public void MetaDeProducaoSalvaListadaEExcluida()
         {
             Assert.True(servico.SalvaMetaDeProducao(f.Sessao, corpo(new MetaDeProducaoPackingDTO { DataInicial = new DateTime(2027, 1, 1), DataFinal = new DateTime(2027, 1, 31), ProducaoKg = 90000m })).IsSucesso);
             var meta = dados<List<MetaDeProducaoPackingDTO>>(servico.ListaMetasDeProducao(f.Sessao)).Single(m => m.DataInicial == new DateTime(2027, 1, 1));
@@ -208,7 +208,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P4_MetasDeEmbaladeirasLancadasListadasPeloPeriodoEExcluidas()
+        public void MetasDeEmbaladeirasLancadasListadasPeloPeriodoEExcluidas()
         {
             Assert.True(servico.LancaMetasDeEmbaladeiras(f.Sessao, corpo(new LancamentoDeMetasDeEmbaladeirasDTO { DataInicial = new DateTime(2027, 5, 1), DataFinal = new DateTime(2027, 5, 2), IdsEmbaladeiras = new List<int> { f.Maria }, ProducaoKg = 400m })).IsSucesso);
             var metas = dados<List<MetaDeEmbaladeiraDTO>>(servico.ListaMetasDeEmbaladeiras(f.Sessao, corpo(new BasicPeriodoDTO { DataInicial = new DateTime(2027, 5, 2), DataFinal = new DateTime(2027, 5, 31) })));
@@ -219,7 +219,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P5_OrdemSalvaNaArvoreListadaConsultadaEExcluidaSoSemPallets()
+        public void OrdemSalvaNaArvoreListadaConsultadaEExcluidaSoSemPallets()
         {
             int ordem = novaOrdem(new DateTime(2028, 3, 10));
             var arvore = dados<List<ArvoreDeOrdensDeProducaoPackingDTO>>(servico.ListaArvoreDeOrdensDeProducaoPacking(f.Sessao)).Single(a => a.IdPackingHouse == f.Packing);
@@ -237,7 +237,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P6_EntradaDeMateriaPrimaEntraNoEstoqueEContabilizaEAExclusaoEstorna()
+        public void EntradaDeMateriaPrimaEntraNoEstoqueEContabilizaEAExclusaoEstorna()
         {
             int ordem = novaOrdem(new DateTime(2026, 2, 1));
             Assert.True(servico.SalvaEntrada(f.Sessao, corpo(new EntradaDeMateriaPrimaPackingDTO { IdOrdemDeProducao = ordem, IdLavoura = f.Lavoura, DataDaEntrada = new DateTime(2026, 2, 1), NumeroDeContentores = 30, PesoMedioPorContentor = 20m })).IsSucesso);
@@ -256,7 +256,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P7_FichaTecnicaSalvaListadaEExcluidaSoForaDeOrdens()
+        public void FichaTecnicaSalvaListadaEExcluidaSoForaDeOrdens()
         {
             var nova = dados<IdentificadorDTO>(servico.SalvaFichaTecnica(f.Sessao, corpo(new FichaTecnicaPackingDTO
             {
@@ -275,7 +275,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P8_PalletComCaixasBaixaUvaECaixasEntraOProdutoContabilizaEPodeSerReprocessadoEsvaziadoEExcluido()
+        public void PalletComCaixasBaixaUvaECaixasEntraOProdutoContabilizaEPodeSerReprocessadoEsvaziadoEExcluido()
         {
             var (ordem, pallet) = ordemComPallet(new DateTime(2026, 2, 10), f.Maria, f.Maria, f.Ana);
             var lido = dados<PalletDaProducaoPackingDTO>(servico.ConsultaPalletDaProducao(f.Sessao, pallet.ToString()));
@@ -310,7 +310,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P8_PalletSemEstoqueDeEmbalagensRecusadoSemNadaGravar()
+        public void PalletSemEstoqueDeEmbalagensRecusadoSemNadaGravar()
         {
             int ordem = novaOrdem(new DateTime(2026, 2, 11));
             var ids = dados<List<int>>(servico.GeraIdsDeNovasCaixas(f.Sessao, "1"));
@@ -320,7 +320,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P9_ExpedicaoComPalletsDaOrdemENotaDeRemessaComTotais()
+        public void ExpedicaoComPalletsDaOrdemENotaDeRemessaComTotais()
         {
             var (ordem, pallet) = ordemComPallet(new DateTime(2026, 2, 12), f.Maria, f.Ana);
             var expedicao = dados<IdentificadorDTO>(servico.SalvaExpedicao(f.Sessao, corpo(new ExpedicaoPackingDTO { IdOrdemDeProducao = ordem, DataDaExpedicao = new DateTime(2026, 2, 13), IdsPallets = { pallet } })));
@@ -334,7 +334,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P10_ConfirmacoesDeEntregaMarcamOsPalletsEListadasPelaOrdem()
+        public void ConfirmacoesDeEntregaMarcamOsPalletsEListadasPelaOrdem()
         {
             var (ordem, pallet) = ordemComPallet(new DateTime(2026, 2, 14), f.Ana);
             var quando = new DateTime(2026, 2, 15, 9, 30, 0);
@@ -344,7 +344,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P11_DescartesSalvosEConsultadosPelaOrdem()
+        public void DescartesSalvosEConsultadosPelaOrdem()
         {
             int ordem = novaOrdem(new DateTime(2026, 2, 16));
             Assert.True(servico.SalvaDescartes(f.Sessao, corpo(new DescarteDeMateriaPrimaPackingDTO { IdOrdemDeProducao = ordem, DescarteDeColheita = 12.5m })).IsSucesso);
@@ -353,7 +353,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P12_NotaRelacionadaAOrdemEAosPalletsConfirmados()
+        public void NotaRelacionadaAOrdemEAosPalletsConfirmados()
         {
             var (ordem, pallet) = ordemComPallet(new DateTime(2026, 2, 17), f.Maria);
             var dto = dados<OrdemDeProducaoPackingDTO>(servico.ConsultaOrdemDeProducao(f.Sessao, ordem.ToString()));
@@ -367,7 +367,7 @@ namespace Tests.PackingAPI
         }
 
         [Fact]
-        public void P13_ProducaoEPremioPorTamanhoDeCaixaPorParcelaERankingDasEmbaladeiras()
+        public void ProducaoEPremioPorTamanhoDeCaixaPorParcelaERankingDasEmbaladeiras()
         {
             var dia = new DateTime(2026, 3, 20);
             var (_, pallet) = ordemComPallet(dia, f.Maria, f.Maria, f.Ana);

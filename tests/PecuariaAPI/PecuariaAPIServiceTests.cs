@@ -57,8 +57,8 @@ namespace Tests.PecuariaAPI
     }
 
     /// <summary>
-    /// PecuariaAPIService called as the REST host calls it: lots (J7), herd movements (J4),
-    /// transfers (J5) and the animals in stock (J2).
+    /// PecuariaAPIService called as the REST host calls it: lots, herd movements,
+    /// transfers and the animals in stock.
     /// </summary>
     public class PecuariaAPIServiceTests : IClassFixture<BancoDePecuariaFixture>
     {
@@ -96,7 +96,7 @@ namespace Tests.PecuariaAPI
             dados<List<AnimaisEmEstoqueDTO>>(servico.ListaAnimaisEmEstoque(banco.Sessao, local.ToString(), "0", data));
 
         [Fact]
-        public void J7_lotes_salvos_consultados_pelo_numero_e_excluidos()
+        public void lotes_salvos_consultados_pelo_numero_e_excluidos()
         {
             var id = Lote(banco.Pasto, "L-10");
             Assert.Equal(("L-10", "PASTO NORTE"), dados<List<LoteDeAnimaisDTO>>(servico.ListaLotesDoLocal(banco.Sessao, banco.Pasto.ToString()))
@@ -117,7 +117,7 @@ namespace Tests.PecuariaAPI
         }
 
         [Fact]
-        public void J4_movimento_de_rebanho_salvo_alterado_e_excluido_sem_saldo_negativo()
+        public void movimento_de_rebanho_salvo_alterado_e_excluido_sem_saldo_negativo()
         {
             var lote = Lote(banco.Pasto, "M-1");
             var id = dados<IdentificadorDTO>(servico.SalvaMovimentoDeRebanho(banco.Sessao, corpo(Movimento(lote, "ENTRADA", 10, 3000m, new DateTime(2025, 3, 1))))).Id;
@@ -144,7 +144,7 @@ namespace Tests.PecuariaAPI
         }
 
         [Fact]
-        public void J4_movimentos_do_local_no_periodo_com_saldo_inicial_saldos_e_notas()
+        public void movimentos_do_local_no_periodo_com_saldo_inicial_saldos_e_notas()
         {
             var local = new LocalDePecuariaEntity { Nome = "RETIRO" };
             var fornecedor = new ClienteFornecedorEntity { Nome = "PECUARISTA SILVA", Cnpj = "12345678000190", Ativo = true };
@@ -206,7 +206,7 @@ namespace Tests.PecuariaAPI
         }
 
         [Fact]
-        public void J6_consumo_de_racoes_salvo_com_baixa_de_estoque_alterado_e_listado()
+        public void consumo_de_racoes_salvo_com_baixa_de_estoque_alterado_e_listado()
         {
             var lote = Lote(banco.Confinamento, "C-1");
             var (racao, armazem) = Racao("C");
@@ -233,7 +233,7 @@ namespace Tests.PecuariaAPI
         }
 
         [Fact]
-        public void J1_J3_animal_pelo_codigo_desempenho_e_custos_de_racao_do_lote()
+        public void animal_pelo_codigo_desempenho_e_custos_de_racao_do_lote()
         {
             var lote = Lote(banco.Pasto, "A-1");
             var mimosa = new AnimalEntity { Codigo = "BR-0001", IdLote = lote, Raca = "NELORE", Sexo = "F" };
@@ -267,7 +267,7 @@ namespace Tests.PecuariaAPI
         }
 
         [Fact]
-        public void J5_J2_transferencia_move_animais_em_estoque_e_sai_inteira()
+        public void transferencia_move_animais_em_estoque_e_sai_inteira()
         {
             var origem = Lote(banco.Confinamento, "T-1");
             var destino = Lote(banco.Pasto, "T-2");

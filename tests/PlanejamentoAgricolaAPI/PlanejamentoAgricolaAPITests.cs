@@ -96,7 +96,7 @@ namespace Tests.PlanejamentoAgricolaAPI
     }
 
     /// <summary>
-    /// The jobs of PlanejamentoAgricolaAPIService (A1-A8), called as the REST host calls them, and
+    /// The jobs of PlanejamentoAgricolaAPIService, called as the REST host calls them, and
     /// the rules they rest on.
     /// </summary>
     public class PlanejamentoAgricolaAPITests : IClassFixture<BancoDePlanejamentoFixture>
@@ -137,7 +137,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A1_SalvaLavouraNovaComSeuCentroDeCustoEAConsultaParaEdicao()
+        public void SalvaLavouraNovaComSeuCentroDeCustoEAConsultaParaEdicao()
         {
             var lavoura = new EditaLavouraDTO.LavouraDTO
             {
@@ -161,7 +161,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A2_ListasDeLavourasPorAnoECulturaAtivasAColherEParaPesagem()
+        public void ListasDeLavourasPorAnoECulturaAtivasAColherEParaPesagem()
         {
             Func<ApiResponseDTO, int[]> ids = r => dados<List<LavouraProxy>>(r).Select(l => l.Id).ToArray();
 
@@ -176,7 +176,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A3_PlanilhaDeCustosVariaveisGravaLeEAlimentaOOrcamento()
+        public void PlanilhaDeCustosVariaveisGravaLeEAlimentaOOrcamento()
         {
             var filtro = new FiltroOrcamentoAgricolaDTO { IdVersao = f.Versao, IdContaContabil = f.Conta };
             var planilha = dados<CustosVariaveisDTO>(servico.ListaCustosVariaveis(f.Sessao, corpo(filtro)));
@@ -209,7 +209,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A3_PlanilhaRecusadaVoltaAtrasEVersaoInexistenteERecusada()
+        public void PlanilhaRecusadaVoltaAtrasEVersaoInexistenteERecusada()
         {
             var filtro = new FiltroOrcamentoAgricolaDTO { IdVersao = f.Versao, IdContaContabil = f.Conta + 1 };
             // A row with fewer coefficients than the columns aborts the whole save.
@@ -232,7 +232,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A4_PrecosDeInsumosDaVersaoGravamLeemEPrecoZeroExclui()
+        public void PrecosDeInsumosDaVersaoGravamLeemEPrecoZeroExclui()
         {
             Func<PrecosParaOrcamentoDTO> consulta = () => dados<PrecosParaOrcamentoDTO>(servico.ConsultaPrecosParaOrcamento(f.Sessao, f.Conta.ToString(), f.Ano.ToString(), "VERÃO"));
             Assert.Equal(new[] { 0m, 0m }, consulta().Itens.Select(i => i.Preco));
@@ -256,7 +256,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A5_CadastroDeVariedades()
+        public void CadastroDeVariedades()
         {
             var id = dados<IdentificadorDTO>(servico.SalvaVariedade(f.Sessao, corpo(new VariedadeDTO { Nome = "NS 5959", IdCultura = f.Soja, Ativo = true, Ciclo = 110, Cor = "VERDE" }))).Id;
             Assert.Contains(dados<List<VariedadeDTO>>(servico.ListaVariedades(f.Sessao)), v => v.Id == id);
@@ -274,7 +274,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A5_VariedadeInexistenteOuEmUsoERecusada()
+        public void VariedadeInexistenteOuEmUsoERecusada()
         {
             Assert.Equal("Variedade não encontrada!", erro(servico.SalvaVariedade(f.Sessao, corpo(new VariedadeDTO { Id = f.Variedade + 1000, Nome = "X", IdCultura = f.Soja }))));
             Assert.Equal("Variedade não encontrada!", erro(servico.ExcluiVariedade(f.Sessao, corpo(f.Variedade + 1000))));
@@ -284,7 +284,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A6_CadastroDeOperacoesAgricolas()
+        public void CadastroDeOperacoesAgricolas()
         {
             var id = dados<IdentificadorDTO>(servico.SalvaOperacaoAgricola(f.Sessao, corpo(new OperacaoAgricolaDTO { Nome = "SEMEADURA", IdUnidadeDeMedida = 4, Ativa = true }))).Id;
             Assert.Contains(dados<List<OperacaoAgricolaDTO>>(servico.ListaOperacoesAgricolas(f.Sessao)), o => o.Id == id && o.Nome == "SEMEADURA");
@@ -300,7 +300,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A6_OperacaoComNomeRepetidoInexistenteOuEmUsoNumContratoERecusada()
+        public void OperacaoComNomeRepetidoInexistenteOuEmUsoNumContratoERecusada()
         {
             var id = dados<IdentificadorDTO>(servico.SalvaOperacaoAgricola(f.Sessao, corpo(new OperacaoAgricolaDTO { Nome = "COLHEITA MECANIZADA", IdUnidadeDeMedida = 4, Ativa = true }))).Id;
             Assert.Equal("Já existe uma operação agrícola com este nome!", erro(servico.SalvaOperacaoAgricola(f.Sessao, corpo(new OperacaoAgricolaDTO { Nome = "COLHEITA MECANIZADA", IdUnidadeDeMedida = 1 }))));
@@ -326,7 +326,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A7_FasesDasCulturasNaOrdemDoCicloEEtapasDeProducao()
+        public void FasesDasCulturasNaOrdemDoCicloEEtapasDeProducao()
         {
             Assert.Equal(new[] { "SOJA 1 PLANTIO", "SOJA 2 COLHEITA" },
                          dados<List<FaseDeCulturaDTO>>(servico.ListaFasesDasCulturas(f.Sessao)).Select(x => x.NomeDaCultura + " " + x.Sequencia + " " + x.Nome));
@@ -334,7 +334,7 @@ namespace Tests.PlanejamentoAgricolaAPI
         }
 
         [Fact]
-        public void A8_AreaPlantadaPorTalhaoNaSafra()
+        public void AreaPlantadaPorTalhaoNaSafra()
         {
             var areas = dados<AreaPlantadaPorTalhaoDTO>(servico.ListaAreaPlantadaPorTalhao(f.Sessao, f.Ano.ToString(), "VERÃO", f.Fazenda.ToString()));
             Assert.Equal(new[] { "T1:35:5", "T2:30:2" }, areas.Talhoes.Select(t => t.Codigo + ":" + decimal.Round(t.AreaPlantada, 0) + ":" + decimal.Round(t.AreaLivre, 0)));

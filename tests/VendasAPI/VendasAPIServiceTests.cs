@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.VendasAPI
 {
     /// <summary>
-    /// The jobs of VendasAPIService (V1-V14), called as the REST host calls them with a session of
+    /// The jobs of VendasAPIService, called as the REST host calls them with a session of
     /// the administrator, on TESTE_VENDAS_API and rows each test writes.
     /// </summary>
     [Collection("VendasAPI")]
@@ -54,7 +54,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V1_ContratosDoAnoDoClienteComEntregaAutorizadaEDaEmpresa()
+        public void ContratosDoAnoDoClienteComEntregaAutorizadaEDaEmpresa()
         {
             var (c, ano) = grava(r =>
             {
@@ -90,7 +90,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V2_ConfirmacaoDeEntregaDoItemDaNota()
+        public void ConfirmacaoDeEntregaDoItemDaNota()
         {
             var (c, idNota) = grava(r =>
             {
@@ -114,7 +114,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V4_VendaAInadimplenteAguardaAprovacaoUmaVez()
+        public void VendaAInadimplenteAguardaAprovacaoUmaVez()
         {
             var c = grava(r => NFeEmissaoTests.cadastros(r));
             var pedido = new VendaAInadimplenteDTO { IdOrigem = 7001, IdEmpresa = c.IdEmpresa, IdCliente = c.IdCliente, Valor = 5000m, Justificativa = "Cliente renegociou" };
@@ -125,7 +125,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V5_RelatoriosDeVendasEDeItensDoPeriodo()
+        public void RelatoriosDeVendasEDeItensDoPeriodo()
         {
             grava(r => notaGravada(r, NFeEmissaoTests.cadastros(r), 300m, 3m));
             var hoje = DateTime.Today.ToString("yyyyMMdd");
@@ -136,7 +136,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V8_NaturezaSalvaListadaConsultadaEExcluida()
+        public void NaturezaSalvaListadaConsultadaEExcluida()
         {
             var natureza = new NaturezaDeOperacaoDTO { Nome = "REMESSA", Descricao = "REMESSA PARA ARMAZENAGEM", Cfop = "5905" };
             var id = dados<IdentificadorDTO>(servico.SalvaNaturezaDeOperacao(sessao, corpo(natureza))).Id;
@@ -147,7 +147,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V9_FretesALiquidarELiquidados()
+        public void FretesALiquidarELiquidados()
         {
             var (aLiquidar, liquidado) = grava(r =>
             {
@@ -169,7 +169,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V10_PedidoComSuasVendas()
+        public void PedidoComSuasVendas()
         {
             var (c, idPedido) = grava(r =>
             {
@@ -189,7 +189,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V11_FaturasDoMes()
+        public void FaturasDoMes()
         {
             grava(r =>
             {
@@ -234,7 +234,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V3_VendaGravadaBaixaOEstoqueEContabilizaEVendaSemSaldoERecusada()
+        public void VendaGravadaBaixaOEstoqueEContabilizaEVendaSemSaldoERecusada()
         {
             var (c, local, receitas, clientes, ano) = grava(r =>
             {
@@ -287,7 +287,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V6_V7_NFeGeradaAssinadaPeloClienteTransmitidaEImpressa()
+        public void NFeGeradaAssinadaPeloClienteTransmitidaEImpressa()
         {
             var idNota = grava(r => notaGravada(r, NFeEmissaoTests.cadastros(r), 1000m, 2.5m));
             var xml = dados<string>(servico.GeraXmlDeNFeDeSaidaEnvio(sessao, corpo(idNota)));
@@ -319,7 +319,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V12_MDFeNumeradoTransmitidoAutorizadoEncerradoENaoExcluido()
+        public void MDFeNumeradoTransmitidoAutorizadoEncerradoENaoExcluido()
         {
             var c = grava(r =>
             {
@@ -349,7 +349,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V13_CTeComParticipantesParcelasELancamentoExcluidoAntesDeAutorizado()
+        public void CTeComParticipantesParcelasELancamentoExcluidoAntesDeAutorizado()
         {
             var (c, ano, ids) = grava(r => (NFeEmissaoTests.cadastros(r), anoAgricola(r), contas(r, ("CONTA_CONTABIL_CLIENTES", 1201), ("CONTA_CONTABIL_RECEITAS_DE_FRETES", 3401))));
             Func<CTeDTO> cte = () => new CTeDTO
@@ -401,7 +401,7 @@ namespace Tests.VendasAPI
         }
 
         [Fact]
-        public void V14_SituacoesEClassesTributarias()
+        public void SituacoesEClassesTributarias()
         {
             Assert.True(servico.ListaSituacoesTributarias(sessao).IsSucesso);
             Assert.True(servico.ListaClassesTributarias(sessao).IsSucesso);
