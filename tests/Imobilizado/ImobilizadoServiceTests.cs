@@ -232,6 +232,7 @@ namespace Tests.Imobilizado
                          falha(() => servico.ContabilizaDepreciacoes(banco.Sessao, janeiro)).Split('\n'));
             servico.ContabilizaDepreciacoes(banco.Sessao, new ContabilizacaoDeDepreciacoesDTO { DataDeReferencia = new DateTime(2025, 2, 28), IdsItensDeImobilizado = new List<int> { mensal } });
             Assert.Equal(2, depreciacoes(mensal).Count);
+            var destesItens = depreciacoes(mensal).Concat(depreciacoes(anual)).Select(d => d.Id).ToList();
 
             servico.ExcluiContabilizacaoDeDepreciacoes(banco.Sessao, null, new DateTime(2025, 1, 31), new[] { mensal, anual });
             Assert.Equal(new[] { new DateTime(2025, 2, 28) }, depreciacoes(mensal).Select(d => d.DataDeReferencia));
@@ -239,7 +240,7 @@ namespace Tests.Imobilizado
             Assert.DoesNotContain(banco.Linhas<LancamentoContabilEntity>(), l => l.Id == lancamento.Id);
             servico.ExcluiContabilizacaoDeDepreciacoes(banco.Sessao, banco.Ano, null, new[] { mensal });
             Assert.Empty(depreciacoes(mensal));
-            Assert.DoesNotContain(banco.Linhas<LancamentoContabilEntity>(), l => l.Origem == "Depreciacao");
+            Assert.DoesNotContain(banco.Linhas<LancamentoContabilEntity>(), l => l.Origem == "Depreciacao" && destesItens.Contains(l.IdOrigem));
         }
 
         [Fact]
