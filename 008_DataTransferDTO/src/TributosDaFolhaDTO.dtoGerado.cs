@@ -18,11 +18,11 @@ namespace DataTransfer.DTO {
             get => dataDeLancamento;
             // DateTime.Equals compares Ticks only, ignoring Kind, so a UTC and a Local value with
             // the same ticks count as unchanged and raise no notification.
-            set { var uow = this; if ( DateTime .Equals (dataDeLancamento, value))return; 
+            set { if ( DateTime .Equals (dataDeLancamento, value))return; 
             // The field is assigned before notifying so that handlers reading the property see the
             // new value.
             dataDeLancamento = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.DataDeLancamento); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.DataDeLancamento); } 
             }
                     
 
@@ -30,9 +30,9 @@ namespace DataTransfer.DTO {
 
         public DateTime  DataDeReferencia {
             get => dataDeReferencia;
-            set { var uow = this; if ( DateTime .Equals (dataDeReferencia, value))return; 
+            set { if ( DateTime .Equals (dataDeReferencia, value))return; 
             dataDeReferencia = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.DataDeReferencia); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.DataDeReferencia); } 
             }
                     
 
@@ -42,9 +42,9 @@ namespace DataTransfer.DTO {
             get => idAnoAgricola;
             // Ids default to 0 on construction, so setting 0 on a fresh instance raises no
             // notification.
-            set { var uow = this; if ( idAnoAgricola == value)return; 
+            set { if ( idAnoAgricola == value)return; 
             idAnoAgricola = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdAnoAgricola); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.IdAnoAgricola); } 
             }
                     
 
@@ -54,9 +54,9 @@ namespace DataTransfer.DTO {
             get => nomeDoAnoAgricola;
             // Ordinal comparison is case-sensitive, so changing only letter case counts as a
             // change; null and null are equal, null and empty string are not.
-            set { var uow = this; if ( string .Equals (nomeDoAnoAgricola, value, StringComparison.Ordinal))return; 
+            set { if ( string .Equals (nomeDoAnoAgricola, value, StringComparison.Ordinal))return; 
             nomeDoAnoAgricola = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.NomeDoAnoAgricola); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.NomeDoAnoAgricola); } 
             }
                     
 
@@ -64,9 +64,9 @@ namespace DataTransfer.DTO {
 
         public int  IdEmpresa {
             get => idEmpresa;
-            set { var uow = this; if ( idEmpresa == value)return; 
+            set { if ( idEmpresa == value)return; 
             idEmpresa = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdEmpresa); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.IdEmpresa); } 
             }
                     
 
@@ -74,9 +74,9 @@ namespace DataTransfer.DTO {
 
         public string  MatriculaCEI {
             get => matriculaCEI;
-            set { var uow = this; if ( string .Equals (matriculaCEI, value, StringComparison.Ordinal))return; 
+            set { if ( string .Equals (matriculaCEI, value, StringComparison.Ordinal))return; 
             matriculaCEI = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.MatriculaCEI); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.MatriculaCEI); } 
             }
                     
 
@@ -84,9 +84,9 @@ namespace DataTransfer.DTO {
 
         public int  IdCentroDeCusto {
             get => idCentroDeCusto;
-            set { var uow = this; if ( idCentroDeCusto == value)return; 
+            set { if ( idCentroDeCusto == value)return; 
             idCentroDeCusto = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdCentroDeCusto); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.IdCentroDeCusto); } 
             }
                     
 
@@ -94,9 +94,9 @@ namespace DataTransfer.DTO {
 
         public string  NomeDoCentroDeCusto {
             get => nomeDoCentroDeCusto;
-            set { var uow = this; if ( string .Equals (nomeDoCentroDeCusto, value, StringComparison.Ordinal))return; 
+            set { if ( string .Equals (nomeDoCentroDeCusto, value, StringComparison.Ordinal))return; 
             nomeDoCentroDeCusto = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.NomeDoCentroDeCusto); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.NomeDoCentroDeCusto); } 
             }
                     
 
@@ -106,9 +106,9 @@ namespace DataTransfer.DTO {
             get => idUnidadeDeNegocio;
             // Nullable.Equals treats two nulls as equal and null versus 0 as different, so
             // clearing the business unit to null notifies even when the prior value was 0.
-            set { var uow = this; if ( Nullable .Equals (idUnidadeDeNegocio, value))return; 
+            set { if ( Nullable .Equals (idUnidadeDeNegocio, value))return; 
             idUnidadeDeNegocio = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.IdUnidadeDeNegocio); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.IdUnidadeDeNegocio); } 
             }
                     
 
@@ -116,9 +116,9 @@ namespace DataTransfer.DTO {
 
         public DateTime  DataDeVencimento {
             get => dataDeVencimento;
-            set { var uow = this; if ( DateTime .Equals (dataDeVencimento, value))return; 
+            set { if ( DateTime .Equals (dataDeVencimento, value))return; 
             dataDeVencimento = value;
-             uow.NotificarAlteracaoDePropriedade (PropertyNames.DataDeVencimento); } 
+             NotificarAlteracaoDePropriedade (PropertyNames.DataDeVencimento); } 
             }
             
     }
