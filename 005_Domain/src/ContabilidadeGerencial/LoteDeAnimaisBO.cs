@@ -21,11 +21,11 @@ namespace Domain.ContabilidadeGerencial
                     return;
                 }
                 idLocal = value;
+                // Clearing the cache makes LocalDePecuaria reload for the new ID on next access.
+                this.localDePecuaria = null;
                 OnPropertyChanged(NomesDePropriedades.LocalDePecuaria);
                 OnPropertyChanged(NomesDePropriedades.Descricao);
                 OnPropertyChanged(NomesDePropriedades.IdLocal);
-                // Clearing the cache makes LocalDePecuaria reload for the new ID on next access.
-                this.localDePecuaria = null;
             }
         }
 

@@ -62,9 +62,9 @@ namespace Domain.Estoques
                     return;
                 }
                 idItem = value;
+                itemDeEstoque = null;
                 OnPropertyChanged(NomesDePropriedades.ItemDeEstoque);
                 OnPropertyChanged(NomesDePropriedades.IdItem);
-                itemDeEstoque = null;
             }
         }
 
@@ -82,9 +82,9 @@ namespace Domain.Estoques
                     return;
                 }
                 idLocal = value;
+                localDeArmazenagem = null;
                 OnPropertyChanged(NomesDePropriedades.LocalDeArmazenagem);
                 OnPropertyChanged(NomesDePropriedades.IdLocal);
-                localDeArmazenagem = null;
             }
         }
         #endregion
@@ -318,9 +318,9 @@ namespace Domain.Estoques
                     return;
                 }
                 idLote = value;
+                lote = null;
                 OnPropertyChanged(NomesDePropriedades.Lote);
                 OnPropertyChanged(NomesDePropriedades.IdLote);
-                lote = null;
             }
         }
 

@@ -69,9 +69,9 @@ namespace Domain.Estoques
                     return;
                 }
                 idLocal = value;
+                localDeArmazenagem = null;
                 OnPropertyChanged(NomesDePropriedades.LocalDeArmazenagem);
                 OnPropertyChanged(NomesDePropriedades.IdLocal);
-                localDeArmazenagem = null;
             }
         }
         
@@ -85,9 +85,9 @@ namespace Domain.Estoques
                     return;
                 }
                 idItem = value;
+                itemDeEstoque = null;
                 OnPropertyChanged(NomesDePropriedades.ItemDeEstoque);
                 OnPropertyChanged(NomesDePropriedades.IdItem);
-                itemDeEstoque = null;
             }
         }
 
@@ -101,9 +101,9 @@ namespace Domain.Estoques
                     return;
                 }
                 idLote = value;
+                lote = null;
                 OnPropertyChanged(NomesDePropriedades.Lote);
                 OnPropertyChanged(NomesDePropriedades.IdLote);
-                lote = null;
             }
         }
 

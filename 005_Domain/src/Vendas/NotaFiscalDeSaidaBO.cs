@@ -255,12 +255,13 @@ namespace Domain.Vendas
                 }
                 this.idEmpresa = value;
                 // Both the object and its id are announced, since bindings may target either. The
-                // cached company is dropped so that the next Empresa read queries the new id. For
-                // example, changing 3 to 8 raises Empresa and IdEmpresa, and the next read loads
-                // company 8. Setting the same value keeps the cached company.
+                // cached company is dropped first, so that the next Empresa read, a listener's
+                // included, queries the new id. For example, changing 3 to 8 raises Empresa and
+                // IdEmpresa, and the next read loads company 8. Setting the same value keeps the
+                // cached company.
+                this.empresa = null;
                 notaFiscalDeSaidaBO.OnPropertyChanged(Domain.Vendas.PropertyChangedEventArgsCache.Empresa);
                 notaFiscalDeSaidaBO.OnPropertyChanged(Domain.Vendas.PropertyChangedEventArgsCache.IdEmpresa);
-                this.empresa = null;
             }
         }
 
