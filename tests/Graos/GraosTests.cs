@@ -226,7 +226,14 @@ namespace Tests.Graos
                 r.SubmitChanges();
                 return 0;
             });
-            var consumo = naUnidade(r => new DataAccess.Reader.ConsumoDeLoteDeIngredientesDeRacoesReader().ListaConsumo(lote.IdLote));
+            // A second reading on the same reader (a lot without consumption) leaves the first one as it was.
+            var consumo = naUnidade(r =>
+            {
+                var leitor = new DataAccess.Reader.ConsumoDeLoteDeIngredientesDeRacoesReader();
+                var primeiro = leitor.ListaConsumo(lote.IdLote);
+                leitor.ListaConsumo(0);
+                return primeiro;
+            });
             Assert.Equal((0.25m, 300m), (Assert.Single(consumo.Itens).ParticipacaoNoProduto.Value, consumo.QuantidadeTotalUtilizada));
         }
 

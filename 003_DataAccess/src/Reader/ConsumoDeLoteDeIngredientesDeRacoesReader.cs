@@ -34,15 +34,12 @@ namespace DataAccess.Reader
                                QuantidadeProduzida = movimento.QuantidadeProduzida
                            };
 
-            // The DTO is a single field instance, so every call overwrites and returns the same
-            // object; results from an earlier call change when this method is called again on the
-            // same reader.
+            // Each call returns its own DTO, so a result kept from an earlier call stays as it was.
+            var consumo = new ConsumoDeLoteDeIngredientesDeRacoesDTO();
             consumo.Itens = objBatelada.ToList();
             consumo.Normaliza();
 
             return consumo;
         }
-
-        private readonly ConsumoDeLoteDeIngredientesDeRacoesDTO consumo = new ConsumoDeLoteDeIngredientesDeRacoesDTO();
     }
 }
