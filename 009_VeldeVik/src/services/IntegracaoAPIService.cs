@@ -1272,17 +1272,7 @@ namespace VeldeVik.services
 
                 repositorio.SubmitChanges();
 
-                // The locks are released as soon as the card balances are submitted. The
-                // accounting entries that follow do not touch the cards, so other withdrawals can
-                // proceed while they are written.
-                fichaDeEstoqueLockControl.DesbloqueiaFichas(retiradaDTO.IdLocalDeArmazenagem, idsItensDeEstoque);
-
-                // This is cleared right after unlocking, so the catch handler does not unlock the
-                // same cards a second time if the accounting step fails.
-                idsFichasBloqueadas = null;
-
-                // Accounting entries are built from the request, not from the cards, so they can
-                // be generated after the locks are gone.
+                // Accounting entries are built from the request, not from the cards.
                 var lancamentosContabeis = service.ContabilizaBaixasDeEstoque(retiradaDTO);
 
                 repositorio.LancamentosContabeis.Salva(lancamentosContabeis);
@@ -1299,6 +1289,15 @@ namespace VeldeVik.services
                 );
 
                 WorkingUnit.CommitTransaction();
+
+                // The locks are released only after the commit: the transaction reads uncommitted
+                // data, so another withdrawal could otherwise read card balances that are still
+                // rolled back if the accounting step fails.
+                fichaDeEstoqueLockControl.DesbloqueiaFichas(retiradaDTO.IdLocalDeArmazenagem, idsItensDeEstoque);
+
+                // This is cleared right after unlocking, so the catch handler does not unlock the
+                // same cards a second time if publishing the events fails.
+                idsFichasBloqueadas = null;
 
                 // Events go out only after the commit, so subscribers never see stock movements
                 // from a transaction that was rolled back. This call uses the database name of the
