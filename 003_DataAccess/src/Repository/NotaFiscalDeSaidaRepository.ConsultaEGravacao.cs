@@ -214,16 +214,13 @@ namespace DataAccess.Repository {
         }
 
         public int ConsultaNumeroDaUltimaNota(int idInscricaoEstadual) {
-            // Max over an empty set throws, so an inscription with no notes yet returns 0. Any
-            // number that Convert.ToInt32 cannot parse also falls into this path and returns 0.
-            try {
-                return Db.GetTable<Entity.NotaFiscalDeSaidaEntity>()
-                    .Where(n => n.IdInscricaoEstadual == idInscricaoEstadual)
-                    .Select(n => System.Convert.ToInt32(n.NumeroNotaFiscal))
-                    .Max();
-            } catch {
-                return 0;
-            }
+            // The nullable Max is null over an empty set, so an inscription with no notes yet
+            // returns 0. A database error, or a number the database cannot convert, is passed on,
+            // so numbering never restarts over existing notes.
+            return Db.GetTable<Entity.NotaFiscalDeSaidaEntity>()
+                .Where(n => n.IdInscricaoEstadual == idInscricaoEstadual)
+                .Select(n => (int?)System.Convert.ToInt32(n.NumeroNotaFiscal))
+                .Max() ?? 0;
         }
         #endregion
     }
