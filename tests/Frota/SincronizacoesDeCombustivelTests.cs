@@ -64,8 +64,8 @@ namespace Tests.Frota
             return "http://127.0.0.1:" + porta + "/";
         }
 
-        private static string fueling(int id, string criado, string veiculo, string tanque, decimal litros) =>
-            $"<fueling><id>{id}</id><created-at>{criado}</created-at><start-at>{criado}</start-at><vehicle-code>{veiculo}</vehicle-code>" +
+        private static string fueling(int id, string criado, string veiculo, string tanque, decimal litros, string iniciado = null) =>
+            $"<fueling><id>{id}</id><created-at>{criado}</created-at><start-at>{iniciado ?? criado}</start-at><vehicle-code>{veiculo}</vehicle-code>" +
             $"<reservoir-name>{tanque}</reservoir-name><product-name>DIESEL S10</product-name><pointing><amount>{litros.ToString(System.Globalization.CultureInfo.InvariantCulture)}</amount></pointing></fueling>";
 
         private int abastecimentos(int tanque) => BancoDeFrotaAPIFixture.NoBanco(db => db.GetTable<AbastecimentoDeCombustivelEntity>().Count(a => a.IdLocalDeArmazenagem == tanque));
@@ -88,7 +88,7 @@ namespace Tests.Frota
             Assert.True(servico.SalvaParametrosDeIntegracaoNuntec(banco.Sessao, corpo(parametros)).IsSucesso);
             Assert.Equal(endereco, dados<ParametrosDeIntegracaoNuntecDTO>(servico.ConsultaParametrosDeIntegracaoNuntec(banco.Sessao)).EnderecoDoServidor);
 
-            // From 20/08 00:01 on: fill-up 2 only (3 has no amount).
+            // After 20/08 00:00: fill-up 2 only (3 has no amount).
             Assert.True(servico.SincronizaNuntec(banco.Sessao, corpo(null)).IsSucesso);
             var saida = banco.Movimentos(tanque).Single(m => m.Natureza == "SAIDA");
             Assert.Equal((80m, 480m, new DateTime(2025, 8, 20)), (saida.Quantidade, saida.Valor, saida.DataReferencia));
@@ -108,13 +108,25 @@ namespace Tests.Frota
             Assert.Contains("<vehicle-code>T01</vehicle-code>", dados<EventoNuntecDTO>(servico.ConsultaEventoNuntec(banco.Sessao, eventos[0].Id.ToString())).Dados);
             Assert.Equal("Sem dados", dados<EventoNuntecDTO>(servico.ConsultaEventoNuntec(banco.Sessao, eventos[1].Id.ToString())).Dados);
 
+            // One created later in the checkpoint's minute comes in, and so does one started before
+            // the checkpoint but created after it; the checkpoint moves to the latter's creation, so
+            // the next run brings neither again.
+            File.WriteAllText(arquivo, "<fuelings>" + fueling(2, "2025-08-20T10:15:00", "T01", "TANQUE NUNTEC", 80m)
+                + fueling(4, "2025-08-20T10:15:40", "T01", "TANQUE NUNTEC", 5m)
+                + fueling(5, "2025-08-20T12:00:00", "T01", "TANQUE NUNTEC", 7m, "2025-08-20T09:00:00") + "</fuelings>");
+            Assert.True(servico.SincronizaNuntec(banco.Sessao, corpo(null)).IsSucesso);
+            Assert.Equal(3, abastecimentos(tanque));
+            Assert.Equal(new DateTime(2025, 8, 20, 12, 0, 0), dados<ParametrosDeIntegracaoNuntecDTO>(servico.ConsultaParametrosDeIntegracaoNuntec(banco.Sessao)).DataEHoraDoUltimoAbastecimento);
+            Assert.True(servico.SincronizaNuntec(banco.Sessao, corpo(null)).IsSucesso);
+            Assert.Equal(3, abastecimentos(tanque));
+
             // A fill-up that matches no vehicle undoes the run: only the error is logged and the
             // checkpoint stays.
             parametros.DataEHoraDoUltimoAbastecimento = new DateTime(2025, 8, 19, 0, 0, 0);
             File.WriteAllText(arquivo, "<fuelings>" + fueling(1, "2025-08-19T23:00:00", "X99", "TANQUE NUNTEC", 30m) + "</fuelings>");
             Assert.True(servico.SalvaParametrosDeIntegracaoNuntec(banco.Sessao, corpo(parametros)).IsSucesso);
             Assert.True(servico.SincronizaNuntec(banco.Sessao, corpo(null)).IsSucesso);
-            Assert.Equal(1, abastecimentos(tanque));
+            Assert.Equal(3, abastecimentos(tanque));
             var erro = dados<EventoNuntecDTO[]>(servico.ListaEventosNuntec(banco.Sessao, hoje.ToString("dd/MM/yyyy"))).Last();
             Assert.True(erro.IsPossuiExcecoes);
             Assert.Equal("Veículo de código X99 não encontrado!", dados<EventoNuntecDTO>(servico.ConsultaEventoNuntec(banco.Sessao, erro.Id.ToString())).Excecoes);

@@ -145,11 +145,12 @@ namespace VeldeVik.scheduled
                     return;
                 }
 
-                // Starts 30 days back when no checkpoint exists; otherwise one minute past the
-                // last stored refueling, e.g. 10:15:00 gives 10:16:00.
+                // Starts 30 days back when no checkpoint exists; otherwise at the last stored
+                // refueling, which the filter below leaves out, so a later one created within the
+                // same minute still comes in.
                 var dataEHoraInicial = parametrosDeIntegracaoNuntec.DataEHoraDoUltimoAbastecimento == null
                     ? DateTime.Today.AddDays(-30)
-                    : parametrosDeIntegracaoNuntec.DataEHoraDoUltimoAbastecimento.GetValueOrDefault().AddMinutes(1);
+                    : parametrosDeIntegracaoNuntec.DataEHoraDoUltimoAbastecimento.GetValueOrDefault();
                 
                 var options = new RestClientOptions(parametrosDeIntegracaoNuntec.EnderecoDoServidor)
                 {
@@ -299,10 +300,9 @@ namespace VeldeVik.scheduled
 
                     if (ultimoDado != null)
                     {
-                        // Compares against StartAt but stores CreatedAt. The stored value is the
-                        // next run's start time minus one minute.
+                        // The stored creation time is the next run's start time.
                         if (parametrosDeIntegracaoNuntec.DataEHoraDoUltimoAbastecimento == null ||
-                            parametrosDeIntegracaoNuntec.DataEHoraDoUltimoAbastecimento < ultimoDado.StartAt)
+                            parametrosDeIntegracaoNuntec.DataEHoraDoUltimoAbastecimento < ultimoDado.CreatedAt)
                         {
                             parametrosDeIntegracaoNuntec.DataEHoraDoUltimoAbastecimento = ultimoDado.CreatedAt;
                         }
