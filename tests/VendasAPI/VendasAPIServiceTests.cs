@@ -283,7 +283,12 @@ namespace Tests.VendasAPI
             // 600 left in the silo: a sale of 700 is refused and leaves nothing behind, nor its card locked.
             Assert.NotNull(erro(servico.SalvaNotaFiscalDeSaida(sessao, corpo(venda(700m)))));
             Assert.Equal(1, grava(r => r.Db.GetTable<NotaFiscalDeSaidaEntity>().Count(n => n.NumeroNotaFiscal == "55")));
-            Assert.True(servico.SalvaNotaFiscalDeSaida(sessao, corpo(venda(600m))).IsSucesso);
+            // A new note that asks for a change of its due dates files the request for itself and its company.
+            var comAlteracao = venda(600m);
+            comAlteracao.AlteracaoDeDuplicatas = new AlteracaoDeDuplicatasDTO { DuplicatasPropostas = new List<AlteracaoDeDuplicatasDTO.DuplicataDTO> { new AlteracaoDeDuplicatasDTO.DuplicataDTO { NumeroParcela = 1, DataVencimento = DateTime.Today.AddDays(60), Valor = 1200m } } };
+            var idNova = dados<NotaFiscalDeSaidaDTO>(servico.SalvaNotaFiscalDeSaida(sessao, corpo(comAlteracao))).Id;
+            var aprovacao = grava(r => r.Aprovacoes.ListaAprovacoesPendentes(Constants.VO.OperacaoAAprovarVO.AlteracaoDeDuplicatasDeNFDeVenda.Codigo, idNova).Single());
+            Assert.Equal(c.IdEmpresa, aprovacao.IdEmpresa.Value);
         }
 
         [Fact]

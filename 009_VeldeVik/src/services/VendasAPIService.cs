@@ -235,25 +235,6 @@ namespace VeldeVik.services
                     throw new Exception("Nota fiscal não encontrada!");
                 nota.Repositorio = repositorio;
 
-                #region Aprovação de alteração de vencimento
-
-                // A due-date change creates an approval request instead of being applied directly.
-                // A second request is refused while another one for the same note is still
-                // pending.
-                if (dto.AlteracaoDeDuplicatas != null)
-                {
-                    // For a new note nota.Id is still 0 at this point.
-                    var solicitacoesPendentes = repositorio.Aprovacoes.ListaAprovacoesPendentes(OperacaoAAprovarVO.AlteracaoDeDuplicatasDeNFDeVenda.Codigo, nota.Id);
-                    if (solicitacoesPendentes.Any())
-                        throw new Exception("Alteração de vencimento não permitida porque há outra solicitação pendente para o mesmo documento!");
-
-                    var aprovacao = new AprovacaoBuilder().GeraAlteracaoDeDuplicatasDeNFDeVenda(nota.IdEmpresa, usuario.Id, dto.AlteracaoDeDuplicatas);
-                    repositorio.Aprovacoes.IncluiAprovacao(aprovacao);
-                    repositorio.SubmitChanges();
-                }
-
-                #endregion
-
                 nota.Atualiza(dto);
                 nota.Valida();
                 // The return balance is validated after the note is updated, so it sees the new
@@ -264,6 +245,26 @@ namespace VeldeVik.services
                 // The note is submitted first so it has an Id for the stock and accounting records
                 // generated from it.
                 repositorio.SubmitChanges();
+
+                #region Aprovação de alteração de vencimento
+
+                // A due-date change creates an approval request instead of being applied directly.
+                // A second request is refused while another one for the same note is still
+                // pending. It is filed once the note is saved, so a new note's request names the
+                // note and its company.
+                if (dto.AlteracaoDeDuplicatas != null)
+                {
+                    var solicitacoesPendentes = repositorio.Aprovacoes.ListaAprovacoesPendentes(OperacaoAAprovarVO.AlteracaoDeDuplicatasDeNFDeVenda.Codigo, nota.Id);
+                    if (solicitacoesPendentes.Any())
+                        throw new Exception("Alteração de vencimento não permitida porque há outra solicitação pendente para o mesmo documento!");
+
+                    dto.AlteracaoDeDuplicatas.IdOrigem = nota.Id;
+                    var aprovacao = new AprovacaoBuilder().GeraAlteracaoDeDuplicatasDeNFDeVenda(nota.IdEmpresa, usuario.Id, dto.AlteracaoDeDuplicatas);
+                    repositorio.Aprovacoes.IncluiAprovacao(aprovacao);
+                    repositorio.SubmitChanges();
+                }
+
+                #endregion
 
                 if (nota.ItensComIndicacaoDeLocalDeArmazenagem.Any())
                 {
