@@ -1291,8 +1291,8 @@ namespace VeldeVik.services
                 WorkingUnit.CommitTransaction();
 
                 // The locks are released only after the commit: the transaction reads uncommitted
-                // data, so another withdrawal could otherwise read card balances that are still
-                // rolled back if the accounting step fails.
+                // data, so another withdrawal could otherwise read card balances that a failed
+                // accounting step then rolls back.
                 fichaDeEstoqueLockControl.DesbloqueiaFichas(retiradaDTO.IdLocalDeArmazenagem, idsItensDeEstoque);
 
                 // This is cleared right after unlocking, so the catch handler does not unlock the
