@@ -32,6 +32,12 @@ namespace VeldeVik.scheduled
         public static Timer Timer { get; private set; }
 
         /// <summary>
+        /// Held by the run in progress, scheduled or manual: another one waits for it, so the queue
+        /// is not served to both and the same fill-ups are not brought in twice.
+        /// </summary>
+        private static readonly object execucao = new object();
+
+        /// <summary>
         /// Only the first call creates the timer.
         /// </summary>
         public static void Schedule(TimeSpan dueTime, TimeSpan period)
@@ -89,6 +95,7 @@ namespace VeldeVik.scheduled
         public void Sincroniza(Session session, bool isScheduled)
         {
             AbastecimentosResponseDTO resposta = null;
+            Monitor.Enter(execucao);
             try
             {
                 WorkingUnit.Init(session.SessionId);
@@ -232,6 +239,7 @@ namespace VeldeVik.scheduled
             finally
             {
                 WorkingUnit.FinalizeWork();
+                Monitor.Exit(execucao);
             }
         }
     }

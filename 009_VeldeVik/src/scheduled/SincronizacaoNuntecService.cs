@@ -30,6 +30,12 @@ namespace VeldeVik.scheduled
         public static Timer Timer { get; private set; }
 
         /// <summary>
+        /// Held by the run in progress, scheduled or manual: another one waits for it, so it reads
+        /// the checkpoint that run moved and does not bring the same refuelings in again.
+        /// </summary>
+        private static readonly object execucao = new object();
+
+        /// <summary>
         /// Only the first call creates the timer; later calls are ignored whatever their arguments.
         /// </summary>
         public static void Schedule(TimeSpan dueTime, TimeSpan period)
@@ -122,6 +128,7 @@ namespace VeldeVik.scheduled
         public void Execute(Session session, bool isScheduled)
         {
             fuelings fuelings = null;
+            Monitor.Enter(execucao);
 			try
 			{
 				WorkingUnit.Init(session.SessionId);
@@ -354,6 +361,7 @@ namespace VeldeVik.scheduled
             finally
             {
                 WorkingUnit.FinalizeWork();
+                Monitor.Exit(execucao);
             }
         }
 

@@ -764,9 +764,9 @@ namespace VeldeVik.services
                     throw new Exception("Nenhum retorno do evento!");
 
                 var infEvento = retorno.retEvento[0].infEvento;
-                // Only event status "135" is recorded as a cancellation. Any other status is
-                // returned to the client as a refusal.
-                if (infEvento.cStat != "135")
+                // Event status "135", or "155" (accepted after the deadline), is recorded as a
+                // cancellation. Any other status is returned to the client as a refusal.
+                if (infEvento.cStat != "135" && infEvento.cStat != "155")
                     return geraRetornoSefaz(false, infEvento.cStat, infEvento.xMotivo);
 
                 // At this point Sefaz has already accepted the cancellation. A local failure is
